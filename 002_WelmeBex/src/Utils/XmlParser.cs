@@ -1,0 +1,42 @@
+using System.IO;
+using System.Reflection;
+using System.Xml.Serialization;
+using WelmeBex.Csv;
+using WelmeBex.Views;
+using Xamarin.Forms;
+
+namespace WelmeBex.Utils
+{
+    public class XmlParser
+    {
+        /// <summary>
+        /// The caller casts the returned object to the type it passed in.
+        /// </summary>
+        public static object ReadXML(System.Type typeObject, string fileName)
+        {
+            // fileName must be the full manifest resource name inside the assembly that holds
+            // DistributorInformationScreen.
+            using (StreamReader reader = new StreamReader(typeof(DistributorInformationScreen).GetTypeInfo().Assembly.GetManifestResourceStream(fileName)))
+            {
+                XmlSerializer writer = new XmlSerializer(typeObject);
+                return writer.Deserialize(reader);
+            }
+        }
+
+        public static object ReadXML(System.Type typeObject, string folderName, string fileName)
+        {
+            using (StreamReader reader = DependencyService.Get<IFileIO>().GetStreamReader(folderName, fileName))
+            {
+                // A missing file gives null instead of an exception, so callers must check the
+                // result.
+                if (reader != null)
+                {
+                    XmlSerializer writer = new XmlSerializer(typeObject);
+                    return writer.Deserialize(reader);
+                }
+                else
+                    return null;
+            }
+        }
+    }
+}

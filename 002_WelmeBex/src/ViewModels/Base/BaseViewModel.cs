@@ -1,0 +1,52 @@
+using System;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using WelmeBex.Localize;
+using Xamarin.Forms;
+using SQLite;
+using WelmeBex.Utils;
+
+namespace WelmeBex.ViewModels.Base
+{
+    public class BaseViewModel : INotifyPropertyChanged
+    {
+
+        public event PropertyChangedEventHandler PropertyChanged;
+        /// <summary>
+        /// Only the first call and calls at least one second after the last accepted one pass,
+        /// which stops double taps from starting an action twice.
+        /// </summary>
+        private DateTime _lastClickTime = DateTime.Now;
+        private bool _firstTimeClick = true;
+
+        private object _lock = new object();
+
+        public bool IsEventValid()
+        {
+            lock (_lock)
+            {
+                DateTime dt = DateTime.Now;
+                // Math.Abs also lets a call through when the clock has moved backwards by a second
+                // or more.
+                bool result = Math.Abs((dt - _lastClickTime).TotalSeconds) >= 1 || _firstTimeClick;
+
+                if (result)
+                {
+                    _firstTimeClick = false;
+                    _lastClickTime = dt;
+
+                    return true;
+                }
+
+                return false;
+            }           
+        }
+
+        public virtual void PushPropertyChanged(string propertyName)
+        {
+            // An empty propertyName tells bindings to refresh every property, which the language
+            // switch relies on.
+            if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using WelmeBex.Utils;
+
+namespace WelmeBex.ViewModels
+{
+}
