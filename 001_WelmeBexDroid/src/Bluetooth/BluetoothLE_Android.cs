@@ -18,6 +18,8 @@ using WelmeBex.Droid.Utils;
 using Xamarin.Forms;
 using Application = Android.App.Application;
 
+[assembly: Dependency(typeof(WelmeBex.Droid.Bluetooth.BluetoothLE_Android))]
+
 namespace WelmeBex.Droid.Bluetooth
 {
     public class BluetoothLE_Android : Java.Lang.Object, IBluetoothLE, BluetoothAdapter.ILeScanCallback

@@ -4,6 +4,8 @@ using Android.App;
 using Android.Content;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelmeBex.Droid.Csv.FileIO_Android))]
+
 namespace WelmeBex.Droid.Csv
 {
 	class FileIO_Android : WelmeBex.Csv.IFileIO

@@ -2,6 +2,8 @@ using Android.App;
 using Android.Content;
 using WelmeBex.Database;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeBex.Droid.Database.SharePreference_Android))]
+
 namespace WelmeBex.Droid.Database
 {
 	internal class SharePreference_Android : ISharePreference

@@ -4,6 +4,8 @@ using System;
 using System.IO;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelmeBex.Droid.Database.Sqlite_Android))]
+
 namespace WelmeBex.Droid.Database
 {
     public class Sqlite_Android : ISQLite

@@ -6,6 +6,8 @@ using WelmeBex.Localize;
 using WelmeBex.Utils;
 using Java.Util;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeBex.Droid.Localize.Localize_Android))]
+
 namespace WelmeBex.Droid.Localize
 {
     public class Localize_Android : ILocalize

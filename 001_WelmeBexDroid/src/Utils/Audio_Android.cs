@@ -2,6 +2,8 @@ using Android.App;
 using Android.Media;
 using WelmeBex.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeBex.Droid.Utils.Audio_Android))]
+
 namespace WelmeBex.Droid.Utils
 {
     public class Audio_Android : IAudio

@@ -7,6 +7,8 @@ using Android.Util;
 using WelmeBex.Droid.Csv;
 using WelmeBex.Utils;
 
+[assembly: Xamarin.Forms.Dependency(typeof(WelmeBex.Droid.Utils.DownloadHelper_Android))]
+
 namespace WelmeBex.Droid.Utils
 {
     class DownloadHelper_Android : IDownloadHelper

@@ -16,6 +16,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using File = Java.IO.File;
 
+[assembly: Dependency(typeof(WelmeBex.Droid.Utils.NativeApp_Android))]
+
 namespace WelmeBex.Droid.Utils
 {
     class NativeApp_Android : INativeApp
