@@ -11,8 +11,10 @@
 //   - https: "CONNECT host:443" is answered 200, then TLS is terminated with a leaf certificate for
 //     that host, signed by a CA made once per process and written as PEM to CaFile. The run trusts
 //     that file through SSL_CERT_FILE.
-// HttpClient reads HTTP_PROXY/HTTPS_PROXY once per process (HttpClient.DefaultProxy) and SSL_CERT_FILE
-// at its first TLS use, so set them (SetProcessEnvironment) before the app's first download.
+// HttpClient reads HTTP_PROXY/HTTPS_PROXY once per process (HttpClient.DefaultProxy), and .NET reads
+// SSL_CERT_FILE (with the C library's getenv) when it first loads its trust store, at the first TLS use
+// or X509Chain build. So a test that starts the server in-process calls SetProcessEnvironment before
+// any of these; a later change is not seen.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Net.Security;
