@@ -178,7 +178,7 @@ namespace WelmeBex.ViewModels
         }
 
         /// <summary>
-        /// Both tabs start unselected at the dimmed 0.5 offset; the SelectedTabIndex setter later
+        /// Every tab starts unselected at the dimmed 0.5 offset; the SelectedTabIndex setter later
         /// raises the chosen one to 1.0.
         /// </summary>
         private void LoadTab(bool isDummy = false)
@@ -186,11 +186,12 @@ namespace WelmeBex.ViewModels
             ObservableCollection<TopViewTabModel> tempList = new ObservableCollection<TopViewTabModel>();
             tempList.Add(new TopViewTabModel(IsUpdateSerialNoMode) { TabName = AppResources.ALL_RS, TabIndex = 0, ViewOffset = 0.5f, Type = Constants.DeviceType.RS });
             tempList.Add(new TopViewTabModel(IsUpdateSerialNoMode) { TabName = AppResources.CLEAVER, TabIndex = 1, ViewOffset = 0.5f, Type = Constants.DeviceType.CT });
+            tempList.Add(new TopViewTabModel(IsUpdateSerialNoMode) { TabName = AppResources.FUSION_SPLICER, TabIndex = 2, ViewOffset = 0.5f, Type = Constants.DeviceType.FS });
             ListPages = tempList;
         }
 
         /// <summary>
-        /// Indexes 0 and 1 assume LoadTab built exactly two tabs in this order.
+        /// Indexes 0 to 2 assume LoadTab built exactly three tabs in this order.
         /// </summary>
         public override void UpdateUILanguage()
         {
@@ -199,6 +200,7 @@ namespace WelmeBex.ViewModels
             {
                 ListPages[0].TabName = AppResources.ALL_RS;
                 ListPages[1].TabName = AppResources.CLEAVER;
+                ListPages[2].TabName = AppResources.FUSION_SPLICER;
             }
         }
 
