@@ -2,12 +2,9 @@ using System;
 
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using WelmeBex.Views.Controls;
-using WelmeBex.Views.Settings;
 using WelmeBex.Views.Customs;
 using WelmeBex.Utils;
 using WelmeBex.Views.Base;
-using WelmeBex.Views.ShutdownSettings;
 using WelmeBex.ViewModels.Base;
 
 namespace WelmeBex

@@ -2,15 +2,11 @@ using System;
 
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using WelmeBex.Views.Controls;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Customs;
 using WelmeBex.Utils;
-using WelmeBex.Views.Settings;
 using WelmeBex.Views.Base;
 using WelmeBex.ViewModels.Base;
-using WelmeBex.Views.BackShop;
-using Rg.Plugins.Popup.Contracts;
 
 namespace WelmeBex
 {	

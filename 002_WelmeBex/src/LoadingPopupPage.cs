@@ -1,7 +1,5 @@
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using WelmeBex.Views.Controls;
-using WelmeBex.Views.Settings;
 using WelmeBex.Views.Customs;
 using WelmeBex.Utils;
 using WelmeBex.Views.Base;

@@ -2,7 +2,6 @@ using System;
 
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
-using WelmeBex.Views.Controls;
 using WelmeBex.Views.Customs;
 using WelmeBex.Utils;
 using WelmeBex.Views.Base;

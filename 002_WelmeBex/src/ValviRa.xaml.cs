@@ -7,7 +7,6 @@ using WelmeBex.ViewModels.Base;
 using WelmeBex.Views;
 using WelmeBex.Views.Base;
 using WelmeBex.Views.Popup;
-using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Extensions;
 using Rg.Plugins.Popup.Pages;
 using System;

@@ -5,14 +5,9 @@ namespace WelmeBex.Views
 
     using Xamarin.Forms;
 
-    using WelmeBex.Elements.Setting;
 
     using Rg.Plugins.Popup.Extensions;
-    using Rg.Plugins.Popup.Events;
 
-    using WelmeBex.Helpers;
-    using WelmeBex.Messages;
-    using WelmeBex.Managers;
     using WelmeBex.ViewModels;
     using WelmeBex.ViewModels.Base;
 

@@ -2,10 +2,8 @@ using Xamarin.Forms;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Base;
-using WelmeBex.Enums;
 using WelmeBex.Utils;
 using WelmeBex.Converter;
-using WelmeBex.Resources.Localization;
 using WelmeBex.Views.Customs;
 
 namespace WelmeBex.Views

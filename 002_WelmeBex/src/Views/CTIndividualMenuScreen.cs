@@ -2,7 +2,7 @@ using WelmeBex.Converter;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.Views.Customs;

@@ -2,20 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
-using WelmeBex.Data;
 using WelmeBex.ViewModels;
-using Rg.Plugins.Popup.Services;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms.Xaml;
 using WelmeBex.Converter;
 using WelmeBex.Models;
-using WelmeBex.Views.GraphViews;
-using WelmeBex.Views.Customs.Graphs;
 using WelmeBex.Utils;
 namespace WelmeBex.Views
 {
     using static Utils.Constants;
-    using static ViewModels.GraphViewModel;
+    using static ViewModels.DataGraphViewModel;
     using ViewModels;
     public class DataGraphScreen : ScreenTemplate
     {

@@ -1,14 +1,10 @@
 using System;
 using WelmeBex.Views.Customs;
 using WelmeBex.ViewModels;
-using WelmeBex.Templates;
 using WelmeBex.Utils;
-using WelmeBex.Values;
-using WelmeBex.ViewModels.Devices;
 using WelmeBex.Models;
 using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Localize.Resource;
-using WelmeBex.ViewModels.Devices.FS;
 using WelmeBex.ViewModels.Base;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;

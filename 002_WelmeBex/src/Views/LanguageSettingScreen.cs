@@ -1,5 +1,5 @@
 using WelmeBex.Converter;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.Views.Base;

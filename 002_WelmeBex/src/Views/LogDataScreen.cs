@@ -8,11 +8,9 @@ using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using WelmeBex.ViewModels.LanguagesModel;
 using System.Collections.Generic;
-using WelmeBex.ExportFiles;
 using WelmeBex.Converter;
 using WelmeBex.Utils;
 using WelmeBex.Localize.Resource;
-using WelmeBex.Models.Languages;
 
 namespace WelmeBex.Views
 {

@@ -5,10 +5,8 @@ using Rg.Plugins.Popup.Extensions;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Base;
-using WelmeBex.Enums;
 using WelmeBex.Utils;
 using WelmeBex.Converter;
-using WelmeBex.Resources.Localization;
 using WelmeBex.Views.Customs;
 
 namespace WelmeBex.Views

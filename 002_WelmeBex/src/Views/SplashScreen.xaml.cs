@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Base;
-using WelmeBex.Views.Dialogs;
 using WelmeBex.Views.Customs;
 
 namespace WelmeBex.Views

@@ -5,11 +5,9 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Rg.Plugins.Popup.Extensions;
-using WelmeBex.Messages;
 using WelmeBex.ViewModels;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.Views.Base;
-using WelmeBex.Views.Dialogs;
 
 namespace WelmeBex.Views
 {

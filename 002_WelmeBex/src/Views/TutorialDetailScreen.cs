@@ -1,10 +1,8 @@
 using System;
-using WelmeBex.Commands;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Customs;
-using WelmeBex.Views.DeviceSettingsScreens;
 
 using Xamarin.Forms;
 

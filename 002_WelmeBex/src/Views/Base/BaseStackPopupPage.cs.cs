@@ -2,7 +2,6 @@ using System;
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
-using ValviRa.Helpers;
 using System.Threading.Tasks;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
