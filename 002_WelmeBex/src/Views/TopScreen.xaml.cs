@@ -16,7 +16,7 @@ namespace WelmeBex.Views
     private Customs.ExtendedScrollView tabButtons;
     TopViewModel _topViewModel = new TopViewModel();
 
-    private Dialogs.ConfirmPopupPage _requestLocationPopup;
+    private ConfirmPopupPage _requestLocationPopup;
 
     public TopScreen(bool updateSerialNoMode = false, DisplayType type = DisplayType.Normal)
     {
@@ -225,7 +225,7 @@ namespace WelmeBex.Views
     private void ShowConfirmUpdateApp(NavigationMessage obj)
     {
       var confirmPopupPage =
-        new Dialogs.ConfirmPopupPage(
+        new ConfirmPopupPage(
         new BaseConfirmViewModel(null,
           Localize.Resource.AppResources.TOP_SCREEN_CONFIRM_UPDATE_APP,
           "",
@@ -258,7 +258,7 @@ namespace WelmeBex.Views
       // The location popup has no No button and cannot be dismissed by tapping outside or by Back,
       // so it leaves only through Yes or an UnRequireLocation message.
       _requestLocationPopup =
-        new Dialogs.ConfirmPopupPage(confirmViewModel) { TapOutSideToClose = false, IsBack = false };
+        new ConfirmPopupPage(confirmViewModel) { TapOutSideToClose = false, IsBack = false };
 
       Navigation.PushPopupAsync(_requestLocationPopup, true);
 
@@ -317,7 +317,7 @@ namespace WelmeBex.Views
         ShowElectricalConfirm(isSucces, mess); 
       };
 
-      updateSerialNumberDialog = new Dialogs.EditSerialNumberPopupPage(viewModel, eNavigationMessage.AppSetting);
+      updateSerialNumberDialog = new EditSerialNumberPopupPage(viewModel, eNavigationMessage.AppSetting);
 
       Navigation.PushPopupAsync(updateSerialNumberDialog, true);
     }
@@ -334,7 +334,7 @@ namespace WelmeBex.Views
       updateSerialNumberDialog = null;
     }
 
-    Dialogs.ConfirmPopupPage electricalConfirmDialog;
+    ConfirmPopupPage electricalConfirmDialog;
 
     void ShowElectricalConfirm(bool isSucces, string mess)
     {
@@ -358,7 +358,7 @@ namespace WelmeBex.Views
       // thread.
       Device.BeginInvokeOnMainThread(() =>
         {
-          electricalConfirmDialog = new Dialogs.ConfirmPopupPage(vm) { TapOutSideToClose = false, IsBack = false };
+          electricalConfirmDialog = new ConfirmPopupPage(vm) { TapOutSideToClose = false, IsBack = false };
           Navigation.PushPopupAsync(electricalConfirmDialog, true);
         });
     }
@@ -374,7 +374,7 @@ namespace WelmeBex.Views
 
     private void ShowConfirmDisconnectDialog(NavigationMessage obj)
     {
-      var confirmPopupPage = new Dialogs.ConfirmPopupPage(
+      var confirmPopupPage = new ConfirmPopupPage(
 
         new BaseConfirmViewModel(null,
                                  obj.Message,
@@ -570,7 +570,7 @@ namespace WelmeBex.Views
     /// </summary>
     private void ShowConfirmConnectDevice(NavigationMessage msg, TopItemsModel item)
     {
-      var confirmPopupPage = new Dialogs.ConfirmPopupPage(
+      var confirmPopupPage = new ConfirmPopupPage(
         new BaseConfirmViewModel(null,
                           Localize.Resource.AppResources.TOP_SCREEN_CONFIRM_CONNECT_DEVICE,
                           "",
