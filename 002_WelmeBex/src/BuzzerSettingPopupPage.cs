@@ -4,6 +4,7 @@ using Xamarin.Forms;
 using WelmeBex.Converter;
 using WelmeBex.Views.Customs;
 using WelmeBex.Utils;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex
 {

@@ -2,12 +2,14 @@ using WelmeBex.Converter;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels;
+using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Views.Base;
 using WelmeBex.Views.Customs;
 using System;
 using System.Linq;
 using System.Text;
 using Xamarin.Forms;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex
 {
@@ -46,14 +48,14 @@ namespace WelmeBex
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_44"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            editTitleLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.EditNickName)}");
+            editTitleLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.EditNickName)}");
 
             var editDescriptionLb = new Label
             {
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            editDescriptionLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.RuleNickName)}");
+            editDescriptionLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.RuleNickName)}");
 
             _inputName = new Entry
             {
@@ -76,14 +78,14 @@ namespace WelmeBex
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_44"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            tempuratureLabel.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.HeatTempuratureLevel)}");
+            tempuratureLabel.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.HeatTempuratureLevel)}");
 
             var heatingConditionLabel = new Label
             {
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            heatingConditionLabel.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.RangeHeatTempuratureLevel)}");
+            heatingConditionLabel.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.RangeHeatTempuratureLevel)}");
 
             var screenImage = new ImageButton
             {
@@ -127,14 +129,14 @@ namespace WelmeBex
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_44"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            timeTitleLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.RegularCompleteTime)}");
+            timeTitleLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.RegularCompleteTime)}");
 
             var rangeTimeLb = new Label
             {
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
                 Margin = new Thickness(margin, 10, margin, 0)
             };
-            rangeTimeLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.RangeCompleteTime)}");
+            rangeTimeLb.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.RangeCompleteTime)}");
 
             _inputTime = new Entry
             {
@@ -169,7 +171,7 @@ namespace WelmeBex
                 WidthRequest = marginButton,
                 HorizontalOptions = LayoutOptions.Start,
             };
-            cancelTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.Cancel)}");
+            cancelTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.Cancel)}");
             cancelTimeButton.SetBinding(Button.CommandProperty, $"{nameof(vm.CancelTapped)}");
             // Cancel and OK run their bound commands and also close the popup through the Clicked
             // handlers.
@@ -182,7 +184,7 @@ namespace WelmeBex
                 WidthRequest = marginButton,
                 HorizontalOptions = LayoutOptions.End
             };
-            okTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(vm.LanguageVM.Ok)}");
+            okTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.Ok)}");
             okTimeButton.SetBinding(Button.CommandProperty, $"{nameof(vm.OkTapped)}");
 
             okTimeButton.Clicked += OkClick;

@@ -4,9 +4,12 @@ using System.Threading.Tasks;
 using WelmeBex.Converter;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels;
+using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Views.Base;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms;
+using Xamarin.Forms.Markup;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex
 {
@@ -47,28 +50,28 @@ namespace WelmeBex
 					new Label{
 						Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_44"],
 						Margin = new Thickness(margin,margin,margin,margin),
-					}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(_viewModel.LanguageVM.Electrical)
+					}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(EditSerialNumberTextViewModel.Electrical)
 					),
 					new Button {
 						Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_REGULAR_16_FF"],
 						Margin = new Thickness(14, 0, 14, 7),
-					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(_viewModel.LanguageVM.LedInspect))
+					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(EditSerialNumberTextViewModel.LedInspect))
 					 .Bind(Button.CommandProperty, nameof(_viewModel.LEDTapped))
-					.Bind(Button.IsEnabledProperty, nameof(IsActive)),
+					.Bind(Button.IsEnabledProperty, nameof(_viewModel.IsActive)),
 
 					new Button {
 						Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_REGULAR_16_FF"],
 						Margin = new Thickness(14, 0, 14, 7),
-					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(_viewModel.LanguageVM.MotorInspect))
+					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(EditSerialNumberTextViewModel.MotorInspect))
 					 .Bind(Button.CommandProperty, nameof(_viewModel.MotorTapped))
-					.Bind(Button.IsEnabledProperty, nameof(IsActive)),
+					.Bind(Button.IsEnabledProperty, nameof(_viewModel.IsActive)),
 
 					new Button {
 						Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_REGULAR_16_FF"],
 						Margin = new Thickness(14, 0, 14, 0),
-					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(_viewModel.LanguageVM.BladeAdjust))
+					}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM)+"."+nameof(EditSerialNumberTextViewModel.BladeAdjust))
 					 .Bind(Button.CommandProperty, nameof(_viewModel.BladeAdjustTapped))
-					.Bind(Button.IsEnabledProperty, nameof(IsActive)),
+					.Bind(Button.IsEnabledProperty, nameof(_viewModel.IsActive)),
 
 				}
 			}.Bind(IsVisibleProperty, nameof(_viewModel.IsShowModelCT));
@@ -76,20 +79,20 @@ namespace WelmeBex
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_44"],
 				Margin = new Thickness(margin, margin, margin, 0),
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.PopupTitle));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.PopupTitle));
 
 			var popupMessage = new Label
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
 				Margin = new Thickness(margin, 10, margin, 0),
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.PopupMessage));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.PopupMessage));
 
 			var popupWarningLabel = new Label
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
 				Margin = new Thickness(margin, 10, margin, 0),
 				TextColor = Color.Red
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.WarningMessage)).Bind(Label.IsVisibleProperty, nameof(_viewModel.WarningVisible));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.WarningMessage)).Bind(Label.IsVisibleProperty, nameof(_viewModel.WarningVisible));
 
 			this.input = new Entry
 			{
@@ -104,7 +107,7 @@ namespace WelmeBex
 			// built again.
 			input.TextChanged -= TextChangedHandle;
 			input.TextChanged += TextChangedHandle;
-			input.Bind(Entry.TextProperty, nameof(_viewModel.InputText)).Bind(Entry.IsEnabledProperty, nameof(IsActive));
+			input.Bind(Entry.TextProperty, nameof(_viewModel.InputText)).Bind(Entry.IsEnabledProperty, nameof(_viewModel.IsActive));
 			if (Utils.Utils.IsIOS)
 			{
 				input.HeightRequest = 40;
@@ -114,7 +117,7 @@ namespace WelmeBex
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"],
 				Margin = new Thickness(margin, 10, margin, 0),
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.MachineModel))
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.MachineModel))
 			.Bind(Label.IsVisibleProperty, nameof(_viewModel.IsShowModel));
 
 			var RS03Img = new ImageButton
@@ -139,14 +142,14 @@ namespace WelmeBex
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_REGULAR_14_44"],
 				Margin = new Thickness(0, 0, 30, 0),
 				VerticalOptions = LayoutOptions.Center,
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.RS03));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.RS03));
 
 			var RS0380Text = new Label
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_REGULAR_14_44"],
 				Margin = new Thickness(0, 0, 0, 0),
 				VerticalOptions = LayoutOptions.Center,
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.RS0380));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.RS0380));
 
 			var RS0301And0380Layout = new StackLayout
 			{
@@ -160,7 +163,7 @@ namespace WelmeBex
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_44"],
 				Margin = new Thickness(margin, margin, margin, 0),
-			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.TapChange));
+			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.TapChange));
 
 			var changeTowerModelPicker = new Picker
 			{
@@ -169,7 +172,7 @@ namespace WelmeBex
 				Margin = new Thickness(margin, 20, margin, 0),
 			}.Bind(Picker.ItemsSourceProperty, nameof(_viewModel.ListModelNameCT))
 			.Bind(Picker.SelectedItemProperty, nameof(_viewModel.ModelNameCTCurrent))
-			.Bind(Picker.IsEnabledProperty, nameof(IsActive)).Bind(Picker.TitleProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.NotSelected));
+			.Bind(Picker.IsEnabledProperty, nameof(_viewModel.IsActive)).Bind(Picker.TitleProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.NotSelected));
 
 			var changeTowerModelLayout = new StackLayout
 			{
@@ -190,7 +193,7 @@ namespace WelmeBex
 				Margin = new Thickness(0, 0, 7, 0),
 				WidthRequest = buttonWidth,
 				HorizontalOptions = LayoutOptions.Start,
-			}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.CancelButtonName));
+			}.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.CancelButtonName));
 			cancelButton.Clicked += Finish_Clicked;
 
 			var okButton = new Button
@@ -200,7 +203,7 @@ namespace WelmeBex
 				WidthRequest = buttonWidth,
 				HorizontalOptions = LayoutOptions.End,
 			}
-				.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(_viewModel.LanguageVM.SaveButtonName))
+				.Bind(Button.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.SaveButtonName))
 			 .Bind(Button.CommandProperty, nameof(_viewModel.OkTapped))
 			 .Bind(Button.IsEnabledProperty, nameof(_viewModel.IsActive));
 

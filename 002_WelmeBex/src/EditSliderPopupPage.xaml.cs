@@ -53,7 +53,7 @@ namespace WelmeBex
             
             // This local shadows the unused slider field, so the field stays null after
             // construction.
-            var slider = new ExtendSeekBar(isRange: true)
+            var slider = new ExtendSeekBar(allowSeek: true)
             {
                 Margin = spacing,
             };

@@ -55,14 +55,14 @@ namespace WelmeBex.Views
                 HeightRequest = 44,
                 VerticalTextAlignment = TextAlignment.Center,
                 HorizontalTextAlignment = TextAlignment.Start,
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"], 
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"], 
                 Margin = new Thickness(13, 0, 0, 0),
             };
             SettingLabel.SetBinding (Label.TextProperty, "LanguageVM.Setting");
 
             // 언어
             var LanguageLabel = new Label ()    {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness (13, 0, 0, 0),                                       
             };
@@ -70,7 +70,7 @@ namespace WelmeBex.Views
 
             // 언어값
             var LanguageValueLabel = new Label()    {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_03"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_03"],
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 Margin = new Thickness (0, 0, 13, 0),
@@ -91,7 +91,7 @@ namespace WelmeBex.Views
 
             // 메일
             var MailLabel = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness (13, 0, 10, 0),
                 MinimumWidthRequest = 100,
@@ -99,7 +99,7 @@ namespace WelmeBex.Views
             MailLabel.SetBinding (Label.TextProperty, "LanguageVM.MailSetting");
 
             var MailValueLabel = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_03"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_03"],
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.EndAndExpand,
                 Margin = new Thickness (0, 5, 13, 5),
@@ -119,7 +119,7 @@ namespace WelmeBex.Views
 
             // 특약점
             var DistributorView = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
@@ -138,7 +138,7 @@ namespace WelmeBex.Views
 
             // 히스토리
             var HistoryLabel = new Label(){
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
@@ -153,7 +153,7 @@ namespace WelmeBex.Views
             historyStack.SetBinding (SelectedStackView.OnClickedProperty, "HideMenuClicked");
 
             var historyView = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
@@ -168,7 +168,7 @@ namespace WelmeBex.Views
 
             // informaiton
             var InformationLabel = new Label(){
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_MEDIUM_12_88"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
@@ -179,7 +179,7 @@ namespace WelmeBex.Views
             };
 
             var goToWebSite = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
@@ -193,14 +193,14 @@ namespace WelmeBex.Views
 
             // version
             var VersionLabel = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };
             VersionLabel.SetBinding (Label.TextProperty, "LanguageVM.Version");
 
             var VersionValueLabel = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (5, 0, 0, 0),
             };
@@ -212,7 +212,7 @@ namespace WelmeBex.Views
 
             // license
             var LicenseLabel = new Label () {
-                Style = (Style)App.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
+                Style = (Style)ValviRa.Current.Resources ["LABEL_ROBOTO_REGULAR_16_44"],
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 Margin = new Thickness (13, 0, 0, 0),
             };

@@ -147,7 +147,7 @@ namespace WelmeBex.Views
       {
         // Rotation is bound only on iOS. On other platforms the spinner's visibility alone comes
         // from IsShowLoadingView.
-        loadingIcon.SetBinding(Customs.LoadingView.ExecuteRotationProperty, nameof(ViewModel.IsShowLoadingView), BindingMode.Default);
+        loadingIcon.SetBinding(Customs.LoadingView.ExecuteRotationProperty, nameof(CTListBladeUsedViewModel.IsShowLoadingView), BindingMode.Default);
       }
 
       StackLayout imageLayout = new StackLayout
@@ -162,7 +162,7 @@ namespace WelmeBex.Views
       };
 
       loadingView = imageLayout;
-      loadingView.SetBinding(VisualElement.IsVisibleProperty, nameof(ViewModel.IsShowLoadingView), BindingMode.Default);
+      loadingView.SetBinding(VisualElement.IsVisibleProperty, nameof(CTListBladeUsedViewModel.IsShowLoadingView), BindingMode.Default);
       // On iOS the spinner is forced visible right after binding. From then on, DidLoadContent
       // drives both views, set in OnAppearing.
       if (Device.RuntimePlatform.Equals("iOS"))
@@ -175,7 +175,7 @@ namespace WelmeBex.Views
         Spacing = 0,
         IsVisible = false
       };
-      content.SetBinding(VisualElement.IsVisibleProperty, nameof(ViewModel.IsShowContentView), BindingMode.Default);
+      content.SetBinding(VisualElement.IsVisibleProperty, nameof(CTListBladeUsedViewModel.IsShowContentView), BindingMode.Default);
       #region Render content
 
 
@@ -243,7 +243,7 @@ namespace WelmeBex.Views
 
       // Reset goes through BladeResetClick. The confirmation popup is shown by
       // ShowCTListPopupConfirm when the matching message arrives.
-      resetButton.SetBinding(Customs.SelectedStackView.OnClickedProperty, nameof(ViewModel.BladeResetClick), BindingMode.Default);
+      resetButton.SetBinding(Customs.SelectedStackView.OnClickedProperty, nameof(CTListBladeUsedViewModel.BladeResetClick), BindingMode.Default);
 
       StackLayout itemRS = new StackLayout
       {
@@ -414,7 +414,7 @@ namespace WelmeBex.Views
 
       // OneWay, because the grid only displays the counts. ReloadGrid then builds the cells from
       // whatever the list holds at this point.
-      localRow.SetBinding(Customs.ExtendedGrid.ItemsSourceProperty, nameof(ViewModel.ListCounter), BindingMode.OneWay);
+      localRow.SetBinding(Customs.ExtendedGrid.ItemsSourceProperty, nameof(CTListBladeUsedViewModel.ListCounter), BindingMode.OneWay);
       localRow.ReloadGrid();
 
       StackLayout localBottomRight = new StackLayout { Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, Spacing = 0, Children = { localTopLeft, localRow } };

@@ -6,6 +6,7 @@ using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex.Views
 {

@@ -10,6 +10,7 @@ using WelmeBex.Views.Customs;
 using WelmeBex.Views.Popup;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 #endregion
 
@@ -381,8 +382,8 @@ namespace WelmeBex.Views {
         }
 
         private void ShowLostConnection(NavigationMessage obj) {
-            var viewModel = new ViewModels.Base.BaseConfirmViewModel(title: null, message: AppResources.LOST_CONNECTION_MESSAGE, buttonNoText: string.Empty, buttonYesText: AppResources.OK, noCommand: null,
-                yesCommand: new Command(() => {
+            var viewModel = new ViewModels.Base.BaseConfirmViewModel(icon: null, title: null, message: AppResources.LOST_CONNECTION_MESSAGE, cancel: string.Empty, ok: AppResources.OK, cancelClick: null,
+                okClick: new Command(() => {
                     // Tapping OK sends ClosePasswordLockSetting with DestroyFlag set, so any open
                     // password popup is closed and this page is removed from the navigation stack.
                     MessagingCenter.Send(new NavigationMessage { DestroyFlag = true }, eNavigationMessage.ClosePasswordLockSetting.ToString());

@@ -5,6 +5,7 @@ using WelmeBex.Views.Customs;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex.Views
 {

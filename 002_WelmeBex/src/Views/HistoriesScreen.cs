@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
 using Rg.Plugins.Popup.Extensions;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 namespace WelmeBex.Views
 {
 	/// <summary>

@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using WelmeBex.Views.Customs;
 using WelmeBex.ViewModels;
 using WelmeBex.Converter;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex.Views
 {

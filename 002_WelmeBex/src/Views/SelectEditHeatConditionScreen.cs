@@ -8,6 +8,7 @@ using WelmeBex.Converter;
 using WelmeBex.Views;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Utils;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 namespace WelmeBex.Views
 {
@@ -540,7 +541,7 @@ namespace WelmeBex.Views
 
         private async void OpenSelectDevice()
         {
-            await Navigation.PushAsync(new SelectDeviceScreen());
+            await Navigation.PushAsync(new SelectDeviceScreen(null));
         }
         private async void ShowCreatHeatingConditionPopup(HeatingConditionItem model)
         {

@@ -268,7 +268,7 @@ namespace WelmeBex.Views
         /// </summary>
         async void ShowDialog(string title, string message, string ok, string cancel, Command cmOk, Command cmCancel)
         {
-            var confirmDialogViewModel = new Base.BaseConfirmViewModel("icon_error.png",
+            var confirmDialogViewModel = new ViewModels.Base.BaseConfirmViewModel("icon_error.png",
                                                          title,
                                                          message,
                                                          ok,
