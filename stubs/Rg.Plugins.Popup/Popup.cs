@@ -1,7 +1,8 @@
 // Stand-in for Rg.Plugins.Popup (not served by any registry here): only the members that the
 // shared code calls, over a real popup stack. A pushed page gets Application.Current as its
 // parent and appears (OnAppearing); a removed page disappears (OnDisappearing) and loses its
-// parent. Nothing is drawn: NavigationExtension.PopupStack shows which popups are open.
+// parent. As in the package, a push of an open page or a removal of a closed one returns a
+// faulted task. Nothing is drawn: NavigationExtension.PopupStack shows which popups are open.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -59,7 +60,7 @@ namespace Rg.Plugins.Popup.Extensions
         {
             if (popupStack.Contains(page))
             {
-                throw new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again");
+                return Task.FromException(new InvalidOperationException("The page has been pushed already. Pop or remove the page before to push it again"));
             }
             popupStack.Add(page);
             page.Parent = Application.Current;
@@ -71,7 +72,7 @@ namespace Rg.Plugins.Popup.Extensions
         {
             if (popupStack.Count == 0)
             {
-                throw new IndexOutOfRangeException("No Page in PopupStack");
+                return Task.FromException(new IndexOutOfRangeException("No Page in PopupStack"));
             }
             return sender.RemovePopupPageAsync(popupStack[popupStack.Count - 1], animate);
         }
@@ -80,7 +81,7 @@ namespace Rg.Plugins.Popup.Extensions
         {
             if (!popupStack.Remove(page))
             {
-                throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
+                return Task.FromException(new InvalidOperationException("The page has not been pushed yet or has been removed already"));
             }
             ((IPageController)page).SendDisappearing();
             page.Parent = null;
