@@ -3,6 +3,7 @@ using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
 using WelmeBex.Views.Customs;
+using Plugin.Geolocator;
 using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 
