@@ -5,7 +5,6 @@ using WelmeBex.ViewModels;
 using WelmeBex.Views.Customs;
 using Plugin.Geolocator;
 using Rg.Plugins.Popup.Extensions;
-using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
 namespace WelmeBex.Views
@@ -270,7 +269,7 @@ namespace WelmeBex.Views
         /// </summary>
         async void ShowDialog(string title, string message, string ok, string cancel, Command cmOk, Command cmCancel)
         {
-            var confirmDialogViewModel = new Base.BaseConfirmViewModel("icon_error.png",
+            var confirmDialogViewModel = new ViewModels.Base.BaseConfirmViewModel("icon_error.png",
                                                          title,
                                                          message,
                                                          ok,
