@@ -5,6 +5,7 @@ using WelmeBex.Utils;
 using WelmeBex.Models;
 using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Localize.Resource;
+using WelmeBex.ViewModels.Devices.FS;
 using WelmeBex.ViewModels.Base;
 using Xamarin.Forms;
 using Rg.Plugins.Popup.Extensions;
