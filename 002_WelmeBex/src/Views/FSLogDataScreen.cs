@@ -1,10 +1,7 @@
 using System;
 using WelmeBex.Views.Customs;
 using WelmeBex.ViewModels;
-using WelmeBex.Templates;
 using WelmeBex.Utils;
-using WelmeBex.Values;
-using WelmeBex.ViewModels.Devices;
 using WelmeBex.Models;
 using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Localize.Resource;
