@@ -1,7 +1,5 @@
 using WelmeBex.Utils;
 using Xamarin.Forms;
-using Plugin.Geolocator.Abstractions;
-using Plugin.Geolocator;
 
 namespace WelmeBex {
     /// <summary>

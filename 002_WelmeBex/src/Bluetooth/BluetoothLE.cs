@@ -1,5 +1,3 @@
-using Plugin.Geolocator;
-using Plugin.Geolocator.Abstractions;
 using System;
 using System.Threading;
 using WelmeBex.Utils;

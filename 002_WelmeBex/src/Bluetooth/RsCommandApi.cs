@@ -694,11 +694,11 @@ namespace WelmeBex.Bluetooth
                         Buffer.BlockCopy(lowFaceData, i * 2, low, 0, 2);
                         UInt16 lowValue = System.BitConverter.ToUInt16(low, 0);
                         // Bit 15 is a flag and bits 0..14 are the count. For example, 0x8005 gives
-                        // Low = 5 and a Red color.
+                        // Low = 5 and Limited (shown red).
                         temp.Low = Convert.ToUInt16(lowValue & 0x7fff);
                         // low[1] is the high byte on a little-endian platform, so 0x80 in it is
-                        // bit 15. A raw value of 0 is Undefined even though its flag bit is clear.
-                        temp.ColorLow = lowValue == 0 ? Models.ColorBlade.Undefined : (low[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                        // bit 15. A raw value of 0 is UnUsed even though its flag bit is clear.
+                        temp.ColorLow = lowValue == 0 ? Models.ColorBlade.UnUsed : (low[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                         byte[] middle = new byte[2];
                         // The middle block starts 32 bytes in (16 values × 2 bytes), and the high
@@ -706,20 +706,20 @@ namespace WelmeBex.Bluetooth
                         Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2, middle, 0, 2);
                         UInt16 middleValue = System.BitConverter.ToUInt16(middle, 0);
                         temp.Middle = Convert.ToUInt16(middleValue & 0x7fff);
-                        temp.ColorMiddle = middleValue == 0 ? Models.ColorBlade.Undefined : (middle[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                        temp.ColorMiddle = middleValue == 0 ? Models.ColorBlade.UnUsed : (middle[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                         byte[] high = new byte[2];
                         Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2 * 2, high, 0, 2);
                         UInt16 highValue = System.BitConverter.ToUInt16(high, 0);
                         temp.High = Convert.ToUInt16(highValue & 0x7fff);
-                        temp.ColorHigh = highValue == 0 ? Models.ColorBlade.Undefined : (high[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                        temp.ColorHigh = highValue == 0 ? Models.ColorBlade.UnUsed : (high[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                         counterList.Add(temp);
                     }
 
                     // The device status code overrides the transport status. Any nonzero code is
-                    // reported as Failure, and Result becomes the parsed list in either case.
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    // reported as Faile, and Result becomes the parsed list in either case.
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     res.Result = counterList;
 
 
@@ -756,21 +756,21 @@ namespace WelmeBex.Bluetooth
                     Buffer.BlockCopy(receiveData, 2, low, 0, 2);
                     UInt16 lowValue = System.BitConverter.ToUInt16(low, 0);
                     counter.Low = Convert.ToUInt16(lowValue & 0x7fff);
-                    counter.ColorLow = lowValue == 0 ? Models.ColorBlade.Undefined : (low[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                    counter.ColorLow = lowValue == 0 ? Models.ColorBlade.UnUsed : (low[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                     byte[] middle = new byte[2];
                     Buffer.BlockCopy(receiveData, 4, middle, 0, 2);
                     UInt16 middleValue = System.BitConverter.ToUInt16(middle, 0);
                     counter.Middle = Convert.ToUInt16(middleValue & 0x7fff);
-                    counter.ColorMiddle = middleValue == 0 ? Models.ColorBlade.Undefined : (middle[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                    counter.ColorMiddle = middleValue == 0 ? Models.ColorBlade.UnUsed : (middle[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                     byte[] high = new byte[2];
                     Buffer.BlockCopy(receiveData, 6, high, 0, 2);
                     UInt16 highValue = System.BitConverter.ToUInt16(high, 0);
                     counter.High = Convert.ToUInt16(highValue & 0x7fff);
-                    counter.ColorHigh = highValue == 0 ? Models.ColorBlade.Undefined : (high[1] & 0x80) == 0x80 ? Models.ColorBlade.Red : Models.ColorBlade.Green;
+                    counter.ColorHigh = highValue == 0 ? Models.ColorBlade.UnUsed : (high[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     res.Result = counter;
 
                     if (callback != null)
@@ -799,7 +799,7 @@ namespace WelmeBex.Bluetooth
                     UInt16 defaultCountValueUse = System.BitConverter.ToUInt16(defaultCountValue, 0);
 
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     res.Result = defaultCountValueUse;
 
                     if (callback != null)
@@ -827,7 +827,7 @@ namespace WelmeBex.Bluetooth
                     Buffer.BlockCopy(receiveData, 0, statusCode, 0, 2);
                     UInt16 statusCodeUse = System.BitConverter.ToUInt16(statusCode, 0);
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
 
                     if (callback != null)
                     {
@@ -851,7 +851,7 @@ namespace WelmeBex.Bluetooth
                     Buffer.BlockCopy(receiveData, 0, statusCode, 0, 2);
                     UInt16 statusCodeUse = System.BitConverter.ToUInt16(statusCode, 0);
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
 
                     if (callback != null)
                     {
@@ -880,7 +880,7 @@ namespace WelmeBex.Bluetooth
                     // are ignored.
                     res.Result = (data[1] & 0x80) == 0x80;
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
 
                     if (callback != null)
                     {
@@ -937,7 +937,7 @@ namespace WelmeBex.Bluetooth
                         }
                     }
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     res.Result = count;
 
                     if (callback != null)
@@ -971,7 +971,7 @@ namespace WelmeBex.Bluetooth
                     Buffer.BlockCopy(receiveData, 2, count, 0, 2);
                     UInt16 countUse = System.BitConverter.ToUInt16(count, 0);
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     res.Result = countUse;
 
                     if (callback != null)
@@ -1000,7 +1000,7 @@ namespace WelmeBex.Bluetooth
                     Buffer.BlockCopy(receiveData, 0, statusCode, 0, 2);
                     UInt16 statusCodeUse = System.BitConverter.ToUInt16(statusCode, 0);
 
-                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Failure;
+                    res.Status = statusCodeUse == 0 ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
 
                     if (callback != null)
                     {

@@ -30,6 +30,10 @@ namespace WelmeBex.Utils
         public const string PREFERENCE_EMAIL_ADDRESS_SENDER = "email_sender";
         public const string PREFERENCE_GRAPH_DISPLAY_MODE = "graph_display_mode";
         public const string EXPORT_FOLDER = "ExportData";
+        /// <summary>
+        /// Message of the confirmation shown before the blade used counts of a CT are reset.
+        /// </summary>
+        public const string CONFIRM_ADD_MEMBER = "Would you like to reset the blade used counts?";
 
         public const string PlayStore = "PlayStore";
         public const string HomePage = "HomePage";

@@ -251,6 +251,22 @@ namespace WelmeBex.Utils
 			return item.AbsoluteStart();
 		}
 
+		/// <summary>
+		/// Returns the byte with bit <paramref name="bit"/> (0 is the lowest) set; the byte itself is not changed.
+		/// </summary>
+		public static byte SetBit(this byte value, int bit)
+		{
+			return (byte)(value | (1 << bit));
+		}
+
+		/// <summary>
+		/// Returns the byte with bit <paramref name="bit"/> (0 is the lowest) cleared; the byte itself is not changed.
+		/// </summary>
+		public static byte UnsetBit(this byte value, int bit)
+		{
+			return (byte)(value & ~(1 << bit));
+		}
+
         public static byte[] GetBytes(string str)
         {
             // Copies raw UTF-16 code units, two bytes per char, in memory byte order. No text

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
 using WelmeBex.Models;
+using Menu = WelmeBex.Models.Menu;
 using WelmeBex.Utils;
 using Xamarin.Forms;
 using WelmeBex.Localize;

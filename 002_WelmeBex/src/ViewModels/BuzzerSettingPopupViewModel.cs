@@ -5,7 +5,6 @@ using WelmeBex.ViewModels.LanguagesModel;
 using Xamarin.Forms;
 using System.Windows.Input;
 using WelmeBex.Bluetooth;
-using WelmeBex.Controls;
 
 namespace WelmeBex.ViewModels
 {

@@ -8,8 +8,6 @@ using WelmeBex.Bluetooth;
 using WelmeBex.Database;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
-using WelmeBex.UI.View.CustomViews;
-using WelmeBex.UI.View.CustomViews.Popup;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
@@ -680,7 +678,7 @@ namespace WelmeBex.ViewModels
 			}
 		}
 
-		private MotorState _motorState = MotorState.Success;
+		private MotorState _motorState = MotorState.Acceptable;
 		public MotorState MotorState
 		{
 			get
@@ -1103,7 +1101,7 @@ namespace WelmeBex.ViewModels
 					{
 						MotorState = (MotorState)_ribbonModel.MotorState;
 					}
-					if (MotorState != MotorState.Success && MotorState != MotorState.Moving)
+					if (MotorState != MotorState.Acceptable && MotorState != MotorState.Moving)
 					{
 						cancelToken.Cancel();
 					}

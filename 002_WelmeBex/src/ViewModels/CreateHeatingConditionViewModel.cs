@@ -3,11 +3,12 @@ using WelmeBex.ViewModels.LanguagesModel;
 
 using System.Collections.ObjectModel;
 using WelmeBex.Models;
+using Menu = WelmeBex.Models.Menu;
 
 using System.Windows.Input;
 using Xamarin.Forms;
 
-using WelmeBex.Services.BLE;
+using WelmeBex.ViewModels.Base;
 using WelmeBex.Utils;
 using WelmeBex.Bluetooth;
 

@@ -492,7 +492,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         public void RegisterNotifyingEvent(Bluetooth.BLEState state, Bluetooth.RibbonModel dv)
         {
-            if (state == Bluetooth.BLEState.Discovered)
+            if (state == WelmeBex.Bluetooth.BLEState.Discovered)
             {
                 RsCommandApi.ShareInstance.RegisterErrorEventHanlde(dv, (res) =>
                  {

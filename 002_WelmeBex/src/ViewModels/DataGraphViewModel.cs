@@ -10,9 +10,8 @@ using System.Linq;
 using WelmeBex.Database;
 using System.Collections.ObjectModel;
 using WelmeBex.Views.Customs;
-using WelmeBex.Pages;
 using WelmeBex.ViewModels.Base;
-using WelmeBex.ViewModels.LanguageViewModel;
+using WelmeBex.ViewModels.LanguagesModel;
 
 namespace WelmeBex.ViewModels
 {

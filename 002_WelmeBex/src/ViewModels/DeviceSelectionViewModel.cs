@@ -495,8 +495,8 @@ namespace WelmeBex.ViewModels
 				if (targetModel.IsBonded == false)
 				{
 					// A new item is added to the list only from this unpaired branch, while its
-					// Index still reads AlreadyBonded.
-					if (targetModel.Index == Constants.ItemOrder.AlreadyBonded)
+					// Index still reads None.
+					if (targetModel.Index == Constants.ItemOrder.None)
 					{
 						if (_deviceType == Constants.DeviceType.RS)
 						{
@@ -571,9 +571,9 @@ namespace WelmeBex.ViewModels
 		{
 			if (isConnected || isUnpair)
 			{
-				// An item reaching Connected or unpaired while still marked AlreadyBonded is not
+				// An item reaching Connected or unpaired while still marked None is not
 				// in the list yet, so it is added here.
-				if (model.Index == Constants.ItemOrder.AlreadyBonded)
+				if (model.Index == Constants.ItemOrder.None)
 				{
 					if (model is RsItemModel)
 					{

@@ -1,10 +1,7 @@
 using WelmeBex.Bluetooth;
-using WelmeBex.GPS;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
-using WelmeBex.Services;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Customizations;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
 using Newtonsoft.Json.Linq;
@@ -276,10 +273,10 @@ namespace WelmeBex.ViewModels
             base.CharacteristicChangedHandleFS(item, eventID, eventVlOne, eventVlTwo, newLog);
             switch (eventID)
             {
-                case (int)BLEEvents.BLFsArc:
+                case (int)UserEventIdFS.ArcEvent:
                     UpdateArc();
                     break;
-                case (int)BLEEvents.BLFsConnectCount:
+                case (int)UserEventIdFS.ConnectEvent:
                     UpdateConnectCount();
                     break;
             }

@@ -11,7 +11,6 @@ using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Localize;
 using WelmeBex.Localize.Resource;
 using System.Windows.Input;
-using WelmeBex.Utils.Database;
 using WelmeBex.Views.Customs;
 using WelmeBex.Bluetooth;
 
@@ -396,10 +395,10 @@ namespace WelmeBex.ViewModels
                         List<string> ls = new List<string>();
                         // Duplicate codes are removed for the per-fiber display list. The combined
                         // list l keeps duplicates here; they are removed further down.
-                        foreach (var item in fslog.Fibers[i].ErrorIndiv)
+                        foreach (var errorCode in fslog.Fibers[i].ErrorIndiv)
                         {
-                            if (!ls.Contains(item))
-                                ls.Add(item);
+                            if (!ls.Contains(errorCode))
+                                ls.Add(errorCode);
                         }
                         fiber[i].ErrorIndiv = ls;
                         if (fslog.Fibers[i].ErrorIndiv != null)

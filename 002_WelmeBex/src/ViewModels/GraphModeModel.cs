@@ -4,7 +4,6 @@ using WelmeBex.Bluetooth;
 using WelmeBex.Models;
 using Xamarin.Forms;
 using WelmeBex.ViewModels.LanguagesModel;
-using WelmeBex.Controls;
 using WelmeBex.ViewModels.Base;
 
 

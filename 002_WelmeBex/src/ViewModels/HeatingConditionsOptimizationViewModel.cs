@@ -5,6 +5,7 @@ using System.Windows.Input;
 using WelmeBex.Bluetooth;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
+using Menu = WelmeBex.Models.Menu;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
 using Xamarin.Forms;

@@ -3,7 +3,7 @@ using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
-using WelmeBex.ViewModels.LanguageViewModel;
+using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Views;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using ValviRa.Utils;
 using WelmeBex.Bluetooth;
 using WelmeBex.Csv;
 using WelmeBex.Localize;
@@ -7,8 +6,6 @@ using WelmeBex.Models;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
-using WelmeBex.Views.DialogConfirm;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

@@ -1,5 +1,4 @@
 using WelmeBex.ViewModels.Base;
-using WelmeBex.Navigation;
 namespace WelmeBex.ViewModels
 {
     /// <summary>

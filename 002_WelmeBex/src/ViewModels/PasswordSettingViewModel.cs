@@ -81,7 +81,7 @@ namespace WelmeBex.ViewModels
             Device.BeginInvokeOnMainThread(() =>
             {
                 Xamarin.Forms.MessagingCenter.Send(new NavigationMessage { Parameter = LockTimeIndex },
-               Models.eNavigationMessage.SetDropdownMenu.ToString());
+               eNavigationMessage.SetDropdownMenu.ToString());
             });
         }
 
@@ -121,9 +121,9 @@ namespace WelmeBex.ViewModels
         {
             return LockTimeOptions[LockTimeIndex];
         }
-        public override Models.eNavigationMessage ScreenKey
+        public override eNavigationMessage ScreenKey
         {
-            get { return Models.eNavigationMessage.FSPasswordLockSetting; }
+            get { return eNavigationMessage.FSPasswordLockSetting; }
         }
         private bool isShowWarning;
         public bool IsShowWarning

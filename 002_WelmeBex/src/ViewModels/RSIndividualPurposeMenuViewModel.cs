@@ -1,5 +1,6 @@
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
+using Menu = WelmeBex.Models.Menu;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using WelmeBex.ViewModels.Base;

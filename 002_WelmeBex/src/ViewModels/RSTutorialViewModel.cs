@@ -1,5 +1,6 @@
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
+using Menu = WelmeBex.Models.Menu;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
 using System.Collections.ObjectModel;

@@ -8,9 +8,8 @@ using WelmeBex.Bluetooth;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels.Base;
-using WelmeBex.ViewModels.Controls;
 using WelmeBex.ViewModels.LanguagesModel;
 using Xamarin.Forms;
 

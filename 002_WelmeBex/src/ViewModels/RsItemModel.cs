@@ -383,14 +383,14 @@ namespace WelmeBex.ViewModels
                     RibbonStripperLogs newLog = null;
                     switch (eventID)
                     {
-                        case (int)EVENT_ID.HEATER_IS_COMPLETED:
+                        case (int)UserEventID.HeaterComplete:
                             newLog = HeaterCompleteEventHandle(eventVl);
                             break;
-                        case (int)EVENT_ID.ECO_MODE_WAS_CHANGED:
+                        case (int)UserEventID.EcoChanged:
                             EcoChangedHandle(eventVl);
                             break;
 
-                        case (int)EVENT_ID.TEMPERATURE_SETTINGS_HAVE_BEEN_CHANGED:
+                        case (int)UserEventID.HeatLevelChanged:
                             HeatLevelChangedHandle(eventVl);
                             break;
 

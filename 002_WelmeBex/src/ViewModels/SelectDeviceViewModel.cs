@@ -1,15 +1,12 @@
-using ValviRa.Utils;
 using WelmeBex.Bluetooth;
 using WelmeBex.Csv;
 using WelmeBex.Localize;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
-using WelmeBex.Views.DialogConfirm;
-using Rg.Plugins.Popup.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -251,7 +248,7 @@ namespace WelmeBex.ViewModels
                         {
                             Device.BeginInvokeOnMainThread(() =>
                             {
-                                m.Connect(needInvoke: false);
+                                m.Connect(userClick: false);
                             });
 
                         }
@@ -385,14 +382,14 @@ namespace WelmeBex.ViewModels
                 {
                     DependencyService.Get<INativeApp>().WriteLog("DatDT_BLE", "Scan detected " + foundDevice.Address + " is bonded=" + foundDevice.IsBonded);
                     // Paired at OS level and bonded in the app: connect. Paired but not bonded
-                    // here: unpair it without showing the guide.
+                    // here: unpair it without the delay.
                     if (foundDevice.IsBonded) // Is bonded
                     {
-                        foundDevice.Connect(needInvoke: false);
+                        foundDevice.Connect(userClick: false);
                     }
                     else // Is not bonded
                     {
-                        foundDevice.UnpairTask(device, needGuide: false);
+                        foundDevice.UnpairTask(device, delay: false);
                     }
                 }
                 else

@@ -329,7 +329,7 @@ namespace WelmeBex.ViewModels
             }
         }
 
-        public override Navigation.eNavigationMessage ScreenKey
+        public override eNavigationMessage ScreenKey
         {
             get
             {

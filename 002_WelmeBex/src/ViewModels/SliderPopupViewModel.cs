@@ -4,7 +4,7 @@ using WelmeBex.Bluetooth;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Models;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
 using Xamarin.Forms;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using WelmeBex.Bluetooth;
 using WelmeBex.Models;
 using WelmeBex.Utils;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels.Base;
 using Xamarin.Forms;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using WelmeBex.ViewModels.Base;
-using WelmeBex.Models.Base;
 using WelmeBex.Views;
 using WelmeBex.Localize.Resource;
 using WelmeBex.Utils;

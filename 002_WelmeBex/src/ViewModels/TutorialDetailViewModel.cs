@@ -1,8 +1,8 @@
 using WelmeBex.Localize.Resource;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels.Base;
-using WelmeBex.Views.TutorialDetailScreen;
+using static WelmeBex.Views.TutorialDetailScreen;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;

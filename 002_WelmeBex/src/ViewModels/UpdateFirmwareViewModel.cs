@@ -7,10 +7,9 @@ using Xamarin.Forms;
 using WelmeBex.ViewModels.LanguagesModel;
 using System.Windows.Input;
 using WelmeBex.Csv;
-using WelmeBex.Utils.Constants;
+using static WelmeBex.Utils.Constants;
 using WelmeBex.ViewModels.Base;
 using Xamarin.Forms.Internals;
-using WelmeBex.Commons;
 namespace WelmeBex.ViewModels
 {
     public class UpdateFirmwareViewModel : TemplateViewModel

@@ -13,7 +13,7 @@ namespace WelmeBex.ViewModels.Base
         /// The constructor assigns through setters that raise no PropertyChanged, so later changes
         /// to these properties do not refresh a view that is already bound.
         /// </summary>
-        public BaseConfirmViewModel (string icon, string title, string message, string ok, string cancel, ICommand okClick, ICommand cancelClick)
+        public BaseConfirmViewModel (string icon, string title, string message, string ok, string cancel = null, ICommand okClick = null, ICommand cancelClick = null)
         {
             ImageIcon = icon;
             Title = title;
