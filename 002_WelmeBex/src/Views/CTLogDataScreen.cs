@@ -3,6 +3,7 @@ using WelmeBex.Localize.Resource;
 using WelmeBex.Utils;
 using WelmeBex.ViewModels;
 using WelmeBex.ViewModels.Base;
+using WelmeBex.ViewModels.Devices.CT;
 using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Views.Customs;
 using Rg.Plugins.Popup.Extensions;
