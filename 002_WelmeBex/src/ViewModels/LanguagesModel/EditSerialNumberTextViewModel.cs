@@ -39,6 +39,7 @@ namespace WelmeBex.ViewModels.LanguagesModel
         public string RS03 => AppResources.TOP_SCREEN_RS03;
 
         public string RS0380 => AppResources.TOP_SCREEN_RS0380;
+        public string MachineModel => AppResources.TOP_SCREEN_MACHINE_MODEL;
         public string TapChange => AppResources.UPDATE_SERIAL_TAP_CHANGE;
 
         public string Electrical => AppResources.UPDATE_SERIAL_ELECTRICAL;
