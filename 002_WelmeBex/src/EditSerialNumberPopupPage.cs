@@ -134,7 +134,7 @@ namespace WelmeBex
 			{
 				Aspect = Aspect.AspectFit,
 				WidthRequest = 30
-			}.Bind(Image.SourceProperty, nameof(_viewModel.IsRS03), converter: new ImageDisplayConverter(nameof(_viewModel.IsRS0380)))
+			}.Bind(Image.SourceProperty, nameof(_viewModel.IsRS03), converter: new ImageDisplayConverter(ImageDisplayConverter.IsRS0380))
 			.Bind(ImageButton.OnClickedProperty, nameof(_viewModel.RS0380Tapped));
 
 			var RS03Text = new Label
