@@ -1065,7 +1065,7 @@ namespace WelmeBex.ViewModels
 					tcs.SetResult(res);
 					cancelToken.Cancel();
 				});
-				// A motor state other than Success or Moving cancels the token right away. Setting
+				// A motor state other than Acceptable or Moving cancels the token right away. Setting
 				// MotorState can also raise the MotorStateError confirmation.
 				CheckMotorState(cancelToken);
 			}
