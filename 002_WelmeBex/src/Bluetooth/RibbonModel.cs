@@ -491,7 +491,8 @@ namespace WelmeBex.Bluetooth
 
 		/// <summary>
 		/// Rebuilds BuzzerFlags from the bool fields, starting from the current byte so that bits
-		/// not assigned here keep their value. SetBit and UnsetBit return the new byte, so only
+		/// not assigned here keep their value. Each flag goes to the bit that ParseBuzzerFlags reads it
+		/// from. SetBit and UnsetBit return the new byte, so only
 		/// calls whose result is assigned back to flags have any effect.
 		/// </summary>
 		public void UpdateBuzzerFlags()
@@ -499,34 +500,34 @@ namespace WelmeBex.Bluetooth
 			var flags = this.BuzzerFlags;
 			flags.UnsetBit(0);
 			if (AtPowerOn){
-				flags = flags.SetBit(1);
+				flags = flags.SetBit(6);
 			}else{
-				flags = flags.UnsetBit(1);
+				flags = flags.UnsetBit(6);
 			}
 			if (AtPowerOff){
-				flags = flags.SetBit(2);
-			}else{
-				flags = flags.UnsetBit(2);
-			}
-			if (AtEndOfHeating){
-				flags = flags.SetBit(3);
-			}else{
-				flags = flags.UnsetBit(3);
-			}
-			if (WhenTheAutoShutdownFunction){
-				flags = flags.SetBit(4);
-			}else{
-				flags = flags.UnsetBit(4);
-			}
-			if (WhenBatteryChargeFunctionStart){
 				flags = flags.SetBit(5);
 			}else{
 				flags = flags.UnsetBit(5);
 			}
-			if (WhenBatteryChargeFunctionEnd){
-				flags = flags.SetBit(6);
+			if (AtEndOfHeating){
+				flags = flags.SetBit(4);
 			}else{
-				flags = flags.UnsetBit(6);
+				flags = flags.UnsetBit(4);
+			}
+			if (WhenTheAutoShutdownFunction){
+				flags = flags.SetBit(3);
+			}else{
+				flags = flags.UnsetBit(3);
+			}
+			if (WhenBatteryChargeFunctionStart){
+				flags = flags.SetBit(2);
+			}else{
+				flags = flags.UnsetBit(2);
+			}
+			if (WhenBatteryChargeFunctionEnd){
+				flags = flags.SetBit(1);
+			}else{
+				flags = flags.UnsetBit(1);
 			}
 			flags.UnsetBit(7);
 			BuzzerFlags = flags;
