@@ -1,0 +1,51 @@
+// Stand-in for Mono.Android's Android.Net.Uri, ConnectivityManager and NetworkInfo (one network, always connected).
+namespace Android.Net
+{
+    public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
+    {
+        readonly string _text;
+
+        Uri(string text)
+        {
+            _text = text;
+        }
+
+        public static Uri Parse(string uriString) => new Uri(uriString);
+
+        public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
+
+        public string Scheme => _text.IndexOf(':') > 0 ? _text.Substring(0, _text.IndexOf(':')) : null;
+
+        public string Path => System.Uri.TryCreate(_text, System.UriKind.Absolute, out var uri) ? uri.AbsolutePath : _text;
+
+        public override bool Equals(object obj) => obj is Uri other && other._text == _text;
+
+        public override int GetHashCode() => _text.GetHashCode();
+
+        public override string ToString() => _text;
+    }
+
+    public class ConnectivityManager : Java.Lang.Object
+    {
+        public NetworkInfo[] GetAllNetworkInfo() => new[] { new NetworkInfo() };
+
+        public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
+    }
+
+    public class NetworkInfo : Java.Lang.Object
+    {
+        public State GetState() => State.Connected;
+
+        public bool IsConnected => true;
+
+        public sealed class State : Java.Lang.Object
+        {
+            State()
+            {
+            }
+
+            public static State Connected { get; } = new State();
+            public static State Disconnected { get; } = new State();
+        }
+    }
+}
