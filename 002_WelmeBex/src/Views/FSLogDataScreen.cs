@@ -2,6 +2,7 @@ using System;
 using WelmeBex.Views.Customs;
 using WelmeBex.ViewModels;
 using WelmeBex.Utils;
+using WelmeBex.ViewModels.Devices;
 using WelmeBex.Models;
 using WelmeBex.ViewModels.LanguagesModel;
 using WelmeBex.Localize.Resource;
