@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Graphics.Drawables: shells.
+// Stand-in for Mono.Android's Android.Graphics.Drawables (and .Shapes): shells.
 namespace Android.Graphics.Drawables
 {
     public class Drawable : Java.Lang.Object
@@ -13,5 +13,54 @@ namespace Android.Graphics.Drawables
         }
 
         public Color Color { get; set; }
+    }
+
+    public class BitmapDrawable : Drawable
+    {
+        public BitmapDrawable(Bitmap bitmap)
+        {
+            Bitmap = bitmap;
+        }
+
+        public Bitmap Bitmap { get; }
+    }
+
+    public class ShapeDrawable : Drawable
+    {
+        public ShapeDrawable(Shapes.Shape shape)
+        {
+        }
+
+        public Paint Paint { get; } = new Paint();
+    }
+
+    public class GradientDrawable : Drawable
+    {
+        public void SetColor(int argb)
+        {
+        }
+
+        public void SetCornerRadius(float radius)
+        {
+        }
+
+        public void SetCornerRadii(float[] radii)
+        {
+        }
+
+        public void SetStroke(int width, Color color)
+        {
+        }
+    }
+}
+
+namespace Android.Graphics.Drawables.Shapes
+{
+    public class Shape : Java.Lang.Object
+    {
+    }
+
+    public class RectShape : Shape
+    {
     }
 }

@@ -1,0 +1,372 @@
+// Stand-in for Mono.Android's Android.Widget: view shells that keep their text, images, adapters
+// and listeners, and draw nothing; Toast writes to the console.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public enum Orientation
+    {
+        Horizontal = 0,
+        Vertical = 1,
+    }
+
+    public enum ToastLength
+    {
+        Short = 0,
+        Long = 1,
+    }
+
+    public enum LayoutRules
+    {
+        AlignParentBottom = 12,
+        CenterHorizontal = 14,
+        CenterInParent = 13,
+        CenterVertical = 15,
+    }
+
+    public enum ScrollState
+    {
+        Idle = 0,
+        TouchScroll = 1,
+        Fling = 2,
+    }
+
+    public class Toast : Java.Lang.Object
+    {
+        readonly string _text;
+
+        Toast(string text)
+        {
+            _text = text;
+        }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+
+        public void Show() => Console.WriteLine("TOAST " + _text);
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context)
+        {
+        }
+
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        public Orientation Orientation { get; set; }
+
+        public void SetGravity(GravityFlags gravity)
+        {
+        }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public LayoutParams(int width, int height, float weight) : base(width, height)
+            {
+            }
+        }
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context)
+        {
+        }
+
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+        }
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+
+            public void AddRule(LayoutRules verb)
+            {
+            }
+
+            public void AddRule(LayoutRules verb, int subject)
+            {
+            }
+        }
+    }
+
+    public class HorizontalScrollView : FrameLayout
+    {
+        public HorizontalScrollView(Context context) : base(context)
+        {
+        }
+
+        public int ScrollX { get; private set; }
+
+        public void SmoothScrollTo(int x, int y) => ScrollX = x;
+
+        public void ScrollTo(int x, int y) => ScrollX = x;
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context)
+        {
+        }
+    }
+
+    public class TextView : View
+    {
+        public TextView(Context context) : base(context)
+        {
+        }
+
+        public TextView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public string Text { get; set; }
+
+        public float TextSize { get; set; }
+
+        public GravityFlags Gravity { get; set; }
+
+        public Color CurrentTextColor { get; private set; }
+
+        public void SetTextColor(Color color) => CurrentTextColor = color;
+
+        public void SetText(string text, BufferType type) => Text = text;
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style)
+        {
+        }
+
+        public enum BufferType
+        {
+            Normal = 0,
+        }
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context)
+        {
+        }
+
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context)
+        {
+        }
+
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class ImageView : View
+    {
+        public ImageView(Context context) : base(context)
+        {
+        }
+
+        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public Drawable Drawable { get; private set; }
+
+        public int ImageResource { get; private set; }
+
+        public void SetImageBitmap(Bitmap bm) => Drawable = new BitmapDrawable(bm);
+
+        public void SetImageResource(int resId)
+        {
+            ImageResource = resId;
+            Drawable = new Drawable();
+        }
+
+        public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
+
+        public void SetScaleType(ScaleType scaleType)
+        {
+        }
+
+        public enum ScaleType
+        {
+            FitCenter = 3,
+            CenterCrop = 6,
+        }
+    }
+
+    public class ProgressBar : View
+    {
+        public ProgressBar(Context context) : base(context)
+        {
+        }
+
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public int Max { get; set; } = 100;
+
+        public int Progress { get; set; }
+    }
+
+    public class AbsSeekBar : ProgressBar
+    {
+        public AbsSeekBar(Context context) : base(context)
+        {
+        }
+
+        public AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        IOnSeekBarChangeListener _listener;
+
+        public SeekBar(Context context) : base(context)
+        {
+        }
+
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => _listener = l;
+
+        public interface IOnSeekBarChangeListener : Android.Runtime.IJavaObject
+        {
+            void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
+
+            void OnStartTrackingTouch(SeekBar seekBar);
+
+            void OnStopTrackingTouch(SeekBar seekBar);
+        }
+    }
+
+    public interface IAdapter : Android.Runtime.IJavaObject
+    {
+        int Count { get; }
+
+        Java.Lang.Object GetItem(int position);
+
+        long GetItemId(int position);
+
+        View GetView(int position, View convertView, ViewGroup parent);
+    }
+
+    public interface IListAdapter : IAdapter
+    {
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    {
+        public abstract int Count { get; }
+
+        public abstract Java.Lang.Object GetItem(int position);
+
+        public abstract long GetItemId(int position);
+
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+        public virtual void NotifyDataSetChanged()
+        {
+        }
+    }
+
+    public abstract class BaseAdapter<T> : BaseAdapter
+    {
+        public abstract T this[int position] { get; }
+
+        public override Java.Lang.Object GetItem(int position) => null;
+    }
+
+    public class AdapterView : ViewGroup
+    {
+        public AdapterView(Context context) : base(context)
+        {
+        }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Position = position;
+            }
+
+            public int Position { get; }
+        }
+
+        public class ItemLongClickEventArgs : EventArgs
+        {
+            public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id)
+            {
+                Handled = handled;
+                Position = position;
+            }
+
+            public bool Handled { get; set; }
+
+            public int Position { get; }
+        }
+    }
+
+    public class AbsListView : AdapterView
+    {
+        public AbsListView(Context context) : base(context)
+        {
+        }
+
+        public void SetOnScrollListener(IOnScrollListener l)
+        {
+        }
+
+        public interface IOnScrollListener : Android.Runtime.IJavaObject
+        {
+            void OnScroll(AbsListView view, int firstVisibleItem, int visibleItemCount, int totalItemCount);
+
+            void OnScrollStateChanged(AbsListView view, ScrollState scrollState);
+        }
+    }
+
+    public class ListView : AbsListView
+    {
+        public ListView(Context context) : base(context)
+        {
+        }
+
+        public IListAdapter Adapter { get; set; }
+    }
+}
