@@ -42,10 +42,10 @@ namespace WelmeBex.Droid
         {
             base.OnDestroy();
             // Tells shared code through MessagingCenter that the host activity is gone;
-            // subscribers listen on the Destroy message name.
+            // subscribers listen on the OnApplicationDestroy message name.
             MessagingCenter.Send<NavigationMessage>(
             new NavigationMessage() { DestroyFlag=true},
-            eNavigationMessage.Destroy.ToString());
+            eNavigationMessage.OnApplicationDestroy.ToString());
         }
     }
 }

@@ -81,7 +81,7 @@ namespace WelmeBex.Droid
 
 		private void SetLabel (TopViewTabModel model, TextView txtLink, TextView txtSerial, TextView txtStatus,TextView txtRsDetail, TextView txtHeatCondition, TextView txtUpdate, TextView txtTutorial)
 		{
-			var lang = (LanguagesModel.TopTextViewModel)model.LanguageVM;
+			var lang = (ViewModels.LanguagesModel.TopTextViewModel)model.LanguageVM;
 			txtLink.Text = lang.Link;
 			txtSerial.Text = lang.SerialNo;
 			txtStatus.Text = lang.Status;
@@ -107,10 +107,10 @@ namespace WelmeBex.Droid
 			var btnUpdateFirmware = (LinearLayout)tabView.FindViewById (Resource.Id.btnUpdateFirmware);
 			var btnTurtorial = (LinearLayout)tabView.FindViewById (Resource.Id.btnTutorial);
 
-			// FJ tabs get all four actions, FS tabs none, CT tabs only firmware update. Other
+			// RS tabs get all four actions, FS tabs none, CT tabs only firmware update. Other
 			// types leave the buttons visible with no handler.
 			switch (tabModel.Type) {
-			case Constants.DeviceType.FJ:
+			case Constants.DeviceType.RS:
 				btnRsDetail.SetOnClickListener (onClick);
 				btnRsHeatingCondition.SetOnClickListener (onClick);
 				btnUpdateFirmware.SetOnClickListener (onClick);
@@ -140,7 +140,7 @@ namespace WelmeBex.Droid
 		private void BindDeviceIcon (ImageView imgIcon, TopViewTabModel tabModel)
 		{
 			switch (tabModel.Type) {
-			case Constants.DeviceType.FJ:
+			case Constants.DeviceType.RS:
 				imgIcon.SetImageResource (Resource.Drawable.ico_device_rs);
 				break;
 			case Constants.DeviceType.FS:
@@ -226,7 +226,7 @@ namespace WelmeBex.Droid
 				// null.
 				if(convertView == null) {
 					switch (_tabModel.Type) {
-					case Constants.DeviceType.FJ:
+					case Constants.DeviceType.RS:
 						convertView = View.Inflate (_context, Resource.Layout.layout_RC_item, null);
 						break;
 					case Constants.DeviceType.FS:
@@ -282,7 +282,7 @@ namespace WelmeBex.Droid
 				txtVersion.Visibility = itemInfo.IsConnecting ? ViewStates.Gone : ViewStates.Visible;
 
 				switch (tabType) {
-				case Constants.DeviceType.FJ:
+				case Constants.DeviceType.RS:
 					BindRsInfo (container, pos);
 					break;
 				case Constants.DeviceType.FS:
@@ -323,7 +323,7 @@ namespace WelmeBex.Droid
 				button1.SetOnClickListener (this);
 				button1.Enabled = true;
 
-				// CT rows start with battery, alert and wear hidden; only the BL order shows them
+				// CT rows start with battery, alert and wear hidden; only the Connected order shows them
 				// again below.
 				if (itemInfo is CtItemModel) {
 					((ImageView)container.FindViewById (Resource.Id.iviBat)).Visibility = ViewStates.Invisible;
@@ -332,7 +332,7 @@ namespace WelmeBex.Droid
 				}
 
 				switch (itemInfo.Index) {
-				case Constants.ItemOrder.BL:
+				case Constants.ItemOrder.Connected:
 					button1.SetBackgroundResource(Resource.Drawable.btn_bl4);
 					if(itemInfo is CtItemModel)
 					{
@@ -343,11 +343,11 @@ namespace WelmeBex.Droid
 					}
 					button1.Enabled = true;
 					break;
-				case Constants.ItemOrder.OTHER:
+				case Constants.ItemOrder.CanConnect:
 					button1.SetBackgroundColor (Android.Graphics.Color.ParseColor ("#064380"));
 					button1.Enabled = true;
 					break;
-				case Constants.ItemOrder.DIFF:
+				case Constants.ItemOrder.ExistOnDB:
 					button1.SetBackgroundResource (Resource.Drawable.btn_df3);
 					button1.Enabled = false;
 					break;
@@ -387,8 +387,8 @@ namespace WelmeBex.Droid
 				{
 					var imgArc = (ImageView)container.FindViewById (Resource.Id.iviArc);
 					var txtArc = (TextView)container.FindViewById (Resource.Id.txtArcCount);
-					// The alert count is shown only for BL rows with at least one alert.
-					if (((FsItemModel)itemInfo).ARCCount > 0 && itemInfo.Index == Constants.ItemOrder.BL) {
+					// The alert count is shown only for Connected rows with at least one alert.
+					if (((FsItemModel)itemInfo).ARCCount > 0 && itemInfo.Index == Constants.ItemOrder.Connected) {
 						imgArc.SetImageResource (Resource.Drawable.ico_alert);
 						txtArc.Text = ((FsItemModel)itemInfo).ARCCount.ToString ();
 					} else {

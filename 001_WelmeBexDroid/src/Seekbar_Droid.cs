@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 
 using Xamarin.Forms;
+using Rect = Android.Graphics.Rect;
 
 namespace WelmeBex.Droid
 {

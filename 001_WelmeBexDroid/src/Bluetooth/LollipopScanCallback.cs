@@ -8,7 +8,6 @@ using Android.Runtime;
 using Android.Support.V4.App;
 using Android.Util;
 using Android.Widget;
-using WelmeBex.Core.Helper;
 using WelmeBex.Droid.Bluetooth;
 using WelmeBex.Models;
 using Java.Util;

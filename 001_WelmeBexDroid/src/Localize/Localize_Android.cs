@@ -42,7 +42,7 @@ namespace WelmeBex.Droid.Localize
                     else if (defaultLanguage.Language.Equals(Java.Util.Locale.Japan.Language))
                     {
                         currentLocal = Java.Util.Locale.Japan;
-                        systemLanguage = Constants.Language.Japanese.ToString();
+                        systemLanguage = Constants.Language.Japan.ToString();
                     }
                     else
                     {
@@ -55,7 +55,7 @@ namespace WelmeBex.Droid.Localize
 
                 }
             }
-            else if (systemLanguage.Equals(Constants.Language.Japanese.ToString()))
+            else if (systemLanguage.Equals(Constants.Language.Japan.ToString()))
             {
                 currentLocal = Java.Util.Locale.Japan;
             }
@@ -99,7 +99,7 @@ namespace WelmeBex.Droid.Localize
                         if (locales[i].Equals(availableLocales[j].ISO3Country))
                         {
                             Java.Util.Locale loc = new Java.Util.Locale("", availableLocales[j].Country);
-                            lst.Add(loc.GetDisplayCountry(language == Constants.Language.Chinese ? Java.Util.Locale.Chinese : language == Constants.Language.Japanese ? Java.Util.Locale.Japanese : Java.Util.Locale.English));
+                            lst.Add(loc.GetDisplayCountry(language == Constants.Language.Chinese ? Java.Util.Locale.Chinese : language == Constants.Language.Japan ? Java.Util.Locale.Japanese : Java.Util.Locale.English));
                             break;
                         }
                     }
@@ -114,7 +114,7 @@ namespace WelmeBex.Droid.Localize
         }
 
         /// <summary>
-        /// Kept under its own "date_language" key, apart from the UI language, and adds EnglishUSA
+        /// Kept under its own "date_language" key, apart from the UI language, and adds EnglishUS
         /// for en-US devices.
         /// </summary>
         public string GetCurrentLanguage()
@@ -130,7 +130,7 @@ namespace WelmeBex.Droid.Localize
                 if (language.Equals(Java.Util.Locale.English.Language)
                     && country.Equals(Java.Util.Locale.Us.Country))
                 {
-                    systemLanguage = Constants.Language.EnglishUSA.ToString();
+                    systemLanguage = Constants.Language.EnglishUS.ToString();
                 }
                 else if (language.Equals(Java.Util.Locale.China.Language)
                         && !country.Equals(Java.Util.Locale.Taiwan.Country))
@@ -139,7 +139,7 @@ namespace WelmeBex.Droid.Localize
                 }
                 else if (language.Equals(Java.Util.Locale.Japan.Language))
                 {
-                    systemLanguage = Constants.Language.Japanese.ToString();
+                    systemLanguage = Constants.Language.Japan.ToString();
                 }
                 else
                 {

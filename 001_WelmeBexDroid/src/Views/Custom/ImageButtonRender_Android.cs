@@ -4,6 +4,7 @@ using WelmeBex.Droid.Views.Custom;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
+using ImageButton = WelmeBex.Views.Customs.ImageButton;
 
 [assembly: ExportRenderer(typeof(ImageButton), typeof(ImageButtonRender_Android))]
 namespace WelmeBex.Droid.Views.Custom

@@ -187,7 +187,7 @@ namespace WelmeBex.Droid.Views.Custom
         {
             switch (colorBlade)
             {
-                case ColorBlade.NotUse:
+                case ColorBlade.UnUsed:
                     return colorUnUsed;
 
                 case ColorBlade.Limited:

@@ -38,14 +38,14 @@ namespace WelmeBex.Droid.Views.Custom
 
             if (e.PropertyName.Equals("TutorialNofity"))
             {
-                if (((TutorialView)sender).TutorialNofity == Constants.TutorialStatus.NextPage)
+                if (((TutorialView)sender).TutorialNofity == Constants.TutorialStatus.Next)
                 {
                     _tutorial.Next();
                 }
 
-                // Resetting the status lets the same NextPage value raise a property change again
+                // Resetting the status lets the same Next value raise a property change again
                 // next time.
-                _view.TutorialNofity = Constants.TutorialStatus.Done;
+                _view.TutorialNofity = Constants.TutorialStatus.None;
             }
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms.Platform.Android;
-using CustomLayouts;
 using Android.Support.V4.Graphics.Drawable;
 using Xamarin.Forms;
 

@@ -67,13 +67,13 @@ namespace WelmeBex.Droid.Views.Customs
         {
             switch (_view.Mode)
             {
-                case GraphMode.DAY:
+                case GraphMode.Daily:
                     _graphView_daily.InvalidateUI();
                     break;
-                case GraphMode.WEEK:
+                case GraphMode.Weekly:
                     _graphView_weekly.InvalidateUI();
                     break;
-                case GraphMode.MONTH:
+                case GraphMode.Monthly:
                     _graphView_monthly.InvalidateUI();
                     break;
             }
@@ -83,13 +83,13 @@ namespace WelmeBex.Droid.Views.Customs
         {
             switch (_view.Mode)
             {
-                case GraphMode.DAY:
+                case GraphMode.Daily:
                     _graphView_daily.ScrollToTop();
                     break;
-                case GraphMode.WEEK:
+                case GraphMode.Weekly:
                     _graphView_weekly.ScrollToTop();
                     break;
-                case GraphMode.MONTH:
+                case GraphMode.Monthly:
                     _graphView_monthly.ScrollToTop();
                     break;
             }
@@ -103,7 +103,7 @@ namespace WelmeBex.Droid.Views.Customs
         {
             switch (_view.Mode)
             {
-                case GraphMode.DAY:
+                case GraphMode.Daily:
 
                     // The appearing animation is played only when the display mode has just
                     // changed, not on plain data updates.
@@ -119,7 +119,7 @@ namespace WelmeBex.Droid.Views.Customs
                     _graphView_monthly.Visibility = ViewStates.Invisible;
                     break;
 
-                case GraphMode.WEEK:
+                case GraphMode.Weekly:
 
                     if (_view.DisplayModeChange)
                     {
@@ -133,7 +133,7 @@ namespace WelmeBex.Droid.Views.Customs
 
                     break;
 
-                case GraphMode.MONTH:
+                case GraphMode.Monthly:
 
                     if (_view.DisplayModeChange)
                     {

@@ -11,7 +11,7 @@ using static Android.Widget.SeekBar;
 [assembly: ExportRenderer(typeof(ExtendSeekBar), typeof(ExtendSeekBarRender_Droid))]
 namespace WelmeBex.Droid.Views.Customs
 {
-    public class ExtendSeekBarRender_Droid : ViewRenderer<ExtendSeekBar, Android.Views.View>, IOnSeekBarChangeListener
+    public class ExtendSeekBarRender_Droid : ViewRenderer<ExtendSeekBar, Android.Views.View>, IOnSeekBarChangeListener, Android.Views.View.IOnTouchListener
     {
         Seekbar_Droid _seekbarDroid;
         ExtendSeekBar _extendSeekbar;
@@ -91,6 +91,15 @@ namespace WelmeBex.Droid.Views.Customs
             {
                 _seekbarDroid.Progress = _extendSeekbar.Value;
             }
+        }
+
+        /// <summary>
+        /// Forms 5's renderer base no longer listens to touches, so this renderer does; the touch
+        /// is not consumed and goes on to the view's own handling.
+        /// </summary>
+        public bool OnTouch(Android.Views.View v, MotionEvent e)
+        {
+            return false;
         }
     }
 }

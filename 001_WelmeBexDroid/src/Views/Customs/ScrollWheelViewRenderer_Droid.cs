@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using WelmeBex.Droid.Views.Custom;
 using WelmeBex.Droid.Views.Customs;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms;
@@ -53,7 +54,7 @@ namespace WelmeBex.Droid.Views.Customs
                 // RotateNofity works as a one-shot trigger. It is reset to NORMAL right after the
                 // rotation so that the same status can fire again. The reset raises this handler
                 // once more with NORMAL.
-                _view.RotateNofity = WelmeBex.Utils.Constants.RotateStatus.NORMAL;
+                _view.RotateNofity = WelmeBex.Utils.Constants.RotateStatus.None;
             }
             
             if(e.PropertyName.Equals("RotateNofityByPosition"))
@@ -71,7 +72,7 @@ namespace WelmeBex.Droid.Views.Customs
                 _scrollWheel.NotifyDataSetChanged();
                 // NotifyChange is reset to NONE after the refresh so that the next request is seen
                 // as a change, and that reset re-enters this handler as well.
-                _view.NotifyChange = WelmeBex.Utils.Constants.NotifyScrollWheelChange.NONE;
+                _view.NotifyChange = WelmeBex.Utils.Constants.NotifyScrollWheelChange.None;
             }
 
             if(e.PropertyName.Equals("ItemsSource"))

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.Views;
 using Android.OS;
-using CustomLayouts;
 using Android.Support.V4.Graphics.Drawable;
 using Android.Graphics;
 using System;
@@ -75,5 +74,13 @@ namespace WelmeBex.Droid.Views.Customs
             }
         }
 
+        /// <summary>
+        /// Forms 5's renderer base no longer listens to touches, so this renderer does; the touch
+        /// is not consumed and goes on to the view's own handling.
+        /// </summary>
+        public bool OnTouch(Android.Views.View v, MotionEvent e)
+        {
+            return false;
+        }
     }
 }
