@@ -120,6 +120,7 @@ namespace Android.Bluetooth
 
     public sealed class BluetoothManager : Java.Lang.Object
     {
+#pragma warning disable CA2255 // registers the "bluetooth" system service when the stand-in loads
         [ModuleInitializer]
         internal static void Register() => Context.SystemServiceFactories[Context.BluetoothService] = context => new BluetoothManager();
 
