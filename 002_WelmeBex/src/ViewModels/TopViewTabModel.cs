@@ -616,9 +616,9 @@ namespace WelmeBex.ViewModels
             {
                 if (!item.IsBonded)
                 {
-                    // An item already at Connected is re-added to the list, with the same wiring
+                    // A newly found item (Index None) is added to the list, with the same wiring
                     // that LoadDeviceFromDB applies.
-                    if (item.Index == Constants.ItemOrder.Connected)
+                    if (item.Index == Constants.ItemOrder.None)
                     {
                         if (Type == Constants.DeviceType.RS)
                             ((RsItemModel)item).UpdateInformation = _updateInformation;
