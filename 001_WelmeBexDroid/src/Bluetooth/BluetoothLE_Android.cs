@@ -44,13 +44,13 @@ namespace WelmeBex.Droid.Bluetooth
         {
             get
             {
-                // When no adapter is available or it does not come on, the Bluetooth settings
+                // When no adapter is available or Bluetooth is off, the Bluetooth settings
                 // screen is opened for the user.
-                if (_bluetoothAdapter == null || !_bluetoothAdapter.Enable())
+                if (_bluetoothAdapter == null || !_bluetoothAdapter.IsEnabled)
                 {
                     var context = Application.Context;
                     _bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
-                    if (_bluetoothAdapter != null && !_bluetoothAdapter.Enable())
+                    if (_bluetoothAdapter != null && !_bluetoothAdapter.IsEnabled)
                     {
                         System.Console.WriteLine("Bluetooth is not enable");
                         NativeApp_Android.OpenBluetoothSetting();
@@ -462,7 +462,7 @@ namespace WelmeBex.Droid.Bluetooth
                 return;
             }
 
-            // Only bonded devices can be connected. An unbonded device is reported as Gone and
+            // Only bonded devices can be connected. An unbonded device is reported as UnableConnect and
             // gets no GATT.
             BluetoothDevice belongDevice = null;
             foreach (BluetoothDevice dev in BLAdapter.BondedDevices)
@@ -478,7 +478,7 @@ namespace WelmeBex.Droid.Bluetooth
             {
                 for (int i = 0; i < listeners.Count; i++)
                 {
-                    listeners[i].ConnectStateChange(device, BLEState.Gone);
+                    listeners[i].ConnectStateChange(device, BLEState.UnableConnect);
                 }
                 return;
             }
@@ -496,7 +496,7 @@ namespace WelmeBex.Droid.Bluetooth
                 ProfileState state = this.GetConnectionState(belongDevice);
                 Log.Debug("Trace_BLE", "ConnectToDevice + " + state);
                 // A cached GATT that reports Connected or Connecting is reused. Listeners are told
-                // OpenNotify and then Connected straight away, without a new service fetch.
+                // Connected and then Discovered straight away, without a new service fetch.
                 if (state == ProfileState.Disconnected || state == ProfileState.Disconnecting)
                 {
                     createNewGatt = true;
@@ -547,8 +547,8 @@ namespace WelmeBex.Droid.Bluetooth
             else
             {
                 Log.Debug("Trace_BLE", "ConnectToDevice already connected");
-                gattCallback.Callback(BLEState.OpenNotify);
                 gattCallback.Callback(BLEState.Connected);
+                gattCallback.Callback(BLEState.Discovered);
             }
         }
 
@@ -672,7 +672,7 @@ namespace WelmeBex.Droid.Bluetooth
                         Log.Debug("Trace_BLE", "Unpair");
                         for (int i = 0; i < _listeners[device.Address].Count; i++)
                         {
-                            _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.PairingDone);
+                            _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.UnPair);
                         }
                     }
                 }
@@ -683,7 +683,7 @@ namespace WelmeBex.Droid.Bluetooth
                     {
                         for (int i = 0; i < _listeners[device.Address].Count; i++)
                         {
-                            _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.PairingError);
+                            _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.PairFail);
                         }
                     }
                 }
@@ -720,7 +720,7 @@ namespace WelmeBex.Droid.Bluetooth
                 {
                     DisconnectToDevice(device);
                     RemoveGattFromCache(device.Address);
-                    // Goes to the private overload, which removes the bond or reports PairingDone
+                    // Goes to the private overload, which removes the bond or reports UnPair
                     // when none exists.
                     UnPair(device);
                 }
@@ -758,11 +758,11 @@ namespace WelmeBex.Droid.Bluetooth
             else
             {
 
-                // If the device is not bonded, PairingDone is reported at once. This needs
+                // If the device is not bonded, UnPair is reported at once. This needs
                 // listeners already registered for the address.
                 for (int i = 0; i < _listeners[device.Address].Count; i++)
                 {
-                    _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.PairingDone);
+                    _listeners[device.Address][i].ConnectStateChange(_devices[device.Address], BLEState.UnPair);
                 }
             }
 
@@ -1022,7 +1022,7 @@ namespace WelmeBex.Droid.Bluetooth
                 // The state is stored in the dictionary shared with the outer class. From then on,
                 // GetConnectionState uses it instead of asking BluetoothManager.
                 KeepProfileState(newState);
-                // Discovery is posted to the main looper, and OpenNotify goes out right after
+                // Discovery is posted to the main looper, and Connected goes out right after
                 // discovery is requested, well before the fetch completes.
                 if (status == GattStatus.Success && newState == ProfileState.Connected)
                 {
@@ -1034,7 +1034,7 @@ namespace WelmeBex.Droid.Bluetooth
                     {
                         Log.Debug("Trace_BLE", "Start discover service");
                         gatt.DiscoverServices();
-                        Callback(BLEState.OpenNotify);
+                        Callback(BLEState.Connected);
                     });
 
                 }
@@ -1042,7 +1042,7 @@ namespace WelmeBex.Droid.Bluetooth
                 {
                     if (!_isDeleteBond)
                     {
-                        Callback(BLEState.Lost);
+                        Callback(BLEState.ConnectFail);
                         Log.Debug("Trace_BLE", "RS off");
                         Log.Debug("Firmware", " RS off ");
 
@@ -1168,7 +1168,7 @@ namespace WelmeBex.Droid.Bluetooth
                     serviceStep = 0;
 
                     // With nothing to subscribe to, no descriptor write happens. OnDescriptorWrite
-                    // then never runs, so _isFetchingData stays true and Connected is not reported
+                    // then never runs, so _isFetchingData stays true and Discovered is not reported
                     // from here.
                     if (_notityCharacteristics.Count > 0)
                     {
@@ -1346,7 +1346,7 @@ namespace WelmeBex.Droid.Bluetooth
                         // Each read callback fires once and is removed. A caller must register
                         // again for every read.
                         _readCharacteristicCallback.Remove(uuid);
-                        BLEResponseStatus bLEResponseStatus = status == GattStatus.Success ? BLEResponseStatus.HasResult : BLEResponseStatus.Error;
+                        BLEResponseStatus bLEResponseStatus = status == GattStatus.Success ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                         callback.Invoke(new BLEResult() { Result = value, Status = bLEResponseStatus });
                     }
                 }
@@ -1367,7 +1367,7 @@ namespace WelmeBex.Droid.Bluetooth
                     // that UUID.
                     _writeCharacteristicCallback.Remove(uuid);
 
-                    BLEResponseStatus bLEResponseStatus = status == GattStatus.Success ? BLEResponseStatus.HasResult : BLEResponseStatus.Error;
+                    BLEResponseStatus bLEResponseStatus = status == GattStatus.Success ? BLEResponseStatus.Success : BLEResponseStatus.Faile;
                     callback.Invoke(new BLEResult() { Result = value, Status = bLEResponseStatus });
                     return;
                 }
@@ -1376,7 +1376,7 @@ namespace WelmeBex.Droid.Bluetooth
                 {
                     Log.Debug("Trace_BLE", "OnCharacteristicWrite delete bond");
                     // After this write, the next disconnect is treated as intentional. The GATT is
-                    // closed and Disconnected is reported instead of Lost.
+                    // closed and Disconnected is reported instead of ConnectFail.
                     _isDeleteBond = true;
                 }
 
@@ -1400,7 +1400,7 @@ namespace WelmeBex.Droid.Bluetooth
             {
                 if (_notifyCharacteristicCallback.ContainsKey(characteristic.Uuid.ToString()))
                 {
-                    BLEResponseStatus status = BLEResponseStatus.HasResult;
+                    BLEResponseStatus status = BLEResponseStatus.Success;
                     byte[] value = characteristic.GetValue();
 
                     var callback = _notifyCharacteristicCallback[characteristic.Uuid.ToString()];
@@ -1417,7 +1417,7 @@ namespace WelmeBex.Droid.Bluetooth
                         char[] c_arr = Encoding.ASCII.GetChars(characteristic.GetValue());
 
                         object value = null;
-                        BLEResponseStatus status = BLEResponseStatus.HasResult;
+                        BLEResponseStatus status = BLEResponseStatus.Success;
 
                         // A 3-byte reply is a single status character followed by two more bytes;
                         // only the first character is kept. Longer replies drop their last two
@@ -1433,7 +1433,7 @@ namespace WelmeBex.Droid.Bluetooth
                             else if (c_arr[0].Equals('\u0015'))
                             {
                                 value = "NAK";
-                                status = BLEResponseStatus.Error;
+                                status = BLEResponseStatus.Faile;
                             }
                             else
                             {
@@ -1448,7 +1448,7 @@ namespace WelmeBex.Droid.Bluetooth
                         }
                         else
                         {
-                            status = BLEResponseStatus.Error;
+                            status = BLEResponseStatus.Faile;
                             value = null;
                         }
                         DidWriteCommandCallback?.Invoke(new BLEResult() { Result = value, Status = status });
@@ -1461,7 +1461,7 @@ namespace WelmeBex.Droid.Bluetooth
                 Android.Util.Log.Debug("Trace_BLE", "OnDescriptorWrite " + notifyCharStep + " done");
 
                 // Descriptor writes count as part of the connection sequence only while fetching.
-                // Connected is reported after the last one, so listeners see it only once every
+                // Discovered is reported after the last one, so listeners see it only once every
                 // subscription is in place.
                 if (_isFetchingData)
                 {
@@ -1476,7 +1476,7 @@ namespace WelmeBex.Droid.Bluetooth
                     {
                         Log.Debug("Trace_BLE", "OnDescriptorWrite Finish");
                         _isFetchingData = false;
-                        Callback(BLEState.Connected);
+                        Callback(BLEState.Discovered);
                         notifyCharStep = 0;
                     }
                 }
