@@ -17,6 +17,9 @@ namespace Xamarin.Forms.Platform.Android
         Page _shown;
         bool _started;
 
+        /// <summary>Stand-in hook for the host: raised as an app is loaded, before its main page shows.</summary>
+        public static event Action<Xamarin.Forms.Application> ApplicationLoading;
+
         protected override void OnCreate(Bundle savedInstanceState) => base.OnCreate(savedInstanceState);
 
         protected void LoadApplication(Xamarin.Forms.Application application)
@@ -28,6 +31,7 @@ namespace Xamarin.Forms.Platform.Android
 
             _application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.SetCurrentApplication(application);
+            ApplicationLoading?.Invoke(application);
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage))
