@@ -1,0 +1,66 @@
+// Stand-in for Mono.Android's Android.Graphics.Drawables (and .Shapes): shells.
+namespace Android.Graphics.Drawables
+{
+    public class Drawable : Java.Lang.Object
+    {
+    }
+
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; set; }
+    }
+
+    public class BitmapDrawable : Drawable
+    {
+        public BitmapDrawable(Bitmap bitmap)
+        {
+            Bitmap = bitmap;
+        }
+
+        public Bitmap Bitmap { get; }
+    }
+
+    public class ShapeDrawable : Drawable
+    {
+        public ShapeDrawable(Shapes.Shape shape)
+        {
+        }
+
+        public Paint Paint { get; } = new Paint();
+    }
+
+    public class GradientDrawable : Drawable
+    {
+        public void SetColor(int argb)
+        {
+        }
+
+        public void SetCornerRadius(float radius)
+        {
+        }
+
+        public void SetCornerRadii(float[] radii)
+        {
+        }
+
+        public void SetStroke(int width, Color color)
+        {
+        }
+    }
+}
+
+namespace Android.Graphics.Drawables.Shapes
+{
+    public class Shape : Java.Lang.Object
+    {
+    }
+
+    public class RectShape : Shape
+    {
+    }
+}
