@@ -1,0 +1,70 @@
+using System.Linq;
+using Android.Bluetooth.Fake;
+using AndroidHost;
+using WelmeBex.Bluetooth;
+using WelmeBex.ViewModels;
+using Xunit;
+
+namespace WelmeBex.Tests
+{
+    /// <summary>
+    /// Steps on the fake tools that the tool jobs share: bring a tool into range, and connect it
+    /// from TopScreen as a user does (its tab, a tap on the found tool, then a tap to open its menu).
+    /// </summary>
+    public static class ToolSteps
+    {
+        /// <summary>The tab of TopScreen that lists this type of tool.</summary>
+        public static TopViewTabModel Tab(Utils.Constants.DeviceType type)
+        {
+            var top = (TopViewModel)Host.RunOnMain(() => Host.CurrentPage.BindingContext);
+            return Host.RunOnMain(() => top.ListPages.First(p => p.Type == type));
+        }
+
+        /// <summary>Brings the tool into range, taps it on its tab, and waits until it is connected and saved.</summary>
+        public static T Connect<T>(FakeTool tool, Utils.Constants.DeviceType type) where T : TopItemsModel
+        {
+            FakeRadio.AddTool(tool);
+            var tab = Tab(type);
+            var top = (TopViewModel)Host.RunOnMain(() => Host.CurrentPage.BindingContext);
+            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null), "The tool was not found: " + tool.Name);
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            Assert.True(Host.WaitFor(() => item.ConnectionState == BLEState.Discovered && item.IsExistOnDB()), "The tool did not connect: " + tool.Name);
+            return (T)item;
+        }
+
+        /// <summary>Taps the connected tool on its tab, which opens its menu screen.</summary>
+        public static void OpenMenu(TopItemsModel item, Utils.Constants.DeviceType type)
+        {
+            var tab = Tab(type);
+            System.Threading.Thread.Sleep(1100); // the tab takes one tap a second
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+        }
+
+        /// <summary>Taps the button with this text on the page or popup, as a user does (its command, then its Clicked handlers).</summary>
+        public static void Tap(Xamarin.Forms.Page page, string text)
+        {
+            Host.RunOnMain(() =>
+            {
+                var button = Descendants(page).OfType<Xamarin.Forms.Button>().First(b => b.Text == text && b.IsVisible);
+                ((Xamarin.Forms.IButtonController)button).SendClicked();
+            });
+        }
+
+        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
+        {
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+            {
+                yield return child;
+                foreach (var grandChild in Descendants(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        /// <summary>Takes every tool out of range, as at the end of a test.</summary>
+        public static void Reset() => FakeRadio.Reset();
+    }
+}
