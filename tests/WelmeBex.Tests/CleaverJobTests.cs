@@ -6,6 +6,7 @@ using WelmeBex.Database;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
 using WelmeBex.Views;
+using WelmeBex.ViewModels.Base;
 using Xamarin.Forms;
 using Xunit;
 using DeviceType = WelmeBex.Utils.Constants.DeviceType;
@@ -51,6 +52,58 @@ namespace WelmeBex.Tests
             Assert.Equal(ColorBlade.Limited, menu.ListCounter[5].ColorLow);
             Assert.Equal(ColorBlade.NotLimit, menu.ListCounter[3].ColorHigh);
             Assert.Equal(64, Host.RunOnMain(() => menu.DeviceSelected.BatteryLevel));
+        }
+
+        [Fact]
+        public void J23_AWornPositionIsRotatedToTheNextUsablePositionAfterItsConfirmDialog()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-230001");
+            for (int position = 0; position < 3; position++)
+            {
+                tool.Counters[position, 0] = 0x8000 | 1000;
+            }
+            var menu = OpenMenu(tool);
+
+            tool.MoveTo(0, 0); // the blade is set back by hand: the tool reports the position
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No rotate dialog");
+            var dialog = (BaseConfirmViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Contains("1 → 4", dialog.Title);
+            ToolSteps.Tap(TopPopup, dialog.Ok);
+
+            Assert.True(Host.WaitFor(() => menu.RotationPositionOfBlade == 3 && tool.Rotation == 3));
+            Assert.Equal(3, tool.Commands.Count(c => c == "&MR"));
+            Assert.Null(TopPopup);
+        }
+
+        [Fact]
+        public void J24_ClearingTheFibreCountSetsItBackToOne()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-240001");
+            tool.DefaultAdd = 8;
+            var menu = OpenMenu(tool);
+            Assert.Equal(8, menu.FiberCount);
+
+            Click(menu.ClearClick);
+            Assert.True(Host.WaitFor(() => menu.FiberCount == 1));
+            Assert.Equal(1, tool.DefaultAdd);
+        }
+
+        [Fact]
+        public void J25_TheBatteryWarningLevelIsWrittenToTheCleaver()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-250001");
+            var menu = OpenMenu(tool);
+
+            Click(menu.BatteryAreaClick);
+            Assert.True(Host.WaitFor(() => TopPopup is EditSliderPopupPage));
+            var slider = (SliderPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Equal(20, slider.SliderValue);
+            Host.RunOnMain(() => slider.SliderValue = 35);
+            ToolSteps.Tap(TopPopup, slider.TextViewModel.SaveButtonName);
+
+            Assert.True(Host.WaitFor(() => menu.BatteryWarningThreshold == 35));
+            Assert.Equal(35, tool.BatteryWarning);
+            Assert.Null(TopPopup);
         }
     }
 }

@@ -45,6 +45,9 @@ namespace WelmeBex.Tests
         /// <summary>Taps the button with this text on the page or popup, as a user does (its command, then its Clicked handlers).</summary>
         public static void Tap(Xamarin.Forms.Page page, string text)
         {
+            // A popup takes taps once its entry animation has ended, as on the phone.
+            var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Assert.True(!(page is Views.Base.BaseStackPopupPage) || Host.WaitFor(() => (bool)appeared.GetValue(page)), "The popup did not appear");
             Host.RunOnMain(() =>
             {
                 var button = Descendants(page).OfType<Xamarin.Forms.Button>().First(b => b.Text == text && b.IsVisible);
