@@ -30,8 +30,9 @@ namespace AndroidHost
         /// <summary>The Forms application that the launcher loaded (ValviRa).</summary>
         public static Xamarin.Forms.Application FormsApplication => s_formsApplication;
 
-        /// <summary>The page shown last (popups included).</summary>
-        public static Page CurrentPage { get; private set; }
+        /// <summary>The page on top: the top popup, else the top of the navigation stack.</summary>
+        public static Page CurrentPage => Rg.Plugins.Popup.Extensions.NavigationExtension.PopupStack.LastOrDefault()
+            ?? (s_formsApplication?.MainPage as NavigationPage)?.CurrentPage ?? s_formsApplication?.MainPage;
 
         /// <summary>Each page shown since the start, in order.</summary>
         public static IReadOnlyList<Page> ShownPages
@@ -56,7 +57,6 @@ namespace AndroidHost
                 s_shownPages.Clear();
             }
 
-            CurrentPage = null;
             FormsApplicationActivity.ApplicationLoading += OnApplicationLoading;
             var types = AppAssembly.GetTypes();
             var applicationType = types.Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
@@ -65,7 +65,7 @@ namespace AndroidHost
             Console.WriteLine("APPLICATION " + applicationType.FullName);
             ActivityThread.BindApplication(application);
             application.StartActivity(new Intent(application, launcher));
-            if (!WaitFor(() => CurrentPage != null))
+            if (!WaitFor(() => ShownPages.Count > 0))
             {
                 throw new TimeoutException("No page was shown.");
             }
@@ -89,7 +89,6 @@ namespace AndroidHost
                     s_shownPages.Add(page);
                 }
 
-                CurrentPage = page;
                 Console.WriteLine("PAGE " + page.GetType().Name);
             };
         }
