@@ -21,13 +21,9 @@ namespace Android.App
 
         public bool IsFinishing { get; internal set; }
 
-        public bool IsDestroyed { get; internal set; }
-
         public ActionBar ActionBar { get; } = new ActionBar();
 
         public Window Window { get; } = new Window();
-
-        public View ContentView { get; private set; }
 
         public virtual void Finish() => ActivityThread.Finish(this);
 
@@ -55,8 +51,6 @@ namespace Android.App
         {
         }
 
-        public virtual void OnBackPressed() => Finish();
-
         internal void PerformCreate(Bundle bundle) => OnCreate(bundle);
 
         internal void PerformStart() => OnStart();
@@ -83,24 +77,18 @@ namespace Android.App
             }
         }
 
-        public void SetContentView(int layoutResId) => ContentView = new View(this);
+        public void SetContentView(int layoutResId)
+        {
+        }
 
-        public virtual void SetContentView(View view) => ContentView = view;
-
-        public T FindViewById<T>(int id) where T : View => ContentView?.FindViewById<T>(id);
+        public void SetContentView(View view)
+        {
+        }
     }
 
     public class ActionBar : Java.Lang.Object
     {
         public void SetIcon(Android.Graphics.Drawables.Drawable icon)
-        {
-        }
-
-        public void SetIcon(int resId)
-        {
-        }
-
-        public void Hide()
         {
         }
     }
@@ -112,10 +100,6 @@ namespace Android.App
         }
 
         public virtual void Show()
-        {
-        }
-
-        public virtual void Dismiss()
         {
         }
     }

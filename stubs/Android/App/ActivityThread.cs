@@ -158,7 +158,6 @@ namespace Android.App
             activity.PerformStop();
             Callbacks(c => c.OnActivityStopped(activity));
             activity.PerformDestroy();
-            activity.IsDestroyed = true;
             Callbacks(c => c.OnActivityDestroyed(activity));
         }
 
@@ -208,14 +207,6 @@ namespace Android.App
             }
         }
 
-        internal static void UnregisterReceiver(BroadcastReceiver receiver)
-        {
-            lock (s_lock)
-            {
-                s_receivers.RemoveAll(r => r.Receiver == receiver);
-            }
-        }
-
         /// <summary>Delivers the intent to each receiver whose filter has its action, on the main thread.</summary>
         internal static void SendBroadcast(Intent intent)
         {
@@ -242,13 +233,10 @@ namespace Android.App
             var root = File.Exists(path) ? XDocument.Load(path).Root : new XElement("manifest");
             PackageName = (string)root.Attribute("package");
             VersionName = (string)root.Attribute(android + "versionName");
-            VersionCode = (int?)root.Attribute(android + "versionCode") ?? 0;
         }
 
         public string PackageName { get; }
 
         public string VersionName { get; }
-
-        public int VersionCode { get; }
     }
 }

@@ -18,7 +18,6 @@ namespace Android.Content
         public const string BluetoothService = "bluetooth";
         public const string ConnectivityService = "connectivity";
         public const string LocationService = "location";
-        public const string LayoutInflaterService = "layout_inflater";
 
         /// <summary>
         /// Makers of system services by name; the Bluetooth stand-in adds "bluetooth" here.
@@ -44,8 +43,6 @@ namespace Android.Content
 
         public virtual Java.IO.File FilesDir => Folder("files");
 
-        public virtual Java.IO.File CacheDir => Folder("cache");
-
         /// <summary>The app's external files folder, or a named folder in it.</summary>
         public virtual Java.IO.File GetExternalFilesDir(string type) => Folder(type == null ? "external" : Path.Combine("external", type));
 
@@ -56,7 +53,7 @@ namespace Android.Content
             return new Java.IO.File(path);
         }
 
-        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => SharedPreferences.Open(Path.Combine(ActivityThread.DataDirectory, "shared_prefs", name + ".xml"));
+        public virtual ISharedPreferences GetSharedPreferences(string name, FileCreationMode mode) => new SharedPreferences(Path.Combine(ActivityThread.DataDirectory, "shared_prefs", name + ".xml"));
 
         public virtual Java.Lang.Object GetSystemService(string name)
         {
@@ -78,8 +75,6 @@ namespace Android.Content
             ActivityThread.RegisterReceiver(this, receiver, filter);
             return null;
         }
-
-        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => ActivityThread.UnregisterReceiver(receiver);
 
         public virtual void SendBroadcast(Intent intent) => ActivityThread.SendBroadcast(intent);
 

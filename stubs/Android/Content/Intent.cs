@@ -12,19 +12,14 @@ namespace Android.Content
     public enum ActivityFlags
     {
         NewTask = 0x10000000,
-        ClearTop = 0x4000000,
-        GrantReadUriPermission = 1,
     }
 
     public class Intent : Java.Lang.Object, IParcelable
     {
         public const string ActionCall = "android.intent.action.CALL";
-        public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionSendMultiple = "android.intent.action.SEND_MULTIPLE";
-        public const string ActionSendto = "android.intent.action.SENDTO";
         public const string ActionView = "android.intent.action.VIEW";
-        public const string ActionMain = "android.intent.action.MAIN";
         public const string ActionChooser = "android.intent.action.CHOOSER";
         public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraStream = "android.intent.extra.STREAM";
@@ -106,12 +101,6 @@ namespace Android.Content
             return this;
         }
 
-        public Intent SetFlags(ActivityFlags flags)
-        {
-            Flags = flags;
-            return this;
-        }
-
         Intent Put(string name, object value)
         {
             Extras.Values[name] = value;
@@ -124,8 +113,6 @@ namespace Android.Content
 
         public Intent PutExtra(string name, int value) => Put(name, value);
 
-        public Intent PutExtra(string name, bool value) => Put(name, value);
-
         public Intent PutExtra(string name, IParcelable value) => Put(name, value);
 
         public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) => Put(name, value);
@@ -136,11 +123,7 @@ namespace Android.Content
 
         public int GetIntExtra(string name, int defaultValue) => Extras.Get(name) is int value ? value : defaultValue;
 
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras.Get(name) is bool value ? value : defaultValue;
-
         public Java.Lang.Object GetParcelableExtra(string name) => Extras.Get(name) as Java.Lang.Object;
-
-        public bool HasExtra(string name) => Extras.ContainsKey(name);
 
         /// <summary>One line: the action, then data, type and extras, e.g. `android.intent.action.CALL data=tel:0123`.</summary>
         public override string ToString()

@@ -15,8 +15,6 @@ namespace Android.Graphics
 
         public bool ClipRect(Rect rect, Region.Op op) => true;
 
-        public bool ClipRect(Rect rect) => true;
-
         public void DrawCircle(float cx, float cy, float radius, Paint paint)
         {
         }
@@ -45,10 +43,6 @@ namespace Android.Graphics
         {
         }
 
-        public void DrawRect(float left, float top, float right, float bottom, Paint paint)
-        {
-        }
-
         public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint)
         {
         }
@@ -61,27 +55,12 @@ namespace Android.Graphics
         {
         }
 
-        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
-        {
-        }
-
-        public int Save() => 1;
-
-        public void Restore()
-        {
-        }
     }
 
     [Flags]
     public enum PaintFlags
     {
         AntiAlias = 1,
-    }
-
-    public enum TypefaceStyle
-    {
-        Normal = 0,
-        Bold = 1,
     }
 
     public class Paint : Java.Lang.Object
@@ -105,10 +84,6 @@ namespace Android.Graphics
 
         public float TextSize { get; set; }
 
-        public Style CurrentStyle { get; private set; }
-
-        public Typeface Typeface { get; private set; }
-
         /// <summary>A rough width: 0.55 of the text size per character.</summary>
         public float MeasureText(string text) => (text?.Length ?? 0) * TextSize * 0.55f;
 
@@ -121,9 +96,11 @@ namespace Android.Graphics
             TextSize = 0;
         }
 
-        public void SetStyle(Style style) => CurrentStyle = style;
+        public void SetStyle(Style style)
+        {
+        }
 
-        public Typeface SetTypeface(Typeface typeface) => Typeface = typeface;
+        public Typeface SetTypeface(Typeface typeface) => typeface;
 
         public sealed class Style : Java.Lang.Object
         {
@@ -133,7 +110,6 @@ namespace Android.Graphics
 
             public static Style Fill { get; } = new Style();
             public static Style Stroke { get; } = new Style();
-            public static Style FillAndStroke { get; } = new Style();
         }
     }
 
@@ -151,23 +127,11 @@ namespace Android.Graphics
         {
         }
 
-        public void AddRoundRect(RectF rect, float[] radii, Direction dir)
-        {
-        }
-
         public void LineTo(float x, float y)
         {
         }
 
         public void MoveTo(float x, float y)
-        {
-        }
-
-        public void Close()
-        {
-        }
-
-        public void Reset()
         {
         }
 
@@ -191,18 +155,12 @@ namespace Android.Graphics
             {
             }
 
-            public static FillType Winding { get; } = new FillType();
-            public static FillType EvenOdd { get; } = new FillType();
             public static FillType InverseEvenOdd { get; } = new FillType();
         }
     }
 
     public class Point : Java.Lang.Object
     {
-        public Point()
-        {
-        }
-
         public Point(int x, int y)
         {
             X = x;
@@ -248,10 +206,6 @@ namespace Android.Graphics
 
     public class RectF : Java.Lang.Object
     {
-        public RectF()
-        {
-        }
-
         public RectF(float left, float top, float right, float bottom)
         {
             Left = left;
@@ -267,10 +221,6 @@ namespace Android.Graphics
         public float Right { get; set; }
 
         public float Bottom { get; set; }
-
-        public float Width() => Right - Left;
-
-        public float Height() => Bottom - Top;
     }
 
     public class Region : Java.Lang.Object
@@ -281,7 +231,6 @@ namespace Android.Graphics
             {
             }
 
-            public static Op Intersect { get; } = new Op();
             public static Op Replace { get; } = new Op();
         }
     }
@@ -291,8 +240,6 @@ namespace Android.Graphics
         Typeface()
         {
         }
-
-        public static Typeface Default { get; } = new Typeface();
 
         /// <summary>Checks that the asset exists, as Android throws for a missing font.</summary>
         public static Typeface CreateFromAsset(AssetManager mgr, string path)
@@ -314,9 +261,9 @@ namespace Android.Graphics
 
         public int Height { get; }
 
-        public bool IsRecycled { get; private set; }
-
-        public void Recycle() => IsRecycled = true;
+        public void Recycle()
+        {
+        }
     }
 
     public static class BitmapFactory
@@ -337,8 +284,6 @@ namespace Android.Graphics
             int sample = Math.Max(1, opts?.InSampleSize ?? 1);
             return new Bitmap(100 / sample, 100 / sample);
         }
-
-        public static Bitmap DecodeResource(Resources res, int id) => DecodeResource(res, id, null);
 
         public class Options : Java.Lang.Object
         {

@@ -29,11 +29,7 @@ namespace Android.Graphics
 
         public byte B => (byte)_argb;
 
-        public int ToArgb() => (int)_argb;
-
         public static Color Argb(int alpha, int red, int green, int blue) => new Color((byte)red, (byte)green, (byte)blue, (byte)alpha);
-
-        public static Color Rgb(int red, int green, int blue) => Argb(255, red, green, blue);
 
         /// <summary>Parses "#RRGGBB" or "#AARRGGBB".</summary>
         public static Color ParseColor(string colorString)
@@ -48,18 +44,10 @@ namespace Android.Graphics
             return new Color((int)(hex.Length == 6 ? 0xFF000000 | value : value));
         }
 
-        public static implicit operator int(Color color) => color.ToArgb();
-
         public static Color Transparent => new Color(0);
-        public static Color Black => Argb(255, 0, 0, 0);
         public static Color White => Argb(255, 255, 255, 255);
         public static Color Gray => Argb(255, 136, 136, 136);
-        public static Color LightGray => Argb(255, 204, 204, 204);
-        public static Color DarkGray => Argb(255, 68, 68, 68);
-        public static Color Red => Argb(255, 255, 0, 0);
-        public static Color Green => Argb(255, 0, 255, 0);
         public static Color Blue => Argb(255, 0, 0, 255);
-        public static Color Yellow => Argb(255, 255, 255, 0);
 
         public override string ToString() => "#" + _argb.ToString("X8");
     }

@@ -24,31 +24,16 @@ namespace Java.IO
 
         public string Name => System.IO.Path.GetFileName(Path.TrimEnd('/'));
 
-        public string Parent => System.IO.Path.GetDirectoryName(AbsolutePath);
+        bool IsDirectory => Directory.Exists(Path);
 
-        public bool IsDirectory => Directory.Exists(Path);
-
-        public bool IsFile => System.IO.File.Exists(Path);
-
-        public long Length() => IsFile ? new FileInfo(Path).Length : 0;
+        bool IsFile => System.IO.File.Exists(Path);
 
         public bool Exists() => IsFile || IsDirectory;
 
         /// <summary>Creates the folder only when its parent exists, as Java does.</summary>
         public bool Mkdir()
         {
-            if (Exists() || !Directory.Exists(Parent))
-            {
-                return false;
-            }
-
-            Directory.CreateDirectory(Path);
-            return true;
-        }
-
-        public bool Mkdirs()
-        {
-            if (Exists())
+            if (Exists() || !Directory.Exists(System.IO.Path.GetDirectoryName(AbsolutePath)))
             {
                 return false;
             }
@@ -104,18 +89,7 @@ namespace Java.IO
 
         public bool SetReadable(bool readable) => Exists();
 
-        public string[] List() => IsDirectory ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(Directory.GetFileSystemEntries(Path), System.IO.Path.GetFileName)) : null;
-
-        public File[] ListFiles() => IsDirectory ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(Directory.GetFileSystemEntries(Path), p => new File(p))) : null;
-
         public override string ToString() => Path;
-    }
-
-    public class IOException : Java.Lang.Exception
-    {
-        public IOException(string message) : base(message)
-        {
-        }
     }
 }
 

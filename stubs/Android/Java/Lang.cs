@@ -46,15 +46,7 @@ namespace Java.Lang
 
         public static implicit operator Object(int value) => new Object(value);
 
-        public static implicit operator Object(bool value) => new Object(value);
-
-        public static implicit operator Object(string value) => value == null ? null : new Object(value);
-
         public static explicit operator int(Object value) => Convert.ToInt32(value._value);
-
-        public static explicit operator bool(Object value) => (bool)value._value;
-
-        public static explicit operator string(Object value) => value?.ToString();
 
         public override bool Equals(object obj) => _value != null && obj is Object other ? Equals(_value, other._value) : base.Equals(obj);
 
@@ -89,18 +81,7 @@ namespace Java.Lang
         }
     }
 
-    public class Throwable : System.Exception
-    {
-        public Throwable()
-        {
-        }
-
-        public Throwable(string message) : base(message)
-        {
-        }
-    }
-
-    public class Exception : Throwable
+    public class Exception : System.Exception
     {
         public Exception()
         {
@@ -134,11 +115,6 @@ namespace Java.Lang
         public NoSuchMethodException(string message) : base(message)
         {
         }
-    }
-
-    public interface IRunnable : IJavaObject
-    {
-        void Run();
     }
 }
 

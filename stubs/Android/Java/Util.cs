@@ -16,8 +16,6 @@ namespace Java.Util
 
         public static UUID FromString(string name) => new UUID(Guid.Parse(name));
 
-        public static UUID RandomUUID() => new UUID(Guid.NewGuid());
-
         public override bool Equals(object obj) => obj is UUID other && other._value == _value;
 
         public override int GetHashCode() => _value.GetHashCode();
@@ -27,10 +25,6 @@ namespace Java.Util
 
     public sealed class Locale : Java.Lang.Object
     {
-        public Locale(string language) : this(language, "")
-        {
-        }
-
         public Locale(string language, string country)
         {
             Language = (language ?? "").ToLowerInvariant();
@@ -74,8 +68,6 @@ namespace Java.Util
                 }
             }
         }
-
-        public string DisplayCountry => GetDisplayCountry(Default);
 
         public string GetDisplayCountry(Locale inLocale)
         {

@@ -14,10 +14,6 @@ namespace Android.Net
 
         public static Uri FromFile(Java.IO.File file) => new Uri("file://" + file.AbsolutePath);
 
-        public string Scheme => _text.IndexOf(':') > 0 ? _text.Substring(0, _text.IndexOf(':')) : null;
-
-        public string Path => System.Uri.TryCreate(_text, System.UriKind.Absolute, out var uri) ? uri.AbsolutePath : _text;
-
         public override bool Equals(object obj) => obj is Uri other && other._text == _text;
 
         public override int GetHashCode() => _text.GetHashCode();
@@ -28,15 +24,11 @@ namespace Android.Net
     public class ConnectivityManager : Java.Lang.Object
     {
         public NetworkInfo[] GetAllNetworkInfo() => new[] { new NetworkInfo() };
-
-        public NetworkInfo ActiveNetworkInfo => new NetworkInfo();
     }
 
     public class NetworkInfo : Java.Lang.Object
     {
         public State GetState() => State.Connected;
-
-        public bool IsConnected => true;
 
         public sealed class State : Java.Lang.Object
         {
@@ -45,7 +37,6 @@ namespace Android.Net
             }
 
             public static State Connected { get; } = new State();
-            public static State Disconnected { get; } = new State();
         }
     }
 }

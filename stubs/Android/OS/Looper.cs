@@ -210,10 +210,6 @@ namespace Android.OS
             return true;
         }
 
-        public bool Post(Java.Lang.IRunnable runnable) => Post(runnable.Run);
-
-        public bool PostDelayed(Java.Lang.IRunnable runnable, long delayMillis) => PostDelayed(runnable.Run, delayMillis);
-
         public void RemoveCallbacks(Action action) => Looper.Remove(action);
     }
 }

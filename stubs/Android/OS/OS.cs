@@ -13,42 +13,22 @@ namespace Android.OS
 
         public bool ContainsKey(string key) => Values.ContainsKey(key);
 
-        public ICollection<string> KeySet() => Values.Keys;
-
         public object Get(string key) => Values.TryGetValue(key, out var value) ? value : null;
-
-        public void PutString(string key, string value) => Values[key] = value;
-
-        public string GetString(string key) => Get(key) as string;
-
-        public void PutInt(string key, int value) => Values[key] = value;
-
-        public int GetInt(string key, int defaultValue = 0) => Get(key) is int value ? value : defaultValue;
     }
 
     public enum BuildVersionCodes
     {
-        Kitkat = 19,
         Lollipop = 21,
         M = 23,
-        N = 24,
-        O = 26,
         P = 28,
-        Q = 29,
     }
 
     public static class Build
     {
-        public static string Model => "WelmeBex stand-in";
-
-        public static string Manufacturer => "stand-in";
-
         public static class VERSION
         {
             /// <summary>The device's API level: Android 9.</summary>
             public static BuildVersionCodes SdkInt => BuildVersionCodes.P;
-
-            public static string Release => "9";
         }
     }
 

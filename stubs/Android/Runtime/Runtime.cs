@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Android.Runtime: the JNI handle types and attributes that the app names.
+// Stand-in for Mono.Android's Android.Runtime: the JNI handle types and the attribute that the app names.
 using System;
 
 namespace Android.Runtime
@@ -19,18 +19,5 @@ namespace Android.Runtime
     [AttributeUsage(AttributeTargets.All)]
     public sealed class GeneratedEnumAttribute : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class RegisterAttribute : Attribute
-    {
-        public RegisterAttribute(string name) { Name = name; }
-        public string Name { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.All)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
     }
 }

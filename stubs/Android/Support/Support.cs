@@ -1,9 +1,7 @@
 // Stand-in for the Xamarin.Android.Support libraries (v4 ViewPager, PagerAdapter, FileProvider,
 // v7 RecyclerView): shells that keep their adapters and positions, and draw nothing.
 using System;
-using System.Collections.Generic;
 using Android.Content;
-using Android.Util;
 using Android.Views;
 
 namespace Android.Support.V4.View
@@ -36,13 +34,7 @@ namespace Android.Support.V4.View
         {
         }
 
-        public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
         public PagerAdapter Adapter { get; set; }
-
-        public int CurrentItem { get; set; }
 
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
 
@@ -50,16 +42,8 @@ namespace Android.Support.V4.View
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
 
-        /// <summary>Moves to a page, telling the PageSelected handlers when it changes.</summary>
         public void SetCurrentItem(int item, bool smoothScroll)
         {
-            if (item == CurrentItem)
-            {
-                return;
-            }
-
-            CurrentItem = item;
-            PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
         }
 
         public class PageScrolledEventArgs : EventArgs
@@ -100,13 +84,9 @@ namespace Android.Support.V4.View
 namespace Android.Support.V4.Content
 {
     /// <summary>Gives content URIs for files, as the manifest's provider does.</summary>
-    public class FileProvider : ContentProvider
+    public class FileProvider : Java.Lang.Object
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) => Android.Net.Uri.Parse("content://" + authority + "/" + file.Name);
-    }
-
-    public class ContentProvider : Java.Lang.Object
-    {
     }
 }
 
@@ -138,37 +118,27 @@ namespace Android.Support.V7.Widget
 {
     public class RecyclerView : ViewGroup
     {
-        readonly List<OnScrollListener> _scrollListeners = new List<OnScrollListener>();
-        Adapter _adapter;
-        LayoutManager _layoutManager;
-
         public RecyclerView(Context context) : base(context)
         {
         }
 
-        public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs)
+        public void SetAdapter(Adapter adapter)
         {
         }
 
-        public Adapter GetAdapter() => _adapter;
+        public void SetLayoutManager(LayoutManager layout)
+        {
+        }
 
-        public void SetAdapter(Adapter adapter) => _adapter = adapter;
-
-        public LayoutManager GetLayoutManager() => _layoutManager;
-
-        public void SetLayoutManager(LayoutManager layout) => _layoutManager = layout;
-
-        public void AddOnScrollListener(OnScrollListener listener) => _scrollListeners.Add(listener);
+        public void AddOnScrollListener(OnScrollListener listener)
+        {
+        }
 
         public int ComputeHorizontalScrollOffset() => 0;
 
         public int ComputeHorizontalScrollRange() => 0;
 
         public void ScrollToPosition(int position)
-        {
-        }
-
-        public void SmoothScrollToPosition(int position)
         {
         }
 
@@ -189,10 +159,6 @@ namespace Android.Support.V7.Widget
             }
 
             public void NotifyItemRangeInserted(int positionStart, int itemCount)
-            {
-            }
-
-            public void NotifyItemChanged(int position)
             {
             }
         }
@@ -226,7 +192,6 @@ namespace Android.Support.V7.Widget
     public class LinearLayoutManager : RecyclerView.LayoutManager
     {
         public const int Horizontal = 0;
-        public const int Vertical = 1;
 
         public LinearLayoutManager(Context context, int orientation, bool reverseLayout)
         {

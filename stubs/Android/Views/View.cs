@@ -58,10 +58,6 @@ namespace Android.Views
         {
         }
 
-        public View(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer)
-        {
-        }
-
         internal List<View> Children => _children;
 
         public Context Context { get; }
@@ -88,11 +84,9 @@ namespace Android.Views
 
         public float Rotation { get; set; }
 
-        public int Width { get; set; }
+        public int Width { get; }
 
-        public int Height { get; set; }
-
-        public int PaddingLeft { get; private set; }
+        public int Height { get; }
 
         public int PaddingTop { get; private set; }
 
@@ -104,8 +98,6 @@ namespace Android.Views
 
         public ViewGroup.LayoutParams LayoutParameters { get; set; }
 
-        public IViewParent Parent { get; internal set; }
-
         float _x;
 
         public float GetX() => _x;
@@ -114,7 +106,6 @@ namespace Android.Views
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
-            PaddingLeft = left;
             PaddingTop = top;
             PaddingRight = right;
             PaddingBottom = bottom;
@@ -147,13 +138,9 @@ namespace Android.Views
             return null;
         }
 
-        public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root);
+        public static View Inflate(Context context, int resource, ViewGroup root) => LayoutInflater.From(context).Inflate(resource, root, root != null);
 
         public void Invalidate()
-        {
-        }
-
-        public void RequestLayout()
         {
         }
 
@@ -161,61 +148,27 @@ namespace Android.Views
         {
         }
 
-        public bool Post(Action action) => new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(action);
-
         public bool PostDelayed(Action action, long delayMillis) => new Android.OS.Handler(Android.OS.Looper.MainLooper).PostDelayed(action, delayMillis);
 
         protected virtual void OnDraw(Canvas canvas)
         {
         }
 
-        protected virtual void OnSizeChanged(int w, int h, int oldw, int oldh)
-        {
-        }
-
-        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
-        {
-        }
-
-        protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
-        {
-        }
-
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
-        public virtual bool DispatchTouchEvent(MotionEvent e) => OnTouchEvent(e);
+        public void SetOnClickListener(IOnClickListener l)
+        {
+        }
 
-        internal IOnClickListener ClickListener { get; private set; }
+        public void SetOnLongClickListener(IOnLongClickListener l)
+        {
+        }
 
-        internal IOnLongClickListener LongClickListener { get; private set; }
-
-        internal IOnTouchListener TouchListener { get; private set; }
-
-        public void SetOnClickListener(IOnClickListener listener) => ClickListener = listener;
-
-        public void SetOnLongClickListener(IOnLongClickListener listener) => LongClickListener = listener;
-
-        public void SetOnTouchListener(IOnTouchListener listener) => TouchListener = listener;
-
-        public event EventHandler Click;
-
-        public event EventHandler<LongClickEventArgs> LongClick;
+        public void SetOnTouchListener(IOnTouchListener l)
+        {
+        }
 
         public event EventHandler<TouchEventArgs> Touch;
-
-        /// <summary>Does what a tap on the view does: its click listener and Click handlers.</summary>
-        public bool PerformClick()
-        {
-            ClickListener?.OnClick(this);
-            Click?.Invoke(this, EventArgs.Empty);
-            return ClickListener != null || Click != null;
-        }
-
-        public bool PerformLongClick()
-        {
-            LongClick?.Invoke(this, new LongClickEventArgs(true));
-            return LongClickListener?.OnLongClick(this) ?? false;
-        }
 
         public void StartAnimation(Android.Views.Animations.Animation animation)
         {
@@ -252,23 +205,9 @@ namespace Android.Views
 
             public MotionEvent Event { get; }
         }
-
-        public class LongClickEventArgs : EventArgs
-        {
-            public LongClickEventArgs(bool handled)
-            {
-                Handled = handled;
-            }
-
-            public bool Handled { get; set; }
-        }
     }
 
-    public interface IViewParent : Android.Runtime.IJavaObject
-    {
-    }
-
-    public class ViewGroup : View, IViewParent
+    public class ViewGroup : View
     {
         public ViewGroup(Context context) : base(context)
         {
@@ -282,40 +221,25 @@ namespace Android.Views
         {
         }
 
-        public ViewGroup(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-        }
-
-        public int ChildCount => Children.Count;
-
-        public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
-
         public virtual void AddView(View child) => AddView(child, -1, child.LayoutParameters);
 
         public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
 
-        public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters);
-
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
             child.LayoutParameters = @params;
-            child.Parent = this;
             Children.Insert(index < 0 || index > Children.Count ? Children.Count : index, child);
         }
 
         public virtual void RemoveView(View view)
         {
             Children.Remove(view);
-            view.Parent = null;
         }
-
-        public virtual void RemoveAllViews() => Children.Clear();
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
 
         public class LayoutParams : Java.Lang.Object
         {
-            public const int MatchParent = -1;
             public const int WrapContent = -2;
 
             public LayoutParams(int width, int height)
@@ -343,20 +267,8 @@ namespace Android.Views
             {
             }
 
-            public int LeftMargin { get; set; }
-
-            public int TopMargin { get; set; }
-
-            public int RightMargin { get; set; }
-
-            public int BottomMargin { get; set; }
-
             public void SetMargins(int left, int top, int right, int bottom)
             {
-                LeftMargin = left;
-                TopMargin = top;
-                RightMargin = right;
-                BottomMargin = bottom;
             }
         }
     }
@@ -368,10 +280,6 @@ namespace Android.Views
         }
 
         public View DecorView { get; } = new Android.Widget.FrameLayout(Android.App.Application.Context);
-
-        public void SetSoftInputMode(SoftInput mode)
-        {
-        }
     }
 
     /// <summary>Inflates a layout as a shell: an empty FrameLayout with no children.</summary>
@@ -385,8 +293,6 @@ namespace Android.Views
         }
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
-
-        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
@@ -421,18 +327,10 @@ namespace Android.Views
             _y = y;
         }
 
-        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y);
-
         public MotionEventActions Action { get; }
-
-        public MotionEventActions ActionMasked => Action;
 
         public float GetX() => _x;
 
         public float GetY() => _y;
-
-        public float RawX => _x;
-
-        public float RawY => _y;
     }
 }

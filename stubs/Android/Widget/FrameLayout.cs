@@ -1,5 +1,4 @@
 // Stand-in for Mono.Android's Android.Widget.FrameLayout: a shell container.
-using System;
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -17,10 +16,6 @@ namespace Android.Widget
         }
 
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
-        {
-        }
-
-        public FrameLayout(IntPtr javaReference, Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
         {
         }
     }

@@ -76,10 +76,6 @@ namespace Android.Widget
             public LayoutParams(int width, int height) : base(width, height)
             {
             }
-
-            public LayoutParams(int width, int height, float weight) : base(width, height)
-            {
-            }
         }
     }
 
@@ -106,10 +102,6 @@ namespace Android.Widget
             public void AddRule(LayoutRules verb)
             {
             }
-
-            public void AddRule(LayoutRules verb, int subject)
-            {
-            }
         }
     }
 
@@ -119,16 +111,7 @@ namespace Android.Widget
         {
         }
 
-        public int ScrollX { get; private set; }
-
-        public void SmoothScrollTo(int x, int y) => ScrollX = x;
-
-        public void ScrollTo(int x, int y) => ScrollX = x;
-    }
-
-    public class ScrollView : FrameLayout
-    {
-        public ScrollView(Context context) : base(context)
+        public void SmoothScrollTo(int x, int y)
         {
         }
     }
@@ -149,19 +132,8 @@ namespace Android.Widget
 
         public GravityFlags Gravity { get; set; }
 
-        public Color CurrentTextColor { get; private set; }
-
-        public void SetTextColor(Color color) => CurrentTextColor = color;
-
-        public void SetText(string text, BufferType type) => Text = text;
-
-        public void SetTypeface(Typeface tf, TypefaceStyle style)
+        public void SetTextColor(Color color)
         {
-        }
-
-        public enum BufferType
-        {
-            Normal = 0,
         }
     }
 
@@ -199,27 +171,9 @@ namespace Android.Widget
 
         public Drawable Drawable { get; private set; }
 
-        public int ImageResource { get; private set; }
-
         public void SetImageBitmap(Bitmap bm) => Drawable = new BitmapDrawable(bm);
 
-        public void SetImageResource(int resId)
-        {
-            ImageResource = resId;
-            Drawable = new Drawable();
-        }
-
-        public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
-
-        public void SetScaleType(ScaleType scaleType)
-        {
-        }
-
-        public enum ScaleType
-        {
-            FitCenter = 3,
-            CenterCrop = 6,
-        }
+        public void SetImageResource(int resId) => Drawable = new Drawable();
     }
 
     public class ProgressBar : View
@@ -300,13 +254,6 @@ namespace Android.Widget
         public virtual void NotifyDataSetChanged()
         {
         }
-    }
-
-    public abstract class BaseAdapter<T> : BaseAdapter
-    {
-        public abstract T this[int position] { get; }
-
-        public override Java.Lang.Object GetItem(int position) => null;
     }
 
     public class AdapterView : ViewGroup

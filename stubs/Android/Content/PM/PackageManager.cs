@@ -28,11 +28,7 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; internal set; }
-
         public string VersionName { get; internal set; }
-
-        public int VersionCode { get; internal set; }
     }
 
     public class PackageManager : Java.Lang.Object
@@ -50,7 +46,7 @@ namespace Android.Content.PM
                 throw new NameNotFoundException(packageName);
             }
 
-            return new PackageInfo { PackageName = manifest.PackageName, VersionName = manifest.VersionName, VersionCode = manifest.VersionCode };
+            return new PackageInfo { VersionName = manifest.VersionName };
         }
 
         public bool HasSystemFeature(string name) => name == FeatureBluetoothLe;

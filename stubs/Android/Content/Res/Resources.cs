@@ -75,8 +75,6 @@ namespace Android.Content.Res
 
         public int GetDimensionPixelSize(int id) => (int)Math.Round(GetDimension(id));
 
-        public int GetDimensionPixelOffset(int id) => (int)GetDimension(id);
-
         public class NotFoundException : Java.Lang.RuntimeException
         {
             public NotFoundException(string message) : base(message)
@@ -94,8 +92,6 @@ namespace Android.Content.Res
             var path = Path.Combine(Resources.Folder("Assets"), fileName);
             return new AssetFileDescriptor(new Java.IO.FileDescriptor(path), new FileInfo(path).Length);
         }
-
-        public string[] List(string path) => Directory.GetFileSystemEntries(Path.Combine(Resources.Folder("Assets"), path)).Select(Path.GetFileName).ToArray();
     }
 
     public class AssetFileDescriptor : Java.Lang.Object
@@ -111,9 +107,5 @@ namespace Android.Content.Res
         public long StartOffset => 0;
 
         public long Length { get; }
-
-        public void Close()
-        {
-        }
     }
 }

@@ -33,25 +33,6 @@ namespace Android.Graphics.Drawables
 
         public Paint Paint { get; } = new Paint();
     }
-
-    public class GradientDrawable : Drawable
-    {
-        public void SetColor(int argb)
-        {
-        }
-
-        public void SetCornerRadius(float radius)
-        {
-        }
-
-        public void SetCornerRadii(float[] radii)
-        {
-        }
-
-        public void SetStroke(int width, Color color)
-        {
-        }
-    }
 }
 
 namespace Android.Graphics.Drawables.Shapes
