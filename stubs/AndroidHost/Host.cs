@@ -109,6 +109,14 @@ namespace AndroidHost
         public static void Stop()
         {
             ActivityThread.Stop(Timeout);
+            // The process ends here: the pages it leaves keep no subscriptions and no popups, and
+            // the next start animates on a new ticker.
+            Xamarin.Forms.Internals.Ticker.SetDefault(null);
+            typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+            foreach (var popup in Rg.Plugins.Popup.Extensions.NavigationExtension.PopupStack.ToList())
+            {
+                Rg.Plugins.Popup.Extensions.NavigationExtension.RemovePopupPageAsync(null, popup);
+            }
             FormsApplicationActivity.ApplicationLoading -= OnApplicationLoading;
             Xamarin.Forms.Application.ClearCurrent();
             s_formsApplication = null;

@@ -192,7 +192,7 @@ namespace Android.App
             lock (s_lock)
             {
                 s_activities.Clear();
-                s_receivers.Clear();
+                // Receivers stay: the app's singletons that registered them outlive a stop in this process.
                 s_startedIntents.Clear();
             }
 
