@@ -105,5 +105,34 @@ namespace WelmeBex.Tests
             Assert.Equal(35, tool.BatteryWarning);
             Assert.Null(TopPopup);
         }
+
+        [Fact]
+        public void J28_ACutIsLoggedWithTheGpsPositionOrWithoutOneWhenThereIsNone()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-280001");
+            tool.Rotation = 6;
+            tool.Height = 1;
+            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
+
+            System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", "35.5,139.25");
+            try
+            {
+                tool.Cut();
+                Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 1));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", null);
+            }
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 2));
+
+            var logs = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().OrderBy(l => l.Id).Skip(before).ToList());
+            Assert.Equal(new[] { 35.5, 361 }, logs.Select(l => l.Latitude));
+            Assert.Equal(new[] { 139.25, 361 }, logs.Select(l => l.Longitude));
+            Assert.All(logs, l => Assert.Equal((7, "Middle"), (l.RotatePosition, l.HeightPosition)));
+            Assert.Equal(2, tool.Counters[6, 1]);
+        }
     }
 }
