@@ -3,9 +3,12 @@ using System.Linq;
 using Android.Bluetooth.Fake;
 using AndroidHost;
 using WelmeBex.Bluetooth;
+using WelmeBex.Localize.Resource;
+using WelmeBex.Views.Popup;
 using WelmeBex.ViewModels;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.Views;
+using Xamarin.Forms;
 using Xunit;
 using DeviceType = WelmeBex.Utils.Constants.DeviceType;
 
@@ -50,6 +53,92 @@ namespace WelmeBex.Tests
             ToolSteps.Tap(TopPopup, Localize.Resource.AppResources.YES);
             Assert.True(Host.WaitFor(() => menu.ArcCount == 0));
             Assert.Equal(0u, tool.ArcCount);
+        }
+
+        /// <summary>Waits for the password dialog, fills it as the user does, and taps OK.</summary>
+        static PasswordSettingViewModel Dialog(string current, string password = null, DateTime? date = null, int lockTime = -1)
+        {
+            Assert.True(Host.WaitFor(() => TopPopup is PasswordSettingPopupPage), "No password dialog");
+            var page = TopPopup;
+            var dialog = (PasswordSettingViewModel)Host.RunOnMain(() => page.BindingContext);
+            var screen = (FSLockViewModel)Host.RunOnMain(() => ((Page)Host.FormsApplication.MainPage.Navigation.NavigationStack.Last()).BindingContext);
+            // The dialog shows the lock time in use half a second after it opens.
+            Assert.True(Host.WaitFor(() => !dialog.IsShowLockTime || dialog.LockTimeIndex == screen.lockTimeIndex));
+            Host.RunOnMain(() =>
+            {
+                dialog.CurrentPassword = current;
+                dialog.NewPassword = dialog.ConfirmPassword = password;
+                if (date != null)
+                {
+                    ToolSteps.Descendants(page).OfType<Xamarin.Forms.DatePicker>().Single().Date = date.Value;
+                }
+                if (lockTime >= 0)
+                {
+                    dialog.LockTimeSelected(lockTime);
+                }
+            });
+            ToolSteps.Tap(page, b => b.Command == dialog.OkClicked);
+            return dialog;
+        }
+
+        [Fact]
+        public void J31_TheFsLockIsSetChangedTimedDisabledAndUnlocked()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000A1");
+            var menu = OpenMenu(tool);
+            Click(menu.UnlockClicked);
+            WaitForPage<FSLockScreen>();
+            var screen = ViewModel<FSLockViewModel>();
+            Assert.True(Host.WaitFor(() => screen.IsShowContentView && screen.IsBleConnected));
+            var nextMonth = DateTime.Today.AddMonths(1);
+
+            Click(screen.LockClicked);
+            var dialog = Dialog("", "123", nextMonth);
+            Assert.Equal(AppResources.FS_LOCK_WARNING_MESSAGE_INCORRECT_NEW_PASSWORD, dialog.WarningMessage);
+            dialog = Dialog("", "1234", DateTime.Today.AddDays(-1));
+            Assert.Equal(AppResources.FS_LOCK_WARNING_MESSAGE_INVALID_DATE, dialog.WarningMessage);
+            Assert.DoesNotContain(tool.Commands, c => c.StartsWith("&LOCKDATA"));
+            Dialog("", "1234", nextMonth, 3);
+            Assert.True(Host.WaitFor(() => tool.LockActive == 1 && screen.IsActive));
+            Assert.Equal(("1234", 10, nextMonth.ToString("yyyyMMdd")), (tool.Password, tool.Duration, tool.LimitDate.Substring(0, 8)));
+
+            Click(screen.PasswordClicked);
+            Dialog("1234", "secret-42", nextMonth.AddDays(1));
+            Assert.True(Host.WaitFor(() => tool.Password == "secret-42" && !(TopPopup is PasswordSettingPopupPage)));
+
+            Click(screen.LockTimeClicked);
+            Dialog("secret-42", lockTime: 6);
+            Assert.True(Host.WaitFor(() => tool.Duration == 180 && screen.LockTime == "3 " + AppResources.FS_LOCK_TIME_HOURS), tool.Duration + " " + screen.LockTime + string.Join(",", tool.Commands));
+
+            Click(screen.LockClicked);
+            dialog = Dialog("1234");
+            Assert.True(Host.WaitFor(() => dialog.IsShowWarning), "A wrong password was not refused");
+            Assert.Equal(1, tool.LockActive);
+            Host.RunOnMain(() => dialog.CurrentPassword = "secret-42");
+            Click(dialog.OkClicked);
+            Assert.True(Host.WaitFor(() => tool.LockActive == 0 && !screen.IsActive && TopPopup == null));
+
+            // The splicer is locked: the screen asks for the password when it opens again.
+            tool.Password = "7777";
+            tool.LimitDate = nextMonth.ToString("yyyyMMdd") + "0900";
+            tool.LockActive = 1;
+            tool.SetLocked(true);
+            Click(screen.RefreshCommandClick);
+            Dialog("7777");
+            Assert.True(Host.WaitFor(() => tool.Locked == 0 && !screen.IsLocked));
+        }
+
+        [Fact]
+        public void J31_TheLockScreenStopsWaitingWhenTheSplicerRefusesTheLockRead()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000B2");
+            tool.NoLock = true;
+            var menu = OpenMenu(tool);
+            Click(menu.UnlockClicked);
+            WaitForPage<FSLockScreen>();
+            var screen = ViewModel<FSLockViewModel>();
+            Assert.True(Host.WaitFor(() => tool.Commands.Contains("=LOCKDATA") && screen.IsShowContentView), "The lock screen waits for ever");
+            Assert.False(screen.IsActive);
         }
     }
 }

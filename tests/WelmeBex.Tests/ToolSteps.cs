@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Android.Bluetooth.Fake;
 using AndroidHost;
@@ -43,19 +44,23 @@ namespace WelmeBex.Tests
         }
 
         /// <summary>Taps the button with this text on the page or popup, as a user does (its command, then its Clicked handlers).</summary>
-        public static void Tap(Xamarin.Forms.Page page, string text)
+        public static void Tap(Xamarin.Forms.Page page, string text) => Tap(page, b => b.Text == text);
+
+        /// <summary>Taps the first visible button of the page or popup that matches.</summary>
+        public static void Tap(Xamarin.Forms.Page page, Func<Xamarin.Forms.Button, bool> which)
         {
             // A popup takes taps once its entry animation has ended, as on the phone.
             var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Assert.True(!(page is Views.Base.BaseStackPopupPage) || Host.WaitFor(() => (bool)appeared.GetValue(page)), "The popup did not appear");
             Host.RunOnMain(() =>
             {
-                var button = Descendants(page).OfType<Xamarin.Forms.Button>().First(b => b.Text == text && b.IsVisible);
+                var button = Descendants(page).OfType<Xamarin.Forms.Button>().First(b => which(b) && b.IsVisible);
                 ((Xamarin.Forms.IButtonController)button).SendClicked();
             });
         }
 
-        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
+        /// <summary>The elements under this one, depth first.</summary>
+        public static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
         {
             foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
             {

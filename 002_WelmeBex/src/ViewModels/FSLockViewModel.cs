@@ -483,10 +483,10 @@ namespace WelmeBex.ViewModels
 								{
 									UnlockPopup(strtHr, IsLocked, IsActivate);
 								}
-								tcs.SetResult(res);
 							}
 						}
 					}
+					tcs.SetResult(res);
 				});
 			}
 			else

@@ -25,6 +25,8 @@ namespace Android.Bluetooth.Fake
         public string LimitDate = "000000000000";
         public int Duration;
         public int Locked;
+        /// <summary>When set, the lock commands answer NAK, as on a splicer without the lock.</summary>
+        public bool NoLock;
         /// <summary>The last splice-log record, 151 bytes.</summary>
         public byte[] SpliceRecord = new byte[151];
 
@@ -68,6 +70,10 @@ namespace Android.Bluetooth.Fake
         protected override string OnCommand(string command, string[] args)
         {
             bool match = args.Length > 0 && args[0] == Password;
+            if (NoLock && command.Contains("LOCK"))
+            {
+                return null;
+            }
             switch (command)
             {
                 case "=ISLOCKED":
