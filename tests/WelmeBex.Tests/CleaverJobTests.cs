@@ -52,6 +52,8 @@ namespace WelmeBex.Tests
             Assert.Equal(ColorBlade.Limited, menu.ListCounter[5].ColorLow);
             Assert.Equal(ColorBlade.NotLimit, menu.ListCounter[3].ColorHigh);
             Assert.Equal(64, Host.RunOnMain(() => menu.DeviceSelected.BatteryLevel));
+            // The screen hands its connected CT to the view model so; that must not fault.
+            Host.RunOnMain(() => menu.SetRsItemModel(menu.DeviceSelected, false));
         }
 
         [Fact]

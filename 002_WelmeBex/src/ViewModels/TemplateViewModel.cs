@@ -194,14 +194,14 @@ namespace WelmeBex.ViewModels
         }
 
         /// <summary>
-        /// Requires DeviceSelected to be non-null, and the cast assumes an RsItemModel; other
-        /// device types would cause a null reference here.
+        /// Requires DeviceSelected to be non-null. Only an RsItemModel registers again here; CT
+        /// and FS items register their events themselves when they reach Discovered.
         /// </summary>
         protected  void RegisterUserEvent()
         {
             if(DeviceSelected.ConnectionState == BLEState.Discovered && _ribbonModel != null)
             {
-                (DeviceSelected as RsItemModel).RegisterNotifyingEvent(DeviceSelected.ConnectionState, _ribbonModel);
+                (DeviceSelected as RsItemModel)?.RegisterNotifyingEvent(DeviceSelected.ConnectionState, _ribbonModel);
             }
         }
 
