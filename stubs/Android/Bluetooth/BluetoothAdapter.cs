@@ -79,11 +79,11 @@ namespace Android.Bluetooth
         {
             lock (_leScans)
             {
-                if (!_leScans.ContainsKey(callback))
+                if (!_leScans.TryGetValue(callback, out var scan))
                 {
-                    _leScans[callback] = new LeScanCallback(callback);
-                    BluetoothLeScanner.StartScan(new List<ScanFilter>(), null, _leScans[callback]);
+                    _leScans[callback] = scan = new LeScanCallback(callback);
                 }
+                BluetoothLeScanner.StartScan(new List<ScanFilter>(), null, scan);
             }
             return true;
         }

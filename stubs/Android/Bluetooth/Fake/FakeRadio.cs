@@ -27,6 +27,9 @@ namespace Android.Bluetooth.Fake
         /// <summary>Delay in milliseconds before each callback of the radio.</summary>
         public static int Latency = 10;
 
+        /// <summary>Exceptions thrown by the app's Bluetooth callbacks; each is also printed. Android would crash the app.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
         /// <summary>The tools in range, those named by WELMEBEX_TOOLS first.</summary>
         public static IList<FakeTool> Tools
         {
@@ -97,13 +100,14 @@ namespace Android.Bluetooth.Fake
             tool.DropLink(8);
         }
 
-        /// <summary>Takes every tool out of range and forgets the phone's bonds.</summary>
+        /// <summary>Takes every tool out of range, stops every scan and forgets the phone's bonds.</summary>
         public static void Reset()
         {
             foreach (var tool in Tools)
             {
                 RemoveTool(tool);
             }
+            Android.Bluetooth.LE.BluetoothLeScanner.StopAll();
             lock (Sync)
             {
                 phoneBonds.Clear();
@@ -189,6 +193,10 @@ namespace Android.Bluetooth.Fake
                 }
                 catch (Exception e)
                 {
+                    lock (Exceptions)
+                    {
+                        Exceptions.Add(e);
+                    }
                     Console.Error.WriteLine("FakeRadio: a Bluetooth callback threw: " + e);
                 }
             }

@@ -111,6 +111,14 @@ namespace Android.Bluetooth.LE
             }
         }
 
+        internal static void StopAll()
+        {
+            lock (s_scans)
+            {
+                s_scans.Clear();
+            }
+        }
+
         static void Tick()
         {
             List<KeyValuePair<ScanCallback, IList<ScanFilter>>> scans;
