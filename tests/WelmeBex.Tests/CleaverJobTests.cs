@@ -5,6 +5,7 @@ using WelmeBex.Bluetooth;
 using WelmeBex.Database;
 using WelmeBex.Models;
 using WelmeBex.ViewModels;
+using WelmeBex.Localize.Resource;
 using WelmeBex.Views;
 using WelmeBex.ViewModels.Base;
 using Xamarin.Forms;
@@ -135,6 +136,67 @@ namespace WelmeBex.Tests
             Assert.Equal(new[] { 139.25, 361 }, logs.Select(l => l.Longitude));
             Assert.All(logs, l => Assert.Equal((7, "Middle"), (l.RotatePosition, l.HeightPosition)));
             Assert.Equal(2, tool.Counters[6, 1]);
+        }
+
+        [Fact]
+        public void J39_AWrongServicePasswordIsRefused()
+        {
+            Send(eNavigationMessage.ShowAppSetting);
+            WaitForPage<AppSettingScreen>();
+            var settings = ViewModel<AppSettingViewModel>();
+            for (int tap = 0; tap < 7; tap++)
+            {
+                Click(settings.HideMenuClicked);
+            }
+            Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage), "No password dialog");
+            var dialog = (InputPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Host.RunOnMain(() => dialog.InputText = "not-the-password");
+            ToolSteps.Tap(TopPopup, b => b.Command == dialog.OkTapped);
+
+            Assert.True(dialog.WarningVisible);
+            Assert.IsType<InputPopupPage>(TopPopup);
+            Assert.DoesNotContain(Host.ShownPages.OfType<TopScreen>(), page => ((TopViewModel)page.BindingContext).IsUpdateSerialNoMode);
+        }
+
+        [Fact]
+        public void J39_ServiceModeWritesTheSerialAndModelAndRunsTheInspections()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
+            tool.InspectionPolls = 1;
+            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            // Behind the password check: the screen that the right password opens.
+            Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
+            Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
+            var tab = ToolSteps.Tab(DeviceType.CT);
+            // On the phone the tab's native list adapter sets this; no renderer is created here.
+            Host.RunOnMain(() => tab.DidItemListChange = () => { });
+            var top = ViewModel<TopViewModel>();
+            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            Assert.True(Host.WaitFor(() => TopPopup is EditSerialNumberPopupPage), "No service dialog");
+            var page = TopPopup;
+            var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
+            Assert.Equal(new[] { "CT50", "CT52", "CT58" }, edit.ListModelNameCT);
+
+            foreach (var inspection in new[] { edit.LEDTapped, edit.MotorTapped, edit.BladeAdjustTapped })
+            {
+                ToolSteps.Tap(page, b => b.Command == inspection);
+                Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No inspection result");
+                var result = (BaseConfirmViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+                Assert.Equal(AppResources.UPDATE_SERIAL_ELECTRICEL_SUCCESS, result.Title);
+                ToolSteps.Tap(TopPopup, result.Ok);
+                Assert.True(Host.WaitFor(() => TopPopup == page && edit.IsActive));
+            }
+            Assert.Equal(new[] { "&CHI", "%CHI", "%CHI", "&COI", "%COI", "%COI", "&AS", "%AS", "%AS" }, tool.Commands.Where(c => c.Contains("CHI") || c.Contains("COI") || c.Contains("AS")));
+
+            Host.RunOnMain(() => { edit.InputText = "391234"; edit.ModelNameCTCurrent = "CT58"; });
+            ToolSteps.Tap(page, b => b.Command == edit.OkTapped);
+            Assert.True(Host.WaitFor(() => TopPopup == null), "The service dialog stayed open");
+            Assert.Equal(("391234", "CT58"), (tool.Serial, tool.Model));
+            var saved = Host.RunOnMain(() => ValviRa.Database.GetRibbonStripper(tool.Address));
+            Assert.Equal(("391234", "CT58"), (saved.SerialNo, saved.ModelName));
         }
     }
 }
