@@ -198,5 +198,29 @@ namespace WelmeBex.Tests
             var saved = Host.RunOnMain(() => ValviRa.Database.GetRibbonStripper(tool.Address));
             Assert.Equal(("391234", "CT58"), (saved.SerialNo, saved.ModelName));
         }
+
+        [Fact]
+        public void J26_TheBladeUseTableShowsTheCountsAndResetsThem()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-260001");
+            tool.Counters[2, 0] = 15;
+            tool.Counters[9, 2] = 0x8000 | 1000;
+            var menu = OpenMenu(tool);
+
+            Click(menu.CountListClick);
+            WaitForPage<CTListBladeUsedScreen>();
+            var table = ViewModel<CTListBladeUsedViewModel>();
+            Assert.True(Host.WaitFor(() => table.IsShowContentView && table.ListCounter != null));
+            Assert.Equal(16, table.ListCounter.Count);
+            Assert.Equal((15, ColorBlade.NotLimit), (table.ListCounter[2].Low, table.ListCounter[2].ColorLow));
+            Assert.Equal(ColorBlade.Limited, table.ListCounter[9].ColorHigh);
+
+            Click(table.BladeResetClick);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => table.ListCounter.All(c => c.Low == 0 && c.Middle == 0 && c.High == 0)));
+            Assert.Equal(0, tool.Counters[9, 2]);
+            Assert.Equal(ColorBlade.UnUsed, table.ListCounter[9].ColorHigh);
+        }
     }
 }
