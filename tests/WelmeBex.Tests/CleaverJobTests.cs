@@ -222,5 +222,55 @@ namespace WelmeBex.Tests
             Assert.Equal(0, tool.Counters[9, 2]);
             Assert.Equal(ColorBlade.UnUsed, table.ListCounter[9].ColorHigh);
         }
+
+        static int Lines(string path)
+        {
+            using (var reader = new System.IO.StreamReader(new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length;
+            }
+        }
+
+        [Fact]
+        public void J27_TheCutLogIsListedExportedWithAValidFileNameAndDeleted()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-270001");
+            var menu = OpenMenu(tool);
+            int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 1));
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 2));
+
+            Click(menu.LogClick);
+            WaitForPage<CTLogDataScreen>();
+            var log = ViewModel<ViewModels.Devices.CT.CTLogDataViewModel>();
+            Assert.True(Host.WaitFor(() => !log.ShowLoading && log.LogsData.Count == before + 2 && log.IsExistLogData));
+
+            Click(log.ExportClick);
+            Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage));
+            var page = TopPopup;
+            var name = (InputPopupViewModel)Host.RunOnMain(() => page.BindingContext);
+            var entry = Host.RunOnMain(() => ToolSteps.Descendants(page).OfType<Entry>().Single());
+            Assert.Equal("270001", name.InputText);
+            Host.RunOnMain(() => entry.Text = "cut log/1"); // a space and a slash: the name check undoes the edit
+            Assert.True(Host.WaitFor(() => entry.Text == "270001" && name.InputText == "270001"));
+            Host.RunOnMain(() => entry.Text = "cuts-J27");
+            int exports = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Count);
+            ToolSteps.Tap(page, b => b.Command == name.OkTapped);
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetExportHistories().Count == exports + 1), "The export was not recorded");
+            var history = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Last());
+            Assert.Equal(("270001", "CT50"), (history.SerialNo, history.ModelName));
+            Assert.StartsWith("cuts-J27_", System.IO.Path.GetFileName(history.LogsPath));
+            Assert.True(Host.WaitFor(() => Lines(history.LogsPath) == before + 3));
+            Assert.True(Host.WaitFor(() => TopPopup == null));
+
+            System.Threading.Thread.Sleep(1100); // the view model takes one tap a second
+            Click(log.DeleteClick);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => log.ShowMessageNoData && log.LogsData.Count == 0));
+            Assert.Empty(Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs()));
+        }
     }
 }
