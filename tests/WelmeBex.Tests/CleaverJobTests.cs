@@ -272,5 +272,24 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => log.ShowMessageNoData && log.LogsData.Count == 0));
             Assert.Empty(Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs()));
         }
+
+        [Fact]
+        public void J29_TheCoachMarksShowOnceOverTheFirstCtMenuAndOkClosesThem()
+        {
+            Host.RunOnMain(() => DependencyService.Get<ISharePreference>().DeleteValue("TUTORIAL_CT"));
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-290001");
+            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            ToolSteps.OpenMenu(item, DeviceType.CT);
+            WaitForPage<CTIndividualMenuScreen>();
+
+            Assert.True(Host.WaitFor(() => TopPopup is TutorialScreen), "No coach marks");
+            var tutorial = (TutorialViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Single(tutorial.TutorialInformations);
+            Assert.True(tutorial.IsSelect);
+            Assert.Equal("TUTORIAL_CT", Pref("TUTORIAL_CT"));
+
+            Click(tutorial.ButtonSkipClick);
+            Assert.Null(TopPopup);
+        }
     }
 }
