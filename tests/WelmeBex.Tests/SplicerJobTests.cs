@@ -140,5 +140,49 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => tool.Commands.Contains("=LOCKDATA") && screen.IsShowContentView), "The lock screen waits for ever");
             Assert.False(screen.IsActive);
         }
+
+        [Fact]
+        public void J32_ASpliceIsLoggedListedExportedAndShownInDetail()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_32000000000000A1");
+            var menu = OpenMenu(tool);
+            Assert.True(Host.WaitFor(() => menu.IsShowContentView && menu.IsBleConnected));
+            int before = Host.RunOnMain(() => ValviRa.Database.GetFusionSplicerLogs().Count);
+            Environment.SetEnvironmentVariable("WELMEBEX_GPS", "43.0625,141.35");
+            try
+            {
+                tool.FinishSplice(FsTool.MakeSpliceRecord(new DateTime(2026, 11, 2, 9, 30, 15), 2, 3, 5, "SM AUTO", "J32 ribbon"));
+                Assert.True(Host.WaitFor(() => ValviRa.Database.GetFusionSplicerLogs().Count == before + 1), "The splice was not logged");
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("WELMEBEX_GPS", null);
+            }
+
+            Click(menu.LogClicked);
+            WaitForPage<FSLogDataScreen>();
+            var log = ViewModel<ViewModels.Devices.FS.FSLogDataViewModel>();
+            Assert.True(Host.WaitFor(() => !log.ShowLoading && log.LogsData.Count == before + 1));
+            var splice = log.LogsData.Last();
+            Assert.Equal(("SM AUTO", "J32 ribbon", 2, new DateTime(2026, 11, 2, 9, 30, 15)), (splice.ModeTitle, splice.Comment, splice.FiberCount, splice.LogDate));
+            Assert.Equal((0.03f, 0.5f, 43.0625), (splice.Fibers[1].Loss, splice.Fibers[1].CleaveRight, splice.Latitude));
+
+            Click(log.ExportClick);
+            Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage));
+            var name = (InputPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            int exports = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Count);
+            ToolSteps.Tap(TopPopup, b => b.Command == name.OkTapped);
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetExportHistories().Count == exports + 1), "The export was not recorded");
+            var history = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Last());
+            Assert.Equal("32000000000000A1", history.SerialNo);
+            Assert.True(Host.WaitFor(() => TopPopup == null && System.IO.File.ReadAllText(history.LogsPath).Contains("J32 ribbon")));
+
+            System.Threading.Thread.Sleep(1100); // the view model takes one tap a second
+            Click(log.ItemSelected, splice);
+            WaitForPage<FSLogDetail>();
+            var detail = ViewModel<FSLogDetailViewModel>();
+            Assert.Equal(("SM AUTO", "J32 ribbon"), (detail.LogMode, detail.LogMemo));
+            Assert.Contains("43.06", detail.LocationValueLabel);
+        }
     }
 }
