@@ -64,17 +64,17 @@ namespace WelmeBex.Droid.Utils
                 intent.PutExtra(Intent.ExtraStream, outputFileUri);
             }
 
-            // The rfc822 type set here is always replaced below, so the final MIME type is
-            // fileType or "text/plain" even for mail.
             if (toAddress != null)
             {
                 intent.PutExtra(Intent.ExtraEmail, new string[] { toAddress });
                 intent.PutExtra(Intent.ExtraSubject, subject);
                 intent.SetType("message/rfc822");
             }
-
-            string type = fileType == null ? "text/plain" : fileType;
-            intent.SetType(type);
+            else
+            {
+                string type = fileType == null ? "text/plain" : fileType;
+                intent.SetType(type);
+            }
 
             // The start context is the application context, not an activity, so both the inner
             // intent and the chooser need NewTask.
