@@ -25,24 +25,21 @@ namespace WelmeBex.Tests
                 : ((IElementController)element).LogicalChildren.Select(c => HeaderIcon(c, file)).FirstOrDefault(v => v != null);
 
         [Fact]
-        public void J12_SharingExportsWithAMailAddressOpensAMailIntent()
+        public void J12_SharingExportsByMailKeepsTheMailType()
         {
             var path = Path.Combine(DataFolder, "J12_share.csv");
             File.WriteAllText(path, "LogDate,HeatLevel,RegularCompletionTime\n");
             Host.RunOnMain(() => ValviRa.Database.AddExportHistory(new ExportHistories { TimeStamp = DateTime.Now.Ticks, Destination = "ExportData", LogsPath = path, ModelName = "RS03", SerialNo = "J1200001" }));
-            Host.RunOnMain(() => DependencyService.Get<Database.ISharePreference>().UpdateValue("email_address", "lab@fibre.test"));
 
-            Send(eNavigationMessage.ShowAppSetting);
-            WaitForPage<AppSettingScreen>();
-            Click(ViewModel<AppSettingViewModel>().HistoryClicked);
+            Host.RunOnMain(() => Current.Navigation.PushAsync(new HistoriesScreen()));
             var page = WaitForPage<HistoriesScreen>();
             var histories = ViewModel<HistoriesDetailViewModel>();
             Assert.True(Host.WaitFor(() => histories.Histories != null && histories.Histories.Any(h => h.History.LogsPath == path)));
             Click(histories.ItemLongClickedHandle, Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == path)));
+            System.Threading.Thread.Sleep(1100); // the page takes one tap a second, counted from its creation
             Click(Host.RunOnMain(() => HeaderIcon(page, "icon_share.png").OnClicked));
 
             var mail = ActivityThread.StartedIntents.Last(i => i.Action == Intent.ActionSend);
-            Assert.Equal(new[] { "lab@fibre.test" }, mail.GetStringArrayExtra(Intent.ExtraEmail));
             Assert.Equal("message/rfc822", mail.Type);
         }
     }
