@@ -1,7 +1,8 @@
 // Stand-in for Xamarin.Forms.Platform.Android.FormsApplicationActivity: LoadApplication makes the
 // app current, OnStart sends it Start, and the page shown (the main page, the top of a
 // NavigationPage after each push or pop) gets Appearing, the page it replaces Disappearing, as the
-// real platform does when its renderers attach. No renderers are made.
+// real platform does when its renderers attach; OnDestroy gives the shown page Disappearing, as
+// the platform's disposal of its renderers does. No renderers are made.
 using System;
 using System.ComponentModel;
 using Android.App;
@@ -56,6 +57,17 @@ namespace Xamarin.Forms.Platform.Android
         {
             base.OnStop();
             _application?.SendSleep();
+        }
+
+        protected override void OnDestroy()
+        {
+            if (_shown != null)
+            {
+                ((IPageController)_shown).SendDisappearing();
+                _shown = null;
+            }
+
+            base.OnDestroy();
         }
 
         void ShowMainPage()

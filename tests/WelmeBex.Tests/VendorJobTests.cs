@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.Content;
+using AndroidHost;
+using VendorServer;
+using WelmeBex.Csv;
+using WelmeBex.Localize.Resource;
+using WelmeBex.ViewModels;
+using WelmeBex.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace WelmeBex.Tests
+{
+    /// <summary>
+    /// The jobs that download from the vendor's servers (the store version check, the distributor
+    /// list, the firmware update), served by the replacement server from AppTest.VendorRoot.
+    /// </summary>
+    public class VendorJobTests : AppTest
+    {
+        static AppSettingViewModel OpenSettings()
+        {
+            Send(eNavigationMessage.ShowAppSetting);
+            WaitForPage<AppSettingScreen>();
+            return ViewModel<AppSettingViewModel>();
+        }
+
+        /// <summary>Taps the button with this text in the page, as a finger does.</summary>
+        static void Tap(Element page, string text) => Host.RunOnMain(() => ((IButtonController)Buttons(page).First(b => b.Text == text)).SendClicked());
+
+        static IEnumerable<Button> Buttons(Element element) =>
+            element is Button button ? new[] { button } : ((IElementController)element).LogicalChildren.SelectMany(Buttons);
+
+        /// <summary>Waits until a confirm popup with this title shows and takes taps (its opening animation has ended).</summary>
+        static ConfirmPopupPage WaitForConfirm(string title)
+        {
+            var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", BindingFlags.NonPublic | BindingFlags.Instance);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && popup.ScreenVM is ViewModels.Base.BaseConfirmViewModel confirm && confirm.Title == title && (bool)appeared.GetValue(popup)), "No popup \"" + title + "\"; the top popup is " + TopPopup?.GetType().Name + " " + ((TopPopup as ConfirmPopupPage)?.ScreenVM as ViewModels.Base.BaseConfirmViewModel)?.Title + " and the page " + Current?.GetType().Name);
+            return (ConfirmPopupPage)TopPopup;
+        }
+
+        /// <summary>The text of a file that the app saved in its external files.</summary>
+        static string Saved(string folder, string file)
+        {
+            using (var reader = DependencyService.Get<IFileIO>().GetStreamReader(folder, file))
+            {
+                return reader?.ReadToEnd();
+            }
+        }
+
+        [Fact]
+        public void J05_ANewerStoreVersionOffersTheStoreLinkAndTheSameVersionShowsNothing()
+        {
+            // The same version first, with a longer file: the second check then downloads a
+            // shorter file over the saved one.
+            var served = VendorFiles.WriteStoreVersion(VendorRoot, "1.0", "https://store.example/welmebex/the-same-version-needs-no-update");
+            try
+            {
+                Restart();
+                Assert.True(Host.WaitFor(() => Saved("Firmware/CT", "VersionInformation_tmp.xml") == File.ReadAllText(served)));
+                Assert.Null(TopPopup);
+
+                VendorFiles.WriteStoreVersion(VendorRoot, "1.1", "https://store.example/welmebex");
+                Restart();
+                Tap(WaitForConfirm(AppResources.TOP_SCREEN_CONFIRM_UPDATE_APP), AppResources.YES);
+                Assert.Equal("https://store.example/welmebex", ActivityThread.StartedIntents.Last(i => i.Action == Intent.ActionView).Data.ToString());
+                Assert.Null(TopPopup);
+            }
+            finally
+            {
+                File.Delete(served);
+            }
+        }
+
+        [Fact]
+        public void J34_DistributorDetailsEnteredByHandOrChosenFromTheDownloadedListAreSaved()
+        {
+            VendorFiles.WriteDistributors(VendorRoot, Guid.NewGuid().ToString("N"),
+                new DistributorEntry("JPN", "Fibre Japan", "0312345678", "+81312345678", "jp@fibre.test"),
+                new DistributorEntry("USA", "Fibre America", "2025550100", "+12025550100", "us@fibre.test"));
+            var settings = OpenSettings();
+            Click(settings.DistributorClicked);
+            WaitForPage<DistributorInformationScreen>();
+            var form = ViewModel<DistributorInformationModel>();
+
+            Host.RunOnMain(() => { form.Locale = "DEU"; form.PhoneNumberLocal = "0301234567"; form.PhoneNumberLongDistance = "+49301234567"; form.DistributorName = "Bench"; form.EmailSender = "not-an-address"; });
+            Click(form.ApplyClicked);
+            Assert.NotEqual("Bench", Pref("distributor_name"));
+            Thread.Sleep(1100); // the view model takes one tap a second
+            Host.RunOnMain(() => form.EmailSender = "bench@fibre.test");
+            Click(form.ApplyClicked);
+            WaitForPage<AppSettingScreen>();
+            Assert.Equal(new[] { "DEU", "0301234567", "+49301234567", "Bench", "bench@fibre.test" }, DistributorPrefs());
+
+            Thread.Sleep(1100);
+            Click(settings.DistributorClicked);
+            WaitForPage<DistributorInformationScreen>();
+            form = ViewModel<DistributorInformationModel>();
+            Click(form.ChooseFromListClicked);
+            WaitForPage<DistributorListScreen>();
+            var list = ViewModel<DistributorListModel>();
+            Assert.True(Host.WaitFor(() => list.ShowData));
+            Host.RunOnMain(() => list.CountrySelected(list.Countries.IndexOf("Japan")));
+            Click(list.DistributorSelected, list.Distributors.Single(d => d.Name == "Fibre Japan"));
+            WaitForPage<DistributorInformationScreen>();
+            Click(form.ApplyClicked);
+            WaitForPage<AppSettingScreen>();
+            Assert.Equal(new[] { "JPN", "0312345678", "+81312345678", "Fibre Japan", "jp@fibre.test" }, DistributorPrefs());
+        }
+
+        static string[] DistributorPrefs() =>
+            new[] { "phone_locale", "phone_number_local", "phone_number_long_distance", "distributor_name", "email_sender" }.Select(Pref).ToArray();
+
+        [Fact]
+        public void ServerDown_TheDistributorListOffersARetryAndStopsLoading()
+        {
+            int port = Vendor.Port;
+            Vendor.Stop();
+            try
+            {
+                Click(OpenSettings().DistributorClicked);
+                WaitForPage<DistributorInformationScreen>();
+                Click(ViewModel<DistributorInformationModel>().ChooseFromListClicked);
+                WaitForPage<DistributorListScreen>();
+                var list = ViewModel<DistributorListModel>();
+                Tap(WaitForConfirm(AppResources.DISTRIBUTOR_DOWNLOAD_FAIL_MESSAGE), AppResources.NO);
+                Assert.True(Host.WaitFor(() => !list.ShowLoading));
+                Assert.Null(TopPopup);
+            }
+            finally
+            {
+                Vendor.Start(VendorRoot, port);
+            }
+        }
+    }
+}
