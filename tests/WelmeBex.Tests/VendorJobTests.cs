@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Android.App;
+using Android.Bluetooth.Fake;
 using Android.Content;
 using AndroidHost;
 using VendorServer;
@@ -135,6 +136,76 @@ namespace WelmeBex.Tests
             finally
             {
                 Vendor.Start(VendorRoot, port);
+            }
+        }
+   
+        static readonly byte[] Host96 = Enumerable.Range(0, 96).Select(i => (byte)i).ToArray();
+
+        /// <summary>
+        /// Opens the RS update screen, as the RS tab's Update button does, and waits until it shows
+        /// the downloaded information; then opens device selection, finds the tool in the scan and
+        /// connects it, as a tap on its model panel does.
+        /// </summary>
+        static (UpdateFirmwareViewModel Update, DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
+        {
+            Click(ViewModel<TopViewModel>().ListPages[0].UpdateFirmwareClicked);
+            WaitForPage<UpdateFirmwareScreen>();
+            var update = ViewModel<UpdateFirmwareViewModel>();
+            Assert.True(Host.WaitFor(() => update.IsShowData && update.Version == version));
+            Click(update.SelectDeviceClick);
+            WaitForPage<DeviceSelectionScreen>();
+            var selection = ViewModel<DeviceSelectionViewModel>();
+            RsItemModel item = null;
+            Assert.True(Host.WaitFor(() => (item = selection.Devices.OfType<RsItemModel>().FirstOrDefault(d => d.Address == tool.Address)) != null));
+            Click(item.ConnectSelected);
+            Assert.True(Host.WaitFor(() => item.Index == Utils.Constants.ItemOrder.Connected && item.Version == tool.SoftwareRevision));
+            return (update, selection, item);
+        }
+
+        [Fact]
+        public void J20_TheNewerRsFirmwareIsDownloadedMarksAnOlderToolAndIsFlashedToIt()
+        {
+            var tool = FakeRadio.AddTool(FakeRadio.CreateTool("RS03-" + new Random().Next(10000000, 99999999)));
+            tool.NextFirmwareVersion = "1.2.0";
+            var file = VendorFiles.BuildFirmware(Host96, new byte[20], new byte[20]);
+            var name = VendorFiles.WriteFirmware(VendorRoot, "RS", "1.2.0", file);
+            try
+            {
+                var (update, selection, item) = ConnectForUpdate(tool, "1.2.0");
+                Assert.Equal(file, DependencyService.Get<IFileIO>().ReadFile("Firmware/RS", name));
+                Assert.False(item.IsValidVersion);
+
+                Assert.True(item.Selected); // a connected tool is selected
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => tool.FlashedHost != null));
+                Assert.Equal(Host96, tool.FlashedHost);
+                Assert.True(item.OperationSuccess);
+                Assert.True(Host.WaitFor(() => item.Version == "1.2.0" && item.IsValidVersion));
+            }
+            finally
+            {
+                FakeRadio.Reset();
+            }
+        }
+
+        [Fact]
+        public void J20_ABinaryWhoseSha1DoesNotMatchIsRefused()
+        {
+            var tool = FakeRadio.AddTool(FakeRadio.CreateTool("RS03-" + new Random().Next(10000000, 99999999)));
+            VendorFiles.WriteFirmware(VendorRoot, "RS", "1.3.0", VendorFiles.BuildFirmware(Host96, new byte[20], new byte[20], new byte[20]));
+            try
+            {
+                var (update, selection, item) = ConnectForUpdate(tool, "1.3.0");
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => TopPopup is FirmwareUpdateProcessPopupPage));
+                Assert.Equal(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE, selection.UpdateMessage);
+                Assert.Null(tool.FlashedHost);
+                Tap(TopPopup, Buttons(TopPopup).Single().Text);
+                Assert.True(Host.WaitFor(() => TopPopup == null));
+            }
+            finally
+            {
+                FakeRadio.Reset();
             }
         }
     }

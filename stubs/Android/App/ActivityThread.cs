@@ -192,7 +192,9 @@ namespace Android.App
             lock (s_lock)
             {
                 s_activities.Clear();
-                s_receivers.Clear();
+                // Receivers on the application context stay: the process lives on, and with it the
+                // services that registered them once (BluetoothLE_Android's bond receiver).
+                s_receivers.RemoveAll(r => r.Context is Activity);
                 s_startedIntents.Clear();
             }
 
