@@ -41,7 +41,7 @@ namespace WelmeBex.Tests
         static ConfirmPopupPage WaitForConfirm(string title)
         {
             var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && popup.ScreenVM is ViewModels.Base.BaseConfirmViewModel confirm && confirm.Title == title && (bool)appeared.GetValue(popup)), "No popup \"" + title + "\"; the top popup is " + TopPopup?.GetType().Name + " " + ((TopPopup as ConfirmPopupPage)?.ScreenVM as ViewModels.Base.BaseConfirmViewModel)?.Title + " and the page " + Current?.GetType().Name);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && popup.ScreenVM is ViewModels.Base.BaseConfirmViewModel confirm && confirm.Title == title && (bool)appeared.GetValue(popup)), "No popup \"" + title + "\"");
             return (ConfirmPopupPage)TopPopup;
         }
 
@@ -200,7 +200,7 @@ namespace WelmeBex.Tests
                 Assert.True(Host.WaitFor(() => TopPopup is FirmwareUpdateProcessPopupPage));
                 Assert.Equal(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE, selection.UpdateMessage);
                 Assert.Null(tool.FlashedHost);
-                Tap(TopPopup, Buttons(TopPopup).Single().Text);
+                Tap(TopPopup, AppResources.CANCEL);
                 Assert.True(Host.WaitFor(() => TopPopup == null));
             }
             finally

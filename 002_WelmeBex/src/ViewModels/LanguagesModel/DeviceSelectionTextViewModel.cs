@@ -23,5 +23,7 @@ namespace WelmeBex.ViewModels.LanguagesModel
         public string UpdateMessage => AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_MESSAGE;
 
         public string UpdateFaile => AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE;
+
+        public string Cancel => AppResources.CANCEL;
     }
 }
