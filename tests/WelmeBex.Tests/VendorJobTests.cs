@@ -57,8 +57,8 @@ namespace WelmeBex.Tests
         [Fact]
         public void J05_ANewerStoreVersionOffersTheStoreLinkAndTheSameVersionShowsNothing()
         {
-            // The same version first, with a longer file: the second check then downloads a
-            // shorter file over the saved one.
+            // The same version first, in a longer file, so that the second check saves a shorter
+            // download where a longer one was.
             var served = VendorFiles.WriteStoreVersion(VendorRoot, "1.0", "https://store.example/welmebex/the-same-version-needs-no-update");
             try
             {
@@ -138,7 +138,7 @@ namespace WelmeBex.Tests
                 Vendor.Start(VendorRoot, port);
             }
         }
-   
+
         static readonly byte[] Host96 = Enumerable.Range(0, 96).Select(i => (byte)i).ToArray();
 
         /// <summary>
@@ -146,7 +146,7 @@ namespace WelmeBex.Tests
         /// the downloaded information; then opens device selection, finds the tool in the scan and
         /// connects it, as a tap on its model panel does.
         /// </summary>
-        static (UpdateFirmwareViewModel Update, DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
+        static (DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
         {
             Click(ViewModel<TopViewModel>().ListPages[0].UpdateFirmwareClicked);
             WaitForPage<UpdateFirmwareScreen>();
@@ -159,7 +159,7 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => (item = selection.Devices.OfType<RsItemModel>().FirstOrDefault(d => d.Address == tool.Address)) != null));
             Click(item.ConnectSelected);
             Assert.True(Host.WaitFor(() => item.Index == Utils.Constants.ItemOrder.Connected && item.Version == tool.SoftwareRevision));
-            return (update, selection, item);
+            return (selection, item);
         }
 
         [Fact]
@@ -171,7 +171,7 @@ namespace WelmeBex.Tests
             var name = VendorFiles.WriteFirmware(VendorRoot, "RS", "1.2.0", file);
             try
             {
-                var (update, selection, item) = ConnectForUpdate(tool, "1.2.0");
+                var (selection, item) = ConnectForUpdate(tool, "1.2.0");
                 Assert.Equal(file, DependencyService.Get<IFileIO>().ReadFile("Firmware/RS", name));
                 Assert.False(item.IsValidVersion);
 
@@ -195,7 +195,7 @@ namespace WelmeBex.Tests
             VendorFiles.WriteFirmware(VendorRoot, "RS", "1.3.0", VendorFiles.BuildFirmware(Host96, new byte[20], new byte[20], new byte[20]));
             try
             {
-                var (update, selection, item) = ConnectForUpdate(tool, "1.3.0");
+                var (selection, item) = ConnectForUpdate(tool, "1.3.0");
                 Click(selection.UpdateClick);
                 Assert.True(Host.WaitFor(() => TopPopup is FirmwareUpdateProcessPopupPage));
                 Assert.Equal(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE, selection.UpdateMessage);
