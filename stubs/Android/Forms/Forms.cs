@@ -26,7 +26,8 @@ namespace Xamarin.Forms
         {
             Context = activity;
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices();
-            // A fresh ticker on the new main looper: one left running by a stopped app waits for frames that its looper dropped.
+            // A fresh ticker on the new main looper: one left running by a stopped app waits for
+            // frames that its looper dropped.
             Ticker.SetDefault(null);
             Device.Info = new Platform.Android.AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
