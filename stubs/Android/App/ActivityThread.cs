@@ -158,7 +158,6 @@ namespace Android.App
             activity.PerformStop();
             Callbacks(c => c.OnActivityStopped(activity));
             activity.PerformDestroy();
-            activity.IsDestroyed = true;
             Callbacks(c => c.OnActivityDestroyed(activity));
         }
 
@@ -193,7 +192,9 @@ namespace Android.App
             lock (s_lock)
             {
                 s_activities.Clear();
-                s_receivers.Clear();
+                // Receivers on the application context stay: the process lives on, and with it the
+                // services that registered them once (BluetoothLE_Android's bond receiver).
+                s_receivers.RemoveAll(r => r.Context is Activity);
                 s_startedIntents.Clear();
             }
 
@@ -205,14 +206,6 @@ namespace Android.App
             lock (s_lock)
             {
                 s_receivers.Add((receiver, filter, context));
-            }
-        }
-
-        internal static void UnregisterReceiver(BroadcastReceiver receiver)
-        {
-            lock (s_lock)
-            {
-                s_receivers.RemoveAll(r => r.Receiver == receiver);
             }
         }
 
@@ -242,13 +235,10 @@ namespace Android.App
             var root = File.Exists(path) ? XDocument.Load(path).Root : new XElement("manifest");
             PackageName = (string)root.Attribute("package");
             VersionName = (string)root.Attribute(android + "versionName");
-            VersionCode = (int?)root.Attribute(android + "versionCode") ?? 0;
         }
 
         public string PackageName { get; }
 
         public string VersionName { get; }
-
-        public int VersionCode { get; }
     }
 }
