@@ -109,9 +109,7 @@ namespace AndroidHost
         public static void Stop()
         {
             ActivityThread.Stop(Timeout);
-            // The process ends here: the pages it leaves keep no subscriptions and no popups, and
-            // the next start animates on a new ticker.
-            Xamarin.Forms.Internals.Ticker.SetDefault(null);
+            // The process ends here: the pages it leaves keep no subscriptions and no popups.
             typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
             foreach (var popup in Rg.Plugins.Popup.Extensions.NavigationExtension.PopupStack.ToList())
             {

@@ -21,11 +21,22 @@ namespace WelmeBex.Tests
     {
         public CleaverJobTests() { ToolSteps.Reset(); }
 
+        /// <summary>
+        /// Connects the CT from TopScreen, and waits for the blade reads that its item makes on
+        /// connecting: a cut sent while they run would overlap them on the counter characteristics.
+        /// </summary>
+        static CtItemModel Connect(CtTool tool)
+        {
+            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Assert.True(Host.WaitFor(() => item.CountErosion >= 0), "The CT item did not read its blade");
+            return item;
+        }
+
         /// <summary>Connects the CT from TopScreen and opens its menu, with the first-use coach marks already seen.</summary>
         static CTIndividualMenuViewModel OpenMenu(CtTool tool)
         {
             Host.RunOnMain(() => DependencyService.Get<ISharePreference>().UpdateValue("TUTORIAL_CT", "TUTORIAL_CT"));
-            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            var item = Connect(tool);
             ToolSteps.OpenMenu(item, DeviceType.CT);
             WaitForPage<CTIndividualMenuScreen>();
             var menu = ViewModel<CTIndividualMenuViewModel>();
@@ -115,7 +126,7 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-280001");
             tool.Rotation = 6;
             tool.Height = 1;
-            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Connect(tool);
             int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
 
             System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", "35.5,139.25");
@@ -163,7 +174,7 @@ namespace WelmeBex.Tests
         {
             var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
             tool.InspectionPolls = 1;
-            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Connect(tool);
             // Behind the password check: the screen that the right password opens.
             Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
             Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
@@ -278,7 +289,7 @@ namespace WelmeBex.Tests
         {
             Host.RunOnMain(() => DependencyService.Get<ISharePreference>().DeleteValue("TUTORIAL_CT"));
             var tool = (CtTool)FakeRadio.CreateTool("CT50-290001");
-            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            var item = Connect(tool);
             ToolSteps.OpenMenu(item, DeviceType.CT);
             WaitForPage<CTIndividualMenuScreen>();
 
