@@ -14,11 +14,10 @@ namespace WelmeBex.Tests
     /// </summary>
     public static class ToolSteps
     {
-        /// <summary>The tab of TopScreen that lists this type of tool.</summary>
+        /// <summary>The tab of the TopScreen on top that lists this type of tool.</summary>
         public static TopViewTabModel Tab(Utils.Constants.DeviceType type)
         {
-            var top = (TopViewModel)Host.RunOnMain(() => Host.CurrentPage.BindingContext);
-            return Host.RunOnMain(() => top.ListPages.First(p => p.Type == type));
+            return Host.RunOnMain(() => ((TopViewModel)Host.CurrentPage.BindingContext).ListPages.First(p => p.Type == type));
         }
 
         /// <summary>Brings the tool into range, taps it on its tab, and waits until it is connected and saved.</summary>
@@ -72,7 +71,7 @@ namespace WelmeBex.Tests
             }
         }
 
-        /// <summary>Takes every tool out of range, as at the end of a test.</summary>
+        /// <summary>Takes every tool out of range; a tool test calls it first, so it starts with none.</summary>
         public static void Reset() => FakeRadio.Reset();
     }
 }
