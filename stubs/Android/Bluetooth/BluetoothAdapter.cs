@@ -13,7 +13,6 @@ namespace Android.Bluetooth
     public enum GattStatus
     {
         Success = 0,
-        Failure = 257,
     }
 
     public enum ProfileState
@@ -123,8 +122,6 @@ namespace Android.Bluetooth
 #pragma warning disable CA2255 // registers the "bluetooth" system service when the stand-in loads
         [ModuleInitializer]
         internal static void Register() => Context.SystemServiceFactories[Context.BluetoothService] = context => new BluetoothManager();
-
-        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
 
         /// <summary>Connected while a GATT client of the phone holds a link with the tool.</summary>
         public ProfileState GetConnectionState(BluetoothDevice device, ProfileType profile) =>

@@ -28,8 +28,6 @@ namespace Android.Bluetooth
         /// <summary>The tool's advertised local name; null when no tool with this address is in range.</summary>
         public string Name => FakeRadio.Find(Address)?.Name;
 
-        public Bond BondState => s_bonding.Contains(Address) ? Bond.Bonding : FakeRadio.IsBondedWithPhone(Address) ? Bond.Bonded : Bond.None;
-
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback) => ConnectGatt(context, autoConnect, callback, BluetoothTransports.Auto);
 
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback, BluetoothTransports transport)

@@ -282,7 +282,7 @@ namespace Android.Bluetooth
 
         public GattProperty Properties { get; }
 
-        public IList<BluetoothGattDescriptor> Descriptors { get; }
+        internal IList<BluetoothGattDescriptor> Descriptors { get; }
 
         public BluetoothGattDescriptor GetDescriptor(UUID uuid) => Descriptors.FirstOrDefault(d => d.Uuid.Equals(uuid));
 
@@ -311,7 +311,7 @@ namespace Android.Bluetooth
 
         public UUID Uuid { get; } = UUID.FromString("00002902-0000-1000-8000-00805f9b34fb");
 
-        public BluetoothGattCharacteristic Characteristic { get; }
+        internal BluetoothGattCharacteristic Characteristic { get; }
 
         public byte[] GetValue() => _value;
 

@@ -37,7 +37,7 @@ namespace Android.Bluetooth.LE
 
         public ScanRecord ScanRecord { get; }
 
-        public int Rssi => -60;
+        internal int Rssi => -60;
     }
 
     public sealed class ScanRecord : Java.Lang.Object
