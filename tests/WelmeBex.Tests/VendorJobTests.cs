@@ -146,7 +146,7 @@ namespace WelmeBex.Tests
         /// the downloaded information; then opens device selection, finds the tool in the scan and
         /// connects it, as a tap on its model panel does.
         /// </summary>
-        static (DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
+        internal static (DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
         {
             Click(ViewModel<TopViewModel>().ListPages[0].UpdateFirmwareClicked);
             WaitForPage<UpdateFirmwareScreen>();
@@ -155,11 +155,17 @@ namespace WelmeBex.Tests
             Click(update.SelectDeviceClick);
             WaitForPage<DeviceSelectionScreen>();
             var selection = ViewModel<DeviceSelectionViewModel>();
+            return (selection, ConnectForUpdate(selection, tool));
+        }
+
+        /// <summary>Finds the tool in device selection's scan and connects it, as a tap on its model panel does.</summary>
+        internal static RsItemModel ConnectForUpdate(DeviceSelectionViewModel selection, FakeTool tool)
+        {
             RsItemModel item = null;
             Assert.True(Host.WaitFor(() => (item = selection.Devices.OfType<RsItemModel>().FirstOrDefault(d => d.Address == tool.Address)) != null));
             Click(item.ConnectSelected);
             Assert.True(Host.WaitFor(() => item.Index == Utils.Constants.ItemOrder.Connected && item.Version == tool.SoftwareRevision));
-            return (selection, item);
+            return item;
         }
 
         [Fact]

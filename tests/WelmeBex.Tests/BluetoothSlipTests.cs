@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using Android.Bluetooth.Fake;
+using AndroidHost;
+using VendorServer;
+using WelmeBex.Localize.Resource;
+using Xamarin.Forms;
+using Xunit;
+
+namespace WelmeBex.Tests
+{
+    /// <summary>
+    /// Slips in the Bluetooth code that gave a wrong result, each through the job that passes through it.
+    /// </summary>
+    public class BluetoothSlipTests : AppTest
+    {
+        static RsTool NewRs() => (RsTool)FakeRadio.AddTool(FakeRadio.CreateTool("RS03-" + new Random().Next(10000000, 99999999)));
+
+        [Fact]
+        public void J20_WithTwoToolsSelectedTheSecondIsNotCutOffDuringItsUpdate()
+        {
+            ToolSteps.Reset();
+            var first = NewRs();
+            var second = NewRs();
+            var host = Enumerable.Range(0, 640).Select(i => (byte)i).ToArray(); // 20 blocks, 3 s
+            VendorFiles.WriteFirmware(VendorRoot, "RS", "1.4.0", VendorFiles.BuildFirmware(host, new byte[20], new byte[20]));
+            try
+            {
+                var (selection, firstItem) = VendorJobTests.ConnectForUpdate(first, "1.4.0");
+                var secondItem = VendorJobTests.ConnectForUpdate(selection, second);
+                var messages = new ConcurrentQueue<string>();
+                selection.PropertyChanged += (sender, e) => { if (e.PropertyName == "UpdateMessage") messages.Enqueue(selection.UpdateMessage); };
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => second.FlashedHost != null));
+                Assert.Equal(host, first.FlashedHost);
+                Assert.Equal(host, second.FlashedHost);
+                Assert.DoesNotContain(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE, messages);
+            }
+            finally
+            {
+                FakeRadio.Reset();
+            }
+        }
+    }
+}
