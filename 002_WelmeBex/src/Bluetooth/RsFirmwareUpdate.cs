@@ -447,7 +447,7 @@ namespace WelmeBex.Bluetooth
                             await Task.Delay(1000);
                             // On Android the connection is closed a second after loading the new
                             // host.
-                            _BleInteract.CloseConnection(_targetDevice.Address);
+                            _BleInteract.CloseConnection(dv.Address);
                         }
 
                     }
