@@ -42,5 +42,28 @@ namespace WelmeBex.Tests
                 FakeRadio.Reset();
             }
         }
+
+        [Theory]
+        [InlineData(3)] // the confirm after the last block
+        [InlineData(0x77)] // the load of the new host
+        public void J20_AnUpdateTheToolRefusesToConfirmOrLoadIsShownAsFailed(int refused)
+        {
+            ToolSteps.Reset();
+            var tool = NewRs();
+            tool.RefusedUpdateControl = refused;
+            VendorFiles.WriteFirmware(VendorRoot, "RS", "1.5.0", VendorFiles.BuildFirmware(new byte[64], new byte[20], new byte[20]));
+            try
+            {
+                var (selection, item) = VendorJobTests.ConnectForUpdate(tool, "1.5.0");
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => selection.UpdateMessage == AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE));
+                Assert.False(item.OperationSuccess);
+                Assert.Null(tool.FlashedHost);
+            }
+            finally
+            {
+                FakeRadio.Reset();
+            }
+        }
     }
 }
