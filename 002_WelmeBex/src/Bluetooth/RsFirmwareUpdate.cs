@@ -433,14 +433,20 @@ namespace WelmeBex.Bluetooth
                 }
                 else
                 {
-                    // Completion is reported, and Clear runs, before the confirm and load commands
-                    // are sent.
-                    DidUpdateFirmwareCallback();
                     BLEResult confirmRes = await DidTranferHostConfirm(dv);
                     if (confirmRes.Status == BLEResponseStatus.Success)
                     {
                         DependencyService.Get<INativeApp>().WriteLog("Firmware", " DidTranferHostConfirm " + dv.DeviceNickName + " success");
-                        LoadHostToDevice(dv);
+                        confirmRes = await LoadHostToDevice(dv);
+                    }
+                    if (confirmRes.Status != BLEResponseStatus.Success)
+                    {
+                        Clear(false);
+                        OnUpdateFailCallback(1);
+                    }
+                    else
+                    {
+                        DidUpdateFirmwareCallback();
                         DependencyService.Get<INativeApp>().WriteLog("Firmware", " DidUpdateFirmwareCallback " + dv.DeviceNickName + " succes s");
                         if (Device.RuntimePlatform.Equals("Android"))
                         {
