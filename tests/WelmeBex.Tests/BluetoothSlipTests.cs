@@ -65,5 +65,25 @@ namespace WelmeBex.Tests
                 FakeRadio.Reset();
             }
         }
+
+        [Fact]
+        public void J20_TheProgressShowsEveryBlockSentOnceTheLastIsSent()
+        {
+            ToolSteps.Reset();
+            var tool = NewRs();
+            tool.RefusedUpdateControl = 3; // the update stops after the last block, before the finish shows 100 %
+            VendorFiles.WriteFirmware(VendorRoot, "RS", "1.6.0", VendorFiles.BuildFirmware(new byte[96], new byte[20], new byte[20]));
+            try
+            {
+                var (selection, _) = VendorJobTests.ConnectForUpdate(tool, "1.6.0");
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => selection.UpdateMessage == AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE));
+                Assert.Equal("100 %", selection.UpdatePercentDisplay);
+            }
+            finally
+            {
+                FakeRadio.Reset();
+            }
+        }
     }
 }
