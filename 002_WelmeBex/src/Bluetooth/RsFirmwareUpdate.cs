@@ -402,9 +402,8 @@ namespace WelmeBex.Bluetooth
                     BLEResult res = await WriteBlockData(dv, firmware.HostBlocks[blockIdx].Data, "82337f5f-7ddb-4025-9250-3887260bd4fe", "b2835d99-316a-47e8-b80d-f50ded20c54a");
                     if (res.Status == BLEResponseStatus.Success)
                     {
-                        // Progress reports part 1 of 3; blockIdx is the index just sent, so the
-                        // last block reports Count-1 of Count.
-                        OnTransferProcessCallback(3, 1, firmware.HostBlocks.Count, blockIdx);
+                        // Progress reports part 1 of 3 and the number of blocks sent.
+                        OnTransferProcessCallback(3, 1, firmware.HostBlocks.Count, blockIdx + 1);
                         // The retry counter counts consecutive failures and resets on each
                         // success.
                         _faileTransferBlockCount = 0;
