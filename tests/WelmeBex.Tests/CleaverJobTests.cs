@@ -1,0 +1,226 @@
+using System.Linq;
+using Android.Bluetooth.Fake;
+using AndroidHost;
+using WelmeBex.Bluetooth;
+using WelmeBex.Database;
+using WelmeBex.Models;
+using WelmeBex.ViewModels;
+using WelmeBex.Localize.Resource;
+using WelmeBex.Views;
+using WelmeBex.ViewModels.Base;
+using Xamarin.Forms;
+using Xunit;
+using DeviceType = WelmeBex.Utils.Constants.DeviceType;
+
+namespace WelmeBex.Tests
+{
+    /// <summary>
+    /// The CT cleaver jobs, on a fake CT connected from TopScreen.
+    /// </summary>
+    public class CleaverJobTests : AppTest
+    {
+        public CleaverJobTests() { ToolSteps.Reset(); }
+
+        /// <summary>Connects the CT from TopScreen and opens its menu, with the first-use coach marks already seen.</summary>
+        static CTIndividualMenuViewModel OpenMenu(CtTool tool)
+        {
+            Host.RunOnMain(() => DependencyService.Get<ISharePreference>().UpdateValue("TUTORIAL_CT", "TUTORIAL_CT"));
+            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            ToolSteps.OpenMenu(item, DeviceType.CT);
+            WaitForPage<CTIndividualMenuScreen>();
+            var menu = ViewModel<CTIndividualMenuViewModel>();
+            Assert.True(Host.WaitFor(() => menu.ListCounter != null && menu.FiberCount != 0), "The CT menu did not load");
+            return menu;
+        }
+
+        [Fact]
+        public void J22_TheCtMenuShowsTheCleaverStatus()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-220001");
+            tool.Battery = 64;
+            tool.Rotation = 3;
+            tool.Height = 2;
+            tool.DefaultAdd = 4;
+            tool.Counters[3, 2] = 120;
+            tool.Counters[5, 0] = 0x8000 | 1000;
+            var menu = OpenMenu(tool);
+
+            Assert.Equal(3, menu.RotationPositionOfBlade);
+            Assert.Equal(Utils.Constants.HeightPositionState.High, menu.HeightPosition);
+            Assert.Equal(120, menu.BladeWare);
+            Assert.Equal(4, menu.FiberCount);
+            Assert.Equal(1000, menu.CleaveCountLimit);
+            Assert.Equal(ColorBlade.Limited, menu.ListCounter[5].ColorLow);
+            Assert.Equal(ColorBlade.NotLimit, menu.ListCounter[3].ColorHigh);
+            Assert.Equal(64, Host.RunOnMain(() => menu.DeviceSelected.BatteryLevel));
+            // The screen hands its connected CT to the view model so; that must not fault.
+            Host.RunOnMain(() => menu.SetRsItemModel(menu.DeviceSelected, false));
+        }
+
+        [Fact]
+        public void J23_AWornPositionIsRotatedToTheNextUsablePositionAfterItsConfirmDialog()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-230001");
+            for (int position = 0; position < 3; position++)
+            {
+                tool.Counters[position, 0] = 0x8000 | 1000;
+            }
+            var menu = OpenMenu(tool);
+
+            tool.MoveTo(0, 0); // the blade is set back by hand: the tool reports the position
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No rotate dialog");
+            var dialog = (BaseConfirmViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Contains("1 → 4", dialog.Title);
+            ToolSteps.Tap(TopPopup, dialog.Ok);
+
+            Assert.True(Host.WaitFor(() => menu.RotationPositionOfBlade == 3 && tool.Rotation == 3));
+            Assert.Equal(3, tool.Commands.Count(c => c == "&MR"));
+            Assert.Null(TopPopup);
+        }
+
+        [Fact]
+        public void J24_ClearingTheFibreCountSetsItBackToOne()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-240001");
+            tool.DefaultAdd = 8;
+            var menu = OpenMenu(tool);
+            Assert.Equal(8, menu.FiberCount);
+
+            Click(menu.ClearClick);
+            Assert.True(Host.WaitFor(() => menu.FiberCount == 1));
+            Assert.Equal(1, tool.DefaultAdd);
+        }
+
+        [Fact]
+        public void J25_TheBatteryWarningLevelIsWrittenToTheCleaver()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-250001");
+            var menu = OpenMenu(tool);
+
+            Click(menu.BatteryAreaClick);
+            Assert.True(Host.WaitFor(() => TopPopup is EditSliderPopupPage));
+            var slider = (SliderPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Equal(20, slider.SliderValue);
+            Host.RunOnMain(() => slider.SliderValue = 35);
+            ToolSteps.Tap(TopPopup, slider.TextViewModel.SaveButtonName);
+
+            Assert.True(Host.WaitFor(() => menu.BatteryWarningThreshold == 35));
+            Assert.Equal(35, tool.BatteryWarning);
+            Assert.Null(TopPopup);
+        }
+
+        [Fact]
+        public void J28_ACutIsLoggedWithTheGpsPositionOrWithoutOneWhenThereIsNone()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-280001");
+            tool.Rotation = 6;
+            tool.Height = 1;
+            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
+
+            System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", "35.5,139.25");
+            try
+            {
+                tool.Cut();
+                Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 1));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", null);
+            }
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 2));
+
+            var logs = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().OrderBy(l => l.Id).Skip(before).ToList());
+            Assert.Equal(new[] { 35.5, 361 }, logs.Select(l => l.Latitude));
+            Assert.Equal(new[] { 139.25, 361 }, logs.Select(l => l.Longitude));
+            Assert.All(logs, l => Assert.Equal((7, "Middle"), (l.RotatePosition, l.HeightPosition)));
+            Assert.Equal(2, tool.Counters[6, 1]);
+        }
+
+        [Fact]
+        public void J39_AWrongServicePasswordIsRefused()
+        {
+            Send(eNavigationMessage.ShowAppSetting);
+            WaitForPage<AppSettingScreen>();
+            var settings = ViewModel<AppSettingViewModel>();
+            for (int tap = 0; tap < 7; tap++)
+            {
+                Click(settings.HideMenuClicked);
+            }
+            Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage), "No password dialog");
+            var dialog = (InputPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Host.RunOnMain(() => dialog.InputText = "not-the-password");
+            ToolSteps.Tap(TopPopup, b => b.Command == dialog.OkTapped);
+
+            Assert.True(dialog.WarningVisible);
+            Assert.IsType<InputPopupPage>(TopPopup);
+            Assert.DoesNotContain(Host.ShownPages.OfType<TopScreen>(), page => ((TopViewModel)page.BindingContext).IsUpdateSerialNoMode);
+        }
+
+        [Fact]
+        public void J39_ServiceModeWritesTheSerialAndModelAndRunsTheInspections()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
+            tool.InspectionPolls = 1;
+            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            // Behind the password check: the screen that the right password opens.
+            Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
+            Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
+            var tab = ToolSteps.Tab(DeviceType.CT);
+            // On the phone the tab's native list adapter sets this; no renderer is created here.
+            Host.RunOnMain(() => tab.DidItemListChange = () => { });
+            var top = ViewModel<TopViewModel>();
+            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            Assert.True(Host.WaitFor(() => TopPopup is EditSerialNumberPopupPage), "No service dialog");
+            var page = TopPopup;
+            var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
+            Assert.Equal(new[] { "CT50", "CT52", "CT58" }, edit.ListModelNameCT);
+
+            foreach (var inspection in new[] { edit.LEDTapped, edit.MotorTapped, edit.BladeAdjustTapped })
+            {
+                ToolSteps.Tap(page, b => b.Command == inspection);
+                Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No inspection result");
+                var result = (BaseConfirmViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+                Assert.Equal(AppResources.UPDATE_SERIAL_ELECTRICEL_SUCCESS, result.Title);
+                ToolSteps.Tap(TopPopup, result.Ok);
+                Assert.True(Host.WaitFor(() => TopPopup == page && edit.IsActive));
+            }
+            Assert.Equal(new[] { "&CHI", "%CHI", "%CHI", "&COI", "%COI", "%COI", "&AS", "%AS", "%AS" }, tool.Commands.Where(c => c.Contains("CHI") || c.Contains("COI") || c.Contains("AS")));
+
+            Host.RunOnMain(() => { edit.InputText = "391234"; edit.ModelNameCTCurrent = "CT58"; });
+            ToolSteps.Tap(page, b => b.Command == edit.OkTapped);
+            Assert.True(Host.WaitFor(() => TopPopup == null), "The service dialog stayed open");
+            Assert.Equal(("391234", "CT58"), (tool.Serial, tool.Model));
+            var saved = Host.RunOnMain(() => ValviRa.Database.GetRibbonStripper(tool.Address));
+            Assert.Equal(("391234", "CT58"), (saved.SerialNo, saved.ModelName));
+        }
+
+        [Fact]
+        public void J26_TheBladeUseTableShowsTheCountsAndResetsThem()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-260001");
+            tool.Counters[2, 0] = 15;
+            tool.Counters[9, 2] = 0x8000 | 1000;
+            var menu = OpenMenu(tool);
+
+            Click(menu.CountListClick);
+            WaitForPage<CTListBladeUsedScreen>();
+            var table = ViewModel<CTListBladeUsedViewModel>();
+            Assert.True(Host.WaitFor(() => table.IsShowContentView && table.ListCounter != null));
+            Assert.Equal(16, table.ListCounter.Count);
+            Assert.Equal((15, ColorBlade.NotLimit), (table.ListCounter[2].Low, table.ListCounter[2].ColorLow));
+            Assert.Equal(ColorBlade.Limited, table.ListCounter[9].ColorHigh);
+
+            Click(table.BladeResetClick);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => table.ListCounter.All(c => c.Low == 0 && c.Middle == 0 && c.High == 0)));
+            Assert.Equal(0, tool.Counters[9, 2]);
+            Assert.Equal(ColorBlade.UnUsed, table.ListCounter[9].ColorHigh);
+        }
+    }
+}
