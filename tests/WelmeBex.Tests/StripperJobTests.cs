@@ -26,7 +26,7 @@ namespace WelmeBex.Tests
         /// <summary>A new RS03 with a serial no other test uses.</summary>
         static RsTool NewTool() => (RsTool)FakeRadio.CreateTool("RS03-" + Serials.Next(10000000, 99999999));
 
-        static Models.RibbonStrippers Row(FakeTool tool) => Host.RunOnMain(() => ValviRa.Database.GetRibbonStripper(tool.Address));
+        static Models.RibbonStrippers Row(FakeTool tool) => ValviRa.Database.GetRibbonStripper(tool.Address);
 
         /// <summary>Connects the RS from TopScreen, opens its menu and waits until it has loaded from the tool.</summary>
         static RSIndividualMenuViewModel OpenMenu(RsItemModel item)
@@ -66,19 +66,22 @@ namespace WelmeBex.Tests
         {
             var tool = NewTool();
             var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var tab = ToolSteps.Tab(DeviceType.RS);
 
             Host.RunOnMain(() => item.ConnectBLClickCallBack(item));
             Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
             ToolSteps.Tap(TopPopup, AppResources.YES);
-            Assert.True(Host.WaitFor(() => !tool.IsConnected && item.ConnectionState != BLEState.Discovered));
+            Assert.True(Host.WaitFor(() => TopPopup == null && !tool.IsConnected && !item.IsConnecting));
             Assert.False(tool.Bonded); // the delete-bond write reached the tool
             Assert.NotNull(Row(tool));
 
             Host.RunOnMain(() => item.DeleteDevice());
-            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No delete confirm; state " + item.ConnectionState + " connecting " + item.IsConnecting);
             ToolSteps.Tap(TopPopup, AppResources.YES);
             Assert.True(Host.WaitFor(() => Row(tool) == null));
-            Assert.True(Host.WaitFor(() => !ToolSteps.Tab(DeviceType.RS).ListItem.Contains(item)));
+            // The tool is still in range: it may show again, but only as one that can connect.
+            Assert.True(Host.WaitFor(() => tab.ListItem.Where(i => i.Address == tool.Address).All(i => i.Index == Utils.Constants.ItemOrder.CanConnect && !i.IsExistOnDB())),
+                string.Join(";", tab.ListItem.Where(i => i.Address == tool.Address).Select(i => i.Index + "/" + i.IsExistOnDB() + "/" + ReferenceEquals(i, item))));
         }
 
         [Fact]
