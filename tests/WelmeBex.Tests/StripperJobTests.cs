@@ -44,7 +44,7 @@ namespace WelmeBex.Tests
             Thread.Sleep(1100);
             Click(command);
             T popup = null;
-            Assert.True(Host.WaitFor(() => (popup = Host.RunOnMain(() => TopPopup?.BindingContext as T)) != null), "No popup for " + typeof(T).Name);
+            Assert.True(Host.WaitFor(() => (popup = TopPopup?.BindingContext as T) != null), "No popup for " + typeof(T).Name);
             return popup;
         }
 
@@ -110,6 +110,82 @@ namespace WelmeBex.Tests
             Rename("Bench 123");
             Thread.Sleep(500);
             Assert.Equal("Bench 12", tool.NickName);
+        }
+
+        /// <summary>Taps the button of the popup on top that runs this command, and waits until the popup has closed.</summary>
+        static void TapAndClose(System.Windows.Input.ICommand command)
+        {
+            ToolSteps.Tap(TopPopup, b => b.Command == command);
+            Assert.True(Host.WaitFor(() => TopPopup == null), "The popup stayed open");
+        }
+
+        [Fact]
+        public void J06_J08_TheRsMenuShowsTheStatusEachEditReachesTheToolAndReadsBackAndTheBladeCounterResets()
+        {
+            var tool = NewTool();
+            tool.Battery = 64;
+            tool.StripCount = 37;
+            tool.BladeWarning = 500;
+            tool.HeatLevel = 2;
+            tool.CompletionTime = 12;
+            tool.PowerOffTime = 7;
+            tool.BuzzerVolume = 4;
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var menu = OpenMenu(item);
+            Assert.Equal(("64%", 37, 500, 3, 12, 7, 4, false), (menu.BatteryDisplay, menu.StripCountValue, menu.BladeUseWarningThreshold, menu.HeatTemperatureLevelDisPlay, menu.CompletionTimeValue, menu.ShutdownTimeValue, menu.BuzzerVolume, menu.IsEcoMode));
+
+            // J07: a level popup, three number popups, the buzzer popup and the eco switch.
+            var level = Open<EditLevelPopupViewModel>(menu.HeatTemperatureLevelClick);
+            Host.RunOnMain(() => level.Level = 4);
+            TapAndClose(level.OkTapped);
+            Assert.True(Host.WaitFor(() => tool.HeatLevel == 3));
+            foreach (var (command, value) in new[] { (menu.RegularCompletionTimeClicked, "45"), (menu.ShutdownTimeClicked, "9"), (menu.BladeUsedClick, "1200") })
+            {
+                var input = Open<InputPopupViewModel>(command);
+                Host.RunOnMain(() => input.InputText = value);
+                TapAndClose(input.OkTapped);
+            }
+            Assert.True(Host.WaitFor(() => (tool.CompletionTime, tool.PowerOffTime, tool.BladeWarning) == (45, 9, 1200u)));
+            var buzzer = Open<BuzzerSettingPopupViewModel>(menu.BuzzerVolumeClicked);
+            Click(buzzer.HeatCompletedClick);
+            Host.RunOnMain(() => buzzer.BuzzerVolume = 8);
+            TapAndClose(buzzer.DoneBuzzerSettingClick);
+            Assert.True(Host.WaitFor(() => tool.BuzzerVolume == 8));
+            Assert.Equal("01101111", tool.BuzzerFlags);
+            Thread.Sleep(1100);
+            Click(menu.SwitchModeClick);
+            Assert.True(Host.WaitFor(() => tool.EcoMode == 1));
+
+            // They read back from the tool in a fresh menu, and were saved.
+            Click(menu.BackButtonClick);
+            WaitForPage<TopScreen>();
+            menu = OpenMenu(item);
+            Assert.Equal((4, 45, 9, 1200, 8, true), (menu.HeatTemperatureLevelDisPlay, menu.CompletionTimeValue, menu.ShutdownTimeValue, menu.BladeUseWarningThreshold, menu.BuzzerVolume, menu.IsEcoMode));
+            var row = Row(tool);
+            Assert.Equal((3u, 45u, 9u, 8u, 1u), (row.HeatLevel, row.RegularCompletionTime, row.PowerOffTime, row.BuzzerVolume, row.PreheatMode));
+            Assert.False(Host.RunOnMain(() => item.GetRibbonModel().AtEndOfHeating));
+
+            // J08
+            Assert.Equal(37, menu.StripCountValue);
+            TapAndClose(Open<RSIndividualMenuViewModel>(menu.BladeResetClicked).ExecuteResetBlade);
+            Assert.True(Host.WaitFor(() => menu.StripCountValue == 0));
+            Assert.Equal(0u, tool.StripCount);
+        }
+
+        [Fact]
+        public void J09_AHeatingCycleOnTheToolIsLogged()
+        {
+            var tool = NewTool();
+            tool.HeatLevel = 2;
+            tool.CompletionTime = 14;
+            ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            uint id = Row(tool).Id;
+
+            tool.CompleteHeating();
+            Models.RibbonStripperLogs log = null;
+            Assert.True(Host.WaitFor(() => (log = ValviRa.Database.GetRibbonStrippersLogsWithID(id).SingleOrDefault()) != null));
+            Assert.Equal((2u, 14u), (log.HeatLevel, log.RegularCompletionTime));
+            Assert.True((DateTime.Now - log.LogDate).TotalMinutes < 1);
         }
     }
 }
