@@ -187,5 +187,72 @@ namespace WelmeBex.Tests
             Assert.Equal((2u, 14u), (log.HeatLevel, log.RegularCompletionTime));
             Assert.True((DateTime.Now - log.LogDate).TotalMinutes < 1);
         }
+
+        /// <summary>Waits until the heating-condition list has loaded and shows the condition with this title.</summary>
+        static HeatingConditionItem Listed(SelectHeatConditionViewModel list, string title)
+        {
+            HeatingConditionItem item = null;
+            Assert.True(Host.WaitFor(() => !list.ShowLoading && (item = list.HeatConditions.FirstOrDefault(c => c.HeatTitle == title)) != null), "Not listed: " + title);
+            return item;
+        }
+
+        [Fact]
+        public void J14_ASavedHeatingConditionIsAppliedToTheRs()
+        {
+            string title = "J14 " + Serials.Next(1000, 9999);
+            Host.RunOnMain(() => ValviRa.Database.AddHeatCondition(new Models.HeatConditions { Title = title, HeatLevel = 3, RegularCompletionTime = 20 }));
+            var tool = NewTool();
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var menu = OpenMenu(item);
+
+            Thread.Sleep(1100);
+            Click(menu.ApplyPresetClick);
+            WaitForPage<SelectEditHeatConditionScreen>();
+            Click(Listed(ViewModel<SelectHeatConditionViewModel>(), title).ItemSelected);
+
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && ((BaseConfirmViewModel)popup.BindingContext).Message == AppResources.SELECT_EDIT_HEAT_CONDITION_SUCCESS_MESSSAGE));
+            Assert.Equal((2, 20), (tool.HeatLevel, tool.CompletionTime));
+            Assert.Equal((2u, 20u), (Row(tool).HeatLevel, Row(tool).RegularCompletionTime));
+            ToolSteps.Tap(TopPopup, AppResources.CLOSE);
+            WaitForPage<RSIndividualMenuScreen>();
+        }
+
+        [Fact]
+        public void J15_AHeatingConditionIsCreatedEditedAndDeletedByHand()
+        {
+            string title = "J15" + Serials.Next(1000, 9999);
+            Click(ToolSteps.Tab(DeviceType.RS).HeatingConditionClicked);
+            WaitForPage<SelectEditHeatConditionScreen>();
+            var list = ViewModel<SelectHeatConditionViewModel>();
+            Assert.True(Host.WaitFor(() => !list.ShowLoading));
+
+            Click(list.AddNewTapped);
+            Assert.True(Host.WaitFor(() => TopPopup is SelectCreationMethodPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.RS_INDIVIDUAL_PURPOSE_MENU_GO_TO_SELECT_EDIT_HEAT_CONDITION);
+            HeatingConditionItem created = null;
+            Assert.True(Host.WaitFor(() => (created = TopPopup?.BindingContext as HeatingConditionItem) != null));
+            Assert.Equal((4u, 6u), (created.HeatLevel, created.RegularTimeComplete));
+            Host.RunOnMain(() => { created.HeatTitle = title; created.RegularTimeComplete = 25; });
+            Click(created.MinusHeatLevelTapped);
+            TapAndClose(created.OkTapped);
+            Assert.Same(created, Listed(list, title));
+            var saved = ValviRa.Database.GetHeatConditions().Single(c => c.Title == title);
+            Assert.Equal((3u, 25u), (saved.HeatLevel, saved.RegularCompletionTime));
+
+            Thread.Sleep(1100);
+            Click(created.EditHeatLevelTapped);
+            Assert.True(Host.WaitFor(() => TopPopup is HeatTemperatureLevelPopupPage));
+            Click(created.MinusHeatLevelTapped);
+            Thread.Sleep(1100);
+            TapAndClose(created.OkTapped);
+            Assert.Equal(2u, ValviRa.Database.GetHeatConditions().Single(c => c.Title == title).HeatLevel);
+
+            Thread.Sleep(1100);
+            Click(created.ItemLongClicked);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => !list.HeatConditions.Contains(created)));
+            Assert.DoesNotContain(ValviRa.Database.GetHeatConditions(), c => c.Title == title);
+        }
     }
 }
