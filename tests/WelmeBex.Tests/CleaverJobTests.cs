@@ -21,11 +21,22 @@ namespace WelmeBex.Tests
     {
         public CleaverJobTests() { ToolSteps.Reset(); }
 
+        /// <summary>
+        /// Connects the CT from TopScreen, and waits for the blade reads that its item makes on
+        /// connecting: a cut sent while they run would overlap them on the counter characteristics.
+        /// </summary>
+        static CtItemModel Connect(CtTool tool)
+        {
+            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Assert.True(Host.WaitFor(() => item.CountErosion >= 0), "The CT item did not read its blade");
+            return item;
+        }
+
         /// <summary>Connects the CT from TopScreen and opens its menu, with the first-use coach marks already seen.</summary>
         static CTIndividualMenuViewModel OpenMenu(CtTool tool)
         {
             Host.RunOnMain(() => DependencyService.Get<ISharePreference>().UpdateValue("TUTORIAL_CT", "TUTORIAL_CT"));
-            var item = ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            var item = Connect(tool);
             ToolSteps.OpenMenu(item, DeviceType.CT);
             WaitForPage<CTIndividualMenuScreen>();
             var menu = ViewModel<CTIndividualMenuViewModel>();
@@ -115,7 +126,7 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-280001");
             tool.Rotation = 6;
             tool.Height = 1;
-            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Connect(tool);
             int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
 
             System.Environment.SetEnvironmentVariable("WELMEBEX_GPS", "35.5,139.25");
@@ -163,7 +174,7 @@ namespace WelmeBex.Tests
         {
             var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
             tool.InspectionPolls = 1;
-            ToolSteps.Connect<CtItemModel>(tool, DeviceType.CT);
+            Connect(tool);
             // Behind the password check: the screen that the right password opens.
             Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
             Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
@@ -221,6 +232,75 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => table.ListCounter.All(c => c.Low == 0 && c.Middle == 0 && c.High == 0)));
             Assert.Equal(0, tool.Counters[9, 2]);
             Assert.Equal(ColorBlade.UnUsed, table.ListCounter[9].ColorHigh);
+        }
+
+        static int Lines(string path)
+        {
+            using (var reader = new System.IO.StreamReader(new System.IO.FileStream(path, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite)))
+            {
+                return reader.ReadToEnd().Split('\n', System.StringSplitOptions.RemoveEmptyEntries).Length;
+            }
+        }
+
+        [Fact]
+        public void J27_TheCutLogIsListedExportedWithAValidFileNameAndDeleted()
+        {
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-270001");
+            var menu = OpenMenu(tool);
+            int before = Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs().Count);
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 1));
+            tool.Cut();
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetCleaverLogs().Count == before + 2));
+
+            Click(menu.LogClick);
+            WaitForPage<CTLogDataScreen>();
+            var log = ViewModel<ViewModels.Devices.CT.CTLogDataViewModel>();
+            Assert.True(Host.WaitFor(() => !log.ShowLoading && log.LogsData.Count == before + 2 && log.IsExistLogData));
+
+            Click(log.ExportClick);
+            Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage));
+            var page = TopPopup;
+            var name = (InputPopupViewModel)Host.RunOnMain(() => page.BindingContext);
+            var entry = Host.RunOnMain(() => ToolSteps.Descendants(page).OfType<Entry>().Single());
+            Assert.Equal("270001", name.InputText);
+            Host.RunOnMain(() => entry.Text = "cut log/1"); // a space and a slash: the name check undoes the edit
+            Assert.True(Host.WaitFor(() => entry.Text == "270001" && name.InputText == "270001"));
+            Host.RunOnMain(() => entry.Text = "cuts-J27");
+            int exports = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Count);
+            ToolSteps.Tap(page, b => b.Command == name.OkTapped);
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetExportHistories().Count == exports + 1), "The export was not recorded");
+            var history = Host.RunOnMain(() => ValviRa.Database.GetExportHistories().Last());
+            Assert.Equal(("270001", "CT50"), (history.SerialNo, history.ModelName));
+            Assert.StartsWith("cuts-J27_", System.IO.Path.GetFileName(history.LogsPath));
+            Assert.True(Host.WaitFor(() => Lines(history.LogsPath) == before + 3));
+            Assert.True(Host.WaitFor(() => TopPopup == null));
+
+            System.Threading.Thread.Sleep(1100); // the view model takes one tap a second
+            Click(log.DeleteClick);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => log.ShowMessageNoData && log.LogsData.Count == 0));
+            Assert.Empty(Host.RunOnMain(() => ValviRa.Database.GetCleaverLogs()));
+        }
+
+        [Fact]
+        public void J29_TheCoachMarksShowOnceOverTheFirstCtMenuAndOkClosesThem()
+        {
+            Host.RunOnMain(() => DependencyService.Get<ISharePreference>().DeleteValue("TUTORIAL_CT"));
+            var tool = (CtTool)FakeRadio.CreateTool("CT50-290001");
+            var item = Connect(tool);
+            ToolSteps.OpenMenu(item, DeviceType.CT);
+            WaitForPage<CTIndividualMenuScreen>();
+
+            Assert.True(Host.WaitFor(() => TopPopup is TutorialScreen), "No coach marks");
+            var tutorial = (TutorialViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Single(tutorial.TutorialInformations);
+            Assert.True(tutorial.IsSelect);
+            Assert.Equal("TUTORIAL_CT", Pref("TUTORIAL_CT"));
+
+            Click(tutorial.ButtonSkipClick);
+            Assert.Null(TopPopup);
         }
     }
 }
