@@ -254,5 +254,54 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => !list.HeatConditions.Contains(created)));
             Assert.DoesNotContain(ValviRa.Database.GetHeatConditions(), c => c.Title == title);
         }
+
+        /// <summary>Opens the RS purpose menu from the RS tab and taps its row with this index (the menu's view model is internal to the app).</summary>
+        static void PurposeMenu(int index)
+        {
+            Thread.Sleep(1100);
+            Click(ToolSteps.Tab(DeviceType.RS).RsDetailClicked);
+            WaitForPage<RSIndividualPurposeMenuScreen>();
+            Host.RunOnMain(() =>
+            {
+                var menu = Current.BindingContext;
+                var rows = (System.Collections.Generic.IEnumerable<Models.Menu>)menu.GetType().GetProperty("MenuItems").GetValue(menu);
+                ((System.Windows.Input.ICommand)menu.GetType().GetProperty("ItemClick").GetValue(menu)).Execute(rows.First(m => m.Index == index));
+            });
+        }
+
+        [Fact]
+        public void J16_AConditionMadeWithTheWizardIsSavedAndSentToTheRs()
+        {
+            var tool = NewTool();
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            string title = "J16" + Serials.Next(1000, 9999);
+
+            PurposeMenu(0);
+            Assert.True(Host.WaitFor(() => TopPopup is SelectCreationMethodPopupPage));
+            Thread.Sleep(1100); // the purpose menu takes one tap a second from its start
+            ToolSteps.Tap(TopPopup, AppResources.RS_INDIVIDUAL_PURPOSE_MENU_GO_TO_CREATE_HEAT_CONDITION);
+            WaitForPage<CreateHeatingConditionScreen>();
+            var wizard = ViewModel<CreateHeatingConditionViewModel>();
+            Click(wizard.ItemClicked, wizard.MenuItems[1]); // normal ribbon
+            Thread.Sleep(1100);
+            Click(wizard.ItemClicked, wizard.MenuItems[2]); // 8 to 12 fibres
+            HeatingConditionItem made = null;
+            Assert.True(Host.WaitFor(() => (made = TopPopup?.BindingContext as HeatingConditionItem) != null));
+            Assert.Equal((3u, 3u), (made.HeatLevel, made.RegularTimeComplete));
+            Host.RunOnMain(() => made.HeatTitle = title);
+            TapAndClose(made.OkTapped);
+            Assert.Contains(ValviRa.Database.GetHeatConditions(), c => c.Title == title && c.HeatLevel == 3);
+
+            WaitForPage<SelectEditHeatConditionScreen>();
+            Click(Listed(ViewModel<SelectHeatConditionViewModel>(), title).ItemSelected);
+            WaitForPage<SelectDeviceScreen>();
+            var selection = ViewModel<SelectDeviceViewModel>();
+            TopItemsModel choice = null;
+            Assert.True(Host.WaitFor(() => (choice = selection.Devices?.FirstOrDefault(d => d.Address == tool.Address && d.ConnectionState == BLEState.Discovered)) != null), "The connected RS is not offered");
+            Click(selection.ItemSelected, choice);
+
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && ((BaseConfirmViewModel)popup.BindingContext).Message == AppResources.SELECT_EDIT_HEAT_CONDITION_SUCCESS_MESSSAGE));
+            Assert.Equal((2, 3), (tool.HeatLevel, tool.CompletionTime));
+        }
     }
 }
