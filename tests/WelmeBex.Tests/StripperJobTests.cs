@@ -303,5 +303,34 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && ((BaseConfirmViewModel)popup.BindingContext).Message == AppResources.SELECT_EDIT_HEAT_CONDITION_SUCCESS_MESSSAGE));
             Assert.Equal((2, 3), (tool.HeatLevel, tool.CompletionTime));
         }
+
+        [Fact]
+        public void J18_RestoringFactorySettingsResetsTheRsAndSavesWhatItReadsBack()
+        {
+            var tool = NewTool();
+            tool.NickName = "Custom";
+            tool.BuzzerVolume = 9;
+            tool.EcoMode = 1;
+            tool.HeatLevel = 3;
+            ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            Assert.Equal(("Custom", 9u, 1u), (Row(tool).NickName, Row(tool).BuzzerVolume, Row(tool).PreheatMode));
+
+            PurposeMenu(6);
+            WaitForPage<RestoreSettingScreen>();
+            var restore = ViewModel<RestoreSettingViewModel>();
+            TopItemsModel unit = null;
+            Assert.True(Host.WaitFor(() => (unit = restore.Devices?.FirstOrDefault(d => d.Address == tool.Address && d.Index == Utils.Constants.ItemOrder.Connected)) != null), "The connected RS is not listed");
+            if (!unit.Selected)
+            {
+                Click(restore.ItemSelected, unit);
+            }
+            Click(restore.RestoreClick);
+
+            Assert.True(Host.WaitFor(() => unit.ShowOperationStatus && unit.OperationSuccess));
+            Assert.Contains("&INIT", tool.Commands);
+            Assert.Equal((5, 0, 1, ""), (tool.BuzzerVolume, tool.EcoMode, tool.HeatLevel, tool.NickName));
+            Assert.True(Host.WaitFor(() => Row(tool).BuzzerVolume == 5 && Row(tool).PreheatMode == 0), "The values read back were not saved");
+            Assert.Equal((tool.Serial, ""), (Row(tool).SerialNo, Row(tool).NickName.Trim()));
+        }
     }
 }
