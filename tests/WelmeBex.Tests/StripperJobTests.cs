@@ -332,5 +332,44 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => Row(tool).BuzzerVolume == 5 && Row(tool).PreheatMode == 0), "The values read back were not saved");
             Assert.Equal((tool.Serial, ""), (Row(tool).SerialNo, Row(tool).NickName.Trim()));
         }
+
+        [Fact]
+        public void J19_EachRsTutorialTopicPagesThroughItsTextsAndImages()
+        {
+            var drawables = System.IO.Path.Combine(Repository(), "001_WelmeBexDroid", "Resources", "drawable");
+            Click(ToolSteps.Tab(DeviceType.RS).TurtorialClicked);
+            WaitForPage<RSTutorialScreen>();
+            var topics = Host.RunOnMain(() => Current.BindingContext);
+            var rows = Host.RunOnMain(() => ((System.Collections.Generic.IEnumerable<Models.Menu>)topics.GetType().GetProperty("MenuItems").GetValue(topics)).ToList());
+            var open = (System.Windows.Input.ICommand)topics.GetType().GetProperty("ItemClick").GetValue(topics);
+            Assert.Equal(7, rows.Count);
+            foreach (var row in rows)
+            {
+                Thread.Sleep(1100);
+                Click(open, row);
+                WaitForPage<TutorialDetailScreen>();
+                var detail = ViewModel<TutorialDetailViewModel>();
+                // Swipe through the pages, as the native pager reports them: Next shows on every page but the last.
+                for (int page = 0; page < detail.PageItems.Count; page++)
+                {
+                    Host.RunOnMain(() => detail.PageChangedEvent(page));
+                    Assert.True(detail.IsMoveButtonEnable == page < detail.PageItems.Count - 1, row.Content + ": Next on page " + (page + 1) + " of " + detail.PageItems.Count);
+                }
+                Assert.All(detail.PageItems, page => Assert.True((page.Image == null || System.IO.File.Exists(System.IO.Path.Combine(drawables, page.Image + ".png"))) && !string.IsNullOrEmpty(page.TextSession1), row.Content + ": " + page.Image));
+                Click(detail.BackButtonClick);
+                WaitForPage<RSTutorialScreen>();
+            }
+        }
+
+        /// <summary>The repository's root, above the test's output folder.</summary>
+        static string Repository()
+        {
+            var folder = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(folder.FullName, "001_WelmeBexDroid")))
+            {
+                folder = folder.Parent;
+            }
+            return folder.FullName;
+        }
     }
 }
