@@ -371,5 +371,72 @@ namespace WelmeBex.Tests
             }
             return folder.FullName;
         }
+
+        /// <summary>Opens the RS firmware update screen from the RS tab's Update button.</summary>
+        static UpdateFirmwareViewModel OpenUpdate()
+        {
+            Click(ToolSteps.Tab(DeviceType.RS).UpdateFirmwareClicked);
+            WaitForPage<UpdateFirmwareScreen>();
+            return ViewModel<UpdateFirmwareViewModel>();
+        }
+
+        [Fact]
+        public void J21_TheHiddenFirmwareListRefusesAWrongPassword()
+        {
+            var update = OpenUpdate();
+            for (int tap = 0; tap < 7; tap++)
+            {
+                Click(update.VersionClick);
+            }
+            InputPopupPage popup = null;
+            Assert.True(Host.WaitFor(() => (popup = Rg.Plugins.Popup.Extensions.NavigationExtension.PopupStack.OfType<InputPopupPage>().LastOrDefault()) != null), "No password popup after 7 taps");
+            var password = (InputPopupViewModel)Host.RunOnMain(() => popup.BindingContext);
+            Host.RunOnMain(() => password.InputText = "not-the-password");
+            ToolSteps.Tap(popup, b => b.Command == password.OkTapped);
+
+            Assert.True(Host.WaitFor(() => password.WarningVisible));
+            Thread.Sleep(500);
+            Assert.IsType<UpdateFirmwareScreen>(Host.RunOnMain(() => Application.Current.MainPage.Navigation.NavigationStack.Last()));
+            Assert.Contains(popup, Rg.Plugins.Popup.Extensions.NavigationExtension.PopupStack);
+        }
+
+        [Fact]
+        public void J21_BehindThePasswordALocalFirmwareFileIsListedAndFlashedToTheRs()
+        {
+            var tool = (RsTool)FakeRadio.AddTool(NewTool());
+            var host = Enumerable.Range(0, 64).Select(i => (byte)(255 - i)).ToArray();
+            string name = "J21_" + tool.Serial + ".selnodor";
+            var folder = System.IO.Path.Combine(Android.App.Application.Context.GetExternalFilesDir(null).AbsolutePath, "Firmware", "RS");
+            System.IO.Directory.CreateDirectory(folder);
+            System.IO.File.WriteAllBytes(System.IO.Path.Combine(folder, name), VendorServer.VendorFiles.BuildFirmware(host, new byte[20], new byte[20]));
+            try
+            {
+                // The screen that the right password opens, made as the update screen makes it.
+                var tab = ToolSteps.Tab(DeviceType.RS);
+                OpenUpdate();
+                Host.RunOnMain(() => Current.Navigation.PushAsync(new ListUpdateFirmwareScreen(tab)));
+                WaitForPage<ListUpdateFirmwareScreen>();
+                var list = ViewModel<ListUpdateFirmwareViewModel>();
+                FirmwareFileViewModel file = null;
+                Assert.True(Host.WaitFor(() => (file = list.SelnodorFiles?.FirstOrDefault(f => f.Name == name)) != null), "The local file is not listed");
+                Click(list.SelnodorFileSelected, file);
+                Assert.True(file.Selected);
+                Click(list.SelectDeviceClick);
+
+                WaitForPage<DeviceSelectionScreen>();
+                var selection = ViewModel<DeviceSelectionViewModel>();
+                RsItemModel unit = null;
+                Assert.True(Host.WaitFor(() => (unit = selection.Devices.OfType<RsItemModel>().FirstOrDefault(d => d.Address == tool.Address)) != null));
+                Click(unit.ConnectSelected);
+                Assert.True(Host.WaitFor(() => unit.Index == Utils.Constants.ItemOrder.Connected && unit.Selected));
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => tool.FlashedHost != null));
+                Assert.Equal(host, tool.FlashedHost);
+            }
+            finally
+            {
+                System.IO.File.Delete(System.IO.Path.Combine(folder, name));
+            }
+        }
     }
 }
