@@ -438,5 +438,82 @@ namespace WelmeBex.Tests
                 System.IO.File.Delete(System.IO.Path.Combine(folder, name));
             }
         }
+
+        [Fact]
+        public void J10_J12_TheChartCountsTheHeatingCyclesTheLogIsExportedAndDeletedAndTheExportIsSharedByMail()
+        {
+            var tool = NewTool();
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            uint id = Row(tool).Id;
+            for (int cycle = 0; cycle < 3; cycle++)
+            {
+                tool.CompleteHeating();
+            }
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetRibbonStrippersLogsWithID(id).Count == 3));
+
+            // J10: today's and this month's columns count the three cycles, and the mode is remembered.
+            var menu = OpenMenu(item);
+            Thread.Sleep(1100);
+            Click(menu.LogChartClick);
+            WaitForPage<DataGraphScreen>();
+            var chart = ViewModel<DataGraphViewModel>();
+            Assert.True(Host.WaitFor(() => chart.Modes?.Count == 3 && !chart.ShowLoadingView));
+            // A tab tap is ignored while the chart is still building its columns: tap again until it is taken.
+            bool Column(int tab, Func<Models.GraphDatatPoint, bool> match)
+            {
+                if (chart.SelectedTabIndex != tab)
+                {
+                    chart.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab });
+                }
+                return chart.Modes[tab].ListPoint?.Any(match) == true;
+            }
+            Assert.True(Host.WaitFor(() => Column(2, p => p.PointDate.Month == DateTime.Today.Month && p.PointDate.Year == DateTime.Today.Year && p.Value == 3)), "No monthly column of 3");
+            Assert.Equal("2", Pref("graph_display_mode"));
+            Assert.True(Host.WaitFor(() => Column(0, p => p.PointDate == DateTime.Today && p.Value == 3 && p.IsHighLight)), "No daily column of 3 today");
+
+            // J11: the list, a CSV export recorded in the history, then delete all.
+            Click(chart.ListClicked);
+            WaitForPage<LogDataScreen>();
+            var logs = ViewModel<LogDataViewModel>();
+            Assert.True(Host.WaitFor(() => logs.LogsData.Count == 3));
+            Thread.Sleep(1100);
+            Click(logs.ExportClick);
+            InputPopupViewModel fileName = null;
+            Assert.True(Host.WaitFor(() => (fileName = TopPopup?.BindingContext as InputPopupViewModel) != null));
+            Assert.Equal(tool.Serial, fileName.InputText);
+            Host.RunOnMain(() => fileName.InputText = "rs_" + tool.Serial);
+            TapAndClose(fileName.OkTapped);
+            Models.ExportHistories export = null;
+            Assert.True(Host.WaitFor(() => (export = ValviRa.Database.GetExportHistories().FirstOrDefault(h => h.SerialNo == tool.Serial)) != null), "The export was not recorded");
+            Assert.True(Host.WaitFor(() => TopPopup == null));
+            var csv = System.IO.File.ReadAllLines(export.LogsPath);
+            Assert.StartsWith("rs_" + tool.Serial + "_", System.IO.Path.GetFileName(export.LogsPath));
+            Assert.Equal("LogDate,HeatLevel,RegularCompletionTime", csv[0]);
+            Assert.Equal(4, csv.Length);
+
+            Thread.Sleep(1100);
+            Click(logs.DeleteClick);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => logs.LogsData.Count == 0 && logs.ShowMessageNoData));
+            Assert.Empty(ValviRa.Database.GetRibbonStrippersLogsWithID(id));
+
+            // J12: the export, picked in the history, is shared by mail with the default address and subject.
+            Host.RunOnMain(() => { var prefs = DependencyService.Get<Database.ISharePreference>(); prefs.UpdateValue("email_address", "lab@fibre.test"); prefs.UpdateValue("email_subject", "RS logs"); });
+            Send(eNavigationMessage.ShowAppSetting);
+            WaitForPage<AppSettingScreen>();
+            Click(ViewModel<AppSettingViewModel>().HistoryClicked);
+            var screen = WaitForPage<HistoriesScreen>();
+            var histories = ViewModel<HistoriesDetailViewModel>();
+            Assert.True(Host.WaitFor(() => histories.Histories?.Any(h => h.History.LogsPath == export.LogsPath) == true));
+            int row = Host.RunOnMain(() => histories.Histories.IndexOf(histories.Histories.First(h => h.History.LogsPath == export.LogsPath)));
+            Click(histories.ItemLongClickedHandle, row);
+            Assert.Equal(1, histories.SelectedItemCount);
+            Host.RunOnMain(() => typeof(HistoriesScreen).GetMethod("HandleShareButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(screen, null));
+            var mail = Android.App.ActivityThread.StartedIntents.Last(i => i.Action == Android.Content.Intent.ActionSend);
+            Assert.Equal(new[] { "lab@fibre.test" }, mail.GetStringArrayExtra(Android.Content.Intent.ExtraEmail));
+            Assert.Equal("RS logs", mail.GetStringExtra(Android.Content.Intent.ExtraSubject));
+            Assert.EndsWith(System.IO.Path.GetFileName(export.LogsPath), mail.GetParcelableExtra(Android.Content.Intent.ExtraStream).ToString());
+        }
     }
 }
