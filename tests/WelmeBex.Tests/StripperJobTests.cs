@@ -499,18 +499,29 @@ namespace WelmeBex.Tests
             Assert.Empty(ValviRa.Database.GetRibbonStrippersLogsWithID(id));
 
             // J12: the export, picked in the history, is shared by mail with the default address and subject.
-            Host.RunOnMain(() => { var prefs = DependencyService.Get<Database.ISharePreference>(); prefs.UpdateValue("email_address", "lab@fibre.test"); prefs.UpdateValue("email_subject", "RS logs"); });
-            Send(eNavigationMessage.ShowAppSetting);
-            WaitForPage<AppSettingScreen>();
-            Click(ViewModel<AppSettingViewModel>().HistoryClicked);
-            var screen = WaitForPage<HistoriesScreen>();
-            var histories = ViewModel<HistoriesDetailViewModel>();
-            Assert.True(Host.WaitFor(() => histories.Histories?.Any(h => h.History.LogsPath == export.LogsPath) == true));
-            int row = Host.RunOnMain(() => histories.Histories.IndexOf(histories.Histories.First(h => h.History.LogsPath == export.LogsPath)));
-            Click(histories.ItemLongClickedHandle, row);
-            Assert.Equal(1, histories.SelectedItemCount);
-            Host.RunOnMain(() => typeof(HistoriesScreen).GetMethod("HandleShareButtonClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(screen, null));
-            var mail = Android.App.ActivityThread.StartedIntents.Last(i => i.Action == Android.Content.Intent.ActionSend);
+            var prefs = DependencyService.Get<Database.ISharePreference>();
+            var saved = Host.RunOnMain(() => (prefs.GetValue("email_address", ""), prefs.GetValue("email_subject", "")));
+            Host.RunOnMain(() => { prefs.UpdateValue("email_address", "lab@fibre.test"); prefs.UpdateValue("email_subject", "RS logs"); });
+            Android.Content.Intent mail;
+            try
+            {
+                Send(eNavigationMessage.ShowAppSetting);
+                WaitForPage<AppSettingScreen>();
+                Click(ViewModel<AppSettingViewModel>().HistoryClicked);
+                var screen = WaitForPage<HistoriesScreen>();
+                var histories = ViewModel<HistoriesDetailViewModel>();
+                Assert.True(Host.WaitFor(() => histories.Histories?.Any(h => h.History.LogsPath == export.LogsPath) == true));
+                Click(histories.ItemLongClickedHandle, Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == export.LogsPath)));
+                Assert.Equal(1, histories.SelectedItemCount);
+                Thread.Sleep(1100); // the page takes one tap a second, counted from its creation
+                Host.RunOnMain(() => ((Views.Customs.SelectedBackgroundView)ToolSteps.Descendants(screen).First(e => e is Views.Customs.SelectedBackgroundView view
+                    && view.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == "icon_share.png"))).OnClicked.Execute(null));
+                mail = Android.App.ActivityThread.StartedIntents.Last(i => i.Action == Android.Content.Intent.ActionSend);
+            }
+            finally
+            {
+                Host.RunOnMain(() => { prefs.UpdateValue("email_address", saved.Item1); prefs.UpdateValue("email_subject", saved.Item2); });
+            }
             Assert.Equal(new[] { "lab@fibre.test" }, mail.GetStringArrayExtra(Android.Content.Intent.ExtraEmail));
             Assert.Equal("RS logs", mail.GetStringExtra(Android.Content.Intent.ExtraSubject));
             Assert.EndsWith(System.IO.Path.GetFileName(export.LogsPath), mail.GetParcelableExtra(Android.Content.Intent.ExtraStream).ToString());
