@@ -526,5 +526,18 @@ namespace WelmeBex.Tests
             Assert.Equal("RS logs", mail.GetStringExtra(Android.Content.Intent.ExtraSubject));
             Assert.EndsWith(System.IO.Path.GetFileName(export.LogsPath), mail.GetParcelableExtra(Android.Content.Intent.ExtraStream).ToString());
         }
+
+        [Fact]
+        public void ReadAppearance_ParsesTheValueReadAndAnswersItsCallback()
+        {
+            var item = ToolSteps.Connect<RsItemModel>(NewTool(), DeviceType.RS);
+            var model = Host.RunOnMain(() => item.GetRibbonModel());
+            int before = FakeRadio.Exceptions.Count;
+            BLEResult result = null;
+            RsCommandApi.ShareInstance.ReadAppearance(model, res => result = res);
+            Assert.True(Host.WaitFor(() => result != null || FakeRadio.Exceptions.Count > before), "No answer");
+            Assert.Equal(before, FakeRadio.Exceptions.Count);
+            Assert.Equal(BLEResponseStatus.Success, result.Status);
+        }
     }
 }

@@ -68,9 +68,8 @@ namespace WelmeBex.Bluetooth
             {
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
-                    // Parses res.ToString(), not res.Result, unlike the other readers. The result
-                    // is cast through int to ushort, so a value out of range wraps.
-                    dv.Appearance = (ushort)int.Parse(res.ToString());
+                    // The result is cast through int to ushort, so a value out of range wraps.
+                    dv.Appearance = (ushort)int.Parse(res.Result.ToString());
                 }
                 if (callback != null)
                 {
