@@ -539,5 +539,21 @@ namespace WelmeBex.Tests
             Assert.Equal(before, FakeRadio.Exceptions.Count);
             Assert.Equal(BLEResponseStatus.Success, result.Status);
         }
+
+        [Fact]
+        public void SpliceLog_KeepsTheTenthsOfTheFibreAngleAndTheCoreOffset()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_" + Serials.Next(10000000, 99999999) + "0000A5A5");
+            ToolSteps.Connect<FsItemModel>(tool, DeviceType.FS);
+            int before = ValviRa.Database.GetFusionSplicerLogs().Count;
+            var record = FsTool.MakeSpliceRecord(DateTime.Now, 1, 2, 3, "SM", "tenths");
+            record[117] = 15; // fibre angle 1.5 degrees
+            record[118] = 7;  // core offset 0.7 micrometres
+            tool.FinishSplice(record);
+
+            Assert.True(Host.WaitFor(() => ValviRa.Database.GetFusionSplicerLogs().Count == before + 1), "The splice was not logged");
+            var log = ValviRa.Database.GetFusionSplicerLogs().Last();
+            Assert.Equal((1.5f, 0.7f), (log.FiberAngle, log.OffsetCoreFINISH));
+        }
     }
 }

@@ -567,10 +567,10 @@ namespace WelmeBex.Bluetooth
                 }
 
                 //Data set by Parsing angle
-                newLog.FiberAngle = angle / 10;
+                newLog.FiberAngle = angle / 10f;
 
                 //Data set by Parsing OffsetCore
-                newLog.OffsetCoreFINISH = offsetCore / 10;
+                newLog.OffsetCoreFINISH = offsetCore / 10f;
 
                 //Data set by Parsing Mode title
                 string modeTitle = Encoding.GetEncoding("ascii").GetString(receiveData, 119, 16).Replace("\0", string.Empty);
