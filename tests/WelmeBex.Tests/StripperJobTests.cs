@@ -555,5 +555,23 @@ namespace WelmeBex.Tests
             var log = ValviRa.Database.GetFusionSplicerLogs().Last();
             Assert.Equal((1.5f, 0.7f), (log.FiberAngle, log.OffsetCoreFINISH));
         }
+
+        [Fact]
+        public void J06_EcoHeatLevelAndHeatingEventsFromTheToolUpdateTheOpenMenu()
+        {
+            var tool = NewTool();
+            tool.StripCount = 5;
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var menu = OpenMenu(item);
+            Assert.Equal((false, 2, 5), (menu.IsEcoMode, menu.HeatTemperatureLevelDisPlay, menu.StripCountValue));
+
+            tool.ChangeEco(1);
+            Assert.True(Host.WaitFor(() => menu.IsEcoMode && item.IsEcoModeOn), "The eco event did not reach the menu");
+            tool.ChangeHeatLevel(3);
+            Assert.True(Host.WaitFor(() => menu.HeatTemperatureLevelDisPlay == 4), "The heat-level event did not reach the menu");
+            tool.CompleteHeating();
+            Assert.True(Host.WaitFor(() => menu.StripCountValue == 6), "The strip count was not read again after heating");
+            Assert.Contains("%SC", tool.Commands);
+        }
     }
 }
