@@ -573,5 +573,27 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => menu.StripCountValue == 6), "The strip count was not read again after heating");
             Assert.Contains("%SC", tool.Commands);
         }
+
+        [Fact]
+        public void J06_AToolOutOfRangeShowsItsSavedSettings()
+        {
+            var tool = NewTool();
+            tool.HeatLevel = 2;
+            tool.CompletionTime = 33;
+            tool.PowerOffTime = 8;
+            tool.BuzzerVolume = 6;
+            var item = ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            FakeRadio.RemoveTool(tool);
+            Assert.True(Host.WaitFor(() => item.ConnectionState != BLEState.Discovered && !item.IsConnecting));
+
+            ToolSteps.OpenMenu(item, DeviceType.RS);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No connect? confirm for a saved tool");
+            ToolSteps.Tap(TopPopup, AppResources.NO); // open the menu without connecting
+            WaitForPage<RSIndividualMenuScreen>();
+            var menu = ViewModel<RSIndividualMenuViewModel>();
+            Assert.True(Host.WaitFor(() => menu.IsShowContentView && menu.CompletionTimeValue == 33), "The saved settings were not shown");
+            Assert.False(menu.IsBleConnected);
+            Assert.Equal((3, 8, 6), (menu.HeatTemperatureLevelDisPlay, menu.ShutdownTimeValue, menu.BuzzerVolume));
+        }
     }
 }
