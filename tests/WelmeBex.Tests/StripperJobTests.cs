@@ -595,5 +595,23 @@ namespace WelmeBex.Tests
             Assert.False(menu.IsBleConnected);
             Assert.Equal((3, 8, 6), (menu.HeatTemperatureLevelDisPlay, menu.ShutdownTimeValue, menu.BuzzerVolume));
         }
+
+        [Fact]
+        public void J02_AToolThatRefusesToBondIsNotSaved()
+        {
+            var tool = NewTool();
+            tool.RefusePairing = true;
+            FakeRadio.AddTool(tool);
+            var tab = ToolSteps.Tab(DeviceType.RS);
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null));
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            Assert.True(Host.WaitFor(() => item.IsConnecting));
+
+            Assert.True(Host.WaitFor(() => !item.IsConnecting && item.ConnectionState == BLEState.PairFail), "The refused bond was not reported: " + item.ConnectionState);
+            Assert.Equal(Utils.Constants.ItemOrder.CanConnect, item.Index);
+            Assert.Null(Row(tool));
+            Assert.False(tool.IsConnected || FakeRadio.IsBondedWithPhone(tool.Address));
+        }
     }
 }
