@@ -2,9 +2,12 @@ using System;
 using System.Collections.Concurrent;
 using System.Linq;
 using Android.Bluetooth.Fake;
+using Android.OS;
 using AndroidHost;
 using VendorServer;
 using WelmeBex.Localize.Resource;
+using WelmeBex.ViewModels;
+using WelmeBex.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -84,6 +87,19 @@ namespace WelmeBex.Tests
             {
                 FakeRadio.Reset();
             }
+        }
+
+        [Fact]
+        public void J16_AToolFoundAfterTheDeviceChoiceIsClosedIsListedWithoutAnError()
+        {
+            ToolSteps.Reset();
+            Host.RunOnMain(() => Current.Navigation.PushAsync(new SelectDeviceScreen(null))); // as the heat condition list opens it
+            WaitForPage<SelectDeviceScreen>();
+            Send(eNavigationMessage.POP); // its back button
+            WaitForPage<TopScreen>();
+            int errors = Looper.MainLooper.Exceptions.Count;
+            ToolSteps.Connect<RsItemModel>(NewRs(), Utils.Constants.DeviceType.RS);
+            Assert.Equal(errors, Looper.MainLooper.Exceptions.Count);
         }
     }
 }
