@@ -76,8 +76,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var controller = (INavigationPageController)_navigationPage;
                 controller.PushRequested -= OnNavigationRequested;
-                controller.PopRequested -= OnNavigationRequested;
-                controller.PopToRootRequested -= OnNavigationRequested;
+                controller.PopRequested -= OnPopRequested;
+                controller.PopToRootRequested -= OnPopRequested;
                 controller.RemovePageRequested -= OnNavigationRequested;
             }
 
@@ -86,8 +86,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var controller = (INavigationPageController)_navigationPage;
                 controller.PushRequested += OnNavigationRequested;
-                controller.PopRequested += OnNavigationRequested;
-                controller.PopToRootRequested += OnNavigationRequested;
+                controller.PopRequested += OnPopRequested;
+                controller.PopToRootRequested += OnPopRequested;
                 controller.RemovePageRequested += OnNavigationRequested;
             }
 
@@ -97,6 +97,13 @@ namespace Xamarin.Forms.Platform.Android
         /// <summary>After the navigation stack changes, shows its new top page.</summary>
         void OnNavigationRequested(object sender, NavigationRequestedEventArgs e) =>
             Device.BeginInvokeOnMainThread(Show);
+
+        /// <summary>A pop takes the shown page off the screen at once: it disappears before Forms removes it from the stack, as on the phone.</summary>
+        void OnPopRequested(object sender, NavigationRequestedEventArgs e)
+        {
+            ((IPageController)_shown)?.SendDisappearing();
+            OnNavigationRequested(sender, e);
+        }
 
         void Show()
         {
