@@ -101,5 +101,23 @@ namespace WelmeBex.Tests
             ToolSteps.Connect<RsItemModel>(NewRs(), Utils.Constants.DeviceType.RS);
             Assert.Equal(errors, Looper.MainLooper.Exceptions.Count);
         }
+
+        [Fact]
+        public void J03_ACtToolThePhoneIsBondedWithIsTakenOffTheListWhenDeleted()
+        {
+            ToolSteps.Reset();
+            var tool = FakeRadio.AddTool(FakeRadio.CreateTool("CT50-" + new Random().Next(100000, 999999)), bondedWithPhone: true);
+            var tab = ToolSteps.Tab(Utils.Constants.DeviceType.CT);
+            Click(ViewModel<TopViewModel>().TabClicked, new Views.Customs.ScrollItemArgs { Index = tab.TabIndex });
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == Bluetooth.BLEState.Discovered));
+
+            System.Threading.Thread.Sleep(1100); // the item takes one tap a second
+            Host.RunOnMain(() => item.DeleteDevice());
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
+            ToolSteps.Tap(TopPopup, AppResources.YES);
+            Assert.True(Host.WaitFor(() => !tab.ListItem.Contains(item)));
+            FakeRadio.Reset();
+        }
     }
 }
