@@ -686,9 +686,7 @@ namespace WelmeBex.ViewModels
                 }
                 model.DidItemProperyChanaged -= NotifyListItemChanged;
                 model.DidItemProperyChanaged += NotifyListItemChanged;
-                // The cast assumes removal comes from an RsItemModel; any other item type throws
-                // here.
-                model.RemoveDevice = (obj) => RemoveDevice((RsItemModel)obj);
+                model.RemoveDevice = (obj) => RemoveDevice(obj);
 
                 DependencyService.Get<INativeApp>().WriteLog("DevA10", "Check connection Add " + model.Address);
                 model.AddTime = DateTime.Now;
