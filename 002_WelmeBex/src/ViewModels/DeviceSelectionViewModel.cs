@@ -766,8 +766,7 @@ namespace WelmeBex.ViewModels
 
 		public void OnUpdateProgress(TopItemsModel target, int totalPart, int partIndex, int totalCount, int didSendCount)
 		{
-			// Integer division truncates: 250 of 1000 sent gives 25, and 999 of 1000 gives 99. The
-			// value reaches 100 only in DidFinishUpdate.
+			// Integer division truncates: 250 of 1000 sent gives 25, and 999 of 1000 gives 99.
 			UpdatePercent = didSendCount * 100 / totalCount;
 		}
 
