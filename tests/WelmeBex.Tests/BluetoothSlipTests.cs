@@ -8,7 +8,6 @@ using VendorServer;
 using WelmeBex.Localize.Resource;
 using WelmeBex.ViewModels;
 using WelmeBex.Views;
-using Xamarin.Forms;
 using Xunit;
 
 namespace WelmeBex.Tests
@@ -30,8 +29,8 @@ namespace WelmeBex.Tests
             VendorFiles.WriteFirmware(VendorRoot, "RS", "1.4.0", VendorFiles.BuildFirmware(host, new byte[20], new byte[20]));
             try
             {
-                var (selection, firstItem) = VendorJobTests.ConnectForUpdate(first, "1.4.0");
-                var secondItem = VendorJobTests.ConnectForUpdate(selection, second);
+                var (selection, _) = VendorJobTests.ConnectForUpdate(first, "1.4.0");
+                VendorJobTests.ConnectForUpdate(selection, second);
                 var messages = new ConcurrentQueue<string>();
                 selection.PropertyChanged += (sender, e) => { if (e.PropertyName == "UpdateMessage") messages.Enqueue(selection.UpdateMessage); };
                 Click(selection.UpdateClick);
