@@ -68,9 +68,8 @@ namespace WelmeBex.Bluetooth
             {
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
-                    // Parses res.ToString(), not res.Result, unlike the other readers. The result
-                    // is cast through int to ushort, so a value out of range wraps.
-                    dv.Appearance = (ushort)int.Parse(res.ToString());
+                    // The result is cast through int to ushort, so a value out of range wraps.
+                    dv.Appearance = (ushort)int.Parse(res.Result.ToString());
                 }
                 if (callback != null)
                 {
@@ -568,10 +567,10 @@ namespace WelmeBex.Bluetooth
                 }
 
                 //Data set by Parsing angle
-                newLog.FiberAngle = angle / 10;
+                newLog.FiberAngle = angle / 10f;
 
                 //Data set by Parsing OffsetCore
-                newLog.OffsetCoreFINISH = offsetCore / 10;
+                newLog.OffsetCoreFINISH = offsetCore / 10f;
 
                 //Data set by Parsing Mode title
                 string modeTitle = Encoding.GetEncoding("ascii").GetString(receiveData, 119, 16).Replace("\0", string.Empty);

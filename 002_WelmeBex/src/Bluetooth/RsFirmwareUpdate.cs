@@ -402,9 +402,8 @@ namespace WelmeBex.Bluetooth
                     BLEResult res = await WriteBlockData(dv, firmware.HostBlocks[blockIdx].Data, "82337f5f-7ddb-4025-9250-3887260bd4fe", "b2835d99-316a-47e8-b80d-f50ded20c54a");
                     if (res.Status == BLEResponseStatus.Success)
                     {
-                        // Progress reports part 1 of 3; blockIdx is the index just sent, so the
-                        // last block reports Count-1 of Count.
-                        OnTransferProcessCallback(3, 1, firmware.HostBlocks.Count, blockIdx);
+                        // Progress reports part 1 of 3 and the number of blocks sent.
+                        OnTransferProcessCallback(3, 1, firmware.HostBlocks.Count, blockIdx + 1);
                         // The retry counter counts consecutive failures and resets on each
                         // success.
                         _faileTransferBlockCount = 0;
@@ -433,21 +432,27 @@ namespace WelmeBex.Bluetooth
                 }
                 else
                 {
-                    // Completion is reported, and Clear runs, before the confirm and load commands
-                    // are sent.
-                    DidUpdateFirmwareCallback();
                     BLEResult confirmRes = await DidTranferHostConfirm(dv);
                     if (confirmRes.Status == BLEResponseStatus.Success)
                     {
                         DependencyService.Get<INativeApp>().WriteLog("Firmware", " DidTranferHostConfirm " + dv.DeviceNickName + " success");
-                        LoadHostToDevice(dv);
+                        confirmRes = await LoadHostToDevice(dv);
+                    }
+                    if (confirmRes.Status != BLEResponseStatus.Success)
+                    {
+                        Clear(false);
+                        OnUpdateFailCallback(1);
+                    }
+                    else
+                    {
+                        DidUpdateFirmwareCallback();
                         DependencyService.Get<INativeApp>().WriteLog("Firmware", " DidUpdateFirmwareCallback " + dv.DeviceNickName + " succes s");
                         if (Device.RuntimePlatform.Equals("Android"))
                         {
                             await Task.Delay(1000);
                             // On Android the connection is closed a second after loading the new
                             // host.
-                            _BleInteract.CloseConnection(_targetDevice.Address);
+                            _BleInteract.CloseConnection(dv.Address);
                         }
 
                     }
