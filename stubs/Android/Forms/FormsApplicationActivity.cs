@@ -94,9 +94,21 @@ namespace Xamarin.Forms.Platform.Android
             Show();
         }
 
-        /// <summary>After the navigation stack changes, shows its new top page.</summary>
-        void OnNavigationRequested(object sender, NavigationRequestedEventArgs e) =>
+        /// <summary>
+        /// After the navigation stack changes, shows its new top page. The shown page, when it is
+        /// the one popped, gets Disappearing at once, before the navigation page removes it, as
+        /// the platform's pop transition does.
+        /// </summary>
+        void OnNavigationRequested(object sender, NavigationRequestedEventArgs e)
+        {
+            if (e.Page == _shown)
+            {
+                ((IPageController)_shown).SendDisappearing();
+                _shown = null;
+            }
+
             Device.BeginInvokeOnMainThread(Show);
+        }
 
         void Show()
         {
