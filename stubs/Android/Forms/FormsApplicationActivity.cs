@@ -94,26 +94,14 @@ namespace Xamarin.Forms.Platform.Android
             Show();
         }
 
-        /// <summary>
-        /// After the navigation stack changes, shows its new top page. The shown page, when it is
-        /// the one popped, gets Disappearing at once, before the navigation page removes it, as
-        /// the platform's pop transition does.
-        /// </summary>
-        void OnNavigationRequested(object sender, NavigationRequestedEventArgs e)
-        {
-            if (e.Page == _shown)
-            {
-                ((IPageController)_shown).SendDisappearing();
-                _shown = null;
-            }
-
-            Device.BeginInvokeOnMainThread(Show);
-        }
+        /// <summary>After the navigation stack changes, shows its new top page.</summary>
+        void OnNavigationRequested(object sender, NavigationRequestedEventArgs e) => Device.BeginInvokeOnMainThread(Show);
 
         /// <summary>A pop takes the shown page off the screen at once: it disappears before Forms removes it from the stack, as on the phone.</summary>
         void OnPopRequested(object sender, NavigationRequestedEventArgs e)
         {
             ((IPageController)_shown)?.SendDisappearing();
+            _shown = null;
             OnNavigationRequested(sender, e);
         }
 
