@@ -74,6 +74,14 @@ namespace WelmeBex.Tests
         protected static void Click(System.Windows.Input.ICommand command, object parameter = null) =>
             Host.RunOnMain(() => command.Execute(parameter));
 
+        /// <summary>Opens the setting screen from the shown page's header, as its setting icon does.</summary>
+        protected static ViewModels.AppSettingViewModel OpenSettings()
+        {
+            Send(eNavigationMessage.ShowAppSetting);
+            WaitForPage<Views.AppSettingScreen>();
+            return ViewModel<ViewModels.AppSettingViewModel>();
+        }
+
         /// <summary>Waits until a page of the type shows, and returns it.</summary>
         protected static T WaitForPage<T>() where T : Page
         {

@@ -19,13 +19,6 @@ namespace WelmeBex.Tests
     /// </summary>
     public class SettingsJobTests : AppTest
     {
-        static AppSettingViewModel OpenSettings()
-        {
-            Send(eNavigationMessage.ShowAppSetting);
-            WaitForPage<AppSettingScreen>();
-            return ViewModel<AppSettingViewModel>();
-        }
-
         static Intent LastIntent(string action) => ActivityThread.StartedIntents.LastOrDefault(i => i.Action == action);
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Android.App;
 using Android.Bluetooth.Fake;
@@ -24,24 +23,10 @@ namespace WelmeBex.Tests
     /// </summary>
     public class VendorJobTests : AppTest
     {
-        static AppSettingViewModel OpenSettings()
-        {
-            Send(eNavigationMessage.ShowAppSetting);
-            WaitForPage<AppSettingScreen>();
-            return ViewModel<AppSettingViewModel>();
-        }
-
-        /// <summary>Taps the button with this text in the page, as a finger does.</summary>
-        static void Tap(Element page, string text) => Host.RunOnMain(() => ((IButtonController)Buttons(page).First(b => b.Text == text)).SendClicked());
-
-        static IEnumerable<Button> Buttons(Element element) =>
-            element is Button button ? new[] { button } : ((IElementController)element).LogicalChildren.SelectMany(Buttons);
-
-        /// <summary>Waits until a confirm popup with this title shows and takes taps (its opening animation has ended).</summary>
+        /// <summary>Waits until a confirm popup with this title shows.</summary>
         static ConfirmPopupPage WaitForConfirm(string title)
         {
-            var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", BindingFlags.NonPublic | BindingFlags.Instance);
-            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && popup.ScreenVM is ViewModels.Base.BaseConfirmViewModel confirm && confirm.Title == title && (bool)appeared.GetValue(popup)), "No popup \"" + title + "\"");
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage popup && popup.ScreenVM is ViewModels.Base.BaseConfirmViewModel confirm && confirm.Title == title), "No popup \"" + title + "\"");
             return (ConfirmPopupPage)TopPopup;
         }
 
@@ -68,7 +53,7 @@ namespace WelmeBex.Tests
 
                 VendorFiles.WriteStoreVersion(VendorRoot, "1.1", "https://store.example/welmebex");
                 Restart();
-                Tap(WaitForConfirm(AppResources.TOP_SCREEN_CONFIRM_UPDATE_APP), AppResources.YES);
+                ToolSteps.Tap(WaitForConfirm(AppResources.TOP_SCREEN_CONFIRM_UPDATE_APP), AppResources.YES);
                 Assert.Equal("https://store.example/welmebex", ActivityThread.StartedIntents.Last(i => i.Action == Intent.ActionView).Data.ToString());
                 Assert.Null(TopPopup);
             }
@@ -129,7 +114,7 @@ namespace WelmeBex.Tests
                 Click(ViewModel<DistributorInformationModel>().ChooseFromListClicked);
                 WaitForPage<DistributorListScreen>();
                 var list = ViewModel<DistributorListModel>();
-                Tap(WaitForConfirm(AppResources.DISTRIBUTOR_DOWNLOAD_FAIL_MESSAGE), AppResources.NO);
+                ToolSteps.Tap(WaitForConfirm(AppResources.DISTRIBUTOR_DOWNLOAD_FAIL_MESSAGE), AppResources.NO);
                 Assert.True(Host.WaitFor(() => !list.ShowLoading));
                 Assert.Null(TopPopup);
             }
@@ -206,7 +191,7 @@ namespace WelmeBex.Tests
                 Assert.True(Host.WaitFor(() => TopPopup is FirmwareUpdateProcessPopupPage));
                 Assert.Equal(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE, selection.UpdateMessage);
                 Assert.Null(tool.FlashedHost);
-                Tap(TopPopup, AppResources.CANCEL);
+                ToolSteps.Tap(TopPopup, AppResources.CANCEL);
                 Assert.True(Host.WaitFor(() => TopPopup == null));
             }
             finally
