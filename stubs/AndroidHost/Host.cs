@@ -144,11 +144,21 @@ namespace AndroidHost
             WaitIdle();
         }
 
-        public static void RunOnMain(Action action) => RunOnMain(() =>
+        /// <summary>Runs the work on the main thread (at once when called there), then waits for the queue to drain.</summary>
+        public static void RunOnMain(Action action)
         {
-            action();
-            return Task.CompletedTask;
-        });
+            if (Looper.MainLooper.IsCurrentThread)
+            {
+                action();
+                return;
+            }
+
+            RunOnMain(() =>
+            {
+                action();
+                return Task.CompletedTask;
+            });
+        }
 
         public static T RunOnMain<T>(Func<T> func)
         {

@@ -2,9 +2,13 @@
 // app current, OnStart sends it Start, and the page shown (the main page, the top of a
 // NavigationPage after each push or pop) gets Appearing, the page it replaces Disappearing, as the
 // real platform does when its renderers attach; OnDestroy gives the shown page Disappearing, as
-// the platform's disposal of its renderers does. No renderers are made.
+// the platform's disposal of its renderers does. The main page and each popup are shown through
+// Platform, which makes their renderers. A page's alert or action sheet is printed as an ALERT line
+// and waits for an answer (Alert.Click).
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using Android.App;
 using Android.OS;
 using Xamarin.Forms.Internals;
@@ -33,6 +37,19 @@ namespace Xamarin.Forms.Platform.Android
             _application = application ?? throw new ArgumentNullException(nameof(application));
             Xamarin.Forms.Application.SetCurrentApplication(application);
             ApplicationLoading?.Invoke(application);
+            Alert.Open.Clear();
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, args) =>
+                Alert.Show(args.Title, args.Message, new[] { args.Accept, args.Cancel }, button => args.SetResult(button == args.Accept)));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName, (page, args) =>
+                Alert.Show(args.Title, null, args.Buttons.Concat(new[] { args.Destruction, args.Cancel }), args.SetResult));
+            // A popup is a page of the application too.
+            application.PageAppearing += (sender, page) =>
+            {
+                if (page.Parent is Xamarin.Forms.Application)
+                {
+                    Platform.Show(page);
+                }
+            };
             application.PropertyChanged += (sender, e) =>
             {
                 if (e.PropertyName == nameof(Xamarin.Forms.Application.MainPage))
@@ -67,6 +84,7 @@ namespace Xamarin.Forms.Platform.Android
                 _shown = null;
             }
 
+            Platform.Clear();
             base.OnDestroy();
         }
 
@@ -119,12 +137,50 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             _shown = page;
+            Platform.Show(_navigationPage ?? page);
             if (_navigationPage != null)
             {
                 ((IPageController)_navigationPage).SendAppearing();
             }
 
             ((IPageController)page)?.SendAppearing();
+        }
+    }
+
+    /// <summary>Stand-in: an alert or action sheet that a page shows, printed as an ALERT line; the run or the test answers it with <see cref="Click"/>.</summary>
+    public sealed class Alert
+    {
+        readonly Action<string> _answer;
+
+        Alert(string title, string message, IEnumerable<string> buttons, Action<string> answer)
+        {
+            Title = title;
+            Message = message;
+            Buttons = buttons.Where(b => b != null).ToList();
+            _answer = answer;
+        }
+
+        /// <summary>The alerts shown and not answered, the newest last.</summary>
+        public static List<Alert> Open { get; } = new List<Alert>();
+
+        public string Title { get; }
+
+        public string Message { get; }
+
+        public IReadOnlyList<string> Buttons { get; }
+
+        internal static void Show(string title, string message, IEnumerable<string> buttons, Action<string> answer)
+        {
+            var alert = new Alert(title, message, buttons, answer);
+            Open.Add(alert);
+            Console.WriteLine("ALERT " + title + " | " + message + " | " + string.Join(" | ", alert.Buttons));
+        }
+
+        /// <summary>Taps a button of the alert, which closes it.</summary>
+        public void Click(string button)
+        {
+            Open.Remove(this);
+            _answer(Buttons.Contains(button) ? button : throw new ArgumentException("The alert has no button " + button));
         }
     }
 }

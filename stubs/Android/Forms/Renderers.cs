@@ -1,9 +1,17 @@
 // Stand-in for the renderer bases of Xamarin.Forms.Platform.Android 5.0 (VisualElementRenderer<T>,
-// ViewRenderer<TView,TNativeView> and the built-in renderers that the app derives): shells with
-// the real shapes. Nothing here creates renderers, so they draw nothing.
+// ViewRenderer<TView,TNativeView> and the built-in renderers that the app derives), with the real
+// shapes, and for its Platform: when a page shows, each element of it whose type has a renderer
+// exported with ExportRenderer gets one, as Platform.CreateRendererWithContext makes it; elements
+// added later get theirs, and a removed element's renderer is disposed. A list's rows are made, as
+// its renderer makes them, and their views get renderers too. The built-in renderers
+// make their native controls; a button's click and a tap on an element with a tap gesture reach
+// Forms. Nothing is drawn.
 using System;
+using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
-using System.Runtime.CompilerServices;
+using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
@@ -95,6 +103,32 @@ namespace Xamarin.Forms.Platform.Android
 
         void IVisualElementRenderer.SetElement(VisualElement element) => SetElement((TElement)element);
 
+        /// <summary>As Forms' gesture handling: the release of a touch taps the element's single-tap recognizers.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            var taps = (Element as Xamarin.Forms.View)?.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired == 1).ToList();
+            if (e.Action == MotionEventActions.Up)
+            {
+                taps?.ForEach(t => t.SendTapped((Xamarin.Forms.View)(VisualElement)Element));
+            }
+
+            return taps?.Count > 0 || base.OnTouchEvent(e);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && Element != null)
+            {
+                Element.PropertyChanged -= OnElementPropertyChanged;
+                if (Platform.GetRenderer(Element) == this)
+                {
+                    Platform.SetRenderer(Element, null);
+                }
+            }
+
+            base.Dispose(disposing);
+        }
+
         protected virtual void OnElementChanged(ElementChangedEventArgs<TElement> e)
         {
             ElementChanged?.Invoke(this, new VisualElementChangedEventArgs(e.OldElement, e.NewElement));
@@ -119,6 +153,19 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         public TNativeView Control { get; private set; }
+
+        /// <summary>The native control that the element gets when it has none yet; null: none.</summary>
+        protected virtual TNativeView CreateNativeControl() => null;
+
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            if (Control == null && e.NewElement != null && CreateNativeControl() is TNativeView control)
+            {
+                SetNativeControl(control);
+            }
+
+            base.OnElementChanged(e);
+        }
 
         protected void SetNativeControl(TNativeView control)
         {
@@ -154,6 +201,8 @@ namespace Xamarin.Forms.Platform.Android
         public EntryRenderer()
         {
         }
+
+        protected override FormsEditText CreateNativeControl() => new FormsEditText(Context);
     }
 
     public class DatePickerRenderer : ViewRenderer<DatePicker, EditText>
@@ -166,6 +215,8 @@ namespace Xamarin.Forms.Platform.Android
         public DatePickerRenderer()
         {
         }
+
+        protected override EditText CreateNativeControl() => new EditText(Context);
     }
 
     public class TimePickerRenderer : ViewRenderer<TimePicker, EditText>
@@ -178,6 +229,8 @@ namespace Xamarin.Forms.Platform.Android
         public TimePickerRenderer()
         {
         }
+
+        protected override EditText CreateNativeControl() => new EditText(Context);
     }
 
     public class ListViewRenderer : ViewRenderer<Xamarin.Forms.ListView, global::Android.Widget.ListView>
@@ -190,6 +243,8 @@ namespace Xamarin.Forms.Platform.Android
         public ListViewRenderer()
         {
         }
+
+        protected override global::Android.Widget.ListView CreateNativeControl() => new global::Android.Widget.ListView(Context);
     }
 
     public class ButtonRenderer : ViewRenderer<Xamarin.Forms.Button, global::Android.Widget.Button>
@@ -201,6 +256,26 @@ namespace Xamarin.Forms.Platform.Android
         [Obsolete("This constructor is obsolete as of version 2.5. Please use ButtonRenderer(Context) instead.")]
         public ButtonRenderer()
         {
+        }
+
+        /// <summary>A click on the native button clicks the Forms button (its command, then its Clicked handlers).</summary>
+        protected override global::Android.Widget.Button CreateNativeControl()
+        {
+            var button = new global::Android.Widget.Button(Context);
+            button.SetOnClickListener(new ClickListener(this));
+            return button;
+        }
+
+        sealed class ClickListener : Java.Lang.Object, AView.IOnClickListener
+        {
+            readonly ButtonRenderer _renderer;
+
+            public ClickListener(ButtonRenderer renderer)
+            {
+                _renderer = renderer;
+            }
+
+            public void OnClick(AView v) => ((IButtonController)_renderer.Element)?.SendClicked();
         }
     }
 
@@ -214,6 +289,8 @@ namespace Xamarin.Forms.Platform.Android
         public LabelRenderer()
         {
         }
+
+        protected override TextView CreateNativeControl() => new TextView(Context);
     }
 
     public class ImageRenderer : ViewRenderer<Image, ImageView>
@@ -226,6 +303,8 @@ namespace Xamarin.Forms.Platform.Android
         public ImageRenderer()
         {
         }
+
+        protected override ImageView CreateNativeControl() => new ImageView(Context);
     }
 
     /// <summary>Forms 5's ScrollView renderer; the horizontal scroller sits in the private field _hScrollView.</summary>
@@ -266,22 +345,142 @@ namespace Xamarin.Forms.Platform.Android
             : global::Android.Graphics.Color.Argb((int)(self.A * 255), (int)(self.R * 255), (int)(self.G * 255), (int)(self.B * 255));
     }
 
-    /// <summary>The renderer of each element; nothing creates renderers here.</summary>
+    /// <summary>The renderer of each element, made as the platform makes it when it shows a page.</summary>
     public class Platform
     {
-        static readonly ConditionalWeakTable<VisualElement, IVisualElementRenderer> s_renderers = new ConditionalWeakTable<VisualElement, IVisualElementRenderer>();
+        public static readonly BindableProperty RendererProperty = BindableProperty.CreateAttached("Renderer", typeof(IVisualElementRenderer), typeof(Platform), default(IVisualElementRenderer));
+
+        static readonly PropertyInfo s_isPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        static readonly List<Page> s_shown = new List<Page>();
+        static readonly Dictionary<INotifyCollectionChanged, Xamarin.Forms.ListView> s_lists = new Dictionary<INotifyCollectionChanged, Xamarin.Forms.ListView>();
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Xamarin.Forms.ListView, List<Cell>> s_rows = new System.Runtime.CompilerServices.ConditionalWeakTable<Xamarin.Forms.ListView, List<Cell>>();
 
         [Obsolete("CreateRenderer(VisualElement) is obsolete as of version 2.5. Please use CreateRendererWithContext(VisualElement, Context) instead.")]
-        public static IVisualElementRenderer CreateRenderer(VisualElement element) => null;
+        public static IVisualElementRenderer CreateRenderer(VisualElement element) => CreateRendererWithContext(element, Forms.Context);
 
-        public static IVisualElementRenderer GetRenderer(VisualElement bindable) => s_renderers.TryGetValue(bindable, out var renderer) ? renderer : null;
-
-        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
+        /// <summary>The exported renderer of the element's type (or of its nearest base type) with the element set; null when none is exported.</summary>
+        public static IVisualElementRenderer CreateRendererWithContext(VisualElement element, Context context)
         {
-            s_renderers.Remove(bindable);
-            if (value != null)
+            var type = Xamarin.Forms.Internals.Registrar.Registered.GetHandlerTypeForObject(element);
+            if (type == null || !typeof(IVisualElementRenderer).IsAssignableFrom(type))
             {
-                s_renderers.Add(bindable, value);
+                return null;
+            }
+
+            var renderer = (IVisualElementRenderer)(type.GetConstructor(new[] { typeof(Context) }) != null ? Activator.CreateInstance(type, context) : Activator.CreateInstance(type));
+            renderer.SetElement(element);
+            return renderer;
+        }
+
+        public static IVisualElementRenderer GetRenderer(VisualElement bindable) => (IVisualElementRenderer)bindable.GetValue(RendererProperty);
+
+        public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value) => bindable.SetValue(RendererProperty, value);
+
+        /// <summary>
+        /// Shows a page of the application (its main page or a popup): it and the pages under it are
+        /// platform-enabled, and each element gets its renderer, now and when it is added later,
+        /// until the page leaves the application.
+        /// </summary>
+        internal static void Show(Page page)
+        {
+            if (s_shown.Contains(page))
+            {
+                return;
+            }
+
+            s_shown.Add(page);
+            page.DescendantAdded += OnDescendantAdded;
+            page.DescendantRemoved += OnDescendantRemoved;
+            page.PropertyChanged += OnPagePropertyChanged;
+            Attach(page);
+        }
+
+        /// <summary>Takes every shown page down, as the platform's disposal does.</summary>
+        internal static void Clear() => s_shown.ToList().ForEach(Remove);
+
+        static void OnPagePropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == nameof(Element.Parent) && ((Page)sender).Parent == null)
+            {
+                Remove((Page)sender);
+            }
+        }
+
+        static void Remove(Page page)
+        {
+            s_shown.Remove(page);
+            page.DescendantAdded -= OnDescendantAdded;
+            page.DescendantRemoved -= OnDescendantRemoved;
+            page.PropertyChanged -= OnPagePropertyChanged;
+            Detach(page);
+        }
+
+        static void OnDescendantAdded(object sender, ElementEventArgs e) => Attach(e.Element);
+
+        static void OnDescendantRemoved(object sender, ElementEventArgs e) => Detach(e.Element);
+
+        static void OnRowsChanged(object sender, NotifyCollectionChangedEventArgs e) => Attach(s_lists[(INotifyCollectionChanged)sender]);
+
+        /// <summary>Stand-in: the cells of the list's rows, one for each item, as its renderer makes them and, when the items change, rebinds them.</summary>
+        public static IReadOnlyList<Cell> GetRows(Xamarin.Forms.ListView list)
+        {
+            var templated = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var cells = s_rows.GetOrCreateValue(list);
+            int count = templated.ListProxy?.Count ?? 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (i < cells.Count)
+                {
+                    cells[i] = templated.UpdateContent(cells[i], i);
+                }
+                else
+                {
+                    cells.Add(templated.ActivateContent(i, templated.ListProxy[i]));
+                }
+            }
+
+            cells.RemoveRange(count, cells.Count - count);
+            return cells;
+        }
+
+        static INotifyCollectionChanged Rows(Xamarin.Forms.ListView list) => (INotifyCollectionChanged)((ITemplatedItemsView<Cell>)list).TemplatedItems;
+
+        /// <summary>The element and all under it; under a list, the views of its rows' cells.</summary>
+        static IEnumerable<Element> AndDescendants(Element element) => new[] { element }.Concat(((IElementController)element).LogicalChildren
+            .Concat(element is Xamarin.Forms.ListView list ? GetRows(list).OfType<ViewCell>().Select(c => c.View).Where(v => v != null) : Enumerable.Empty<Element>())
+            .SelectMany(AndDescendants));
+
+        static void Attach(Element root)
+        {
+            foreach (var element in AndDescendants(root).OfType<VisualElement>().Where(v => GetRenderer(v) == null))
+            {
+                if (element is Page)
+                {
+                    s_isPlatformEnabled.SetValue(element, true);
+                }
+
+                if (element is Xamarin.Forms.ListView list && !s_lists.ContainsKey(Rows(list)))
+                {
+                    s_lists[Rows(list)] = list;
+                    Rows(list).CollectionChanged += OnRowsChanged;
+                }
+
+                SetRenderer(element, CreateRendererWithContext(element, Forms.Context));
+            }
+        }
+
+        static void Detach(Element root)
+        {
+            foreach (var element in AndDescendants(root).OfType<VisualElement>())
+            {
+                if (element is Xamarin.Forms.ListView list && s_lists.Remove(Rows(list)))
+                {
+                    Rows(list).CollectionChanged -= OnRowsChanged;
+                }
+
+                s_isPlatformEnabled.SetValue(element, false);
+                GetRenderer(element)?.Dispose();
+                SetRenderer(element, null);
             }
         }
     }

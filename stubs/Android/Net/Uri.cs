@@ -1,4 +1,5 @@
-// Stand-in for Mono.Android's Android.Net.Uri, ConnectivityManager and NetworkInfo (one network, always connected).
+// Stand-in for Mono.Android's Android.Net.Uri, ConnectivityManager and NetworkInfo (one network,
+// connected unless the phone is offline).
 namespace Android.Net
 {
     public sealed class Uri : Java.Lang.Object, Android.OS.IParcelable
@@ -23,7 +24,10 @@ namespace Android.Net
 
     public class ConnectivityManager : Java.Lang.Object
     {
-        public NetworkInfo[] GetAllNetworkInfo() => new[] { new NetworkInfo() };
+        /// <summary>Stand-in: the phone has no network while this is set (by a test).</summary>
+        public static bool Offline { get; set; }
+
+        public NetworkInfo[] GetAllNetworkInfo() => Offline ? new NetworkInfo[0] : new[] { new NetworkInfo() };
     }
 
     public class NetworkInfo : Java.Lang.Object

@@ -1,6 +1,9 @@
 // Stand-in for the Xamarin.Android.Support libraries (v4 ViewPager, PagerAdapter, FileProvider,
-// v7 RecyclerView): shells that keep their adapters and positions, and draw nothing.
+// v7 RecyclerView): they keep their adapters and positions, and draw nothing. A pager asks its
+// adapter for every page when the adapter is set or changes.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Views;
 
@@ -13,9 +16,10 @@ namespace Android.Support.V4.View
 
         public abstract int Count { get; }
 
-        public virtual void NotifyDataSetChanged()
-        {
-        }
+        /// <summary>Raised by <see cref="NotifyDataSetChanged"/>: the pager that shows this adapter updates its pages.</summary>
+        internal event Action Changed;
+
+        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
 
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
@@ -30,11 +34,36 @@ namespace Android.Support.V4.View
 
     public class ViewPager : ViewGroup
     {
+        readonly List<KeyValuePair<int, Java.Lang.Object>> _pages = new List<KeyValuePair<int, Java.Lang.Object>>();
+        PagerAdapter _adapter;
+
         public ViewPager(Context context) : base(context)
         {
         }
 
-        public PagerAdapter Adapter { get; set; }
+        public PagerAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                if (_adapter != null)
+                {
+                    _adapter.Changed -= Populate;
+                    _pages.ForEach(p => _adapter.DestroyItem(this, p.Key, p.Value));
+                    _pages.Clear();
+                }
+
+                _adapter = value;
+                if (value != null)
+                {
+                    value.Changed += Populate;
+                }
+
+                Populate();
+            }
+        }
+
+        public int CurrentItem { get; private set; }
 
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
 
@@ -42,8 +71,33 @@ namespace Android.Support.V4.View
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
 
+        /// <summary>Shows the page; when it is another page, PageSelected is raised, as after a swipe.</summary>
         public void SetCurrentItem(int item, bool smoothScroll)
         {
+            item = Math.Max(0, Math.Min(item, (_adapter?.Count ?? 1) - 1));
+            if (item != CurrentItem)
+            {
+                CurrentItem = item;
+                PageSelected?.Invoke(this, new PageSelectedEventArgs(item));
+            }
+        }
+
+        /// <summary>Every page is kept: a page the adapter no longer holds (PositionNone, or past its count) is destroyed, and a missing one instantiated.</summary>
+        void Populate()
+        {
+            foreach (var page in _pages.Where(p => p.Key >= _adapter.Count || _adapter.GetItemPosition(p.Value) == PagerAdapter.PositionNone).ToList())
+            {
+                _pages.Remove(page);
+                _adapter.DestroyItem(this, page.Key, page.Value);
+            }
+
+            for (int i = 0; i < (_adapter?.Count ?? 0); i++)
+            {
+                if (!_pages.Any(p => p.Key == i))
+                {
+                    _pages.Add(new KeyValuePair<int, Java.Lang.Object>(i, _adapter.InstantiateItem(this, i)));
+                }
+            }
         }
 
         public class PageScrolledEventArgs : EventArgs

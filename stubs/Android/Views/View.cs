@@ -1,7 +1,11 @@
-// Stand-in for Mono.Android's Android.Views.View, ViewGroup and Window: shells that keep their
-// properties, children and listeners, and draw nothing.
+// Stand-in for Mono.Android's Android.Views.View, ViewGroup, Window and LayoutInflater: views that
+// keep their properties, children and listeners and draw nothing. Clicks, long clicks and touches
+// reach the listeners that the code set; LayoutInflater builds the view tree of a layout in the
+// app's Resources/layout.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -154,19 +158,51 @@ namespace Android.Views
         {
         }
 
-        public virtual bool OnTouchEvent(MotionEvent e) => false;
+        IOnClickListener _onClick;
+        IOnLongClickListener _onLongClick;
+        IOnTouchListener _onTouch;
+
+        /// <summary>As Android: a clickable view takes the touch, and its release is a click.</summary>
+        public virtual bool OnTouchEvent(MotionEvent e)
+        {
+            if (Clickable && Enabled && e.Action == MotionEventActions.Up)
+            {
+                PerformClick();
+            }
+
+            return Clickable;
+        }
+
+        /// <summary>A touch on this view: its touch listener, then its Touch handlers, then <see cref="OnTouchEvent"/>, until one takes it.</summary>
+        public virtual bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (Enabled && _onTouch != null && _onTouch.OnTouch(this, e))
+            {
+                return true;
+            }
+
+            var args = new TouchEventArgs(true, e);
+            Touch?.Invoke(this, args);
+            return Touch != null && args.Handled || OnTouchEvent(e);
+        }
+
+        public bool PerformClick()
+        {
+            _onClick?.OnClick(this);
+            return _onClick != null;
+        }
+
+        public bool PerformLongClick() => _onLongClick?.OnLongClick(this) ?? false;
 
         public void SetOnClickListener(IOnClickListener l)
         {
+            _onClick = l;
+            Clickable = true;
         }
 
-        public void SetOnLongClickListener(IOnLongClickListener l)
-        {
-        }
+        public void SetOnLongClickListener(IOnLongClickListener l) => _onLongClick = l;
 
-        public void SetOnTouchListener(IOnTouchListener l)
-        {
-        }
+        public void SetOnTouchListener(IOnTouchListener l) => _onTouch = l;
 
         public event EventHandler<TouchEventArgs> Touch;
 
@@ -225,9 +261,10 @@ namespace Android.Views
 
         public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
 
+        /// <summary>As Android, a child added with no layout parameters gets the defaults (wrap content).</summary>
         public virtual void AddView(View child, int index, LayoutParams @params)
         {
-            child.LayoutParameters = @params;
+            child.LayoutParameters = @params ?? new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
             Children.Insert(index < 0 || index > Children.Count ? Children.Count : index, child);
         }
 
@@ -237,6 +274,20 @@ namespace Android.Views
         }
 
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+
+        public int ChildCount => Children.Count;
+
+        public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
+
+        /// <summary>
+        /// Nothing is laid out, so every child is under the finger: unless this group intercepts
+        /// the touch, the children are offered it from the top one down, then the group itself.
+        /// </summary>
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            return !OnInterceptTouchEvent(e) && Children.AsEnumerable().Reverse().ToList().Any(child => child.Visibility == ViewStates.Visible && child.DispatchTouchEvent(e))
+                || base.DispatchTouchEvent(e);
+        }
 
         public class LayoutParams : Java.Lang.Object
         {
@@ -282,9 +333,14 @@ namespace Android.Views
         public View DecorView { get; } = new Android.Widget.FrameLayout(Android.App.Application.Context);
     }
 
-    /// <summary>Inflates a layout as a shell: an empty FrameLayout with no children.</summary>
+    /// <summary>
+    /// Inflates a layout of the app's Resources/layout: each tag becomes the view of that class
+    /// (Android.Widget, Android.Views, or a full class name), with its android:id and children.
+    /// </summary>
     public class LayoutInflater : Java.Lang.Object
     {
+        static readonly XNamespace s_android = "http://schemas.android.com/apk/res/android";
+
         readonly Context _context;
 
         LayoutInflater(Context context)
@@ -296,7 +352,8 @@ namespace Android.Views
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {
-            var view = new Android.Widget.FrameLayout(_context);
+            var name = Android.Content.Res.Resources.NameOf("Layout", resource);
+            var view = Create(XDocument.Load(Android.Content.Res.Resources.Folder(System.IO.Path.Combine("Resources", "layout", name + ".xml"))).Root);
             if (attachToRoot)
             {
                 root.AddView(view);
@@ -304,6 +361,35 @@ namespace Android.Views
             }
 
             return view;
+        }
+
+        View Create(XElement element)
+        {
+            var tag = element.Name.LocalName;
+            var type = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(tag, false, true) ?? a.GetType("Android.Widget." + tag) ?? a.GetType("Android.Views." + tag))
+                .FirstOrDefault(t => t != null) ?? throw new InflateException("Error inflating class " + tag);
+            var view = (View)(type.GetConstructor(new[] { typeof(Context), typeof(IAttributeSet) })?.Invoke(new object[] { _context, null }) ?? Activator.CreateInstance(type, _context));
+            var id = ((string)element.Attribute(s_android + "id"))?.Split('/').Last();
+            if (id != null)
+            {
+                view.Id = Android.Content.Res.Resources.IdOf("Id", id);
+            }
+
+            view.Visibility = (string)element.Attribute(s_android + "visibility") == "gone" ? ViewStates.Gone : ViewStates.Visible;
+            view.Clickable = (string)element.Attribute(s_android + "clickable") == "true";
+            foreach (var child in element.Elements())
+            {
+                ((ViewGroup)view).AddView(Create(child));
+            }
+
+            return view;
+        }
+    }
+
+    public class InflateException : Java.Lang.RuntimeException
+    {
+        public InflateException(string message) : base(message)
+        {
         }
     }
 

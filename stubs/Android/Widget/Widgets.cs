@@ -1,7 +1,9 @@
-// Stand-in for Mono.Android's Android.Widget: view shells that keep their text, images, adapters
-// and listeners, and draw nothing; Toast writes to the console.
+// Stand-in for Mono.Android's Android.Widget: views that keep their text, images, adapters and
+// listeners, and draw nothing; Toast writes to the console. A list asks its adapter for each row
+// when the adapter is set or changes; a seek bar reports its changes to its listener.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
@@ -186,9 +188,29 @@ namespace Android.Widget
         {
         }
 
+        int _progress;
+
         public int Max { get; set; } = 100;
 
-        public int Progress { get; set; }
+        public int Progress
+        {
+            get => _progress;
+            set => SetProgress(value, false);
+        }
+
+        internal void SetProgress(int value, bool fromUser)
+        {
+            value = Math.Max(0, Math.Min(Max, value));
+            if (value != _progress)
+            {
+                _progress = value;
+                OnProgressChanged(fromUser);
+            }
+        }
+
+        internal virtual void OnProgressChanged(bool fromUser)
+        {
+        }
     }
 
     public class AbsSeekBar : ProgressBar
@@ -215,6 +237,30 @@ namespace Android.Widget
         }
 
         public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => _listener = l;
+
+        internal override void OnProgressChanged(bool fromUser) => _listener?.OnProgressChanged(this, Progress, fromUser);
+
+        /// <summary>A drag of the thumb. Nothing is laid out here, so the track counts one pixel a step: a touch at x sets progress x.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled)
+            {
+                return false;
+            }
+
+            if (e.Action == MotionEventActions.Down)
+            {
+                _listener?.OnStartTrackingTouch(this);
+            }
+
+            SetProgress((int)Math.Round(e.GetX()), true);
+            if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
+            {
+                _listener?.OnStopTrackingTouch(this);
+            }
+
+            return true;
+        }
 
         public interface IOnSeekBarChangeListener : Android.Runtime.IJavaObject
         {
@@ -251,15 +297,31 @@ namespace Android.Widget
 
         public abstract View GetView(int position, View convertView, ViewGroup parent);
 
-        public virtual void NotifyDataSetChanged()
-        {
-        }
+        /// <summary>Raised by <see cref="NotifyDataSetChanged"/>: the lists that show this adapter ask it for their rows again.</summary>
+        internal event Action Changed;
+
+        public virtual void NotifyDataSetChanged() => Changed?.Invoke();
     }
 
     public class AdapterView : ViewGroup
     {
         public AdapterView(Context context) : base(context)
         {
+        }
+
+        /// <summary>A tap on the row at this position: its ItemClick handlers run.</summary>
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            ItemClick?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+            return ItemClick != null;
+        }
+
+        /// <summary>Stand-in: a long press on the row at this position, which runs its ItemLongClick handlers.</summary>
+        public bool PerformItemLongClick(View view, int position, long id)
+        {
+            var args = new ItemLongClickEventArgs(true, this, view, position, id);
+            ItemLongClick?.Invoke(this, args);
+            return ItemLongClick != null && args.Handled;
         }
 
         public event EventHandler<ItemClickEventArgs> ItemClick;
@@ -310,10 +372,41 @@ namespace Android.Widget
 
     public class ListView : AbsListView
     {
+        IListAdapter _adapter;
+
         public ListView(Context context) : base(context)
         {
         }
 
-        public IListAdapter Adapter { get; set; }
+        public IListAdapter Adapter
+        {
+            get => _adapter;
+            set
+            {
+                if (_adapter is BaseAdapter old)
+                {
+                    old.Changed -= Populate;
+                }
+
+                _adapter = value;
+                if (value is BaseAdapter adapter)
+                {
+                    adapter.Changed += Populate;
+                }
+
+                Populate();
+            }
+        }
+
+        /// <summary>The rows: the adapter's view for each position, each row of before handed back as its convert view.</summary>
+        void Populate()
+        {
+            var rows = Children.ToList();
+            Children.Clear();
+            for (int i = 0; i < (_adapter?.Count ?? 0); i++)
+            {
+                AddView(_adapter.GetView(i, i < rows.Count ? rows[i] : null, this));
+            }
+        }
     }
 }

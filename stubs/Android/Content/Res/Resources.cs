@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Content.Res: Resources (display metrics, dimensions from
-// values/dimens.xml, raw files) and AssetManager, reading the Droid project's Resources/ and Assets/
+// values/dimens.xml, raw files, layouts) and AssetManager, reading the Droid project's Resources/ and Assets/
 // folders that its build copies next to the program. Ids are mapped to names through the app's
 // generated Resource class.
 using System;
@@ -22,6 +22,24 @@ namespace Android.Content.Res
 
         internal static string Folder(string name) => Path.Combine(AppContext.BaseDirectory, name);
 
+        /// <summary>The constants of a kind (Raw, Dimension...) in the app's Resource class.</summary>
+        static IEnumerable<FieldInfo> Constants(string kind) => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+        {
+            try
+            {
+                return a.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                return e.Types.Where(t => t != null).ToArray();
+            }
+        }).Where(t => t.Name == kind && t.DeclaringType?.Name == "Resource")
+        .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static)).Where(f => f.FieldType == typeof(int));
+
+        /// <summary>The value of resource <paramref name="name"/> of a kind (Id...) in the app's Resource class.</summary>
+        internal static int IdOf(string kind, string name) => (int)(Constants(kind).FirstOrDefault(f => f.Name == name)?.GetValue(null)
+            ?? throw new NotFoundException(kind + "/" + name));
+
         /// <summary>The name of resource <paramref name="id"/> of a kind (Raw, Dimension...) in the app's Resource class.</summary>
         internal static string NameOf(string kind, int id)
         {
@@ -29,19 +47,7 @@ namespace Android.Content.Res
             {
                 if (!s_names.TryGetValue((kind, id), out var name))
                 {
-                    name = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
-                    {
-                        try
-                        {
-                            return a.GetTypes();
-                        }
-                        catch (ReflectionTypeLoadException e)
-                        {
-                            return e.Types.Where(t => t != null).ToArray();
-                        }
-                    }).Where(t => t.Name == kind && t.DeclaringType?.Name == "Resource")
-                    .SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
-                    .FirstOrDefault(f => f.FieldType == typeof(int) && (int)f.GetValue(null) == id)?.Name;
+                    name = Constants(kind).FirstOrDefault(f => (int)f.GetValue(null) == id)?.Name;
                     if (name == null)
                     {
                         throw new NotFoundException("Resource ID #0x" + id.ToString("x"));
