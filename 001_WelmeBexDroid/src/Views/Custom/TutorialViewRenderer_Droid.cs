@@ -7,6 +7,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(TutorialView), typeof(WelmeBex.Droid.Views.Custom.TutorialViewRenderer_Droid))]
 namespace WelmeBex.Droid.Views.Custom
 {
     /// <summary>

@@ -3,6 +3,7 @@ using Xamarin.Forms.Platform.Android;
 using Android.Support.V4.Graphics.Drawable;
 using Xamarin.Forms;
 
+[assembly: ExportRenderer(typeof(WelmeBex.Views.Customs.BorderStackView), typeof(WelmeBex.Droid.Views.Customs.BorderStackView_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>

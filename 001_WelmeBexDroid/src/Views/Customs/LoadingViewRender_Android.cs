@@ -5,6 +5,7 @@ using WelmeBex.Droid.Views.Custom;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(LoadingView), typeof(WelmeBex.Droid.Views.Customs.LoadingViewRender_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>

@@ -8,6 +8,7 @@ using WelmeBex.Views.Customs;
 using Xamarin.Forms.Platform.Android;
 using Paint = Android.Graphics.Paint;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(RoundedCornerStackView), typeof(WelmeBex.Droid.Views.Customs.RoundedCornerStackView_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>

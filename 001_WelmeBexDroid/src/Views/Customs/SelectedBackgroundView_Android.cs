@@ -7,6 +7,7 @@ using Android.Graphics;
 using System;
 using WelmeBex.Views.Customs;
 
+[assembly: ExportRenderer(typeof(SelectedBackgroundView), typeof(WelmeBex.Droid.Views.Customs.SelectedBackgroundView_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>

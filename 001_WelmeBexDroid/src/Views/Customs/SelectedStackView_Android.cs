@@ -7,6 +7,7 @@ using Android.Graphics;
 using System;
 
 
+[assembly: ExportRenderer(typeof(WelmeBex.Views.Customs.SelectedStackView), typeof(WelmeBex.Droid.Views.Customs.SelectedStackView_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>

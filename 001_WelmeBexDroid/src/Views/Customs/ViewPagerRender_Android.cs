@@ -6,6 +6,7 @@ using Xamarin.Forms.Platform.Android;
 using WelmeBex.Droid.Views.Customs;
 using WelmeBex.Views.Customs;
 
+[assembly: ExportRenderer(typeof(PagerView), typeof(ViewPagerRender_Android))]
 namespace WelmeBex.Droid.Views.Customs
 {
     /// <summary>
