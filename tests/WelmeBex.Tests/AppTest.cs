@@ -66,18 +66,35 @@ namespace WelmeBex.Tests
 
         protected static string Pref(string key) => Host.RunOnMain(() => DependencyService.Get<ISharePreference>().GetValue(key, ""));
 
-        /// <summary>Sends a navigation message on the main thread, as a control's handler does.</summary>
-        protected static void Send(eNavigationMessage message, NavigationMessage content = null) =>
-            Host.RunOnMain(() => MessagingCenter.Send(content ?? new NavigationMessage(), message.ToString()));
+        /// <summary>
+        /// Taps the control of the page on top that runs the command. A command with a parameter
+        /// (a row of a Forms list) runs as the list's own renderer runs it.
+        /// </summary>
+        protected static void Click(System.Windows.Input.ICommand command, object parameter = null)
+        {
+            if (parameter == null)
+            {
+                ToolSteps.Tap(Current, command);
+            }
+            else
+            {
+                Host.RunOnMain(() => command.Execute(parameter));
+            }
+        }
 
-        /// <summary>Runs a bound command on the main thread, as its control does.</summary>
-        protected static void Click(System.Windows.Input.ICommand command, object parameter = null) =>
-            Host.RunOnMain(() => command.Execute(parameter));
+        /// <summary>Waits for the alert with this message, and closes it with its last button.</summary>
+        protected static void CloseAlert(string message)
+        {
+            Xamarin.Forms.Platform.Android.Alert alert = null;
+            Assert.True(Host.WaitFor(() => (alert = Xamarin.Forms.Platform.Android.Alert.Open.FirstOrDefault(a => a.Message == message)) != null), "No alert: " + message);
+            Host.RunOnMain(() => alert.Click(alert.Buttons.Last()));
+        }
 
-        /// <summary>Opens the setting screen from the shown page's header, as its setting icon does.</summary>
+        /// <summary>Opens the setting screen with the setting icon of the shown page's header.</summary>
         protected static ViewModels.AppSettingViewModel OpenSettings()
         {
-            Send(eNavigationMessage.ShowAppSetting);
+            System.Threading.Thread.Sleep(1100); // the header takes one tap a second, counted from the page's creation
+            ToolSteps.Tap(Host.RunOnMain(() => ToolSteps.HeaderIcon(Current, "icon_setting.png")));
             WaitForPage<Views.AppSettingScreen>();
             return ViewModel<ViewModels.AppSettingViewModel>();
         }

@@ -94,7 +94,7 @@ namespace WelmeBex.Tests
             ToolSteps.Reset();
             Host.RunOnMain(() => Current.Navigation.PushAsync(new SelectDeviceScreen(null))); // as the heat condition list opens it
             WaitForPage<SelectDeviceScreen>();
-            Send(eNavigationMessage.POP); // its back button
+            Click(ViewModel<ViewModels.SelectDeviceViewModel>().BackButtonClick);
             WaitForPage<TopScreen>();
             int errors = Looper.MainLooper.Exceptions.Count;
             ToolSteps.Connect<RsItemModel>(NewRs(), Utils.Constants.DeviceType.RS);
@@ -107,7 +107,7 @@ namespace WelmeBex.Tests
             ToolSteps.Reset();
             var tool = FakeRadio.AddTool(FakeRadio.CreateTool("CT50-" + new Random().Next(100000, 999999)), bondedWithPhone: true);
             var tab = ToolSteps.Tab(Utils.Constants.DeviceType.CT);
-            Click(ViewModel<TopViewModel>().TabClicked, new Views.Customs.ScrollItemArgs { Index = tab.TabIndex });
+            ToolSteps.OpenTab(Utils.Constants.DeviceType.CT);
             TopItemsModel item = null;
             Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == Bluetooth.BLEState.Discovered));
 

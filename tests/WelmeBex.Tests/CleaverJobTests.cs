@@ -152,9 +152,7 @@ namespace WelmeBex.Tests
         [Fact]
         public void J39_AWrongServicePasswordIsRefused()
         {
-            Send(eNavigationMessage.ShowAppSetting);
-            WaitForPage<AppSettingScreen>();
-            var settings = ViewModel<AppSettingViewModel>();
+            var settings = OpenSettings();
             for (int tap = 0; tap < 7; tap++)
             {
                 Click(settings.HideMenuClicked);
@@ -179,13 +177,10 @@ namespace WelmeBex.Tests
             Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
             Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
             var tab = ToolSteps.Tab(DeviceType.CT);
-            // On the phone the tab's native list adapter sets this; no renderer is created here.
-            Host.RunOnMain(() => tab.DidItemListChange = () => { });
-            var top = ViewModel<TopViewModel>();
-            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            ToolSteps.OpenTab(DeviceType.CT);
             TopItemsModel item = null;
             Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
-            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            ToolSteps.TapRow(item, DeviceType.CT);
             Assert.True(Host.WaitFor(() => TopPopup is EditSerialNumberPopupPage), "No service dialog");
             var page = TopPopup;
             var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);

@@ -41,6 +41,7 @@ namespace WelmeBex.Tests
 
             Host.RunOnMain(() => { mail.MailAddress = "not-an-address"; mail.MailSubject = "Logs"; });
             Click(mail.SaveClick);
+            CloseAlert(AppResources.EMAIL_WRONG_FORMAT_MESSAGE);
             Assert.Equal("", Pref("email_address"));
             Assert.IsType<MailSettingPopupPage>(TopPopup);
 

@@ -9,6 +9,7 @@ using WelmeBex.ViewModels;
 using WelmeBex.Views;
 using WelmeBex.Views.Customs;
 using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
 
 namespace WelmeBex.Tests
@@ -18,29 +19,51 @@ namespace WelmeBex.Tests
     /// </summary>
     public class SlipTests : AppTest
     {
-        /// <summary>The header icon view of the page whose image is the given file.</summary>
-        static SelectedBackgroundView HeaderIcon(Element element, string file) =>
-            element is SelectedBackgroundView view && view.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == file)
-                ? view
-                : ((IElementController)element).LogicalChildren.Select(c => HeaderIcon(c, file)).FirstOrDefault(v => v != null);
-
-        [Fact]
-        public void J12_SharingExportsByMailKeepsTheMailType()
+        /// <summary>Opens the export history with one export picked (a long press on its row), and returns the share icon.</summary>
+        static SelectedBackgroundView PickExport(string name)
         {
-            var path = Path.Combine(DataFolder, "J12_share.csv");
+            var path = Path.Combine(DataFolder, name);
             File.WriteAllText(path, "LogDate,HeatLevel,RegularCompletionTime\n");
-            Host.RunOnMain(() => ValviRa.Database.AddExportHistory(new ExportHistories { TimeStamp = DateTime.Now.Ticks, Destination = "ExportData", LogsPath = path, ModelName = "RS03", SerialNo = "J1200001" }));
+            Host.RunOnMain(() => ValviRa.Database.AddExportHistory(new ExportHistories { TimeStamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds(), Destination = "ExportData", LogsPath = path, ModelName = "RS03", SerialNo = "J1200001" }));
 
             Host.RunOnMain(() => Current.Navigation.PushAsync(new HistoriesScreen()));
             var page = WaitForPage<HistoriesScreen>();
             var histories = ViewModel<HistoriesDetailViewModel>();
             Assert.True(Host.WaitFor(() => histories.Histories != null && histories.Histories.Any(h => h.History.LogsPath == path)));
-            Click(histories.ItemLongClickedHandle, Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == path)));
+            ToolSteps.LongPress(Host.RunOnMain(() => ToolSteps.Descendants(page).OfType<ExtendedListView>().Single()), Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == path)));
+            Assert.Equal(1, histories.SelectedItemCount);
             System.Threading.Thread.Sleep(1100); // the page takes one tap a second, counted from its creation
-            Click(Host.RunOnMain(() => HeaderIcon(page, "icon_share.png").OnClicked));
+            return Host.RunOnMain(() => ToolSteps.HeaderIcon(page, "icon_share.png"));
+        }
+
+        [Fact]
+        public void J12_SharingExportsByMailKeepsTheMailType()
+        {
+            ToolSteps.Tap(PickExport("J12_share.csv"));
 
             var mail = ActivityThread.StartedIntents.Last(i => i.Action == Intent.ActionSend);
             Assert.Equal("message/rfc822", mail.Type);
+        }
+
+        [Fact]
+        public void J12_SharingOfflineShowsTheNoInternetAlertWhoseYesOpensTheNetworkSettings()
+        {
+            var share = PickExport("J12_offline.csv");
+            Android.Net.ConnectivityManager.Offline = true;
+            try
+            {
+                ToolSteps.Tap(share);
+                Assert.True(Host.WaitFor(() => Alert.Open.Any()), "No alert");
+            }
+            finally
+            {
+                Android.Net.ConnectivityManager.Offline = false;
+            }
+            var alert = Alert.Open.Single();
+            Assert.Equal((Localize.Resource.AppResources.TITLE_NO_INTERNET, Localize.Resource.AppResources.MESSAGE_NO_INTERNET), (alert.Title, alert.Message));
+            int intents = ActivityThread.StartedIntents.Count;
+            Host.RunOnMain(() => alert.Click(Localize.Resource.AppResources.YES));
+            Assert.Equal(Android.Provider.Settings.ActionWifiSettings, ActivityThread.StartedIntents.Skip(intents).Single().Action);
         }
     }
 }

@@ -94,7 +94,7 @@ namespace WelmeBex.Tests
             InputPopupViewModel Rename(string name)
             {
                 Thread.Sleep(1100);
-                Host.RunOnMain(() => tab.ItemLongLicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+                ToolSteps.LongPressRow(item, DeviceType.RS);
                 Assert.True(Host.WaitFor(() => TopPopup is InputPopupPage));
                 var popup = (InputPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
                 Host.RunOnMain(() => popup.InputText = name);
@@ -221,7 +221,7 @@ namespace WelmeBex.Tests
         public void J15_AHeatingConditionIsCreatedEditedAndDeletedByHand()
         {
             string title = "J15" + Serials.Next(1000, 9999);
-            Click(ToolSteps.Tab(DeviceType.RS).HeatingConditionClicked);
+            ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnRsHeatingCondition);
             WaitForPage<SelectEditHeatConditionScreen>();
             var list = ViewModel<SelectHeatConditionViewModel>();
             Assert.True(Host.WaitFor(() => !list.ShowLoading));
@@ -248,7 +248,7 @@ namespace WelmeBex.Tests
             Assert.Equal(2u, ValviRa.Database.GetHeatConditions().Single(c => c.Title == title).HeatLevel);
 
             Thread.Sleep(1100);
-            Click(created.ItemLongClicked);
+            ToolSteps.LongPress(Current, created.ItemLongClicked);
             Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage));
             ToolSteps.Tap(TopPopup, AppResources.YES);
             Assert.True(Host.WaitFor(() => !list.HeatConditions.Contains(created)));
@@ -259,7 +259,7 @@ namespace WelmeBex.Tests
         static void PurposeMenu(int index)
         {
             Thread.Sleep(1100);
-            Click(ToolSteps.Tab(DeviceType.RS).RsDetailClicked);
+            ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnRsDetails);
             WaitForPage<RSIndividualPurposeMenuScreen>();
             Host.RunOnMain(() =>
             {
@@ -334,10 +334,10 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
-        public void J19_EachRsTutorialTopicPagesThroughItsTextsAndImages()
+        public void J19_EachRsTutorialTopicPagesThroughItsTextsAndImagesWithNext()
         {
             var drawables = System.IO.Path.Combine(Repository(), "001_WelmeBexDroid", "Resources", "drawable");
-            Click(ToolSteps.Tab(DeviceType.RS).TurtorialClicked);
+            ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnTutorial);
             WaitForPage<RSTutorialScreen>();
             var topics = Host.RunOnMain(() => Current.BindingContext);
             var rows = Host.RunOnMain(() => ((System.Collections.Generic.IEnumerable<Models.Menu>)topics.GetType().GetProperty("MenuItems").GetValue(topics)).ToList());
@@ -347,15 +347,22 @@ namespace WelmeBex.Tests
             {
                 Thread.Sleep(1100);
                 Click(open, row);
-                WaitForPage<TutorialDetailScreen>();
+                var screen = WaitForPage<TutorialDetailScreen>();
                 var detail = ViewModel<TutorialDetailViewModel>();
-                // Swipe through the pages, as the native pager reports them: Next shows on every page but the last.
+                var pager = (Android.Support.V4.View.ViewPager)Host.RunOnMain(() => ToolSteps.Native(ToolSteps.Descendants(screen).OfType<Views.Customs.PagerView>().Single()));
+                // NEXT moves the native pager one page on, and shows on every page but the last.
                 for (int page = 0; page < detail.PageItems.Count; page++)
                 {
-                    Host.RunOnMain(() => detail.PageChangedEvent(page));
+                    Assert.Equal(page, pager.CurrentItem);
+                    var view = pager.GetChildAt(page);
+                    Assert.Equal(detail.PageItems[page].TextSession1, view.FindViewById<Android.Widget.TextView>(Droid.Resource.Id.Text1).Text);
+                    Assert.True(detail.PageItems[page].Image == null || System.IO.File.Exists(System.IO.Path.Combine(drawables, detail.PageItems[page].Image + ".png")), row.Content + ": " + detail.PageItems[page].Image);
                     Assert.True(detail.IsMoveButtonEnable == page < detail.PageItems.Count - 1, row.Content + ": Next on page " + (page + 1) + " of " + detail.PageItems.Count);
+                    if (detail.IsMoveButtonEnable)
+                    {
+                        Click(detail.MoveClick);
+                    }
                 }
-                Assert.All(detail.PageItems, page => Assert.True((page.Image == null || System.IO.File.Exists(System.IO.Path.Combine(drawables, page.Image + ".png"))) && !string.IsNullOrEmpty(page.TextSession1), row.Content + ": " + page.Image));
                 Click(detail.BackButtonClick);
                 WaitForPage<RSTutorialScreen>();
             }
@@ -375,7 +382,7 @@ namespace WelmeBex.Tests
         /// <summary>Opens the RS firmware update screen from the RS tab's Update button.</summary>
         static UpdateFirmwareViewModel OpenUpdate()
         {
-            Click(ToolSteps.Tab(DeviceType.RS).UpdateFirmwareClicked);
+            ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
             WaitForPage<UpdateFirmwareScreen>();
             return ViewModel<UpdateFirmwareViewModel>();
         }
@@ -463,7 +470,7 @@ namespace WelmeBex.Tests
             {
                 if (chart.SelectedTabIndex != tab)
                 {
-                    chart.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab });
+                    ToolSteps.TapTab(tab);
                 }
                 return chart.Modes[tab].ListPoint?.Any(match) == true;
             }
@@ -505,17 +512,15 @@ namespace WelmeBex.Tests
             Android.Content.Intent mail;
             try
             {
-                Send(eNavigationMessage.ShowAppSetting);
-                WaitForPage<AppSettingScreen>();
-                Click(ViewModel<AppSettingViewModel>().HistoryClicked);
+                Click(OpenSettings().HistoryClicked);
                 var screen = WaitForPage<HistoriesScreen>();
                 var histories = ViewModel<HistoriesDetailViewModel>();
                 Assert.True(Host.WaitFor(() => histories.Histories?.Any(h => h.History.LogsPath == export.LogsPath) == true));
-                Click(histories.ItemLongClickedHandle, Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == export.LogsPath)));
+                ToolSteps.LongPress(Host.RunOnMain(() => ToolSteps.Descendants(screen).OfType<Views.Customs.ExtendedListView>().Single()),
+                    Host.RunOnMain(() => histories.Histories.ToList().FindIndex(h => h.History.LogsPath == export.LogsPath)));
                 Assert.Equal(1, histories.SelectedItemCount);
                 Thread.Sleep(1100); // the page takes one tap a second, counted from its creation
-                Host.RunOnMain(() => ((Views.Customs.SelectedBackgroundView)ToolSteps.Descendants(screen).First(e => e is Views.Customs.SelectedBackgroundView view
-                    && view.Children.OfType<Image>().Any(i => (i.Source as FileImageSource)?.File == "icon_share.png"))).OnClicked.Execute(null));
+                ToolSteps.Tap(Host.RunOnMain(() => ToolSteps.HeaderIcon(screen, "icon_share.png")));
                 mail = Android.App.ActivityThread.StartedIntents.Last(i => i.Action == Android.Content.Intent.ActionSend);
             }
             finally
@@ -605,7 +610,7 @@ namespace WelmeBex.Tests
             var tab = ToolSteps.Tab(DeviceType.RS);
             TopItemsModel item = null;
             Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null));
-            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            ToolSteps.TapRow(item, DeviceType.RS);
             Assert.True(Host.WaitFor(() => item.IsConnecting));
 
             Assert.True(Host.WaitFor(() => !item.IsConnecting && item.ConnectionState == BLEState.PairFail), "The refused bond was not reported: " + item.ConnectionState);

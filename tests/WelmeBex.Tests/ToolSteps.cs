@@ -1,16 +1,21 @@
 using System;
 using System.Linq;
 using Android.Bluetooth.Fake;
+using Android.Views;
 using AndroidHost;
 using WelmeBex.Bluetooth;
 using WelmeBex.ViewModels;
+using Xamarin.Forms.Platform.Android;
 using Xunit;
+using Resource = WelmeBex.Droid.Resource;
 
 namespace WelmeBex.Tests
 {
     /// <summary>
-    /// Steps on the fake tools that the tool jobs share: bring a tool into range, and connect it
-    /// from TopScreen as a user does (its tab, a tap on the found tool, then a tap to open its menu).
+    /// Steps that the jobs share: taps as a finger gives them (through the renderer or the native
+    /// view where the phone's touch goes through one), and on the fake tools: bring a tool into
+    /// range, and connect it from TopScreen as a user does (its tab, a tap on the found tool, then a
+    /// tap to open its menu).
     /// </summary>
     public static class ToolSteps
     {
@@ -20,16 +25,48 @@ namespace WelmeBex.Tests
             return Host.RunOnMain(() => ((TopViewModel)Host.CurrentPage.BindingContext).ListPages.First(p => p.Type == type));
         }
 
+        /// <summary>Taps the tab of this type of tool in TopScreen's tab strip.</summary>
+        public static void OpenTab(Utils.Constants.DeviceType type) => TapTab(Tab(type).TabIndex);
+
+        /// <summary>Taps the tab at this index in the tab strip of the page on top.</summary>
+        public static void TapTab(int index) =>
+            Tap(Host.RunOnMain(() => ((Xamarin.Forms.Layout<Xamarin.Forms.View>)Descendants(Host.CurrentPage).OfType<Views.Customs.ExtendedScrollView>().Single().Content).Children[index]));
+
+        /// <summary>Taps a button of the native page of this type of tool (Resource.Id.btnRsDetails, btnTutorial...).</summary>
+        public static void TapTabButton(Utils.Constants.DeviceType type, int id) => Assert.True(Touch(TabPage(type).FindViewById(id)), "The tab's button took no tap");
+
+        /// <summary>The native page of this type of tool in TopScreen's pager, as its adapter built it.</summary>
+        public static View TabPage(Utils.Constants.DeviceType type)
+        {
+            var index = Tab(type).TabIndex;
+            return Host.RunOnMain(() => ((ViewGroup)Native(Descendants(Host.CurrentPage).OfType<Views.Customs.TopPageView>().Single())).GetChildAt(index));
+        }
+
+        /// <summary>Taps the tool's row in the list of its tab.</summary>
+        public static void TapRow(TopItemsModel item, Utils.Constants.DeviceType type)
+        {
+            var tab = Tab(type);
+            var list = TabPage(type).FindViewById<Android.Widget.ListView>(Resource.Id.listItem);
+            Host.RunOnMain(() => Assert.True(list.PerformItemClick(list.GetChildAt(tab.ListItem.IndexOf(item)), tab.ListItem.IndexOf(item), 0)));
+        }
+
+        /// <summary>A long press on the tool's row in the list of its tab.</summary>
+        public static void LongPressRow(TopItemsModel item, Utils.Constants.DeviceType type)
+        {
+            var tab = Tab(type);
+            var list = TabPage(type).FindViewById<Android.Widget.ListView>(Resource.Id.listItem);
+            Host.RunOnMain(() => Assert.True(list.PerformItemLongClick(list.GetChildAt(tab.ListItem.IndexOf(item)), tab.ListItem.IndexOf(item), 0)));
+        }
+
         /// <summary>Brings the tool into range, taps it on its tab, and waits until it is connected and saved.</summary>
         public static T Connect<T>(FakeTool tool, Utils.Constants.DeviceType type) where T : TopItemsModel
         {
             FakeRadio.AddTool(tool);
             var tab = Tab(type);
-            var top = (TopViewModel)Host.RunOnMain(() => Host.CurrentPage.BindingContext);
-            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            OpenTab(type);
             TopItemsModel item = null;
             Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null), "The tool was not found: " + tool.Name);
-            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            TapRow(item, type);
             Assert.True(Host.WaitFor(() => item.ConnectionState == BLEState.Discovered && item.IsExistOnDB()), "The tool did not connect: " + tool.Name);
             return (T)item;
         }
@@ -37,12 +74,11 @@ namespace WelmeBex.Tests
         /// <summary>Taps the connected tool on its tab, which opens its menu screen.</summary>
         public static void OpenMenu(TopItemsModel item, Utils.Constants.DeviceType type)
         {
-            var tab = Tab(type);
             System.Threading.Thread.Sleep(1100); // the tab takes one tap a second
-            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            TapRow(item, type);
         }
 
-        /// <summary>Taps the button with this text on the page or popup, as a user does (its command, then its Clicked handlers).</summary>
+        /// <summary>Taps the button with this text on the page or popup.</summary>
         public static void Tap(Xamarin.Forms.Page page, string text) => Tap(page, b => b.Text == text);
 
         /// <summary>Taps the first visible button of the page or popup that matches.</summary>
@@ -51,17 +87,86 @@ namespace WelmeBex.Tests
             // A popup takes taps once its entry animation has ended, as on the phone.
             var appeared = typeof(Views.Base.BaseStackPopupPage).GetField("_didAppear", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             Assert.True(!(page is Views.Base.BaseStackPopupPage) || Host.WaitFor(() => (bool)appeared.GetValue(page)), "The popup did not appear");
+            Tap(Host.RunOnMain(() => Descendants(page).OfType<Xamarin.Forms.Button>().First(b => which(b) && b.IsVisible)));
+        }
+
+        /// <summary>
+        /// Taps the element: a finger on the native view of its renderer where it has one; else, as
+        /// Forms' own renderers do, a button's click or the element's tap gestures.
+        /// </summary>
+        public static void Tap(Xamarin.Forms.VisualElement element)
+        {
+            var renderer = Host.RunOnMain(() => Platform.GetRenderer(element));
+            if (renderer != null)
+            {
+                Assert.True(Touch(renderer.View), "The touch was not taken: " + element.GetType().Name);
+                return;
+            }
+
             Host.RunOnMain(() =>
             {
-                var button = Descendants(page).OfType<Xamarin.Forms.Button>().First(b => which(b) && b.IsVisible);
-                ((Xamarin.Forms.IButtonController)button).SendClicked();
+                var taps = ((element as Xamarin.Forms.View)?.GestureRecognizers).OfType<Xamarin.Forms.TapGestureRecognizer>().ToList();
+                Assert.True(element is Xamarin.Forms.Button || taps.Count > 0, "Nothing takes a tap on " + element.GetType().Name);
+                (element as Xamarin.Forms.IButtonController)?.SendClicked();
+                taps.ForEach(t => t.SendTapped((Xamarin.Forms.View)element));
             });
         }
 
-        /// <summary>The elements under this one, depth first.</summary>
+        /// <summary>A finger down then up on the native view; true when the view took it.</summary>
+        public static bool Touch(View view) => Host.RunOnMain(() =>
+            view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1)) & view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1)));
+
+        /// <summary>A long press on a row of the list, through its renderer: the platform's list has a header row above the items.</summary>
+        public static void LongPress(Views.Customs.ExtendedListView list, int index)
+        {
+            var native = (Android.Widget.ListView)Host.RunOnMain(() => Native(list));
+            Host.RunOnMain(() => Assert.True(native.PerformItemLongClick(null, index + 1, 0)));
+        }
+
+        /// <summary>The native control of the element's renderer (null when its renderer has none).</summary>
+        public static View Native(Xamarin.Forms.VisualElement element)
+        {
+            var renderer = Platform.GetRenderer(element);
+            return (View)renderer.GetType().GetProperty("Control")?.GetValue(renderer);
+        }
+
+        /// <summary>
+        /// Taps the control on the page that runs this command (a bound command, a click or a tap
+        /// gesture), once it shows, as a user does; fails when no control on the page runs it.
+        /// </summary>
+        public static void Tap(Xamarin.Forms.Page page, System.Windows.Input.ICommand command) => Tap(Control(page, command));
+
+        /// <summary>A long press on the control of the page that runs this command, through its renderer.</summary>
+        public static void LongPress(Xamarin.Forms.Page page, System.Windows.Input.ICommand command)
+        {
+            var control = Control(page, command);
+            Host.RunOnMain(() => Assert.True(Native(control)?.PerformLongClick() == true || Platform.GetRenderer(control).View.PerformLongClick(), "The long press was not taken"));
+        }
+
+        static Xamarin.Forms.VisualElement Control(Xamarin.Forms.Page page, System.Windows.Input.ICommand command)
+        {
+            Xamarin.Forms.VisualElement control = null;
+            Assert.True(Host.WaitFor(() => (control = Descendants(page).OfType<Xamarin.Forms.VisualElement>().FirstOrDefault(e => Runs(e, command))) != null),
+                "No control on " + page.GetType().Name + " runs the command");
+            return control;
+        }
+
+        static bool Runs(Xamarin.Forms.VisualElement element, System.Windows.Input.ICommand command) => element.IsVisible &&
+            (element.GetType().GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.FlattenHierarchy)
+                .Where(f => f.FieldType == typeof(Xamarin.Forms.BindableProperty)).Any(f => element.GetValue((Xamarin.Forms.BindableProperty)f.GetValue(null)) == command)
+            || (element as Xamarin.Forms.View)?.GestureRecognizers.OfType<Xamarin.Forms.TapGestureRecognizer>().Any(t => t.Command == command) == true);
+
+        /// <summary>The header icon view of the page whose image is the given file.</summary>
+        public static Views.Customs.SelectedBackgroundView HeaderIcon(Xamarin.Forms.Page page, string file) => Descendants(page).OfType<Views.Customs.SelectedBackgroundView>()
+            .First(view => view.Children.OfType<Xamarin.Forms.Image>().Any(i => (i.Source as Xamarin.Forms.FileImageSource)?.File == file));
+
+        /// <summary>The elements under this one, depth first; under a list, the views of its rows.</summary>
         public static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
         {
-            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren)
+            var rows = element is Xamarin.Forms.ListView list
+                ? Platform.GetRows(list).OfType<Xamarin.Forms.ViewCell>().Select(c => c.View)
+                : Enumerable.Empty<Xamarin.Forms.Element>();
+            foreach (var child in ((Xamarin.Forms.IElementController)element).LogicalChildren.Concat(rows).ToList())
             {
                 yield return child;
                 foreach (var grandChild in Descendants(child))

@@ -76,6 +76,7 @@ namespace WelmeBex.Tests
 
             Host.RunOnMain(() => { form.Locale = "DEU"; form.PhoneNumberLocal = "0301234567"; form.PhoneNumberLongDistance = "+49301234567"; form.DistributorName = "Bench"; form.EmailSender = "not-an-address"; });
             Click(form.ApplyClicked);
+            CloseAlert(AppResources.EMAIL_WRONG_FORMAT_MESSAGE);
             Assert.NotEqual("Bench", Pref("distributor_name"));
             Thread.Sleep(1100); // the view model takes one tap a second
             Host.RunOnMain(() => form.EmailSender = "bench@fibre.test");
@@ -133,7 +134,7 @@ namespace WelmeBex.Tests
         /// </summary>
         internal static (DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
         {
-            Click(ViewModel<TopViewModel>().ListPages[0].UpdateFirmwareClicked);
+            ToolSteps.TapTabButton(Utils.Constants.DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
             WaitForPage<UpdateFirmwareScreen>();
             var update = ViewModel<UpdateFirmwareViewModel>();
             Assert.True(Host.WaitFor(() => update.IsShowData && update.Version == version));
