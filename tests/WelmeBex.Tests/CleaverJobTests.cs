@@ -108,7 +108,8 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-250001");
             var menu = OpenMenu(tool);
 
-            Click(menu.BatteryAreaClick);
+            // The battery row, with its CT battery icon, takes the tap.
+            Click(ToolSteps.Holding<Views.Customs.SelectedStackView>(Current, e => (e as Image)?.Source is FileImageSource icon && icon.File == "ic_batteryCT.png").OnClicked);
             Assert.True(Host.WaitFor(() => TopPopup is EditSliderPopupPage));
             var slider = (SliderPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
             Assert.Equal(20, slider.SliderValue);

@@ -58,6 +58,14 @@ namespace WelmeBex.Tests
             });
         }
 
+        /// <summary>Waits until the page shows a view of the type holding an element that matches, and returns the innermost such view.</summary>
+        public static T Holding<T>(Xamarin.Forms.Page page, Func<Xamarin.Forms.Element, bool> which) where T : Xamarin.Forms.Element
+        {
+            T view = null;
+            Assert.True(Host.WaitFor(() => (view = Descendants(page).OfType<T>().LastOrDefault(v => Descendants(v).Any(which))) != null), "No " + typeof(T).Name + " holds it");
+            return view;
+        }
+
         /// <summary>The elements under this one, depth first.</summary>
         public static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
         {
