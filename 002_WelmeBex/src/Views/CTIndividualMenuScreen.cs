@@ -324,11 +324,12 @@ namespace WelmeBex.Views
 				HorizontalOptions = LayoutOptions.End
 			};
 			imgBatteryCT.SetBinding(IsVisibleProperty, "IsBatteryDisplay");
-			var batteryStackLayout = new StackLayout
+			var batteryStackLayout = new SelectedStackView
 			{
 				Orientation = StackOrientation.Horizontal, //Content show in only one line
 				Margin = new Thickness(0, 0, 0, 0)
 			};
+			batteryStackLayout.SetBinding(Customs.SelectedStackView.OnClickedProperty, "BatteryAreaClick");
 
 			batteryStackLayout.Children.Add(batteryLbl);
 			batteryStackLayout.Children.Add(lblBatteryCT);
