@@ -21,8 +21,7 @@ namespace WelmeBex.Tests
             var item = ToolSteps.Connect<RsItemModel>(FakeRadio.CreateTool("RS03-17000001"), DeviceType.RS);
             ToolSteps.OpenMenu(item, DeviceType.RS);
             WaitForPage<RSIndividualMenuScreen>();
-            // No control binds this command; it is run as a control would.
-            Click(ViewModel<RSIndividualMenuViewModel>().OptimizationClick);
+            Click(ToolSteps.Holding<Views.Customs.SelectedBackgroundView>(Current, e => (e as Xamarin.Forms.Label)?.Text == Localize.Resource.AppResources.HEATING_CONDITION_OPTIMIZATION).OnClicked);
             WaitForPage<HeatingConditionsOptimizationScreen>();
             var wizard = ViewModel<HeatingConditionsOptimizationViewModel>();
 
