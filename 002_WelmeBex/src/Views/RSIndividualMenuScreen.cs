@@ -708,12 +708,14 @@ namespace WelmeBex.Views
             presetItem.SetBinding(VisualElement.IsEnabledProperty, "IsBleConnected");
             var chartItem = RenderMenuButtonView("LanguageVM.LogChart", "icon_chart.png", false);
             chartItem.SetBinding(SelectedBackgroundView.OnClickedProperty, "LogChartClick");
+            var optimizationItem = RenderMenuButtonView("LanguageVM.Optimization", "icon_create_new.png", false);
+            optimizationItem.SetBinding(SelectedBackgroundView.OnClickedProperty, "OptimizationClick");
 
             var menuRow = new StackLayout()
             {
                 Style = (Style)Application.Current.Resources["STACK_LAYOUT_STYLE"],
                 Orientation = StackOrientation.Horizontal,
-                Children = {presetItem, chartItem},
+                Children = {presetItem, chartItem, optimizationItem},
                 Padding = new Thickness(_horizontalPadding, 0, _horizontalPadding, 0),
                 Spacing = _horizontalPadding,
                 HorizontalOptions = LayoutOptions.FillAndExpand,

@@ -33,6 +33,7 @@ namespace WelmeBex.ViewModels.LanguagesModel
         public string Menu => AppResources.INDIVIDUAL_MENU_TITLE;
         public string ApplyPresetRecipe => AppResources.INDIVIDUAL_MENU_APPLY_PRESET_RECIPE;
         public string LogChart => AppResources.INDIVIDUAL_MENU_LOG_CHART;
+        public string Optimization => AppResources.HEATING_CONDITION_OPTIMIZATION;
 
         /// <summary>
         /// Confirmation text for resetting the blade usage count; YES and NO are its buttons.
