@@ -173,6 +173,19 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J07_AHeatTimeExtensionChangeIsSaved()
+        {
+            var tool = NewTool();
+            tool.EcoMode = 1; // the extension shows in eco mode
+            var menu = OpenMenu(ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS));
+            var input = Open<InputPopupViewModel>(menu.HeatTimeExtensionClick);
+            Host.RunOnMain(() => input.InputText = "20");
+            TapAndClose(input.OkTapped);
+            Assert.True(Host.WaitFor(() => tool.HeatTimeExtension == 20 && menu.HeatTimeValue == 20));
+            Assert.True(Host.WaitFor(() => Row(tool).HeatTimeExtension == 20), "The extension was not saved");
+        }
+
+        [Fact]
         public void J09_AHeatingCycleOnTheToolIsLogged()
         {
             var tool = NewTool();
