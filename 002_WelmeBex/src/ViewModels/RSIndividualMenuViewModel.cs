@@ -1344,6 +1344,7 @@ namespace WelmeBex.ViewModels
                                     if (res.Status == BLEResponseStatus.Success)
                                     {
                                         HeatTimeValue = _ribbonModel.HeatTimeExtension;
+                                        DeviceSelected.SaveDeviceInfo();
                                     }
                                 }));
                             }
