@@ -42,6 +42,8 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => menu.ArcCount == 41 && menu.IsShowContentView), "The FS menu did not load");
             Assert.Equal(900, menu.TotalCount);
             Assert.Equal(2, menu.RsPairedCount);
+            var paired = ToolSteps.Holding<Views.Customs.SelectedStackView>(Current, e => (e as Label)?.Text == AppResources.FS_INDIVIDUAL_MENU_PAIRED_TOOLS);
+            Assert.Contains(Host.RunOnMain(() => ToolSteps.Descendants(paired).OfType<Label>().Select(l => l.Text).ToList()), text => text == "2");
             Assert.Equal(Utils.Utils.ConvertDateToMiliseconds(2027, 3, 1), menu.NextMaintainance);
             Assert.Equal("70%", menu.BatteryDisplay);
 
