@@ -452,6 +452,7 @@ namespace WelmeBex.Views
                 customViews: new View[] { containerTwo, containerOne });
             rsContainer.BackgroundColor = Color.Transparent;
             rsContainer.WidthRequest = ScreenSize[0] / 2;
+            subStatusContainer.Children.Add(rsContainer);
 
             //Add to View
             statusContainer.Children.Add(subStatusContainer);
