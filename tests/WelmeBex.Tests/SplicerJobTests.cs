@@ -131,6 +131,21 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J31_ALockedSplicerAsksOnceForThePasswordAndTheUnlockLeavesNoDialog()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000C3");
+            tool.Password = "7777";
+            tool.LimitDate = DateTime.Today.AddMonths(1).ToString("yyyyMMdd") + "0900";
+            tool.LockActive = 1;
+            tool.SetLocked(true);
+            Click(OpenMenu(tool).UnlockClicked);
+            WaitForPage<FSLockScreen>();
+            Dialog("7777");
+            Assert.True(Host.WaitFor(() => tool.Locked == 0 && TopPopup == null), "A password dialog stayed open");
+            Assert.Single(tool.Commands, "=LOCKDATA");
+        }
+
+        [Fact]
         public void J31_TheLockScreenStopsWaitingWhenTheSplicerRefusesTheLockRead()
         {
             var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000B2");
