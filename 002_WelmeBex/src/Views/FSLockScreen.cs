@@ -23,7 +23,7 @@ namespace WelmeBex.Views {
         /// point on. PageRemoved relies on that.
         /// </summary>
         public FSLockScreen(FsItemModel item) {
-            (ViewModel as FSLockViewModel).SetRsItemModel(item);
+            (ViewModel as FSLockViewModel).SetRsItemModel(item, false);
             AddLoadingIcon();
         }
 
