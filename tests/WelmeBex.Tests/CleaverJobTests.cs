@@ -176,19 +176,7 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
             tool.InspectionPolls = 1;
             Connect(tool);
-            // Behind the password check: the screen that the right password opens.
-            Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
-            Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
-            var tab = ToolSteps.Tab(DeviceType.CT);
-            // On the phone the tab's native list adapter sets this; no renderer is created here.
-            Host.RunOnMain(() => tab.DidItemListChange = () => { });
-            var top = ViewModel<TopViewModel>();
-            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
-            TopItemsModel item = null;
-            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
-            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
-            Assert.True(Host.WaitFor(() => TopPopup is EditSerialNumberPopupPage), "No service dialog");
-            var page = TopPopup;
+            var page = ToolSteps.OpenService(tool, DeviceType.CT);
             var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
             Assert.Equal(new[] { "CT50", "CT52", "CT58" }, edit.ListModelNameCT);
 

@@ -186,6 +186,23 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J39_ServiceModeOffersAndWritesTheRsModelAsTheToolAdvertisesIt()
+        {
+            var tool = NewTool();
+            ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var page = ToolSteps.OpenService(tool, DeviceType.RS);
+            var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
+            Assert.True(edit.IsShowModel && edit.IsRS03, "No RS model choice");
+
+            Click(edit.RS0380Tapped);
+            Host.RunOnMain(() => edit.InputText = "391235");
+            ToolSteps.Tap(page, b => b.Command == edit.OkTapped);
+            Assert.True(Host.WaitFor(() => TopPopup == null), "The service dialog stayed open");
+            Assert.Equal(("391235", "RS03-80"), (tool.Serial, tool.Model));
+            Assert.Equal("RS03-80", Row(tool).ModelName);
+        }
+
+        [Fact]
         public void J09_AHeatingCycleOnTheToolIsLogged()
         {
             var tool = NewTool();

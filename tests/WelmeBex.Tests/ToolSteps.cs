@@ -42,6 +42,27 @@ namespace WelmeBex.Tests
             Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
         }
 
+        /// <summary>
+        /// Opens the service-mode TopScreen, as the right hidden password does, and taps the
+        /// connected tool on its tab, which opens its service dialog.
+        /// </summary>
+        public static Rg.Plugins.Popup.Pages.PopupPage OpenService(FakeTool tool, Utils.Constants.DeviceType type)
+        {
+            Host.RunOnMain(() => Host.CurrentPage.Navigation.PushAsync(new Views.TopScreen(true, DisplayType.SerialCTA)));
+            Assert.True(Host.WaitFor(() => Host.CurrentPage is Views.TopScreen && ((TopViewModel)Host.CurrentPage.BindingContext).IsUpdateSerialNoMode));
+            var tab = Tab(type);
+            // On the phone the tab's native list adapter sets this; the stand-in's pager builds no
+            // pages, and a saved dialog calls it before it closes.
+            Host.RunOnMain(() => tab.DidItemListChange = () => { });
+            var top = (TopViewModel)Host.RunOnMain(() => Host.CurrentPage.BindingContext);
+            Host.RunOnMain(() => top.TabClicked.Execute(new Views.Customs.ScrollItemArgs { Index = tab.TabIndex }));
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
+            Host.RunOnMain(() => tab.ItemClicked.Execute(tab.ListItem.IndexOf(item).ToString()));
+            Assert.True(Host.WaitFor(() => Host.CurrentPage is EditSerialNumberPopupPage), "No service dialog");
+            return (Rg.Plugins.Popup.Pages.PopupPage)Host.CurrentPage;
+        }
+
         /// <summary>Taps the button with this text on the page or popup, as a user does (its command, then its Clicked handlers).</summary>
         public static void Tap(Xamarin.Forms.Page page, string text) => Tap(page, b => b.Text == text);
 
