@@ -2900,7 +2900,7 @@ namespace WelmeBex.Localize.Resource {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RS.
+        ///   Looks up a localized string similar to RS03.
         /// </summary>
         public static string TOP_SCREEN_RS03 {
             get {
@@ -2909,7 +2909,7 @@ namespace WelmeBex.Localize.Resource {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to RS0380.
+        ///   Looks up a localized string similar to RS03-80.
         /// </summary>
         public static string TOP_SCREEN_RS0380 {
             get {
