@@ -89,6 +89,27 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J20_TheToolCountEndsAtTheNumberOfToolsSelected()
+        {
+            ToolSteps.Reset();
+            var tool = NewRs();
+            VendorFiles.WriteFirmware(VendorRoot, "RS", "1.7.0", VendorFiles.BuildFirmware(new byte[64], new byte[20], new byte[20]));
+            try
+            {
+                var (selection, _) = VendorJobTests.ConnectForUpdate(tool, "1.7.0");
+                var counts = new ConcurrentQueue<string>();
+                selection.PropertyChanged += (sender, e) => { if (e.PropertyName == "Counting") counts.Enqueue(selection.Counting); };
+                Click(selection.UpdateClick);
+                Assert.True(Host.WaitFor(() => tool.FlashedHost != null && TopPopup == null));
+                Assert.DoesNotContain("2/1", counts);
+            }
+            finally
+            {
+                FakeRadio.Reset();
+            }
+        }
+
+        [Fact]
         public void J16_AToolFoundAfterTheDeviceChoiceIsClosedIsListedWithoutAnError()
         {
             ToolSteps.Reset();
