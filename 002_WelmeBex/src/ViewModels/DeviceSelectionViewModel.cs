@@ -743,8 +743,9 @@ namespace WelmeBex.ViewModels
 		{
 			get
 			{
-				// Shows a one-based position, for example index 1 of 3 selected is shown as "2/3".
-				return string.Format("{0}/{1}", _updateDeviceIndex + 1, _listSelected.Count);
+				// Shows a one-based position, for example index 1 of 3 selected is shown as "2/3". The
+				// index passes the last tool once it is done (see DidFinishUpdate), which still shows "3/3".
+				return string.Format("{0}/{1}", Math.Min(_updateDeviceIndex + 1, _listSelected.Count), _listSelected.Count);
 			}
 		}
 
