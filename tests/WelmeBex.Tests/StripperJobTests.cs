@@ -520,6 +520,7 @@ namespace WelmeBex.Tests
             Assert.StartsWith("rs_" + tool.Serial + "_", System.IO.Path.GetFileName(export.LogsPath));
             Assert.Equal("LogDate,HeatLevel,RegularCompletionTime", csv[0]);
             Assert.Equal(4, csv.Length);
+            Assert.Equal(logs.LogsData.Select(l => l.HeatLevelDisplay.ToString()), csv.Skip(1).Select(l => l.Split(',')[1])); // the levels that the list shows
 
             Thread.Sleep(1100);
             Click(logs.DeleteClick);
