@@ -31,9 +31,9 @@ namespace WelmeBex.Models
 
         public override string ToString()
         {
-            // Writes the stored level, not the display value. LogDate uses the current culture's
+            // Writes the display level, as the log list shows it. LogDate uses the current culture's
             // format.
-            return CSVFormatHelper.ValidateCsvFormat(LogDate.ToString()) + "," + CSVFormatHelper.ValidateCsvFormat(HeatLevel.ToString()) + "," + CSVFormatHelper.ValidateCsvFormat(RegularCompletionTime.ToString());
+            return CSVFormatHelper.ValidateCsvFormat(LogDate.ToString()) + "," + CSVFormatHelper.ValidateCsvFormat(HeatLevelDisplay.ToString()) + "," + CSVFormatHelper.ValidateCsvFormat(RegularCompletionTime.ToString());
         }
     }
 }
