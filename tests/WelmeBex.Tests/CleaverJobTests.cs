@@ -108,7 +108,8 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-250001");
             var menu = OpenMenu(tool);
 
-            Click(menu.BatteryAreaClick);
+            // The battery row, with its CT battery icon, takes the tap.
+            Click(ToolSteps.Holding<Views.Customs.SelectedStackView>(Current, e => (e as Image)?.Source is FileImageSource icon && icon.File == "ic_batteryCT.png").OnClicked);
             Assert.True(Host.WaitFor(() => TopPopup is EditSliderPopupPage));
             var slider = (SliderPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
             Assert.Equal(20, slider.SliderValue);
@@ -173,16 +174,7 @@ namespace WelmeBex.Tests
             var tool = (CtTool)FakeRadio.CreateTool("CT50-390001");
             tool.InspectionPolls = 1;
             Connect(tool);
-            // Behind the password check: the screen that the right password opens.
-            Host.RunOnMain(() => Current.Navigation.PushAsync(new TopScreen(true, DisplayType.SerialCTA)));
-            Assert.True(Host.WaitFor(() => Current is TopScreen && ((TopViewModel)Current.BindingContext).IsUpdateSerialNoMode));
-            var tab = ToolSteps.Tab(DeviceType.CT);
-            ToolSteps.OpenTab(DeviceType.CT);
-            TopItemsModel item = null;
-            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
-            ToolSteps.TapRow(item, DeviceType.CT);
-            Assert.True(Host.WaitFor(() => TopPopup is EditSerialNumberPopupPage), "No service dialog");
-            var page = TopPopup;
+            var page = ToolSteps.OpenService(tool, DeviceType.CT);
             var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
             Assert.Equal(new[] { "CT50", "CT52", "CT58" }, edit.ListModelNameCT);
 

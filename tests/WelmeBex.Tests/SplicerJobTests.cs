@@ -42,6 +42,8 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => menu.ArcCount == 41 && menu.IsShowContentView), "The FS menu did not load");
             Assert.Equal(900, menu.TotalCount);
             Assert.Equal(2, menu.RsPairedCount);
+            var paired = ToolSteps.Holding<Views.Customs.SelectedStackView>(Current, e => (e as Label)?.Text == AppResources.FS_INDIVIDUAL_MENU_PAIRED_TOOLS);
+            Assert.Contains(Host.RunOnMain(() => ToolSteps.Descendants(paired).OfType<Label>().Select(l => l.Text).ToList()), text => text == "2");
             Assert.Equal(Utils.Utils.ConvertDateToMiliseconds(2027, 3, 1), menu.NextMaintainance);
             Assert.Equal("70%", menu.BatteryDisplay);
 
@@ -126,6 +128,21 @@ namespace WelmeBex.Tests
             Click(screen.RefreshCommandClick);
             Dialog("7777");
             Assert.True(Host.WaitFor(() => tool.Locked == 0 && !screen.IsLocked));
+        }
+
+        [Fact]
+        public void J31_ALockedSplicerAsksOnceForThePasswordAndTheUnlockLeavesNoDialog()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000C3");
+            tool.Password = "7777";
+            tool.LimitDate = DateTime.Today.AddMonths(1).ToString("yyyyMMdd") + "0900";
+            tool.LockActive = 1;
+            tool.SetLocked(true);
+            Click(OpenMenu(tool).UnlockClicked);
+            WaitForPage<FSLockScreen>();
+            Dialog("7777");
+            Assert.True(Host.WaitFor(() => tool.Locked == 0 && TopPopup == null), "A password dialog stayed open");
+            Assert.Single(tool.Commands, "=LOCKDATA");
         }
 
         [Fact]

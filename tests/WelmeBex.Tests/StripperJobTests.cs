@@ -173,6 +173,36 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J07_AHeatTimeExtensionChangeIsSaved()
+        {
+            var tool = NewTool();
+            tool.EcoMode = 1; // the extension shows in eco mode
+            var menu = OpenMenu(ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS));
+            var input = Open<InputPopupViewModel>(menu.HeatTimeExtensionClick);
+            Host.RunOnMain(() => input.InputText = "20");
+            TapAndClose(input.OkTapped);
+            Assert.True(Host.WaitFor(() => tool.HeatTimeExtension == 20 && menu.HeatTimeValue == 20));
+            Assert.True(Host.WaitFor(() => Row(tool).HeatTimeExtension == 20), "The extension was not saved");
+        }
+
+        [Fact]
+        public void J39_ServiceModeOffersAndWritesTheRsModelAsTheToolAdvertisesIt()
+        {
+            var tool = NewTool();
+            ToolSteps.Connect<RsItemModel>(tool, DeviceType.RS);
+            var page = ToolSteps.OpenService(tool, DeviceType.RS);
+            var edit = (EditSerialNumberViewModel)Host.RunOnMain(() => page.BindingContext);
+            Assert.True(edit.IsShowModel && edit.IsRS03, "No RS model choice");
+
+            Click(edit.RS0380Tapped);
+            Host.RunOnMain(() => edit.InputText = "391235");
+            ToolSteps.Tap(page, b => b.Command == edit.OkTapped);
+            Assert.True(Host.WaitFor(() => TopPopup == null), "The service dialog stayed open");
+            Assert.Equal(("391235", "RS03-80"), (tool.Serial, tool.Model));
+            Assert.Equal("RS03-80", Row(tool).ModelName);
+        }
+
+        [Fact]
         public void J09_AHeatingCycleOnTheToolIsLogged()
         {
             var tool = NewTool();
@@ -497,6 +527,7 @@ namespace WelmeBex.Tests
             Assert.StartsWith("rs_" + tool.Serial + "_", System.IO.Path.GetFileName(export.LogsPath));
             Assert.Equal("LogDate,HeatLevel,RegularCompletionTime", csv[0]);
             Assert.Equal(4, csv.Length);
+            Assert.Equal(logs.LogsData.Select(l => l.HeatLevelDisplay.ToString()), csv.Skip(1).Select(l => l.Split(',')[1])); // the levels that the list shows
 
             Thread.Sleep(1100);
             Click(logs.DeleteClick);

@@ -78,6 +78,23 @@ namespace WelmeBex.Tests
             TapRow(item, type);
         }
 
+        /// <summary>
+        /// Opens the service-mode TopScreen, as the right hidden password does, and taps the
+        /// connected tool on its tab, which opens its service dialog.
+        /// </summary>
+        public static Rg.Plugins.Popup.Pages.PopupPage OpenService(FakeTool tool, Utils.Constants.DeviceType type)
+        {
+            Host.RunOnMain(() => Host.CurrentPage.Navigation.PushAsync(new Views.TopScreen(true, DisplayType.SerialCTA)));
+            Assert.True(Host.WaitFor(() => Host.CurrentPage is Views.TopScreen && ((TopViewModel)Host.CurrentPage.BindingContext).IsUpdateSerialNoMode));
+            var tab = Tab(type);
+            OpenTab(type);
+            TopItemsModel item = null;
+            Assert.True(Host.WaitFor(() => (item = tab.ListItem.FirstOrDefault(i => i.Address == tool.Address)) != null && item.ConnectionState == BLEState.Discovered));
+            TapRow(item, type);
+            Assert.True(Host.WaitFor(() => Host.CurrentPage is EditSerialNumberPopupPage), "No service dialog");
+            return (Rg.Plugins.Popup.Pages.PopupPage)Host.CurrentPage;
+        }
+
         /// <summary>Taps the button with this text on the page or popup.</summary>
         public static void Tap(Xamarin.Forms.Page page, string text) => Tap(page, b => b.Text == text);
 
@@ -159,6 +176,14 @@ namespace WelmeBex.Tests
         /// <summary>The header icon view of the page whose image is the given file.</summary>
         public static Views.Customs.SelectedBackgroundView HeaderIcon(Xamarin.Forms.Page page, string file) => Descendants(page).OfType<Views.Customs.SelectedBackgroundView>()
             .First(view => view.Children.OfType<Xamarin.Forms.Image>().Any(i => (i.Source as Xamarin.Forms.FileImageSource)?.File == file));
+
+        /// <summary>Waits until the page shows a view of the type holding an element that matches, and returns the innermost such view.</summary>
+        public static T Holding<T>(Xamarin.Forms.Page page, Func<Xamarin.Forms.Element, bool> which) where T : Xamarin.Forms.Element
+        {
+            T view = null;
+            Assert.True(Host.WaitFor(() => (view = Descendants(page).OfType<T>().LastOrDefault(v => Descendants(v).Any(which))) != null), "No " + typeof(T).Name + " holds it");
+            return view;
+        }
 
         /// <summary>The elements under this one, depth first; under a list, the views of its rows.</summary>
         public static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element)
