@@ -113,7 +113,7 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => TopPopup is EditSliderPopupPage));
             var slider = (SliderPopupViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
             Assert.Equal(20, slider.SliderValue);
-            Host.RunOnMain(() => slider.SliderValue = 35);
+            ToolSteps.Slide(TopPopup, 35);
             ToolSteps.Tap(TopPopup, slider.TextViewModel.SaveButtonName);
 
             Assert.True(Host.WaitFor(() => menu.BatteryWarningThreshold == 35));

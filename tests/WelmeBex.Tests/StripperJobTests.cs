@@ -148,7 +148,7 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => (tool.CompletionTime, tool.PowerOffTime, tool.BladeWarning) == (45, 9, 1200u)));
             var buzzer = Open<BuzzerSettingPopupViewModel>(menu.BuzzerVolumeClicked);
             Click(buzzer.HeatCompletedClick);
-            Host.RunOnMain(() => buzzer.BuzzerVolume = 8);
+            ToolSteps.Slide(TopPopup, 8);
             TapAndClose(buzzer.DoneBuzzerSettingClick);
             Assert.True(Host.WaitFor(() => tool.BuzzerVolume == 8));
             Assert.Equal("01101111", tool.BuzzerFlags);

@@ -133,6 +133,13 @@ namespace WelmeBex.Tests
         public static bool Touch(View view) => Host.RunOnMain(() =>
             view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1)) & view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1)));
 
+        /// <summary>Slides the thumb of the page's slider to the value, with a finger on its native seek bar.</summary>
+        public static void Slide(Xamarin.Forms.Page page, int value)
+        {
+            var bar = Host.RunOnMain(() => Platform.GetRenderer(Descendants(page).OfType<Views.Customs.ExtendSeekBar>().Single()).View);
+            Host.RunOnMain(() => Assert.True(new[] { MotionEventActions.Down, MotionEventActions.Move, MotionEventActions.Up }.All(a => bar.DispatchTouchEvent(new MotionEvent(a, value, 1)))));
+        }
+
         /// <summary>A long press on a row of the list, through its renderer: the platform's list has a header row above the items.</summary>
         public static void LongPress(Views.Customs.ExtendedListView list, int index)
         {
