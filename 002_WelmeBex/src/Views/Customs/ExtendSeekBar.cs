@@ -12,7 +12,7 @@ namespace WelmeBex.Views.Customs
         /// Runs for every change of Value, whether set in code or by binding; with no callback
         /// assigned the change is simply stored.
         /// </summary>
-        public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(int), typeof(ExtendSeekBar), default(int), propertyChanged: (bindable, oldValue, newValue) =>
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(int), typeof(ExtendSeekBar), default(int), BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) =>
         {
             if ((bindable as ExtendSeekBar).DidValueChange != null)
             {
