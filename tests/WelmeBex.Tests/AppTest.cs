@@ -67,8 +67,8 @@ namespace WelmeBex.Tests
         protected static string Pref(string key) => Host.RunOnMain(() => DependencyService.Get<ISharePreference>().GetValue(key, ""));
 
         /// <summary>
-        /// Taps the control of the page on top that runs the command. A command with a parameter
-        /// (a row of a Forms list) runs as the list's own renderer runs it.
+        /// Taps the control of the page on top that runs the command; with a parameter, the row of
+        /// that item in the list of the page that runs the command.
         /// </summary>
         protected static void Click(System.Windows.Input.ICommand command, object parameter = null)
         {
@@ -78,7 +78,7 @@ namespace WelmeBex.Tests
             }
             else
             {
-                Host.RunOnMain(() => command.Execute(parameter));
+                ToolSteps.TapRow(Current, command, parameter);
             }
         }
 

@@ -291,12 +291,9 @@ namespace WelmeBex.Tests
             Thread.Sleep(1100);
             ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnRsDetails);
             WaitForPage<RSIndividualPurposeMenuScreen>();
-            Host.RunOnMain(() =>
-            {
-                var menu = Current.BindingContext;
-                var rows = (System.Collections.Generic.IEnumerable<Models.Menu>)menu.GetType().GetProperty("MenuItems").GetValue(menu);
-                ((System.Windows.Input.ICommand)menu.GetType().GetProperty("ItemClick").GetValue(menu)).Execute(rows.First(m => m.Index == index));
-            });
+            var menu = Host.RunOnMain(() => Current.BindingContext);
+            var rows = (System.Collections.Generic.IEnumerable<Models.Menu>)menu.GetType().GetProperty("MenuItems").GetValue(menu);
+            Click((System.Windows.Input.ICommand)menu.GetType().GetProperty("ItemClick").GetValue(menu), rows.First(m => m.Index == index));
         }
 
         [Fact]

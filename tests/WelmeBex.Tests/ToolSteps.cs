@@ -133,6 +133,28 @@ namespace WelmeBex.Tests
         public static bool Touch(View view) => Host.RunOnMain(() =>
             view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1)) & view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1)));
 
+        /// <summary>
+        /// Taps the item's row in the list of the page that runs this command: through the list's
+        /// renderer where it has one (its native row 0 is a header), else as Forms' own renderer does.
+        /// </summary>
+        public static void TapRow(Xamarin.Forms.Page page, System.Windows.Input.ICommand command, object item)
+        {
+            var list = (Xamarin.Forms.ListView)Control(page, command);
+            int index = Host.RunOnMain(() => list.ItemsSource.Cast<object>().ToList().IndexOf(item));
+            Assert.True(index >= 0, "The list does not show the item");
+            Host.RunOnMain(() =>
+            {
+                if (Platform.GetRenderer(list) == null)
+                {
+                    list.NotifyRowTapped(index, null);
+                }
+                else
+                {
+                    Assert.True(((Android.Widget.ListView)Native(list)).PerformItemClick(null, index + 1, 0));
+                }
+            });
+        }
+
         /// <summary>Slides the thumb of the page's slider to the value, with a finger on its native seek bar.</summary>
         public static void Slide(Xamarin.Forms.Page page, int value)
         {

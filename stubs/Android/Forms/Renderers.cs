@@ -244,7 +244,13 @@ namespace Xamarin.Forms.Platform.Android
         {
         }
 
-        protected override global::Android.Widget.ListView CreateNativeControl() => new global::Android.Widget.ListView(Context);
+        /// <summary>As the platform's list, whose row 0 is its header: a tap on a row taps the Forms list's row above it.</summary>
+        protected override global::Android.Widget.ListView CreateNativeControl()
+        {
+            var list = new global::Android.Widget.ListView(Context);
+            list.ItemClick += (sender, e) => Element.NotifyRowTapped(e.Position - 1, null);
+            return list;
+        }
     }
 
     public class ButtonRenderer : ViewRenderer<Xamarin.Forms.Button, global::Android.Widget.Button>
