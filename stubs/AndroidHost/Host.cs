@@ -1,6 +1,7 @@
 // Stand-in for the Android host (the launcher and the app process): creates the app's
-// [Application] class, starts the activity marked MainLauncher = true, runs the main looper, and
-// prints each activity (ACTIVITY lines, by the stand-in) and each page shown (PAGE lines).
+// [Application] class, starts the activity marked MainLauncher = true (or, as `am start -n` does,
+// the activity named), runs the main looper, and prints each activity (ACTIVITY lines, by the
+// stand-in) and each page shown (PAGE lines).
 // Tests start the app through this same code.
 using System;
 using System.Collections.Generic;
@@ -48,9 +49,11 @@ namespace AndroidHost
 
         /// <summary>
         /// Starts the app as Android does, and returns when its first page (TopScreen) shows and
-        /// the main queue has drained.
+        /// the main queue has drained. With an activity's class name (short or full), that activity
+        /// is started by an explicit intent instead of the launcher, as `am start -n` does, and the
+        /// start returns once it is created.
         /// </summary>
-        public static void Start()
+        public static void Start(string activity = null)
         {
             lock (s_shownPages)
             {
@@ -60,11 +63,23 @@ namespace AndroidHost
             FormsApplicationActivity.ApplicationLoading += OnApplicationLoading;
             var types = AppAssembly.GetTypes();
             var applicationType = types.Single(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
-            var launcher = types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            var launcher = activity == null ? types.Single(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true)
+                : types.SingleOrDefault(t => t.GetCustomAttribute<ActivityAttribute>() != null && (t.Name == activity || t.FullName == activity))
+                ?? throw new ArgumentException("Activity class " + activity + " does not exist.");
             var application = (Android.App.Application)Activator.CreateInstance(applicationType, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer);
             Console.WriteLine("APPLICATION " + applicationType.FullName);
             ActivityThread.BindApplication(application);
             application.StartActivity(new Intent(application, launcher));
+            if (activity != null)
+            {
+                if (!WaitFor(() => ActivityThread.Activities.Any(a => a.GetType() == launcher)))
+                {
+                    throw new TimeoutException("No " + launcher.Name + " was created.");
+                }
+
+                return;
+            }
+
             if (!WaitFor(() => ShownPages.Count > 0))
             {
                 throw new TimeoutException("No page was shown.");
