@@ -1,5 +1,6 @@
 // Stand-in for Mono.Android's Android.App.Activity: created and driven by ActivityThread
-// (OnCreate, OnStart, OnResume; Finish leads to OnPause, OnStop, OnDestroy). Views are shells.
+// (OnCreate, OnStart, OnResume; Finish leads to OnPause, OnStop, OnDestroy). A content view set in
+// code goes into the window's decor view, where FindViewById finds it; views are shells.
 using System;
 using Android.Content;
 using Android.OS;
@@ -81,9 +82,20 @@ namespace Android.App
         {
         }
 
+        View _contentView;
+
+        /// <summary>As Android: the view replaces the activity's content, inside the window's decor view.</summary>
         public void SetContentView(View view)
         {
+            var decor = (ViewGroup)Window.DecorView;
+            decor.RemoveView(_contentView);
+            _contentView = view;
+            decor.AddView(view);
         }
+
+        public View FindViewById(int id) => Window.DecorView.FindViewById(id);
+
+        public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;
     }
 
     public class ActionBar : Java.Lang.Object
