@@ -1,6 +1,7 @@
 // Stand-in for Mono.Android's Android.Bluetooth.BluetoothDevice: a remote device by address, its
 // GATT connection, and bonding (createBond, and the hidden removeBond that the app reaches through
-// Java reflection), with the bond-state broadcasts Android sends.
+// Java reflection, which also drops the link with the tool, as Android disconnects the device),
+// with the bond-state broadcasts Android sends.
 using System.Collections.Generic;
 using Android.App;
 using Android.Bluetooth.Fake;
@@ -69,7 +70,10 @@ namespace Android.Bluetooth
             return true;
         }
 
-        /// <summary>Android's hidden removeBond: the phone forgets its bond; the tool keeps its own flag.</summary>
+        /// <summary>
+        /// Android's hidden removeBond: the phone forgets its bond and drops its link with the tool
+        /// (status 22, terminated by the local host); the tool keeps its own flag.
+        /// </summary>
         internal bool RemoveBond()
         {
             if (!FakeRadio.IsBondedWithPhone(Address))
@@ -77,6 +81,7 @@ namespace Android.Bluetooth
                 return false;
             }
             FakeRadio.SetPhoneBond(Address, false);
+            FakeRadio.Find(Address)?.DropLink(22);
             FakeRadio.Post(() => SendBondState(Bond.None, Bond.Bonded));
             return true;
         }
