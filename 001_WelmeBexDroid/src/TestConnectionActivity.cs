@@ -212,12 +212,11 @@ namespace WelmeBex.Droid
         }
 
         /// <summary>
-        /// Both the text box address and this fixed address must match, so typing another address
-        /// never enables Connect.
+        /// Keeps the device whose address is the one typed in the text box, and enables Connect.
         /// </summary>
         private void Detected(BluetoothDevice device)
         {
-            if(device.Address.Equals("00:0B:57:26:2C:FA"))
+            if(device.Address.Equals(_txtAddress.Text))
             {
                 Log.Debug("Tester_BLE_TEST", "..........................OnScanResult deviceDetected " + device.Address);
                 _device = device;
