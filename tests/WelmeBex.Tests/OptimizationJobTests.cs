@@ -27,6 +27,7 @@ namespace WelmeBex.Tests
 
             Click(wizard.ItemClicked, wizard.MenuItems[0]); // normal-thickness ribbon
             Click(wizard.ItemClicked, wizard.MenuItems[1]); // 5 to 8 fibres
+            Click(wizard.NextClick); // past the stripping instructions
             Click(wizard.GridItemsClick, wizard.GridItems[2]);
             Assert.True(Host.WaitFor(() => TopPopup is HeatingConditionResultPopupPage));
             ToolSteps.Tap(TopPopup, b => b.Command == wizard.NoCommand);

@@ -134,12 +134,19 @@ namespace WelmeBex.Tests
             view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 1, 1)) & view.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 1, 1)));
 
         /// <summary>
-        /// Taps the item's row in the list of the page that runs this command: through the list's
-        /// renderer where it has one (its native row 0 is a header), else as Forms' own renderer does.
+        /// Taps the item in the list or grid of the page that runs this command. A list's row goes
+        /// through the list's renderer where it has one (its native row 0 is a header), else as
+        /// Forms' own renderer does; a grid's cell is tapped as any control.
         /// </summary>
         public static void TapRow(Xamarin.Forms.Page page, System.Windows.Input.ICommand command, object item)
         {
-            var list = (Xamarin.Forms.ListView)Control(page, command);
+            var control = Control(page, command);
+            if (!(control is Xamarin.Forms.ListView list))
+            {
+                Tap(Host.RunOnMain(() => Descendants(control).OfType<Views.Customs.SelectedBackgroundView>().First(v => v.Children.Any(c => c.BindingContext == item))));
+                return;
+            }
+
             int index = Host.RunOnMain(() => list.ItemsSource.Cast<object>().ToList().IndexOf(item));
             Assert.True(index >= 0, "The list does not show the item");
             Host.RunOnMain(() =>
