@@ -43,19 +43,23 @@ namespace WelmeBex.Tests
         }
 
         /// <summary>Taps the tool's row in the list of its tab.</summary>
-        public static void TapRow(TopItemsModel item, Utils.Constants.DeviceType type)
-        {
-            var tab = Tab(type);
-            var list = TabPage(type).FindViewById<Android.Widget.ListView>(Resource.Id.listItem);
-            Host.RunOnMain(() => Assert.True(list.PerformItemClick(list.GetChildAt(tab.ListItem.IndexOf(item)), tab.ListItem.IndexOf(item), 0)));
-        }
+        public static void TapRow(TopItemsModel item, Utils.Constants.DeviceType type) =>
+            OnRow(item, type, (list, row, index) => list.PerformItemClick(row, index, 0));
 
         /// <summary>A long press on the tool's row in the list of its tab.</summary>
-        public static void LongPressRow(TopItemsModel item, Utils.Constants.DeviceType type)
+        public static void LongPressRow(TopItemsModel item, Utils.Constants.DeviceType type) =>
+            OnRow(item, type, (list, row, index) => list.PerformItemLongClick(row, index, 0));
+
+        /// <summary>Gives the gesture to the tool's row in the native list of its tab; it must be taken.</summary>
+        static void OnRow(TopItemsModel item, Utils.Constants.DeviceType type, Func<Android.Widget.ListView, View, int, bool> gesture)
         {
             var tab = Tab(type);
             var list = TabPage(type).FindViewById<Android.Widget.ListView>(Resource.Id.listItem);
-            Host.RunOnMain(() => Assert.True(list.PerformItemLongClick(list.GetChildAt(tab.ListItem.IndexOf(item)), tab.ListItem.IndexOf(item), 0)));
+            Host.RunOnMain(() =>
+            {
+                int index = tab.ListItem.IndexOf(item);
+                Assert.True(gesture(list, list.GetChildAt(index), index));
+            });
         }
 
         /// <summary>Brings the tool into range, taps it on its tab, and waits until it is connected and saved.</summary>
