@@ -50,6 +50,7 @@ namespace WelmeBex.Droid
         public GraphColumn(Context context, ColumnSelectedHandle callback = null) : base(context)
         {
             Initialize(context);
+            DidColumnClick = callback;
         }
 
         public GraphColumn(Context context, IAttributeSet attrs) :
