@@ -293,7 +293,7 @@ namespace WelmeBex.Droid
                             // are rebound so their highlight drawing is refreshed too.
                             if (count > 0 && ListData[count - 1].IsHighLight && index > 1 && itemsCount > 0)
                             {
-                                _grapAdater.NotifyItemRangeChanged(0, index - 1);
+                                _grapAdater.NotifyItemRangeChanged(0, index);
                             }
                         }
                     }
