@@ -355,11 +355,11 @@ namespace WelmeBex.Droid
 				Android.Util.Log.Debug ("DebugTag", "Button state " + button1.Enabled);
 
 				var modelName = itemInfo.ModelName != null ? itemInfo.ModelName.Replace ("$", "").Replace ("#", "") : string.Empty;
-				if(!string.IsNullOrEmpty(modelName))
+				if(!string.IsNullOrEmpty(modelName) && modelName.Length >= 2)
 				{
 					// Splits the cleaned model name into two lines after its first two characters,
-					// e.g. "AB123" becomes "AB" and "123". A cleaned name of one character makes
-					// Substring(0, 2) throw.
+					// e.g. "AB123" becomes "AB" and "123". A cleaned name of one character is
+					// shown as is.
 					modelName = string.Format ("{0}\n{1}", modelName.Substring (0, 2), modelName.Substring (2, modelName.Length - 2));
 				}
 				button1.Text = modelName;
