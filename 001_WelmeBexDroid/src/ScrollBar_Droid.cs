@@ -43,6 +43,7 @@ namespace WelmeBex.Droid
         void Initialize(Context context)
         {
             _context = context;
+            SetWillNotDraw(false);
         }
 
         protected override void OnDraw(Canvas canvas)

@@ -158,6 +158,11 @@ namespace Android.Views
         {
         }
 
+        /// <summary>Nothing is drawn here, so the flag is not kept.</summary>
+        public void SetWillNotDraw(bool willNotDraw)
+        {
+        }
+
         IOnClickListener _onClick;
         IOnLongClickListener _onLongClick;
         IOnTouchListener _onTouch;
