@@ -43,6 +43,10 @@ namespace WelmeBex.Droid
 
         private DateTime _timeDetected = DateTime.Now;
 
+        private BleReceiver _receiver;
+
+        private volatile bool _destroyed;
+
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
@@ -84,9 +88,32 @@ namespace WelmeBex.Droid
 
             TimeTicker();
 
-            BleReceiver receiver = new BleReceiver(this);
+            _receiver = new BleReceiver(this);
             var filter = new IntentFilter(BluetoothDevice.ActionBondStateChanged);
-            RegisterReceiver(receiver, filter);
+            RegisterReceiver(_receiver, filter);
+        }
+
+        protected override void OnDestroy()
+        {
+            _destroyed = true;
+            UnregisterReceiver(_receiver);
+            if (_gatt != null)
+            {
+                _gatt.Close();
+                _gatt = null;
+            }
+            if (_bluetoothAdapter != null && _bluetoothAdapter.IsEnabled)
+            {
+                if (_leScanner != null)
+                {
+                    _leScanner.StopScan(LollipopScanCallback1);
+                }
+                else if ((int)Android.OS.Build.VERSION.SdkInt < 21)
+                {
+                    _bluetoothAdapter.StopLeScan(this);
+                }
+            }
+            base.OnDestroy();
         }
 
         /// <summary>
@@ -98,7 +125,7 @@ namespace WelmeBex.Droid
         {
             new Thread(new ThreadStart(() =>
             {
-                while (true)
+                while (!_destroyed)
                 {
                     Thread.Sleep(5000);
                     if (!_isConnected)
@@ -259,7 +286,7 @@ namespace WelmeBex.Droid
         private void Unpair()
         {
             // Unpair may run before any scan match, so the device is built from the typed address.
-            if (_device == null)
+            if (_device == null && BluetoothAdapter.CheckBluetoothAddress(_txtAddress.Text))
             {
                 _device = BLAdapter.GetRemoteDevice(_txtAddress.Text);
             }

@@ -209,6 +209,17 @@ namespace Android.App
             }
         }
 
+        internal static void UnregisterReceiver(BroadcastReceiver receiver)
+        {
+            lock (s_lock)
+            {
+                if (s_receivers.RemoveAll(r => r.Receiver == receiver) == 0)
+                {
+                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+                }
+            }
+        }
+
         /// <summary>Delivers the intent to each receiver whose filter has its action, on the main thread.</summary>
         internal static void SendBroadcast(Intent intent)
         {

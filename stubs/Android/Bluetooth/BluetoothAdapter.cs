@@ -71,7 +71,14 @@ namespace Android.Bluetooth
         /// <summary>The devices the phone holds a bond with.</summary>
         public ICollection<BluetoothDevice> BondedDevices => FakeRadio.PhoneBonds.Select(a => new BluetoothDevice(a)).ToList();
 
-        public BluetoothDevice GetRemoteDevice(string address) => new BluetoothDevice(address);
+        /// <summary>As Android: six upper-case hex pairs joined by colons.</summary>
+        public static bool CheckBluetoothAddress(string address) =>
+            address != null && System.Text.RegularExpressions.Regex.IsMatch(address, "^[0-9A-F]{2}(:[0-9A-F]{2}){5}$");
+
+        /// <summary>As Android, an address that fails CheckBluetoothAddress throws.</summary>
+        public BluetoothDevice GetRemoteDevice(string address) => CheckBluetoothAddress(address)
+            ? new BluetoothDevice(address)
+            : throw new Java.Lang.IllegalArgumentException(address + " is not a valid Bluetooth address");
 
         /// <summary>The legacy scan; as on Android, it runs on the LE scanner and calls back on the main thread.</summary>
         public bool StartLeScan(ILeScanCallback callback)

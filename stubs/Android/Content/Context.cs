@@ -76,6 +76,8 @@ namespace Android.Content
             return null;
         }
 
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => ActivityThread.UnregisterReceiver(receiver);
+
         public virtual void SendBroadcast(Intent intent) => ActivityThread.SendBroadcast(intent);
 
     }
