@@ -10,12 +10,16 @@ namespace WelmeBex.Droid.Utils
     {
         public void PlayAudioFile(string fileName)
         {
-            // Plays asynchronously once prepared; the player is never released here.
+            // Plays asynchronously once prepared; the player is released when playback completes.
             var player = new MediaPlayer();
             var fd = global::Android.App.Application.Context.Assets.OpenFd(fileName);
             player.Prepared += (s, e) =>
             {
                 player.Start();
+            };
+            player.Completion += (s, e) =>
+            {
+                player.Release();
             };
 
             // The asset is read through its offset and length because it sits inside the APK, not

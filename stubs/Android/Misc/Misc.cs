@@ -1,5 +1,5 @@
 // Stand-in for Mono.Android's Android.Provider.Settings and Android.Media.MediaPlayer (plays
-// nothing), and for namespaces the app imports but uses nothing from (Android.Text, Java.Util.Jar,
+// nothing, so playback completes as it starts), and for namespaces the app imports but uses nothing from (Android.Text, Java.Util.Jar,
 // Java.Math, Java.Security).
 using System;
 
@@ -19,13 +19,17 @@ namespace Android.Media
     {
         public event EventHandler Prepared;
 
+        public event EventHandler Completion;
+
         public void SetDataSource(Java.IO.FileDescriptor fd, long offset, long length)
         {
         }
 
         public void Prepare() => Prepared?.Invoke(this, EventArgs.Empty);
 
-        public void Start()
+        public void Start() => Completion?.Invoke(this, EventArgs.Empty);
+
+        public void Release()
         {
         }
     }
