@@ -105,7 +105,7 @@ namespace WelmeBex.Droid.Views.Custom
             // drawn.
             if (_counters != null && _counters.Count > 0)
             {
-                for (int i = 0; i < _counters.Count; i++)
+                for (int i = 0; i < _counters.Count && i < 16; i++)
                 {
                     // Slots are indexed from the end, so the list must hold at least 16 items; a
                     // shorter non-empty list throws here, and any items past 16 are not read.
