@@ -74,9 +74,9 @@ namespace WelmeBex.Bluetooth
 
             int lastIndex = info.LastIndexOf('_') > 0 ? info.LastIndexOf('_') : 1;
             string machineType = info.Substring(0, lastIndex);
-            // Takes the serial from a fixed offset of 5 whatever the underscore position, so the
-            // type and serial can overlap or leave a gap unless the underscore is at index 4.
-            string serialNo = info.Substring(5, info.Length - 5);
+            // Takes the serial from just after the last underscore, so the type and serial
+            // neither overlap nor leave a gap.
+            string serialNo = info.Substring(machineType.Length + 1, info.Length - machineType.Length - 1);
             return new[] { machineType, serialNo };
         }
 
