@@ -1040,13 +1040,16 @@ namespace WelmeBex.Bluetooth
 
         public void GetLockStatus(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            // Unlike ReadLockStatus, this variant and the Get* methods below update the model
-            // only. The callback argument is never invoked.
+            // Unlike ReadLockStatus, this variant stores the lock state through a ushort cast.
             RunGetInfoCommand(dv, "ISLOCKED", res =>
             {
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
                     dv.IsLocked = (ushort)int.Parse(res.Result.ToString());
+                }
+                if (callback != null)
+                {
+                    callback(res);
                 }
             });
         }
@@ -1059,6 +1062,10 @@ namespace WelmeBex.Bluetooth
                 {
                     dv.HeaterStatus = (ushort)int.Parse(res.Result.ToString());
                 }
+                if (callback != null)
+                {
+                    callback(res);
+                }
             });
         }
         public void GetHeaterTemperature(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
@@ -1068,6 +1075,10 @@ namespace WelmeBex.Bluetooth
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
                     dv.HeaterTemperature = (ushort)int.Parse(res.Result.ToString());
+                }
+                if (callback != null)
+                {
+                    callback(res);
                 }
             });
         }
@@ -1079,6 +1090,10 @@ namespace WelmeBex.Bluetooth
                 {
                     dv.AmbientTemperature = (short)int.Parse(res.Result.ToString());
                 }
+                if (callback != null)
+                {
+                    callback(res);
+                }
             });
         }
         public void GetBladeGap(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
@@ -1088,6 +1103,10 @@ namespace WelmeBex.Bluetooth
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
                     dv.Thickness = (ushort)int.Parse(res.Result.ToString());
+                }
+                if (callback != null)
+                {
+                    callback(res);
                 }
             });
         }
@@ -1101,6 +1120,10 @@ namespace WelmeBex.Bluetooth
                     // even though the target is ulong.
                     dv.ShippmentDate = (ulong)int.Parse(res.Result.ToString());
                 }
+                if (callback != null)
+                {
+                    callback(res);
+                }
             });
         }
         public void GetLidStatus(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
@@ -1110,6 +1133,10 @@ namespace WelmeBex.Bluetooth
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
                     dv.LidStatus = (ushort)int.Parse(res.Result.ToString());
+                }
+                if (callback != null)
+                {
+                    callback(res);
                 }
             });
         }
@@ -1934,20 +1961,30 @@ namespace WelmeBex.Bluetooth
                 // Completion comes only from the awaited Execute. A command that never completes
                 // leaves the state EXECUTING, and the queue stalls until ClearCommandQueue resets
                 // it.
-                BLEResult result = await function.Execute(_BleInteract);
-                if (function._callback != null)
+                try
                 {
-                    // The callback runs before the state returns to IDLE. Anything it enqueues
-                    // waits behind the 200 ms delay and is picked up by the recursive call below.
-                    function._callback.Invoke(result);
+                    BLEResult result = await function.Execute(_BleInteract);
+                    if (function._callback != null)
+                    {
+                        // The callback runs before the state returns to IDLE. Anything it enqueues
+                        // waits behind the 200 ms delay and is picked up by the recursive call below.
+                        function._callback.Invoke(result);
+                    }
                 }
-                // Dropping the callback reference makes sure a reused CommandAction can never
-                // report the same result twice.
-                function._callback = null;
-                _state = MachineState.IDLE;
-                // Not awaited, so each completed command starts a new delayed pass instead of
-                // nesting deeper in one stack.
-                ExecuteFunction();
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Debug.WriteLine(ex);
+                }
+                finally
+                {
+                    // Dropping the callback reference makes sure a reused CommandAction can never
+                    // report the same result twice.
+                    function._callback = null;
+                    _state = MachineState.IDLE;
+                    // Not awaited, so each completed command starts a new delayed pass instead of
+                    // nesting deeper in one stack.
+                    ExecuteFunction();
+                }
             }
         }
 
