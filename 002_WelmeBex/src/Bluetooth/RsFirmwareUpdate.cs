@@ -265,8 +265,8 @@ namespace WelmeBex.Bluetooth
             await Task.Delay(500);
             _smartModuleCTS = new CancellationTokenSource();
 
-            // The status picks the section: OnDfuMode sends stack, and DidTranferStack sends app.
-            if (_status == UpdateStatus.OnDfuMode)
+            // The status picks the section: OnDfuMode or OnInitTransferModule sends stack, and DidTranferStack sends app.
+            if (_status == UpdateStatus.OnDfuMode || _status == UpdateStatus.OnInitTransferModule)
             {
                 await TransferStackData(rs, _firmware.StackBlocks, _smartModuleCTS.Token, 0);
             }
@@ -301,6 +301,11 @@ namespace WelmeBex.Bluetooth
                     if (confirmRes.Status != BLEResponseStatus.Success)
                     {
                         ReTranferModule(dv);
+                    }
+                    else
+                    {
+                        _status = UpdateStatus.DidTranferStack;
+                        await TranferStackAndAppData(dv);
                     }
                 }
             });
@@ -383,6 +388,10 @@ namespace WelmeBex.Bluetooth
                 _entityControlCTS = new CancellationTokenSource();
 
                 TransferHost(dv, firmware, 0, _entityControlCTS.Token);
+            }
+            else
+            {
+                OnUpdateFailCallback(1);
             }
         }
 
