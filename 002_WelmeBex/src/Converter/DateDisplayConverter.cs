@@ -60,7 +60,8 @@ namespace WelmeBex.Converter
                     if (value != null)
                     {
                         DateTime date;
-                        if(DateTime.TryParse(value.ToString(), out date))
+                        if(DateTime.TryParse(value.ToString(), out date)
+                            || DateTime.TryParseExact(value.ToString(), "yyyyMMddHHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                         {
                             return date;
                         }
