@@ -56,7 +56,7 @@ namespace WelmeBex.Csv
             await WriteCSVDataToFile(header, listDeviceLog, completeHandler, writer, fullPath).ConfigureAwait(false);
 
             // Only a writer opened here is closed; a caller's writer stays open for the caller.
-            if (streamWriter == null)
+            if (streamWriter == null && writer != null)
             {
                 // Close is found by reflection because the portable profile does not expose it on
                 // StreamWriter.
