@@ -53,7 +53,7 @@ namespace WelmeBex.Utils
             dropdownView.TranslationY = -dropdownView.Height;
 
             double startPosY = -dropdownView.Height;
-            double maxPosY = dropdownView.Y;
+            double maxPosY = 0;
 
             dropdownView.Animate("dropdownAnimate", rate =>
             {
