@@ -667,7 +667,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         private void SetVersionStatus()
         {
-            if (_updateInformation != null && _updateInformation != null && Version != null)
+            if (_updateInformation != null && _updateInformation.Update != null && Version != null)
             {
                 IsValidVersion = Version.Equals(_updateInformation.Update.version);
             }
