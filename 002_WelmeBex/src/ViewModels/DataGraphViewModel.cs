@@ -130,6 +130,11 @@ namespace WelmeBex.ViewModels
                     {
                         await InsertNewLog(newLog);
                     }
+                    else
+                    {
+                        await LoadDataByMode(true);
+                        ShowLoadingView = false;
+                    }
                     
                     
                 }).ConfigureAwait(false);
@@ -769,8 +774,12 @@ namespace WelmeBex.ViewModels
                          {
                              _listLogs = logs;
                          }
-                         // _listLogs must already be set at this point, either by this read or
-                         // earlier. A null list would throw here.
+                         else if (_listLogs == null)
+                         {
+                             _listLogs = new List<RibbonStripperLogs>();
+                         }
+                         // _listLogs is always set at this point, either by this read, earlier,
+                         // or as an empty list.
                          ShowMessageNoData = _listLogs.Count == 0;
                          _cancelToken.Token.ThrowIfCancellationRequested();
                          LoadDataByMode(forceRefresh);
