@@ -375,9 +375,8 @@ namespace WelmeBex.ViewModels
              {
                  if (res.Status == BLEResponseStatus.Success && res.Result != null)
                  {
-                     // Only "0" ends the LED check. Unlike the motor and blade checks there is no
-                     // default branch, so any other result leaves IsActive false and DidComfirm is
-                     // never raised.
+                     // "0" ends the LED check successfully. As in the motor and blade checks, any
+                     // result other than "0" or "1" is passed to the caller as a failure.
                      switch (res.Result)
                      {
                          case "0":
@@ -387,6 +386,10 @@ namespace WelmeBex.ViewModels
                          case "1":
                              LedInspectConfirm();
                             break;
+                         default:
+                             DidComfirm?.Invoke(false, res.Result.ToString());
+                             IsActive = true;
+                             break;
                      }
                  }
              });
