@@ -311,6 +311,7 @@ namespace WelmeBex.ViewModels
                     if (this.reconnectFlag)
                     {
                         DependencyService.Get<INativeApp>().WriteLog("JaneR_BLE", "TimeOutTask unpair");
+                        this.reconnectFlag = false;
                         await this.UnpairTask(this._deviceInfo);
                     }
                     this.flagTimeOutStart = false;
@@ -687,7 +688,7 @@ namespace WelmeBex.ViewModels
 
             // With no update data or version, the version is treated as valid and its visibility
             // is left as it is.
-            if (this._updateInformation != null && this._updateInformation != null && this.Version != null)
+            if (this._updateInformation != null && this._updateInformation.Update != null && this.Version != null)
             {
                 this.IsValidVersion = this.Version.Equals(this._updateInformation.Update.version);
                 this.IsVisibleVersion = true;
