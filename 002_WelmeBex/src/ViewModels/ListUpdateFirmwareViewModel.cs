@@ -188,6 +188,7 @@ namespace WelmeBex.ViewModels
 
             // The whole collection is replaced instead of filled in place, so the view gets one
             // SelnodorFiles change rather than one per item.
+            SelectedFirmware = null;
             SelnodorFiles = tmp;
 
             // Loading ends here even when no files were found, so the spinner always gives way to
