@@ -32,6 +32,7 @@ namespace WelmeBex.ViewModels
         private UpdateInformation _updateInformation;
         private DeviceType _deviceType;
         private bool _isActiveScan = true;
+        private int _scanGeneration;
         private List<TopItemsModel> _listSelected = new List<TopItemsModel>();
         Update _lastUpdateInfo;
         private bool _isRestoring;
@@ -43,6 +44,7 @@ namespace WelmeBex.ViewModels
             MessagingCenter.Subscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneAppearing.ToString(), (msg) =>
             {
                 _isActiveScan = true;
+                _scanGeneration++;
                 ScanBle(true);
             });
             MessagingCenter.Subscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString(), (msg) =>
@@ -147,7 +149,12 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             // Stopping and restarting both go through ScanBle, so once the screen disappears the
             // loop ends at its next step.
             ScanBle(false);
@@ -155,7 +162,12 @@ namespace WelmeBex.ViewModels
         }
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
         #endregion
