@@ -237,6 +237,7 @@ namespace WelmeBex.ViewModels
                     // never completed within 30 seconds, so the attempt is torn down instead of
                     // retried again.
                     if (this.reconnectFlag) {
+                        this.reconnectFlag = false;
                         DependencyService.Get<INativeApp>().WriteLog("AppLog_BLE", "TimeOutTask unpair");
                         await UnpairTask(_deviceInfo, true);
                     }
