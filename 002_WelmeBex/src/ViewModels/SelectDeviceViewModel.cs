@@ -49,6 +49,7 @@ namespace WelmeBex.ViewModels
             MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.SelectDeviceAppearing.ToString(), msg =>
             {
                 _isActiveScan = true;
+                _scanGeneration++;
                 ScanBle(true);
             });
 
@@ -92,6 +93,7 @@ namespace WelmeBex.ViewModels
 
         IBluetoothLE Bluetooth = DependencyService.Get<IBluetoothLE>();
         bool _isActiveScan = true;
+        int _scanGeneration;
         /// <summary>
         /// While active, each scan runs for 3 s, pauses 1 s and restarts, so a cycle takes about 4
         /// s until the screen disappears.
@@ -108,12 +110,12 @@ namespace WelmeBex.ViewModels
                 // Stale entries are pruned just before each new scan, so tools that stopped
                 // advertising fall out of the list.
                 UpdateDeviceState();
-                Bluetooth.StartLeScan(this, DeviceType.RS);
+                Bluetooth.StartLeScan(this, _deviceType);
                 AutoStopScan(3000);
             }
             else
             {
-                Bluetooth.StopLeScan(this, DeviceType.RS);
+                Bluetooth.StopLeScan(this, _deviceType);
             }
         }
 
@@ -170,14 +172,24 @@ namespace WelmeBex.ViewModels
         /// </summary>
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await System.Threading.Tasks.Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(false);
             AutoStartScan(1000);
 
         }
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await System.Threading.Tasks.Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
 
