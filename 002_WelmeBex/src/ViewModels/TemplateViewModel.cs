@@ -61,6 +61,7 @@ namespace WelmeBex.ViewModels
             set
             {
                 _deviceSelected = value;
+                _saveSetting = null;
                 IsBluetoothConnectionVisible = _deviceSelected != null;
                 if (_deviceSelected != null)
                 {
@@ -222,8 +223,8 @@ namespace WelmeBex.ViewModels
         {
             get
             {
-                // Cached on first non-null read and never cleared, so a later DeviceSelected keeps
-                // the first device's stored record.
+                // Cached on first non-null read and cleared whenever DeviceSelected is assigned, so
+                // it always holds the current device's stored record.
                 if (_saveSetting == null && DeviceSelected != null)
                 {
                     _saveSetting = DeviceSelected.DeviceDB;
