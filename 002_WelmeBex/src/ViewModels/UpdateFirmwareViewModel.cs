@@ -238,6 +238,12 @@ namespace WelmeBex.ViewModels
                         fileIO.Delete(FirmwareFolder, "UpdateInformation_tmp.xml");
                         await Task.Delay(1000);
                         MessagingCenter.Send<NavigationMessage>(new NavigationMessage(), eNavigationMessage.CannotDownloadFile.ToString());
+                        if (localFile != null && fileIO.IsFileExisted(FirmwareFolder, localFile.Update.file_name))
+                        {
+                            SetData(localFile);
+                        }
+                        SetState(false);
+                        return;
                     }
                     else
                     {
