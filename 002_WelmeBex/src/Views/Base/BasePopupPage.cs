@@ -43,8 +43,11 @@ namespace WelmeBex.Views.Base
 				AbsoluteLayout absoluteLayout = new AbsoluteLayout();
 				// ARGB hex: half-transparent black backdrop.
 				absoluteLayout.BackgroundColor = Color.FromHex("#80000000");
+				// Backdrop sits behind the content so taps on the content do not reach it.
+				BoxView backdrop = new BoxView();
+				absoluteLayout.Children.Add(backdrop, new Rectangle(0, 0, 1, 1), AbsoluteLayoutFlags.All);
 				absoluteLayout.Children.Add(viewContent);
-				absoluteLayout.GestureRecognizers.Add(new TapGestureRecognizer()
+				backdrop.GestureRecognizers.Add(new TapGestureRecognizer()
 				{
 					Command = new Command(() =>
 					{
