@@ -65,12 +65,13 @@ namespace WelmeBex.Views.Customs
         }
 
         /// <summary>
-        /// Resets the loaded flag so items can be placed again; cells already in Children are not
-        /// removed here.
+        /// Resets the loaded flag and removes the cells already in Children so items can be placed
+        /// again.
         /// </summary>
         public void ReloadGrid()
         {
             _isLoaded = false;
+            Children.Clear();
             LoadItems();
         }
 
