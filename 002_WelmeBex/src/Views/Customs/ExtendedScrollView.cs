@@ -120,9 +120,9 @@ namespace WelmeBex.Views.Customs
 
         /// <summary>
         /// Does nothing until both ItemTemplate and ItemsSource are set. After that it only appends
-        /// views for indexes past the current child count. Existing views keep their old binding
-        /// context, and surplus views are never removed. For example, going from 3 items to 5
-        /// builds views 3 and 4 only, and going from 5 to 2 leaves all 5 views.
+        /// views for indexes past the current child count. Existing views are rebound to the
+        /// current items, and surplus views are removed. For example, going from 3 items to 5
+        /// builds views 3 and 4 only, and going from 5 to 2 keeps the first 2 views.
         /// </summary>
         void LoadItems()
         {
@@ -136,6 +136,15 @@ namespace WelmeBex.Views.Customs
             int olditemscount = _stackContainer.Children.Count();  
             int newitemscount = ItemsSource.ToList().Count;
             ItemCount= newitemscount;
+            var currentItems = ItemsSource.ToArray();
+            for (int i = olditemscount - 1; i >= newitemscount; i--)
+            {
+                _stackContainer.Children.RemoveAt(i);
+            }
+            for (int i = 0; i < Math.Min(olditemscount, newitemscount); i++)
+            {
+                (_stackContainer.Children[i] as SelectedBackgroundView).Children.First().BindingContext = currentItems[i];
+            }
             if (newitemscount > olditemscount)
             {
                 for (int i = olditemscount; i < newitemscount; i++)
