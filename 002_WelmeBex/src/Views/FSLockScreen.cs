@@ -292,7 +292,6 @@ namespace WelmeBex.Views {
                 timeContainer.Children.Add(timeValue);
                 infoContainer.Children.Add(timeContainer);
 
-                container.Children.Add(infoContainer);
                 // The UI-thread hop is needed because the code after Task.Delay may resume off the
                 // main thread.
                 Device.BeginInvokeOnMainThread(() => {
