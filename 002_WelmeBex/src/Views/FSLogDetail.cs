@@ -166,6 +166,7 @@ namespace WelmeBex.Views
                 _stackclearButton.WidthRequest = 30;
             }
             _stackclearButton.SetBinding(SelectedStackView.OnClickedProperty, "RefreshCommandClick");
+            _stackclearButton.Children.Add(clearButton);
             return _stackclearButton;
         }
 
@@ -1381,7 +1382,6 @@ namespace WelmeBex.Views
             //Show Table
             infoContainer.Children.Add(frameTable);
 
-            container.Children.Add(infoContainer);
             // The view tree is attached on the main thread. On iOS the block starts hidden and is
             // shown only when DidLoadContent reports true.
             Device.BeginInvokeOnMainThread(() =>
