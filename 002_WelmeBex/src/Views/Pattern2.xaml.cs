@@ -45,10 +45,13 @@ namespace WelmeBex.Views
             // margin), by the column count; with a 360 wide screen and 2 columns: (360 - 39.9) / 2
             // = 160.05.
             float width = ((DependencyService.Get<INativeApp>().GetScreenSize()[0]) - screenPadding*3) / _ceterViewColumns;
-            // Always adds four rows and four columns whatever the configured counts are.
-            for (int i = 0; i < 4; i++)
+            // Adds one row definition per configured row and one column definition per configured column.
+            for (int i = 0; i < _centerViewRows; i++)
             {
                 _grid.RowDefinitions.Add(new RowDefinition() { Height = 120.7 });
+            }
+            for (int i = 0; i < _ceterViewColumns; i++)
+            {
                 _grid.ColumnDefinitions.Add(new ColumnDefinition() { Width = width});
             }
             return _grid;
