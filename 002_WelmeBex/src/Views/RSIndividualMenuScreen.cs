@@ -242,6 +242,7 @@ namespace WelmeBex.Views
 
         StackLayout loadingView;
         StackLayout statusContainer, settingContainer, menuContainer;
+        bool _contentLoaded;
         private async void RenderStatusView(StackLayout container)
         {
             // Each section waits a different time before it is built: status 500 ms, settings 600
@@ -426,7 +427,7 @@ namespace WelmeBex.Views
                 // DidLoadContent callback.
                 if (Device.RuntimePlatform.Equals("iOS"))
                 {
-                    settingContainer.IsVisible = false;
+                    settingContainer.IsVisible = _contentLoaded;
                 }
                 containerView.Children.Add(settingContainer);
             });
@@ -727,7 +728,7 @@ namespace WelmeBex.Views
                 // DidLoadContent reports that loading has finished.
                 if (Device.RuntimePlatform.Equals("iOS"))
                 {
-                    menuContainer.IsVisible = false;
+                    menuContainer.IsVisible = _contentLoaded;
                 }
                 containerView.Children.Add(menuContainer);
             });
@@ -966,10 +967,12 @@ namespace WelmeBex.Views
                            {
                                // The 600 ms wait matches the settings section's build delay, so on
                                // an early callback at least the status and settings containers
-                               // exist. Any container still null is skipped by the checks below.
+                               // exist. Any container still null is skipped by the checks below
+                               // and takes the stored load state when it is added.
                                await Task.Delay(600);
                                Action loadingAction = () =>
                                {
+                                   _contentLoaded = didLoad;
                                    if (loadingView != null)
                                    {
                                        loadingView.IsVisible = !didLoad;
