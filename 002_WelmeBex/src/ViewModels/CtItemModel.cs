@@ -272,6 +272,7 @@ namespace WelmeBex.ViewModels
                 {
                     if (reconnectFlag)
                     {
+                        reconnectFlag = false;
                         DependencyService.Get<INativeApp>().WriteLog("AppLog_BLE", "TimeOutTask unpair");
                         await UnpairTask(_deviceInfo, true);
                     }
