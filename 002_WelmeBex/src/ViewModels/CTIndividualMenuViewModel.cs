@@ -30,6 +30,7 @@ namespace WelmeBex.ViewModels
 		private bool _isBleConnected = false;
 		public Action<bool> DidLoadContent;
 		private bool _isActiveScan = true;
+		private int _scanGeneration;
 
 		public CTIndividualMenuViewModel() : base() {
 			
@@ -41,6 +42,7 @@ namespace WelmeBex.ViewModels
 				UpdateConnectionState(_didInit);
 				CheckErosionOfBlade();
 				_isActiveScan = true;
+				_scanGeneration++;
 				ScanBle(true);
 			});
 			MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.CTIndividualMenuDisAppearing.ToString(), (msg) =>
@@ -82,14 +84,24 @@ namespace WelmeBex.ViewModels
 		}
 
 		public async void AutoStopScan(int ms){
+			int generation = _scanGeneration;
 			await System.Threading.Tasks.Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			ScanBle(false);
 			AutoStartScan(1000);
 		}
 
 		public async void AutoStartScan(int ms)
 		{
+			int generation = _scanGeneration;
 			await System.Threading.Tasks.Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			ScanBle(true);
 		}
 

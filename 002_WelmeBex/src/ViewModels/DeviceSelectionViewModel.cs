@@ -64,6 +64,7 @@ namespace WelmeBex.ViewModels
 			MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.DeviceSelectionAppearing.ToString(), (msg) =>
 			{
 				_isActiveScan = true;
+				_scanGeneration++;
 				LoadDeviceFromDB();
 				ScanBle(true);
 				LoadUpdateInformation();
@@ -210,6 +211,7 @@ namespace WelmeBex.ViewModels
 		#region =============== SCAN ===============
 
 		private bool _isActiveScan = true;
+		private int _scanGeneration;
 		/// <summary>
 		/// Scanning runs as a loop: a 3000 ms scan, a stop, a 1000 ms pause, then a new scan, until
 		/// _isActiveScan becomes false.
@@ -276,14 +278,24 @@ namespace WelmeBex.ViewModels
 		public async void AutoStopScan(int ms)
 		{
 
+			int generation = _scanGeneration;
 			await Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			this.ScanBle(false);
 			AutoStartScan(1000);
 		}
 
 		public async void AutoStartScan(int ms)
 		{
+			int generation = _scanGeneration;
 			await Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			this.ScanBle(true);
 		}
 

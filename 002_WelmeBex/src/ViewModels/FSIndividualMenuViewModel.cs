@@ -24,6 +24,7 @@ namespace WelmeBex.ViewModels
         private bool _backButtonClicked;
         private bool _isBleConnected;
         private bool _isActiveScan = true;
+        private int _scanGeneration;
         public Action<bool> DidLoadContent;
         private int _batteryValue;
         private string _batteryDisplay;
@@ -61,6 +62,7 @@ namespace WelmeBex.ViewModels
             {
                 UpdateConnectionState(_didInit);
                 _isActiveScan = true;
+                _scanGeneration++;
                 ScanBle(true);
             });
 
@@ -103,14 +105,24 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(false);
             AutoStartScan(1000);
         }
 
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
 

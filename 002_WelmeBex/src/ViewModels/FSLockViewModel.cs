@@ -16,6 +16,7 @@ namespace WelmeBex.ViewModels
 		private bool _didInit = false;
 		private IBluetoothLE Bluetooth;
 		private bool _isActiveScan = true;
+		private int _scanGeneration;
 		bool isCloseLockScreen;
 		private bool _backButtonClicked;
 
@@ -31,6 +32,7 @@ namespace WelmeBex.ViewModels
 			MessagingCenter.Subscribe<NavigationMessage>(this,eNavigationMessage.FSLockAppearing.ToString(), (msg)=> {
 				UpdateConnectionState(_didInit);
 				_isActiveScan = true;
+				_scanGeneration++;
 				ScanBle(true);
 			});
 			// The stop must run before _isActiveScan is cleared, because ScanBle returns early
@@ -63,13 +65,23 @@ namespace WelmeBex.ViewModels
 		}
 		public async void AutoStopScan(int ms)
 		{
+			int generation = _scanGeneration;
 			await Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			ScanBle(false);
 			AutoStartScan(1000);
 		}
 		public async void AutoStartScan(int ms)
 		{
+			int generation = _scanGeneration;
 			await Task.Delay(ms);
+			if (generation != _scanGeneration)
+			{
+				return;
+			}
 			ScanBle(true);
 		}
 		public void UnSubscribe()

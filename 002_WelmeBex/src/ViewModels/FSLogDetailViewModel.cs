@@ -28,6 +28,7 @@ namespace WelmeBex.ViewModels
         /// self-rescheduling scan loop after the screen disappears.
         /// </summary>
         protected bool _isActiveScan = true;
+        private int _scanGeneration;
         private bool _didInit;
         private IBluetoothLE Bluetooth;
         private bool _backButtonClicked;
@@ -80,6 +81,7 @@ namespace WelmeBex.ViewModels
             {
                 UpdateConnectionState(_didInit);
                 _isActiveScan = true;
+                _scanGeneration++;
                 ScanBle(true);
             });
             // Stop the scan before clearing the flag, since once the flag is false ScanBle would
@@ -116,13 +118,23 @@ namespace WelmeBex.ViewModels
         /// </summary>
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(false);
             AutoStartScan(1000);
         }
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
         public void UnSubscribe()

@@ -18,6 +18,7 @@ namespace WelmeBex.ViewModels
         private bool _didInit;
         private const int PREHEAT_LEVEL_VALUE = 2;
         private bool _isActiveScan = true;
+        private int _scanGeneration;
         private RSIndividualMenuTextViewModel _language = new RSIndividualMenuTextViewModel();
         IBluetoothLE Bluetooth;
 
@@ -32,6 +33,7 @@ namespace WelmeBex.ViewModels
                     // The flag is set again before scanning, so the scan loop restarts each time
                     // the screen appears.
                     _isActiveScan = true;
+                    _scanGeneration++;
                     ScanBle(true);
                     RegisterUserEvent();
                 });
@@ -79,14 +81,24 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(false);
             AutoStartScan(1000);
         }
 
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
 

@@ -31,6 +31,7 @@ namespace WelmeBex.ViewModels
             get { return eNavigationMessage.TopScreen; }
         }
         private bool _isActiveScan = true;
+        private int _scanGeneration;
         private TopTextViewModel _language = new TopTextViewModel();
         /// <summary>
         /// The shared BLE service; every tab registers itself with it as a scan listener for its
@@ -207,6 +208,7 @@ namespace WelmeBex.ViewModels
             LoadUpdateInformation();
 
             _isActiveScan = true;
+            _scanGeneration++;
             ScanBle(true);
         }
 
@@ -313,14 +315,24 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(false);
             AutoStartScan(1000);
         }
 
         public async void AutoStartScan(int ms)
         {
+            int generation = _scanGeneration;
             await Task.Delay(ms);
+            if (generation != _scanGeneration)
+            {
+                return;
+            }
             ScanBle(true);
         }
 
