@@ -46,9 +46,10 @@ namespace WelmeBex.Tests
         }
 
         [Theory]
+        [InlineData(0)] // the start of the transfer
         [InlineData(3)] // the confirm after the last block
         [InlineData(0x77)] // the load of the new host
-        public void J20_AnUpdateTheToolRefusesToConfirmOrLoadIsShownAsFailed(int refused)
+        public void J20_AnUpdateTheToolRefusesToStartConfirmOrLoadIsShownAsFailed(int refused)
         {
             ToolSteps.Reset();
             var tool = NewRs();

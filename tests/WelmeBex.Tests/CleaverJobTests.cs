@@ -189,6 +189,15 @@ namespace WelmeBex.Tests
             }
             Assert.Equal(new[] { "&CHI", "%CHI", "%CHI", "&COI", "%COI", "%COI", "&AS", "%AS", "%AS" }, tool.Commands.Where(c => c.Contains("CHI") || c.Contains("COI") || c.Contains("AS")));
 
+            // An LED check the tool ends with an error code shows the code, and the commands work again.
+            tool.InspectionResult = "2";
+            ToolSteps.Tap(page, b => b.Command == edit.LEDTapped);
+            Assert.True(Host.WaitFor(() => TopPopup is ConfirmPopupPage), "No LED check result");
+            var failure = (BaseConfirmViewModel)Host.RunOnMain(() => TopPopup.BindingContext);
+            Assert.Equal(AppResources.UPDATE_SERIAL_ELECTRICEL_FAILURE + " 2", failure.Title);
+            ToolSteps.Tap(TopPopup, failure.Ok);
+            Assert.True(Host.WaitFor(() => TopPopup == page && edit.IsActive));
+
             Host.RunOnMain(() => { edit.InputText = "391234"; edit.ModelNameCTCurrent = "CT58"; });
             ToolSteps.Tap(page, b => b.Command == edit.OkTapped);
             Assert.True(Host.WaitFor(() => TopPopup == null), "The service dialog stayed open");

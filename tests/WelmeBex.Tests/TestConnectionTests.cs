@@ -63,10 +63,15 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
-        public void ConnectStaysDisabledForAnAddressNoToolHas()
+        public void ConnectStaysDisabledForAnAddressNoToolHasAndDisconnectSkipsAnInvalidOne()
         {
             Host.RunOnMain(() => _address.Text = "02:00:00:00:00:01");
             Thread.Sleep(1000); // three rounds of the scan, which reports the tools every 300 ms
+            Assert.False(Host.RunOnMain(() => _connect.Enabled));
+
+            // Android takes only upper-case addresses.
+            Host.RunOnMain(() => _address.Text = _ct.Address.ToLowerInvariant());
+            Host.RunOnMain(() => _disconnect.PerformClick());
             Assert.False(Host.RunOnMain(() => _connect.Enabled));
         }
     }

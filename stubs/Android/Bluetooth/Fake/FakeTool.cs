@@ -67,7 +67,7 @@ namespace Android.Bluetooth.Fake
         public string InspectionResult = "0";
         /// <summary>The version the tool reports after it loads a flashed host image.</summary>
         public string NextFirmwareVersion;
-        /// <summary>The firmware update control byte (3 confirm, 0x77 load) that the tool refuses, or -1.</summary>
+        /// <summary>The firmware update control byte (0 start, 3 confirm, 0x77 load) that the tool refuses, or -1.</summary>
         public int RefusedUpdateControl = -1;
         /// <summary>The host image last loaded by a firmware update.</summary>
         public byte[] FlashedHost;
