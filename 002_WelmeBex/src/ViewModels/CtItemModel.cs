@@ -272,6 +272,7 @@ namespace WelmeBex.ViewModels
                 {
                     if (reconnectFlag)
                     {
+                        reconnectFlag = false;
                         DependencyService.Get<INativeApp>().WriteLog("AppLog_BLE", "TimeOutTask unpair");
                         await UnpairTask(_deviceInfo, true);
                     }
@@ -667,7 +668,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         private void SetVersionStatus()
         {
-            if (_updateInformation != null && _updateInformation != null && Version != null)
+            if (_updateInformation != null && _updateInformation.Update != null && Version != null)
             {
                 IsValidVersion = Version.Equals(_updateInformation.Update.version);
             }
