@@ -407,19 +407,19 @@ namespace WelmeBex.Bluetooth
         public void ReadFsServiceDataAtOne(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
             string serviceClassUUID = "";
-            string serviceGadabetUUID = "";
+            string dataCharacteristicUUID = "";
             if (dv.ServiceClassUUID.ToLower().Equals("0000d6e1-924b-45cd-a71b-341d960a24ae"))
             {
                 serviceClassUUID = "0000d6e1-924b-45cd-a71b-341d960a24ae";
-                serviceGadabetUUID = "2000d6e1-924b-45cd-a71b-341d960a24ae";
+                dataCharacteristicUUID = "2000d6e1-924b-45cd-a71b-341d960a24ae";
             }
             else if (dv.ServiceClassUUID.ToLower().Equals("0000469c-36ec-4019-8a6a-88630322baa6"))
             {
                 serviceClassUUID = "0000469c-36ec-4019-8a6a-88630322baa6";
-                serviceGadabetUUID = "2000469c-36ec-4019-8a6a-88630322baa6";
+                dataCharacteristicUUID = "2000469c-36ec-4019-8a6a-88630322baa6";
 
             }
-            _BleInteract.ReadCharacteristics(dv, serviceClassUUID, serviceGadabetUUID, res =>
+            _BleInteract.ReadCharacteristics(dv, serviceClassUUID, dataCharacteristicUUID, res =>
             {
                 if (res.Status == BLEResponseStatus.Success)
                 {

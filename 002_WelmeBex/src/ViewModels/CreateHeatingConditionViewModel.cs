@@ -131,16 +131,16 @@ namespace WelmeBex.ViewModels
 			// Completion time is always 3, whatever the fiber type.
 			ShutdownValue = 3;
 
-			var carModel = new HeatConditions{ HeatLevel = TemperatureLevel, RegularCompletionTime = ShutdownValue, Title = string.Empty };
+			var newHeatCondition = new HeatConditions{ HeatLevel = TemperatureLevel, RegularCompletionTime = ShutdownValue, Title = string.Empty };
             // Steps 2 and 4 go on to device selection with the settings; any other step opens the
             // create dialog.
             if (_step == 2 || _step == 4)
             {
-                MessagingCenter.Send<NavigationMessage>(new NavigationMessage() { Parameter = carModel }, eNavigationMessage.ShowSelectDevice.ToString());
+                MessagingCenter.Send<NavigationMessage>(new NavigationMessage() { Parameter = newHeatCondition }, eNavigationMessage.ShowSelectDevice.ToString());
             }
             else
             {
-                HeatingConditionItem heatCondition = new HeatingConditionItem(carModel);
+                HeatingConditionItem heatCondition = new HeatingConditionItem(newHeatCondition);
                 heatCondition.UpdatedDataCallback = UpdatedHeatCondition;
                 MessagingCenter.Send<NavigationMessage>(new NavigationMessage() { Parameter = heatCondition }, eNavigationMessage.ShowCreateHeatingConditionDialog.ToString());
             }

@@ -491,7 +491,7 @@ namespace WelmeBex.ViewModels
                     }
                     List<string> listCheck = new List<string>();
                     bool isCleave = false;
-                    int bienI = 1;
+                    int errorPageNumber = 1;
                     int indexStarting = 0;
                     // More than 4 distinct codes across all fibers rotate in LogError every 2 s,
                     // about 4 per page; 4 or fewer are shown at once.
@@ -527,10 +527,10 @@ namespace WelmeBex.ViewModels
                             // The last page shows everything from indexStarting to the end, then
                             // resets to the first page. This branch returns true even after the
                             // back button has been pressed.
-                            if (bienI == result)
+                            if (errorPageNumber == result)
                             {
                                 LogError = Utils.Utils.GetErrorIndivFS(listDistinc.GetRange(indexStarting, listDistinc.Count - indexStarting), AppResources.Culture);
-                                bienI = 1;
+                                errorPageNumber = 1;
                                 indexStarting = 0;
 
                                 return true;
@@ -540,7 +540,7 @@ namespace WelmeBex.ViewModels
                                 LogError = Utils.Utils.GetErrorIndivFS(listDistinc.GetRange(indexStarting, takeItem), AppResources.Culture);
                                 indexStarting += takeItem;
                                 isCleave = false;
-                                bienI++;
+                                errorPageNumber++;
                                 return _backButtonClicked ? false : true;
                             }
                         });

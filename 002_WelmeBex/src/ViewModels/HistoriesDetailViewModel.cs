@@ -143,9 +143,9 @@ namespace WelmeBex.ViewModels
             await Task.Delay(1000);
             var exportHistories = ValviRa.Database.GetExportHistories();
             Histories = new ObservableCollection<HistoryItemViewModel>();
-            foreach (var diaryRecord in exportHistories)
+            foreach (var exportHistory in exportHistories)
             {
-                var viewModel = new HistoryItemViewModel(diaryRecord);
+                var viewModel = new HistoryItemViewModel(exportHistory);
                 viewModel.IsSelected = false;
                 viewModel.IsShow = false;
                 viewModel.SelectedItemCallBack = SelectItemCallBack;

@@ -35,7 +35,7 @@ namespace WelmeBex.ViewModels
         public System.Action<TopItemsModel, int, int, int, int, int, CleaverLog> DidCharacteristicChangedCT;
 
         public DateTime AddTime;
-        protected WelmeBex.Bluetooth.IBluetoothLE bvk;
+        protected WelmeBex.Bluetooth.IBluetoothLE _bluetoothLE;
         protected RibbonModel _deviceInfo;
         protected RibbonStrippers _deviceDB;
         private BLEState _connectionState = BLEState.Disconnected;
@@ -78,11 +78,11 @@ namespace WelmeBex.ViewModels
         {
             get
             {
-                if (bvk == null)
+                if (_bluetoothLE == null)
                 {
-                    bvk = DependencyService.Get<IBluetoothLE>();
+                    _bluetoothLE = DependencyService.Get<IBluetoothLE>();
                 }
-                return bvk;
+                return _bluetoothLE;
             }
         }
         /// <summary>

@@ -37,14 +37,14 @@ namespace WelmeBex.Views
                         Margin = new Thickness(13,0,20,0)
                     };
 
-                    var labelOh = new Label
+                    var contactToLabel = new Label
                     {
                         Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_12_88"],
                         VerticalOptions = LayoutOptions.Center,
                     };
                     // The binding path goes through LanguageVM, so this caption follows the
                     // localized text, while the label below shows the contact name itself.
-                    labelOh.SetBinding(Label.TextProperty, "LanguageVM.ContactTo");
+                    contactToLabel.SetBinding(Label.TextProperty, "LanguageVM.ContactTo");
                    
                     var label = new Label
                     {
@@ -62,7 +62,7 @@ namespace WelmeBex.Views
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         Spacing = 0,
                         Children = {
-							labelOh,
+							contactToLabel,
                             label
                         }
                     };

@@ -28,11 +28,11 @@ namespace WelmeBex.Views
             imageBattery.WidthRequest = screenSize[0] / 4;
             imageBattery.HeightRequest = 100;
 
-            Label labelPrptActrt = new Label();
-            labelPrptActrt.VerticalOptions = LayoutOptions.CenterAndExpand;
-            labelPrptActrt.Text = "100";
+            Label labelBatteryVal = new Label();
+            labelBatteryVal.VerticalOptions = LayoutOptions.CenterAndExpand;
+            labelBatteryVal.Text = "100";
 
-            StackLayout stackImageBattery = new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { imageBattery, labelPrptActrt } };
+            StackLayout stackImageBattery = new StackLayout() { Orientation = StackOrientation.Horizontal, Children = { imageBattery, labelBatteryVal } };
             // Width is half of what remains after three spacings: (360 - 60) / 2 = 150; the eco
             // stack uses the full remainder, 300.
             stackImageBattery.WidthRequest = (screenSize[0] - 3 * spacing) / 2;
