@@ -30,7 +30,7 @@ namespace WelmeBex
 
             // Y offset of the YES button. The message is vertically centred in the space above it:
             // (126 - 30) / 2 = 48.
-            float pageContainerMiddleLocity = 126f;
+            float okButtonY = 126f;
             AbsoluteLayout.SetLayoutBounds(
                 bindable: pageContainerLayout,
                 bounds: new Rectangle(
@@ -49,7 +49,7 @@ namespace WelmeBex
                 VerticalTextAlignment = TextAlignment.Center
             };
             confirm_message.SetBinding(Label.TextProperty, "LanguageVM.BladeResetMessage");
-            AbsoluteLayout.SetLayoutBounds(confirm_message, new Rectangle(0, (pageContainerMiddleLocity - 30) / 2, 1, 30));
+            AbsoluteLayout.SetLayoutBounds(confirm_message, new Rectangle(0, (okButtonY - 30) / 2, 1, 30));
             // Only the width is proportional (1 = full popup width); x, y and height are absolute.
             AbsoluteLayout.SetLayoutFlags(confirm_message, AbsoluteLayoutFlags.WidthProportional);
             pageContainerLayout.Children.Add(confirm_message);
@@ -69,7 +69,7 @@ namespace WelmeBex
             {
                 Finish_Clicked(sender, e);
             };
-            AbsoluteLayout.SetLayoutBounds(okButton, new Rectangle(0.5, pageContainerMiddleLocity, phoneScreenWidth - (vPadding * 2), 50));
+            AbsoluteLayout.SetLayoutBounds(okButton, new Rectangle(0.5, okButtonY, phoneScreenWidth - (vPadding * 2), 50));
             AbsoluteLayout.SetLayoutFlags(okButton, AbsoluteLayoutFlags.XProportional);
             pageContainerLayout.Children.Add(okButton);
 
@@ -87,8 +87,8 @@ namespace WelmeBex
             };
             // The NO button sits one button height (50) plus a 20 gap below YES: 126 + 70 = 196.
             // Its bottom is at 246, inside the 286 height.
-            float scheduleNameMiddleLocity = pageContainerMiddleLocity + 50.0f + 20.0f;
-            AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(0.5, scheduleNameMiddleLocity, phoneScreenWidth - (vPadding * 2), 50));
+            float cancelButtonY = okButtonY + 50.0f + 20.0f;
+            AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(0.5, cancelButtonY, phoneScreenWidth - (vPadding * 2), 50));
             AbsoluteLayout.SetLayoutFlags(cancelButton, AbsoluteLayoutFlags.XProportional);
             pageContainerLayout.Children.Add(cancelButton);
 

@@ -56,8 +56,8 @@ namespace WelmeBex
 			processButton.SetBinding(Button.CommandProperty, "ProcessCommand");
 			// Both buttons close the popup, in addition to the command each is bound to.
 			processButton.Clicked += Finish_Clicked;
-			float scheduleNameMiddleLocity = 150.0f;
-			AbsoluteLayout.SetLayoutBounds(processButton, new Rectangle(0.5, scheduleNameMiddleLocity, phoneScreenWidth - (vPadding * 2), 50));
+			float processButtonY = 150.0f;
+			AbsoluteLayout.SetLayoutBounds(processButton, new Rectangle(0.5, processButtonY, phoneScreenWidth - (vPadding * 2), 50));
 			AbsoluteLayout.SetLayoutFlags(processButton, AbsoluteLayoutFlags.XProportional);
 
 			var cancelButton = new Button()
@@ -72,8 +72,8 @@ namespace WelmeBex
 			cancelButton.Clicked += Finish_Clicked;
 			// Cancel is placed 70 below the process button (50 height plus a 20 gap): 150 + 70 =
 			// 220. Its bottom is at 270, inside the 300 height.
-			float productNameMiddleLocity = scheduleNameMiddleLocity + 50.0f + 20.0f;
-			AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(0.5, productNameMiddleLocity, phoneScreenWidth - (vPadding * 2), 50));
+			float cancelButtonY = processButtonY + 50.0f + 20.0f;
+			AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(0.5, cancelButtonY, phoneScreenWidth - (vPadding * 2), 50));
 			AbsoluteLayout.SetLayoutFlags(cancelButton, AbsoluteLayoutFlags.XProportional);
 
 			pageContainerLayout.Children.Add(viewTitle);

@@ -159,13 +159,13 @@ namespace WelmeBex
 				Margin = new Thickness(margin, 10, margin, 0),
 			}.Bind(Label.IsVisibleProperty, nameof(_viewModel.IsShowModel));
 
-			var changeTowerModelTitle = new Label
+			var changeCTModelTitle = new Label
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_44"],
 				Margin = new Thickness(margin, margin, margin, 0),
 			}.Bind(Label.TextProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.TapChange));
 
-			var changeTowerModelPicker = new Picker
+			var changeCTModelPicker = new Picker
 			{
 				TextColor = Color.FromHex("#888888"),
 				HorizontalOptions = LayoutOptions.FillAndExpand,
@@ -174,13 +174,13 @@ namespace WelmeBex
 			.Bind(Picker.SelectedItemProperty, nameof(_viewModel.ModelNameCTCurrent))
 			.Bind(Picker.IsEnabledProperty, nameof(_viewModel.IsActive)).Bind(Picker.TitleProperty, nameof(_viewModel.LanguageVM) + "." + nameof(EditSerialNumberTextViewModel.NotSelected));
 
-			var changeTowerModelLayout = new StackLayout
+			var changeCTModelLayout = new StackLayout
 			{
 				Spacing = 0,
 				Children =
 				{
-					changeTowerModelTitle,
-					changeTowerModelPicker,
+					changeCTModelTitle,
+					changeCTModelPicker,
 				}
 			}.Bind(Label.IsVisibleProperty, nameof(_viewModel.IsShowModelCT));
 
@@ -233,7 +233,7 @@ namespace WelmeBex
 					input,
 					RS03Label,
 					RS0301And0380Layout,
-					changeTowerModelLayout,
+					changeCTModelLayout,
 					buttonLayout
 				}
 			};

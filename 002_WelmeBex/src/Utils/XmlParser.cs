@@ -18,8 +18,8 @@ namespace WelmeBex.Utils
             // DistributorInformationScreen.
             using (StreamReader reader = new StreamReader(typeof(DistributorInformationScreen).GetTypeInfo().Assembly.GetManifestResourceStream(fileName)))
             {
-                XmlSerializer writer = new XmlSerializer(typeObject);
-                return writer.Deserialize(reader);
+                XmlSerializer serializer = new XmlSerializer(typeObject);
+                return serializer.Deserialize(reader);
             }
         }
 
@@ -31,8 +31,8 @@ namespace WelmeBex.Utils
                 // result.
                 if (reader != null)
                 {
-                    XmlSerializer writer = new XmlSerializer(typeObject);
-                    return writer.Deserialize(reader);
+                    XmlSerializer serializer = new XmlSerializer(typeObject);
+                    return serializer.Deserialize(reader);
                 }
                 else
                     return null;
