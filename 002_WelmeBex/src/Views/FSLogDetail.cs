@@ -986,7 +986,6 @@ namespace WelmeBex.Views
                             TimeDataTab1,
                         }
                     };
-                    var phan_le_column = new LineHorizontal();
                     var column2 = new StackLayout
                     {
                         Spacing = 0,
@@ -1216,7 +1215,6 @@ namespace WelmeBex.Views
                             DataOffseCladTab2
                         }
                     };
-                    var phan_le_column = new LineHorizontal();
                     var two_columns = new StackLayout
                     {
                         Spacing = 0,
