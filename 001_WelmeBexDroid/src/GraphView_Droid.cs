@@ -385,7 +385,7 @@ namespace WelmeBex.Droid
 
         #endregion
 
-        #region Internvalql classes
+        #region Internal classes
         public class GraphAdapter : RecyclerView.Adapter
         {
             public ColumnSelectedHandle ItemClickCallback { get; set; }

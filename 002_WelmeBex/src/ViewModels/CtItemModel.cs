@@ -437,7 +437,7 @@ namespace WelmeBex.ViewModels
 
         #endregion
 
-        #region bleototh charateristic
+        #region Bluetooth characteristic
 
         private Task<BLEResult> CheckErosionOfBlade(RibbonModel dv, int rotatePos, int heightPos)
         {

@@ -113,7 +113,7 @@ namespace WelmeBex.ViewModels
                 eNavigationMessage.RSIndividualMenuDisAppearing.ToString());
         }
 
-        #region   IblueListener
+        #region   IBleListener
         public void DetectedBLEDevice(RibbonModel device)
         {
             // Only the device selected on this screen is handled, and only if it is already known
