@@ -255,8 +255,8 @@ namespace WelmeBex.ViewModels
 			_batteryWarningTextVM = null;            
 		}
 		/// <summary>
-		/// On the first call the content is treated as connected, so the loading view is not shown
-		/// before data arrives. Later calls follow the real connection state.
+		/// The content stays hidden while loading. Before the first load it is always hidden; after
+		/// that it is hidden only while connected, as in the RS menu.
 		/// </summary>
 		protected override void UpdateConnectionState(object sender = null)
 		{
@@ -268,7 +268,7 @@ namespace WelmeBex.ViewModels
 			}
 			else
 			{
-				isConnected = true;// BUG #407 - Ca khi BLE bi mat ket noi, CT Ind Menu screen van hien
+				isConnected = true;
 			}
 			IsShowContentView = !isConnected;
 			// The data load runs off the UI thread. The first call waits 500 ms, presumably to let
@@ -1121,7 +1121,7 @@ namespace WelmeBex.ViewModels
 			});
 		}
 
-		#region Cac xu ly tren UI
+		#region UI handling
 		public ICommand BatteryAreaClick { get; set; }
 
 		private EditLevelPopupTextViewModel _batteryWarningTextVM;
