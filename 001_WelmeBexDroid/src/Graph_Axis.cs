@@ -147,7 +147,7 @@ namespace WelmeBex.Droid
 
         int GetColumnHeight(int inputValue)
         {
-            return (int)((double)DrawAreaHeight / (double)MaxValueInRange * inputValue);
+            return (int)((double)DrawAreaHeight / MaxValueInRange * inputValue);
         }
 
         private void DrawGrid(int numberLines = 4)
@@ -174,7 +174,7 @@ namespace WelmeBex.Droid
                 var calValue = (int)(_maxValueInRange / numberLines) * i;
 
                 var textColor = Color.ParseColor("#D6D6D6");
-                Point start = new Point(0, (int)(MaxAxisY - (double)calValue/ (double)_maxValueInRange * DrawAreaHeight));
+                Point start = new Point(0, (int)(MaxAxisY - (double)calValue/ _maxValueInRange * DrawAreaHeight));
                 Point end = new Point(Width, start.Y);
                 _drawer.DrawLine(start, end, textColor, 2);
 

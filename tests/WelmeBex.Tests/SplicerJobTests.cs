@@ -63,7 +63,7 @@ namespace WelmeBex.Tests
             Assert.True(Host.WaitFor(() => TopPopup is PasswordSettingPopupPage), "No password dialog");
             var page = TopPopup;
             var dialog = (PasswordSettingViewModel)Host.RunOnMain(() => page.BindingContext);
-            var screen = (FSLockViewModel)Host.RunOnMain(() => ((Page)Host.FormsApplication.MainPage.Navigation.NavigationStack.Last()).BindingContext);
+            var screen = (FSLockViewModel)Host.RunOnMain(() => Host.FormsApplication.MainPage.Navigation.NavigationStack.Last().BindingContext);
             // The dialog shows the lock time in use half a second after it opens.
             Assert.True(Host.WaitFor(() => !dialog.IsShowLockTime || dialog.LockTimeIndex == screen.lockTimeIndex));
             Host.RunOnMain(() =>

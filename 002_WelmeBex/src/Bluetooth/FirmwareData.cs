@@ -226,7 +226,7 @@ namespace WelmeBex.Bluetooth
                 int length = blockSize;
                 if (i < count - 1)
                 {
-                    startIdx = (int)(blockSize) * i;
+                    startIdx = blockSize * i;
                 }
                 else //last
                 {

@@ -357,23 +357,23 @@ namespace WelmeBex.Bluetooth
                     byte[] receiveData = (byte[])res.Result;
                     // The notification payload is 12 bytes, three UInt32 counters. The length
                     // check happens to reuse FS_MAX_FIBER, which is also 12. Values above
-                    // Int32.MaxValue become negative after the cast.
+                    // Int32.MaxValue become negative, as they are read as signed.
                     if (receiveData != null && receiveData.Length == FS_MAX_FIBER)
                     {
                         //  UInt32  Arc count since cartridge replaced
                         byte[] arcCount = new byte[4];
                         Buffer.BlockCopy(receiveData, 0, arcCount, 0, 4);
-                        int arcCountUse = (int)BitConverter.ToInt32(arcCount, 0);
+                        int arcCountUse = BitConverter.ToInt32(arcCount, 0);
 
                         //UInt32 Handling of single-core orbal wire
                         byte[] singleHandlingFiberCount = new byte[4];
                         Buffer.BlockCopy(receiveData, 4, singleHandlingFiberCount, 0, 4);
-                        int singleHandlingFiberCountUse = (int)BitConverter.ToInt32(singleHandlingFiberCount, 0);
+                        int singleHandlingFiberCountUse = BitConverter.ToInt32(singleHandlingFiberCount, 0);
 
                         //UInt32 Handling of multi-core orbal wire
                         byte[] multiHandlingFiberCount = new byte[4];
                         Buffer.BlockCopy(receiveData, 8, multiHandlingFiberCount, 0, 4);
-                        int multiHandlingFiberCountUse = (int)BitConverter.ToInt32(multiHandlingFiberCount, 0);
+                        int multiHandlingFiberCountUse = BitConverter.ToInt32(multiHandlingFiberCount, 0);
 
                         if (callback != null)
                         {
@@ -1761,7 +1761,7 @@ namespace WelmeBex.Bluetooth
             string limitDate = effectDate.Substring(0, effectDate.Length - 4) + effectTime;
             // Fields are '|'-separated in this order: current password, new password, active flag
             // 1, limit date, duration. A '|' inside a password would shift every later field.
-            string paramsPass = currentPassword + "|" + password + "|" + (int)1 + "|" + limitDate + "|" + duration;
+            string paramsPass = currentPassword + "|" + password + "|" + 1 + "|" + limitDate + "|" + duration;
             RunWriteActionCommand(dv, "LOCKDATA", paramsPass, res =>
             {
                 if(res.Status == BLEResponseStatus.Success && res.Result != null && res.Result.ToString().Equals("ACK"))

@@ -36,7 +36,7 @@ namespace WelmeBex.Utils
             int times = 0;
             while (result >= 10)
             {
-                result = (double)(result / 10);
+                result = result / 10;
                 times++;
             }
 
@@ -59,7 +59,7 @@ namespace WelmeBex.Utils
             int times = 0;
             while (result >= 10)
             {
-                result = (double)(result / 10);
+                result = result / 10;
                 times++;
             }
             result = Math.Ceiling(result);

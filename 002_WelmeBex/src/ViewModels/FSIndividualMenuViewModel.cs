@@ -532,7 +532,7 @@ namespace WelmeBex.ViewModels
                             {
                                 // A failed read leaves the old LockStatus in place rather than
                                 // showing the device's default state.
-                                this.LockStatus = (int)_ribbonModel.IsLocked;
+                                this.LockStatus = _ribbonModel.IsLocked;
                             }
                         }
                     }

@@ -958,7 +958,7 @@ namespace WelmeBex.ViewModels
             // The toggle is applied on screen right away. Afterwards UpdateEcoMode syncs it back
             // to the model value, so a failed write reverts it.
             IsEcoMode = !IsEcoMode;
-            Int32 ecoMode = (Int32)(IsEcoMode ? 1 : 0);
+            Int32 ecoMode = IsEcoMode ? 1 : 0;
 
 
             if (IsBleConnected)

@@ -767,7 +767,7 @@ namespace WelmeBex.Views
 		void ShowConfirmNotifyYESNO(NavigationMessage obj)
 		{
 			// obj may be null here, and the Yes command then runs no callback.
-			string message = (string)obj?.Message;
+			string message = obj?.Message;
 			BaseConfirmViewModel viewModel = new BaseConfirmViewModel(null, message, "",
                                                      AppResources.YES,
                                                      AppResources.NO,

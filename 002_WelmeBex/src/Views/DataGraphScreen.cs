@@ -148,7 +148,7 @@ namespace WelmeBex.Views
                 }
             }.WithBinding(IsVisibleProperty, "ShowContentView");
 
-            ((StackLayout)resultScreen).VerticalOptions = LayoutOptions.FillAndExpand;
+            resultScreen.VerticalOptions = LayoutOptions.FillAndExpand;
             // The loading view follows the content in the same stack, so only one of the two
             // should be visible at a time for the layout to fill correctly.
             StackLayout resultView = new StackLayout()

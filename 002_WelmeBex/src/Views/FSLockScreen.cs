@@ -336,7 +336,7 @@ namespace WelmeBex.Views {
                 label.TextColor = Color.FromHex(hexColor);
             }
             label.SetBinding(Label.TextProperty, bindingProperty);
-            return label as Label;
+            return label;
         }
 
         SelectedStackView RenderClickableContainer(string onClickBinding, StackOrientation orien) {

@@ -1428,7 +1428,7 @@ namespace WelmeBex.Views
             }
 
             label.SetBinding(Xamarin.Forms.Label.TextProperty, bindingProperty);
-            return (Label)label;
+            return label;
         }
 
         /// <summary>

@@ -19,7 +19,7 @@ namespace WelmeBex.Views.Popup
             var medium = 20;
             // Takes the first element returned by GetScreenSize as the screen width and leaves a
             // 13-unit gap on each side, e.g. 375 gives a popup width of 349.
-            var width = (int)screenScale[0] - 26;
+            var width = screenScale[0] - 26;
 
             //下記viewの順にに表示
             //「メールの登録」
