@@ -106,7 +106,7 @@ namespace WelmeBex.ViewModels
 				}
 				else
 				{
-					((FsItemModel)(object)DeviceSelected).UnpairTask(device, false);
+					((FsItemModel)DeviceSelected).UnpairTask(device, false);
 				}
 			}
 		}

@@ -41,13 +41,13 @@ namespace WelmeBex.ViewModels
             LoadDeviceFromDB();
             // Scanning runs only while the screen is visible; the appearing message reenables it
             // and the disappearing one stops it and hides restore results.
-            MessagingCenter.Subscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneAppearing.ToString(), (msg) =>
+            MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneAppearing.ToString(), (msg) =>
             {
                 _isActiveScan = true;
                 _scanGeneration++;
                 ScanBle(true);
             });
-            MessagingCenter.Subscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString(), (msg) =>
+            MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString(), (msg) =>
             {
                 // Stop must run before _isActiveScan is cleared, because ScanBle returns at once
                 // when the flag is false.
@@ -58,8 +58,8 @@ namespace WelmeBex.ViewModels
         }
         public void UnSubscribe()
         {
-            MessagingCenter.Unsubscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneAppearing.ToString());
-            MessagingCenter.Unsubscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString());
+            MessagingCenter.Unsubscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneAppearing.ToString());
+            MessagingCenter.Unsubscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString());
 
             if(Devices != null)
             {
@@ -92,8 +92,8 @@ namespace WelmeBex.ViewModels
         public override void UnSubscribeToMessages()
         {
             base.UnSubscribeToMessages();
-            MessagingCenter.Unsubscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneAppearing.ToString());
-            MessagingCenter.Unsubscribe<NavigationMessage>((object)this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString());
+            MessagingCenter.Unsubscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneAppearing.ToString());
+            MessagingCenter.Unsubscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString());
         }
         #region
         private async void ScanBle(bool isEnable)

@@ -229,7 +229,7 @@ namespace WelmeBex.Views
 
         private void ShowUpdateProcessPopup()
         {
-            processPopup = new FirmwareUpdateProcessPopupPage((DeviceSelectionViewModel)(object)ViewModel);
+            processPopup = new FirmwareUpdateProcessPopupPage((DeviceSelectionViewModel)ViewModel);
             Navigation.PushPopupAsync(processPopup);
         }
 
