@@ -24,7 +24,7 @@ namespace WelmeBex.Views
 		{
 			if (item != null && item is CtItemModel)
 			{
-				ViewModel.SetRsItemModel((CtItemModel)item, true);
+				ViewModel.SetRsItemModel(item, true);
 			}
 		}
 		#endregion

@@ -28,7 +28,7 @@ namespace WelmeBex.Views
         {
             if (item != null && item is FsItemModel)
             {
-                ViewModel.SetRsItemModel((FsItemModel)item, true);
+                ViewModel.SetRsItemModel(item, true);
             }
         }
 

@@ -34,7 +34,7 @@ namespace WelmeBex.Views
             // DeviceSelected message arrives.
             if(selected != null && selected is RsItemModel)
             {
-                (ViewModel as SelectHeatConditionViewModel).SetRsItemModel((RsItemModel)selected, true);
+                (ViewModel as SelectHeatConditionViewModel).SetRsItemModel(selected, true);
             }
             else
             {
