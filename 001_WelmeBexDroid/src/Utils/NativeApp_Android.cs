@@ -346,10 +346,8 @@ namespace WelmeBex.Droid.Utils
             }
 
             var manager = (LocationManager)Xamarin.Forms.Forms.Context.GetSystemService(Android.Content.Context.LocationService);
-            bool gpsEnabled = false;
-            bool networkEnabled = false;
-            gpsEnabled = manager.IsProviderEnabled(LocationManager.GpsProvider);
-            networkEnabled = manager.IsProviderEnabled(LocationManager.NetworkProvider);
+            bool gpsEnabled = manager.IsProviderEnabled(LocationManager.GpsProvider);
+            bool networkEnabled = manager.IsProviderEnabled(LocationManager.NetworkProvider);
 
             return gpsEnabled && networkEnabled;
         }

@@ -417,8 +417,7 @@ namespace WelmeBex.Bluetooth
                         // success.
                         _faileTransferBlockCount = 0;
 
-                        int nextIdx = blockIdx;
-                        nextIdx = blockIdx + 1;
+                        int nextIdx = blockIdx + 1;
                         // 150 ms between host block writes paces the link.
                         await Task.Delay(150);
                         TransferHost(dv, firmware, nextIdx, ct);

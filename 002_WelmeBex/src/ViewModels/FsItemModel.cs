@@ -600,8 +600,7 @@ namespace WelmeBex.ViewModels
         {
 
             var model = new RibbonStripperLogs();
-            DateTime dt = DateTime.Now.ToLocalTime();
-            model.LogDate = dt;
+            model.LogDate = DateTime.Now.ToLocalTime();
             model.HeatLevel = (uint)(this._deviceInfo != null ? this._deviceInfo.HeatTempuratureLevel : 0);
             model.RegularCompletionTime = (uint)completionTime;
             model.RibbonStripperId = (uint)(this._deviceDB != null ? this._deviceDB.Id : 0);

@@ -417,9 +417,7 @@ namespace WelmeBex.ViewModels
         {
 
             var newLog = new RibbonStripperLogs();
-            DateTime dt = System.DateTime.Now.ToLocalTime();
-
-            newLog.LogDate = dt;
+            newLog.LogDate = System.DateTime.Now.ToLocalTime();
             // If no device info is available, the heat level falls back to 0. The int to uint cast
             // keeps the raw bits, so a negative value wraps to a large number.
             newLog.HeatLevel = (uint)(_deviceInfo == null ? 0 : _deviceInfo.HeatTempuratureLevel);

@@ -150,7 +150,7 @@ namespace WelmeBex.Views
         loadingIcon.SetBinding(Customs.LoadingView.ExecuteRotationProperty, nameof(CTListBladeUsedViewModel.IsShowLoadingView), BindingMode.Default);
       }
 
-      StackLayout imageLayout = new StackLayout
+      loadingView = new StackLayout
       {
         Children =
         {
@@ -161,7 +161,6 @@ namespace WelmeBex.Views
 
       };
 
-      loadingView = imageLayout;
       loadingView.SetBinding(VisualElement.IsVisibleProperty, nameof(CTListBladeUsedViewModel.IsShowLoadingView), BindingMode.Default);
       // On iOS the spinner is forced visible right after binding. From then on, DidLoadContent
       // drives both views, set in OnAppearing.

@@ -34,8 +34,7 @@ namespace WelmeBex.Droid.Views.Custom
             ImageView iProgress = new ImageView(Forms.Context);
             iProgress.SetImageResource(Resource.Drawable.tinh_loading);
 
-            LayoutParams iParams = new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
-            iProgress.LayoutParameters = iParams;
+            iProgress.LayoutParameters = new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
             SetGravity(GravityFlags.Center);
             AddView(iProgress);
 

@@ -40,8 +40,7 @@ namespace WelmeBex.Droid.Views.Customs
             {
                 var type = typeof(ScrollViewRenderer);
                 var field = type.GetField("_hScrollView", BindingFlags.Instance | BindingFlags.NonPublic);
-                var value = (HorizontalScrollView)field.GetValue(this);
-                _scrollView = value;
+                _scrollView = (HorizontalScrollView)field.GetValue(this);
                 _scrollView.HorizontalScrollBarEnabled = false;
             }
         }

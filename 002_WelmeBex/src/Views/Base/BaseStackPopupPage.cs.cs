@@ -65,11 +65,10 @@ namespace WelmeBex.Views.Base
 				View container = null;
 				if (!scrollViewContainer)
 				{
-					var _stacklayout = new StackLayout()
+					container = new StackLayout()
 					{
 						Children = { viewContent }
 					};
-					container = _stacklayout;
 				}
 				else
 				{
