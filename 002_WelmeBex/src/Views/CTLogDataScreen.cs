@@ -141,11 +141,6 @@ namespace WelmeBex.Views
 							lbLogDataTitle
 						}
 					};
-					// Row cells are built inside the template, where the binding context is the
-					// log entry; captures the screen so the header captions can bind to the
-					// screen's view model instead of the row.
-					CTLogDataScreen self = this;
-
 					// Log data
 					_listLogs = new ExtendedListView(ListViewCachingStrategy.RecycleElement)
 					{
@@ -177,12 +172,12 @@ namespace WelmeBex.Views
 							// Binds through the screen's BindingContext so the localized caption
 							// follows the page language, while the value labels below bind to the
 							// row item.
-							latitude.SetBinding(Label.TextProperty, new Binding { Path = "BindingContext.LanguageVM.Latitude", Source = self });
+							latitude.SetBinding(Label.TextProperty, new Binding { Path = "BindingContext.LanguageVM.Latitude", Source = this });
 							Label longitude = new Label()
 							{
 								Style = (Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_MEDIUM_10_44"]
 							};
-							longitude.SetBinding(Label.TextProperty, new Binding { Path = "BindingContext.LanguageVM.Longitude", Source = self });
+							longitude.SetBinding(Label.TextProperty, new Binding { Path = "BindingContext.LanguageVM.Longitude", Source = this });
 							StackLayout boxLocationText = new StackLayout()
 							{
 								Orientation = StackOrientation.Vertical,

@@ -42,8 +42,6 @@ namespace WelmeBex.Views
              
         protected virtual View GetView()
         {
-            Pattern self = this;
-
             textSection1 = new Label
             {
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_88"],
@@ -54,8 +52,6 @@ namespace WelmeBex.Views
                 Margin = new Thickness(13, 0, 13, 0),
                 VerticalOptions = LayoutOptions.Start
             };
-            // Reassigns the field to itself; has no effect.
-            self.textSection1 = textSection1;
 
             textSection2 = new Label
             {

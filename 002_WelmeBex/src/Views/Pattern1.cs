@@ -17,8 +17,6 @@ namespace WelmeBex.Views
 
         protected override View GetCenterView()
         {
-            Pattern1 self = this;
-
             // RecycleElement reuses cells, so every cell value must come from bindings rather than
             // be set per item.
             var view = new ExtendedListView(ListViewCachingStrategy.RecycleElement)
@@ -86,7 +84,7 @@ namespace WelmeBex.Views
                 }),
             };
 
-            self.listMenuItem = view;
+            listMenuItem = view;
             return listMenuItem;
         }
 
