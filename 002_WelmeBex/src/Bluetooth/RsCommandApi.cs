@@ -1180,7 +1180,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 1..10. The exception text gives a different range, but the check here is
             // what applies.
-            if (minute >= 1 && minute <= 10)
+            if (minute >= WriteSettingCommandID.POWER_OFF_TIME_MIN && minute <= WriteSettingCommandID.POWER_OFF_TIME_MAX)
             {
                 RunWriteSettingCommand(dv, "OF", minute.ToString(), res =>
                 {
@@ -1238,7 +1238,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteBuzzerVolume(RibbonModel dv, int newVolumeLevel,BLECharacteristicInteractionDelegate callback)
         {
-            if (newVolumeLevel >= 0 && newVolumeLevel <= 10)
+            if (newVolumeLevel >= WriteSettingCommandID.BUZZER_VOLUME_OFF && newVolumeLevel <= WriteSettingCommandID.BUZZER_VOLUME_MAX)
             {
 
                 RunWriteSettingCommand(dv, "BV", newVolumeLevel.ToString(), res =>
@@ -1261,7 +1261,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteHeatLevel(RibbonModel dv, int newHeatLevel, BLECharacteristicInteractionDelegate callback)
         {
-            if (newHeatLevel >= 0 && newHeatLevel <= 3)
+            if (newHeatLevel >= WriteSettingCommandID.HEAT_LEVEL_MIN && newHeatLevel <= WriteSettingCommandID.HEAT_LEVEL_MAX)
             {
 
                 RunWriteSettingCommand(dv, "HL", newHeatLevel.ToString(), res =>
@@ -1286,7 +1286,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 0..10. "HH" here is a setting, while as an execute command HaltHeating also
             // sends "HH" with a different prefix.
-            if (newPreheatTemparature >= 0 && newPreheatTemparature <= 10)
+            if (newPreheatTemparature >= WriteSettingCommandID.PRE_HEAT_LEVEL_MIN && newPreheatTemparature <= WriteSettingCommandID.PRE_HEAT_LEVEL_MAX)
             {
                 RunWriteSettingCommand(dv, "HH", newPreheatTemparature.ToString(), res =>
                 {
@@ -1308,7 +1308,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteEcoMode(RibbonModel dv, int newMode, BLECharacteristicInteractionDelegate callback)
         {
-            if (newMode >= 0 && newMode <= 1)
+            if (newMode >= WriteSettingCommandID.PREHEATE && newMode <= WriteSettingCommandID.ECO)
             {
 
                 RunWriteSettingCommand(dv, "EC", newMode.ToString(), res =>
@@ -1333,7 +1333,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 1..60. The "HT" ID is a write setting here, while under the "=" prefix it
             // reads the heater temperature.
-            if (newRegularCompleteTime >= 1 && newRegularCompleteTime <= 60)
+            if (newRegularCompleteTime >= 1 && newRegularCompleteTime <= WriteSettingCommandID.COMPLETE_TIME_MAX)
             {
                 RunWriteSettingCommand(dv, "HT", newRegularCompleteTime.ToString(), res =>
                  {
@@ -1358,7 +1358,7 @@ namespace WelmeBex.Bluetooth
             // Any non-negative int is accepted, and the device decides the upper limit.
             // ReadBladeWarning later stores the value through a ushort cast, so readings above
             // 65535 wrap.
-            if (newBladeWarningValue >= 0)
+            if (newBladeWarningValue >= WriteSettingCommandID.BLADE_WARNING_MIN)
             {
                 RunWriteSettingCommand(dv, "WB", newBladeWarningValue.ToString(), res =>
                 {
@@ -1380,7 +1380,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteBatteryWarningThreshold(RibbonModel dv, int newValue, BLECharacteristicInteractionDelegate callback)
         {
-            if (newValue >= 0 && newValue <= 99)
+            if (newValue >= WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN && newValue <= WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX)
             {
                 RunWriteSettingCommand(dv, "WV", newValue.ToString(), res =>
                 {
@@ -1402,7 +1402,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteHeatTimeExtension(RibbonModel dv, int newValue, BLECharacteristicInteractionDelegate callback)
         {
-            if (newValue >= 0 && newValue <= 60)
+            if (newValue >= WriteSettingCommandID.HEAT_TIME_EXTENSION_MIN && newValue <= WriteSettingCommandID.HEAT_TIME_EXTENSION_MAX)
             {
                 RunWriteSettingCommand(dv, "HE", newValue.ToString(), res =>
                 {
