@@ -874,7 +874,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The regular completion time is accepted as a whole number from 1 to 60,
                     // shown in seconds.
-                    var range = new InputRange(1, 60, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(1, WriteSettingCommandID.COMPLETE_TIME_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _completionTimePopupVM = new InputPopupViewModel(CompletionTimeLanguageVM, ScreenKey, range);
 
@@ -912,7 +912,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The shutdown time is accepted as a whole number from 1 to 10, shown in
                     // minutes.
-                    var range = new InputRange(1, 10, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.POWER_OFF_TIME_MIN, WriteSettingCommandID.POWER_OFF_TIME_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _shutDownTimePopupVM = new InputPopupViewModel(ShutdownLanguageVM, ScreenKey, range);
 
@@ -998,7 +998,7 @@ namespace WelmeBex.ViewModels
             {
                 if (_editHeatLevelPopupVM == null)
                 {
-                    _editHeatLevelPopupVM = new EditLevelPopupViewModel(_EditHeatLevelTextVM, eNavigationMessage.RSIndividualMenu, new InputRange(1, 4, InputCheckType.NONE, Keyboard.Default));
+                    _editHeatLevelPopupVM = new EditLevelPopupViewModel(_EditHeatLevelTextVM, eNavigationMessage.RSIndividualMenu, new InputRange(WriteSettingCommandID.HEAT_LEVEL_MIN_DISPLAY, WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY, InputCheckType.NONE, Keyboard.Default));
 
                     _editHeatLevelPopupVM.DidFinishInput =
                         new Action<bool, int>((isOk, newValue) =>
@@ -1115,7 +1115,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The slider covers 0 to 99 percent. A value of 0 turns the battery warning
                     // off, as described at NotifyBatteryWarning.
-                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, ScreenKey, 99, 0, UpdateBatteryWarningThreshold, "%");
+                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, ScreenKey, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN, UpdateBatteryWarningThreshold, "%");
                 }
                 _batteryWarningPoupVM.SliderValue = BatteryWarningThreshold;
                 _batteryWarningPoupVM.UpdateLocalize(_BatteryWarningTextVM);
@@ -1284,7 +1284,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The blade warning accepts 0 to 300000. The same upper limit appears in the
                     // popup's range text, so both must change together.
-                    var range = new InputRange(0, 300000, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.BLADE_WARNING_MIN, WriteSettingCommandID.BLADE_WARNING_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _bladeUsedWarningPopupVM = new InputPopupViewModel(BladeUseWarnLanguageVM, ScreenKey, range);
 
@@ -1324,7 +1324,7 @@ namespace WelmeBex.ViewModels
                 }
 
                 // The range message is rebuilt on every access so it follows the current language.
-                string range = string.Format("0 - {0} {1}", 300000, _language.TIMES);
+                string range = string.Format("0 - {0} {1}", WriteSettingCommandID.BLADE_WARNING_MAX, _language.TIMES);
                 _bladeUseWarnLanguageVM.UdpateMessage(range);
                 return _bladeUseWarnLanguageVM;
             }
@@ -1340,7 +1340,7 @@ namespace WelmeBex.ViewModels
                 if (_heatTimeExtensionPopupVM == null)
                 {
                     // The heat time extension is accepted as a whole number from 0 to 60 seconds.
-                    var range = new InputRange(0, 60, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.HEAT_TIME_EXTENSION_MIN, WriteSettingCommandID.HEAT_TIME_EXTENSION_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _heatTimeExtensionPopupVM = new InputPopupViewModel(HeatTimeLanguageVM, ScreenKey
                                                                         ,range);
