@@ -777,13 +777,13 @@ namespace WelmeBex.ViewModels
         {
             if (IsBleConnected)
             {
-                IsEcoMode = _ribbonModel.EcoMode == 1;
+                IsEcoMode = _ribbonModel.EcoMode == WriteSettingCommandID.ECO;
             }
             else
             {
                 // Offline, eco mode comes from the saved PreheatMode field, which uses 1 for eco,
                 // the same value the device uses.
-                IsEcoMode = SaveSetting.PreheatMode == 1;
+                IsEcoMode = SaveSetting.PreheatMode == WriteSettingCommandID.ECO;
             }
 
             // The heat time extension is read again only in eco mode.
@@ -958,7 +958,7 @@ namespace WelmeBex.ViewModels
             // The toggle is applied on screen right away. Afterwards UpdateEcoMode syncs it back
             // to the model value, so a failed write reverts it.
             IsEcoMode = !IsEcoMode;
-            Int32 ecoMode = (Int32)(IsEcoMode ? 1 : 0);
+            Int32 ecoMode = (Int32)(IsEcoMode ? WriteSettingCommandID.ECO : WriteSettingCommandID.PREHEATE);
 
 
             if (IsBleConnected)
@@ -1193,7 +1193,7 @@ namespace WelmeBex.ViewModels
 
                             BuzzerVolume = _ribbonModel.BuzzerVolume;
 
-                            IsEcoMode = _ribbonModel.EcoMode == 1;
+                            IsEcoMode = _ribbonModel.EcoMode == WriteSettingCommandID.ECO;
 
                             HeatTemperatureLevel = _ribbonModel.HeatTempuratureLevel;
                             CompletionTimeValue = _ribbonModel.RegularCompleteTime;
@@ -1252,7 +1252,7 @@ namespace WelmeBex.ViewModels
                 {
                     HeatTemperatureLevel = (Int32)SaveSetting.HeatLevel;
                     CompletionTimeValue = (Int32)SaveSetting.RegularCompletionTime;
-                    IsEcoMode = SaveSetting.PreheatMode == 1;
+                    IsEcoMode = SaveSetting.PreheatMode == WriteSettingCommandID.ECO;
                     ShutdownTimeValue = (Int32)SaveSetting.PowerOffTime;
                     BuzzerVolume = (Int32)SaveSetting.BuzzerVolume;
                     HeatTimeValue = (Int32)SaveSetting.HeatTimeExtension;
