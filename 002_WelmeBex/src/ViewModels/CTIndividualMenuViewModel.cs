@@ -1151,8 +1151,8 @@ namespace WelmeBex.ViewModels
 					_batteryWarningPoupVM = new SliderPopupViewModel(
 						_BatteryWarningTextVM,
 						ScreenKey,
-						99,
-						0,
+						WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX,
+						WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN,
 						UpdateBatteryWarningThreshold, "%");
 				}
 				_batteryWarningPoupVM.SliderValue = BatteryWarningThreshold;

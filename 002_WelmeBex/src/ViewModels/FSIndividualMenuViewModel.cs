@@ -672,7 +672,7 @@ namespace WelmeBex.ViewModels
                     // The slider runs from 0 to 99 percent. The result goes to
                     // UpdateBatteryWarningThreshold, which writes it to the device only when
                     // confirmed.
-                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, this.ScreenKey, 99, 0, UpdateBatteryWarningThreshold, "%");
+                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, this.ScreenKey, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN, UpdateBatteryWarningThreshold, "%");
                 }
                 // The popup instance is kept between opens, so the slider is reset to the current
                 // threshold each time. Otherwise it would show the last position the user dragged
