@@ -180,7 +180,7 @@ namespace WelmeBex
                 Margin = new Thickness(0, _verticalMargin, _horizontalPadding, _verticalMargin)
             };
             // The slider range is capped at 10, so BuzzerVolume is shown on a 0–10 scale.
-            _buzzView.MaxValue = 10;
+            _buzzView.MaxValue = WelmeBex.Bluetooth.WriteSettingCommandID.BUZZER_VOLUME_MAX;
             _buzzView.BackgroundColor = Color.Transparent;
             _buzzView.HorizontalOptions = LayoutOptions.FillAndExpand;
             _buzzView.SetBinding(ExtendSeekBar.ValueProperty, "BuzzerVolume");

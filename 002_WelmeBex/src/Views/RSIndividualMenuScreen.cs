@@ -600,7 +600,7 @@ namespace WelmeBex.Views
 
             var seekbar = new ExtendSeekBar(false);
             // Volume runs from 0 to 10 on the seek bar.
-            seekbar.MaxValue = 10;
+            seekbar.MaxValue = WelmeBex.Bluetooth.WriteSettingCommandID.BUZZER_VOLUME_MAX;
             seekbar.SetBinding(VisualElement.IsEnabledProperty, "IsBleConnected");
             seekbar.SetBinding(ExtendSeekBar.ValueProperty, "BuzzerVolume");
             // Half-width minus 60 for the volume icon and its margins. For example, 168 - 60 =
