@@ -290,7 +290,7 @@ namespace WelmeBex
             // If parsing fails, interval stays 0 and the range check reverts the text. For
             // example, "61" and "0" both revert, and "60" stays.
             Int32.TryParse(e.NewTextValue, out interval);
-            if (interval < 1 || interval > 60)
+            if (interval < 1 || interval > WelmeBex.Bluetooth.WriteSettingCommandID.COMPLETE_TIME_MAX)
             {
                 input.Text = e.OldTextValue;
             }
