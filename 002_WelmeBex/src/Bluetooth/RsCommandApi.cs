@@ -198,7 +198,7 @@ namespace WelmeBex.Bluetooth
         {
             // Names longer than 8 UTF-8 bytes are ignored silently and the callback is never
             // invoked. Multi-byte characters count by bytes, so "ééééé" (10 bytes) is rejected.
-            if (System.Text.Encoding.UTF8.GetBytes(newNickName).Length <= 8)
+            if (System.Text.Encoding.UTF8.GetBytes(newNickName).Length <= RibbonModel.NICK_NAME_MAX_LENGTH)
             {
                 Byte[] data = System.Text.Encoding.UTF8.GetBytes(newNickName);
                 _BleInteract.WriteCharacteristics(dv, "000014af-0169-4677-ad3f-049934943c8d", "200014af-0169-4677-ad3f-049934943c8d", data, res =>
@@ -219,7 +219,7 @@ namespace WelmeBex.Bluetooth
         {
             // The serial number must be exactly 6 UTF-8 bytes. Otherwise nothing is sent and no
             // callback runs.
-            if (System.Text.Encoding.UTF8.GetBytes(serialNo).Length == 6)
+            if (System.Text.Encoding.UTF8.GetBytes(serialNo).Length == RibbonModel.SERIAL_NO_MAX_LENGTH)
             {
                 RunWriteSettingCommand(dv, "SR", serialNo, res =>
                 {

@@ -31,7 +31,7 @@ namespace WelmeBex.ViewModels
         /// <summary>
         /// InputRange
         /// </summary>
-        private InputRange range = new InputRange(1, 6, InputCheckType.BYTES, Keyboard.Numeric);
+        private InputRange range = new InputRange(1, RibbonModel.SERIAL_NO_MAX_LENGTH, InputCheckType.BYTES, Keyboard.Numeric);
         /// <summary>
         /// Gets or sets InputText
         /// </summary>
@@ -253,7 +253,7 @@ namespace WelmeBex.ViewModels
             // non-ASCII character fails this check. For example "123456" is 6 bytes and passes,
             // while a string with one two-byte character among five digits is 7 bytes and is
             // rejected.
-            if (String.IsNullOrEmpty(InputText) || Encoding.UTF8.GetBytes(InputText).Length != 6 || !Utils.Utils.IsNumberValidation(InputText))
+            if (String.IsNullOrEmpty(InputText) || Encoding.UTF8.GetBytes(InputText).Length != RibbonModel.SERIAL_NO_MAX_LENGTH || !Utils.Utils.IsNumberValidation(InputText))
             {
                 WarningVisible = true;
                 return;

@@ -49,7 +49,7 @@ namespace WelmeBex.ViewModels
 				AppResources.EDIT_NICK_NAME_MESSAGE,
 				AppResources.CANCEL,
 				AppResources.OK,
-				""), screenKey,new InputRange(0,8,new[]{InputCheckType.BYTES,InputCheckType.REGEX},"^[a-zA-Z0-9 ]+$",Keyboard.Text)) { DidFinishInput = callback };
+				""), screenKey,new InputRange(0,WelmeBex.Bluetooth.RibbonModel.NICK_NAME_MAX_LENGTH,new[]{InputCheckType.BYTES,InputCheckType.REGEX},"^[a-zA-Z0-9 ]+$",Keyboard.Text)) { DidFinishInput = callback };
         }
 
         private String _inputText;

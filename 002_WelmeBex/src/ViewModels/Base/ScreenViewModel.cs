@@ -181,7 +181,7 @@ namespace WelmeBex.ViewModels.Base
                 newNickname = new String(' ', 1);
 
             //Check valid max 8 bytes for nickname
-            if (Encoding.UTF8.GetBytes(newNickname).Length > 8) return;
+            if (Encoding.UTF8.GetBytes(newNickname).Length > RibbonModel.NICK_NAME_MAX_LENGTH) return;
 
             RibbonModel model = rs.GetRibbonModel();
 
