@@ -670,7 +670,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void ReadAllCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(3, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -736,7 +736,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void ReadRotaionAxisCounter(RibbonModel dv, int rotatePos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(2, new ushort[] { (ushort)rotatePos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadRotationAxisCounter, new ushort[] { (ushort)rotatePos });
 
             CommandCTCounter(dv, dataToWrite, res =>
             {
@@ -782,7 +782,7 @@ namespace WelmeBex.Bluetooth
 
         public void ReadDefaultAddCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(5, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadDefaultAddCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -815,7 +815,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void OverwriteDefaultAddCounter(RibbonModel dv, int defaultAddCount, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(6, new ushort[] { (ushort)defaultAddCount });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.OverwriteDefaultAddCounter, new ushort[] { (ushort)defaultAddCount });
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -839,7 +839,7 @@ namespace WelmeBex.Bluetooth
 
         public void ClearAllCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(10, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ClearAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -862,7 +862,7 @@ namespace WelmeBex.Bluetooth
 
         public void IsErosionOfBlade(RibbonModel dv, int rotatePos, int heightPos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(1, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadCounter, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -896,7 +896,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void GetCountErosionOfBlade(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(3, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -950,7 +950,7 @@ namespace WelmeBex.Bluetooth
 
         public void ReWriteCounter(RibbonModel dv, int rotatePos, int heightPos, int countsToSet, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(7, new ushort[] { (ushort)rotatePos, (ushort)heightPos, (ushort)countsToSet });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReWriteCounter, new ushort[] { (ushort)rotatePos, (ushort)heightPos, (ushort)countsToSet });
             // The write and the read are queued separately, and the write has no callback. The
             // read runs after the write has completed, but the read result is used even if the
             // write failed.
@@ -984,7 +984,7 @@ namespace WelmeBex.Bluetooth
 
         public void MarkAsDead(RibbonModel dv, int rotatePos, int heightPos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(11, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.MarkAsDead, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
             // Same queued write-then-read pattern as ReWriteCounter. The write's own result is not
             // checked.
             WriteCommandCTCounter(dv, dataToWrite, null);
