@@ -467,15 +467,15 @@ namespace WelmeBex.ViewModels
                     // after its log is saved.
                     switch (eventID)
                     {
-                        case 1:
+                        case (int)UserEventIdFS.ArcEvent:
                             UpdateArc(eventVlOne, eventVlTwo);
                             this.CharacteristicChangedCallback(eventID, eventVlOne, eventVlTwo);
                             break;
-                        case 2:
+                        case (int)UserEventIdFS.ConnectEvent:
                             UpdateConnectCount(eventVlOne, eventVlTwo);
                             this.CharacteristicChangedCallback(eventID, eventVlOne, eventVlTwo);
                             break;
-                        case 3:
+                        case (int)UserEventIdFS.FinishedSpliceEvent:
                             // Event 3 starts a new splice log with a fixed 12 fiber slots, each
                             // already built, so the buffer read can fill fibers by index without
                             // null checks.
