@@ -480,8 +480,8 @@ namespace WelmeBex.ViewModels
                             // already built, so the buffer read can fill fibers by index without
                             // null checks.
                             this._newLog = new FusionSplicerLog();
-                            this._newLog.Fibers = new Fiber[12];
-                            for (int i = 0; i < 12; i++)
+                            this._newLog.Fibers = new Fiber[RsCommandApi.FS_MAX_FIBER];
+                            for (int i = 0; i < RsCommandApi.FS_MAX_FIBER; i++)
                             {
                                 this._newLog.Fibers[i] = new Fiber();
                             }
