@@ -272,13 +272,13 @@ namespace WelmeBex.ViewModels
            
             switch(eventID)
             {
-                case 2:// mode eco
+                case (int)UserEventID.EcoChanged:// mode eco
                     UpdateEcoMode();
                     break;
-                case 3:
+                case (int)UserEventID.HeatLevelChanged:
                     UpdateHeatTemperatureLevel();
                     break;
-                case 1:
+                case (int)UserEventID.HeaterComplete:
                     HeaterCompleteHandle();
                     break;
             }
