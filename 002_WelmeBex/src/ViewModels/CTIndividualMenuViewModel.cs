@@ -321,18 +321,18 @@ namespace WelmeBex.ViewModels
 			base.CharacteristicChangedHandleCT(item, eventID, rotationPosition, heightPosition, countNowPostion, eventVl, newLog);
 			switch (eventID)
 			{            
-				case 1:
+				case (int)CuttedEventIdCT.CuttedEvent:
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);
 					Task.Run(async () =>
 					{
 						await UpdateCounter(rotationPosition);
 					});
 					break;
-				case 2:
+				case (int)CuttedEventIdCT.BatteryLevelChangedEvent:
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);                    
 					BatteryValue = eventVl;
 					break;
-				case 3:                    
+				case (int)CuttedEventIdCT.PostionChangedEvent:                    
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);                    
 					// While a confirmed multi-step rotation is running (_isNext), each arrival
 					// event that is not yet at the target rotates one more step. Reaching the

@@ -505,25 +505,25 @@ namespace WelmeBex.ViewModels
                       {
                           // For eventID 0x01, wear is refreshed before the cut is logged, and the
                           // raw event is passed on afterwards.
-                          case 0x01:
+                          case (ushort)CuttedEventIdCT.CuttedEvent:
                               {
                                   await CheckErosionOfBlade(dv, rotationPosition, heightPosition);
                                   await GetCountErosionOfBlade(dv);
                                   CuttedEventHandle(rotationPosition, heightPosition);
                               }
                               break;
-                          case 0x02:
+                          case (ushort)CuttedEventIdCT.BatteryLevelChangedEvent:
                               {
                                   BatteryChangedHandle(eventVl);
                               }
                               break;
-                          case 0x03:
+                          case (ushort)CuttedEventIdCT.PostionChangedEvent:
                               {
                                   await CheckErosionOfBlade(dv, rotationPosition, heightPosition);
                                   await GetCountErosionOfBlade(dv);
                               }
                               break;
-                          case 0x100:
+                          case (ushort)CuttedEventIdCT.ErrorEvent:
                               {
                               }
                               break;
@@ -595,7 +595,7 @@ namespace WelmeBex.ViewModels
                 ValviRa.Database.AddCleaverLog(log);
                 // 0x1111 is the event id used to hand the new log entry to listeners; the position
                 // and count arguments are left at zero.
-                CharacteristicChangedCallback(0x1111, 0, 0, 0, 0, log);
+                CharacteristicChangedCallback((int)CuttedEventIdCT.LogEvent, 0, 0, 0, 0, log);
             });
         }
 
