@@ -399,17 +399,17 @@ namespace WelmeBex.ViewModels
 			// notifying. An out-of-range RotationPositionOfBlade would throw here.
 			switch (HeightPositionOfBlade)
 			{
-				case 0:
+				case (int)Constants.HeightPositionState.Low:
 					{
 						color = listNew[RotationPositionOfBlade].ColorLow;
 						break;
 					}
-				case 1:
+				case (int)Constants.HeightPositionState.Middle:
 					{
 						color = listNew[RotationPositionOfBlade].ColorMiddle;
 						break;
 					}
-				case 2:
+				case (int)Constants.HeightPositionState.High:
 					{
 						color = listNew[RotationPositionOfBlade].ColorHigh;
 						break;
@@ -434,13 +434,13 @@ namespace WelmeBex.ViewModels
 				}
 				switch (HeightPositionOfBlade)
 				{
-					case 0:
+					case (int)Constants.HeightPositionState.Low:
 						color = listNew[i].ColorLow;
 						break;
-					case 1:
+					case (int)Constants.HeightPositionState.Middle:
 						color = listNew[i].ColorMiddle;
 						break;
-					case 2:
+					case (int)Constants.HeightPositionState.High:
 						color = listNew[i].ColorHigh;
 						break;
 					default:
@@ -627,13 +627,13 @@ namespace WelmeBex.ViewModels
 			set
 			{
 				_heightPositionOfBlade = value;
-				if (_heightPositionOfBlade == 2)
+				if (_heightPositionOfBlade == (int)Constants.HeightPositionState.High)
 				{
 					HeightPositionOfBladeLevel = Constants.HeightPositionState.High.ToString();
 					HeightPosition = Constants.HeightPositionState.High;
 					lineDownHandle();
 				}
-				else if (_heightPositionOfBlade == 1)
+				else if (_heightPositionOfBlade == (int)Constants.HeightPositionState.Middle)
 				{
 					HeightPositionOfBladeLevel = Constants.HeightPositionState.Middle.ToString();
 					HeightPosition = Constants.HeightPositionState.Middle;
