@@ -75,7 +75,7 @@ namespace WelmeBex.ViewModels
 			if (isEnable)
 			{
 				Bluetooth.StartLeScan(this, Constants.DeviceType.CT);
-				AutoStopScan(3000);
+				AutoStopScan(Constants.SCAN_TIME);
 			}
 			else
 			{
@@ -91,7 +91,7 @@ namespace WelmeBex.ViewModels
 				return;
 			}
 			ScanBle(false);
-			AutoStartScan(1000);
+			AutoStartScan(Constants.SCAN_REPEAT);
 		}
 
 		public async void AutoStartScan(int ms)

@@ -228,7 +228,7 @@ namespace WelmeBex.ViewModels
 				// advertising drops out after one cycle.
 				UpdateDeviceState();
 				Bluetooth.StartLeScan(this, DeviceType);
-				AutoStopScan(3000);
+				AutoStopScan(Constants.SCAN_TIME);
 			}
 			else
 			{
@@ -285,7 +285,7 @@ namespace WelmeBex.ViewModels
 				return;
 			}
 			this.ScanBle(false);
-			AutoStartScan(1000);
+			AutoStartScan(Constants.SCAN_REPEAT);
 		}
 
 		public async void AutoStartScan(int ms)

@@ -95,7 +95,7 @@ namespace WelmeBex.ViewModels
                 this.Bluetooth.StartLeScan(this, DeviceType.FS);
                 // While active, scanning cycles 3 s on and 1 s off. AutoStopScan stops and then
                 // schedules AutoStartScan, which starts again.
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -112,7 +112,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
 
         public async void AutoStartScan(int ms)

@@ -56,7 +56,7 @@ namespace WelmeBex.ViewModels
 			if (isEnable)
 			{
 				Bluetooth.StartLeScan(this, DeviceType.FS);
-				AutoStopScan(3000);
+				AutoStopScan(Constants.SCAN_TIME);
 			}
 			else
 			{
@@ -72,7 +72,7 @@ namespace WelmeBex.ViewModels
 				return;
 			}
 			ScanBle(false);
-			AutoStartScan(1000);
+			AutoStartScan(Constants.SCAN_REPEAT);
 		}
 		public async void AutoStartScan(int ms)
 		{

@@ -109,7 +109,7 @@ namespace WelmeBex.ViewModels
             if (isEnable)
             {
                 Bluetooth.StartLeScan(this, Constants.DeviceType.FS);
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else Bluetooth.StopLeScan(this, Constants.DeviceType.FS);
         }
@@ -125,7 +125,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
         public async void AutoStartScan(int ms)
         {

@@ -71,7 +71,7 @@ namespace WelmeBex.ViewModels
                 Bluetooth.StartLeScan(this, Constants.DeviceType.RS);
                 // The scan repeats in a loop: it runs for 3000 ms, pauses for 1000 ms, then runs
                 // again, until _isActiveScan is cleared.
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -88,7 +88,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
 
         public async void AutoStartScan(int ms)

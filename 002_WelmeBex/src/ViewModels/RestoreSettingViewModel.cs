@@ -107,7 +107,7 @@ namespace WelmeBex.ViewModels
                 // Scan cycle: about 3 s scanning, 1 s pause, repeat, for as long as _isActiveScan
                 // stays true.
                 Bluetooth.StartLeScan(this, DeviceType.RS);
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -158,7 +158,7 @@ namespace WelmeBex.ViewModels
             // Stopping and restarting both go through ScanBle, so once the screen disappears the
             // loop ends at its next step.
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
         public async void AutoStartScan(int ms)
         {

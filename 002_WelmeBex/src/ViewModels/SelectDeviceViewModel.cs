@@ -111,7 +111,7 @@ namespace WelmeBex.ViewModels
                 // advertising fall out of the list.
                 UpdateDeviceState();
                 Bluetooth.StartLeScan(this, _deviceType);
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -179,7 +179,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
 
         }
         public async void AutoStartScan(int ms)

@@ -267,7 +267,7 @@ namespace WelmeBex.ViewModels
 
                 Bluetooth.StartLeScan(this, Type);
 
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -322,7 +322,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
 
         public async void AutoStartScan(int ms)
