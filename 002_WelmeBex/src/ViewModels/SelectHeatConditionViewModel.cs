@@ -109,8 +109,8 @@ namespace WelmeBex.ViewModels
             // New conditions start at level 4 with completion time 6 and an empty title.
             var item = new HeatingConditionItem(new HeatConditions()
             {
-                HeatLevel = 4,
-                RegularCompletionTime = 6,
+                HeatLevel = WelmeBex.Models.HeatConditions.DEFAULT_HEAT_LEVEL,
+                RegularCompletionTime = WelmeBex.Models.HeatConditions.DEFAULT_REGULAR_COMPLETE_TIME,
                 Title = ""
             });
             item.DeleteHeatCondition = DeleteHeatCondition;
