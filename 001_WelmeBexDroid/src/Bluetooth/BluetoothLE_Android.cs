@@ -907,7 +907,7 @@ namespace WelmeBex.Droid.Bluetooth
                     // Only these three bond transitions are acted on; all others are ignored. Pair
                     // and Un-pair return after the handler runs; the failure branch is last in any
                     // case.
-                    if (bondState == 12 && priorBondState == 11)
+                    if (bondState == (int)Bond.Bonded && priorBondState == (int)Bond.Bonding)
                     {//Pair
                         Android.Util.Log.Debug("Trace_BLE", "Pair.........................");
                         if (BondState != null)
@@ -916,7 +916,7 @@ namespace WelmeBex.Droid.Bluetooth
                             return;
                         }
                     }
-                    else if (bondState == 10 && priorBondState == 12)
+                    else if (bondState == (int)Bond.None && priorBondState == (int)Bond.Bonded)
                     {//Un-pair
                         Android.Util.Log.Debug("Trace_BLE", "Unpair.........................");
                         if (BondState != null)
@@ -925,7 +925,7 @@ namespace WelmeBex.Droid.Bluetooth
                             return;
                         }
                     }
-                    else if (bondState == 10 && priorBondState == 11)
+                    else if (bondState == (int)Bond.None && priorBondState == (int)Bond.Bonding)
                     {//Fail
                         Android.Util.Log.Debug("Trace_BLE", "Fail........................");
                         if (BondState != null)
