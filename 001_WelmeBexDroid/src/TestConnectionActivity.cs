@@ -108,7 +108,7 @@ namespace WelmeBex.Droid
                 {
                     _leScanner.StopScan(LollipopScanCallback1);
                 }
-                else if ((int)Android.OS.Build.VERSION.SdkInt < 21)
+                else if ((int)Android.OS.Build.VERSION.SdkInt < (int)BuildVersionCodes.Lollipop)
                 {
                     _bluetoothAdapter.StopLeScan(this);
                 }
@@ -198,7 +198,7 @@ namespace WelmeBex.Droid
 
             // BluetoothLeScanner exists from API 21; older versions use the adapter scan with this
             // activity as callback.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if ((int)Android.OS.Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop)
             {
                 LeScanner.StartScan(_filter, _scannerSetting, LollipopScanCallback1);
             }
@@ -400,7 +400,7 @@ namespace WelmeBex.Droid
         {
             get
             {
-                if (_leScanner == null && (int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (_leScanner == null && (int)Android.OS.Build.VERSION.SdkInt >= (int)BuildVersionCodes.Lollipop)
                 {
                     _leScanner = _bluetoothAdapter.BluetoothLeScanner;
                      _scannerSetting = new ScanSettings.Builder().SetScanMode(Android.Bluetooth.LE.ScanMode.LowLatency).Build();

@@ -340,7 +340,7 @@ namespace WelmeBex.Droid.Utils
         /// </summary>
         public static bool IsCheckLocationRequired()
         {
-            if ((int)Build.VERSION.SdkInt < 23)
+            if ((int)Build.VERSION.SdkInt < (int)BuildVersionCodes.M)
             { //Below MarshMallow no runtime permission and no GPS required, to simulate check google location settings is enabled
                 return true;
             }
