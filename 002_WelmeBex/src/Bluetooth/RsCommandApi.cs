@@ -198,7 +198,7 @@ namespace WelmeBex.Bluetooth
         {
             // Names longer than 8 UTF-8 bytes are ignored silently and the callback is never
             // invoked. Multi-byte characters count by bytes, so "ééééé" (10 bytes) is rejected.
-            if (System.Text.Encoding.UTF8.GetBytes(newNickName).Length <= 8)
+            if (System.Text.Encoding.UTF8.GetBytes(newNickName).Length <= RibbonModel.NICK_NAME_MAX_LENGTH)
             {
                 Byte[] data = System.Text.Encoding.UTF8.GetBytes(newNickName);
                 _BleInteract.WriteCharacteristics(dv, "000014af-0169-4677-ad3f-049934943c8d", "200014af-0169-4677-ad3f-049934943c8d", data, res =>
@@ -219,7 +219,7 @@ namespace WelmeBex.Bluetooth
         {
             // The serial number must be exactly 6 UTF-8 bytes. Otherwise nothing is sent and no
             // callback runs.
-            if (System.Text.Encoding.UTF8.GetBytes(serialNo).Length == 6)
+            if (System.Text.Encoding.UTF8.GetBytes(serialNo).Length == RibbonModel.SERIAL_NO_MAX_LENGTH)
             {
                 RunWriteSettingCommand(dv, "SR", serialNo, res =>
                 {
@@ -670,7 +670,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void ReadAllCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(3, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -736,7 +736,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void ReadRotaionAxisCounter(RibbonModel dv, int rotatePos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(2, new ushort[] { (ushort)rotatePos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadRotationAxisCounter, new ushort[] { (ushort)rotatePos });
 
             CommandCTCounter(dv, dataToWrite, res =>
             {
@@ -782,7 +782,7 @@ namespace WelmeBex.Bluetooth
 
         public void ReadDefaultAddCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(5, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadDefaultAddCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -815,7 +815,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void OverwriteDefaultAddCounter(RibbonModel dv, int defaultAddCount, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(6, new ushort[] { (ushort)defaultAddCount });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.OverwriteDefaultAddCounter, new ushort[] { (ushort)defaultAddCount });
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -839,7 +839,7 @@ namespace WelmeBex.Bluetooth
 
         public void ClearAllCounter(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(10, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ClearAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -862,7 +862,7 @@ namespace WelmeBex.Bluetooth
 
         public void IsErosionOfBlade(RibbonModel dv, int rotatePos, int heightPos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(1, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadCounter, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -896,7 +896,7 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void GetCountErosionOfBlade(RibbonModel dv, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(3, null);
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReadAllCounter, null);
             CommandCTCounter(dv, dataToWrite, res =>
             {
                 byte[] receiveData = (byte[])res.Result;
@@ -950,7 +950,7 @@ namespace WelmeBex.Bluetooth
 
         public void ReWriteCounter(RibbonModel dv, int rotatePos, int heightPos, int countsToSet, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(7, new ushort[] { (ushort)rotatePos, (ushort)heightPos, (ushort)countsToSet });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.ReWriteCounter, new ushort[] { (ushort)rotatePos, (ushort)heightPos, (ushort)countsToSet });
             // The write and the read are queued separately, and the write has no callback. The
             // read runs after the write has completed, but the read result is used even if the
             // write failed.
@@ -984,7 +984,7 @@ namespace WelmeBex.Bluetooth
 
         public void MarkAsDead(RibbonModel dv, int rotatePos, int heightPos, BLECharacteristicInteractionDelegate callback)
         {
-            byte[] dataToWrite = BLECommand.CreateDataCTCounter(11, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
+            byte[] dataToWrite = BLECommand.CreateDataCTCounter((ushort)CTCommandEnum.MarkAsDead, new ushort[] { (ushort)rotatePos, (ushort)heightPos });
             // Same queued write-then-read pattern as ReWriteCounter. The write's own result is not
             // checked.
             WriteCommandCTCounter(dv, dataToWrite, null);
@@ -1180,7 +1180,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 1..10. The exception text gives a different range, but the check here is
             // what applies.
-            if (minute >= 1 && minute <= 10)
+            if (minute >= WriteSettingCommandID.POWER_OFF_TIME_MIN && minute <= WriteSettingCommandID.POWER_OFF_TIME_MAX)
             {
                 RunWriteSettingCommand(dv, "OF", minute.ToString(), res =>
                 {
@@ -1238,7 +1238,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteBuzzerVolume(RibbonModel dv, int newVolumeLevel,BLECharacteristicInteractionDelegate callback)
         {
-            if (newVolumeLevel >= 0 && newVolumeLevel <= 10)
+            if (newVolumeLevel >= WriteSettingCommandID.BUZZER_VOLUME_OFF && newVolumeLevel <= WriteSettingCommandID.BUZZER_VOLUME_MAX)
             {
 
                 RunWriteSettingCommand(dv, "BV", newVolumeLevel.ToString(), res =>
@@ -1261,7 +1261,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteHeatLevel(RibbonModel dv, int newHeatLevel, BLECharacteristicInteractionDelegate callback)
         {
-            if (newHeatLevel >= 0 && newHeatLevel <= 3)
+            if (newHeatLevel >= WriteSettingCommandID.HEAT_LEVEL_MIN && newHeatLevel <= WriteSettingCommandID.HEAT_LEVEL_MAX)
             {
 
                 RunWriteSettingCommand(dv, "HL", newHeatLevel.ToString(), res =>
@@ -1286,7 +1286,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 0..10. "HH" here is a setting, while as an execute command HaltHeating also
             // sends "HH" with a different prefix.
-            if (newPreheatTemparature >= 0 && newPreheatTemparature <= 10)
+            if (newPreheatTemparature >= WriteSettingCommandID.PRE_HEAT_LEVEL_MIN && newPreheatTemparature <= WriteSettingCommandID.PRE_HEAT_LEVEL_MAX)
             {
                 RunWriteSettingCommand(dv, "HH", newPreheatTemparature.ToString(), res =>
                 {
@@ -1308,7 +1308,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteEcoMode(RibbonModel dv, int newMode, BLECharacteristicInteractionDelegate callback)
         {
-            if (newMode >= 0 && newMode <= 1)
+            if (newMode >= WriteSettingCommandID.PREHEATE && newMode <= WriteSettingCommandID.ECO)
             {
 
                 RunWriteSettingCommand(dv, "EC", newMode.ToString(), res =>
@@ -1333,7 +1333,7 @@ namespace WelmeBex.Bluetooth
         {
             // Accepts 1..60. The "HT" ID is a write setting here, while under the "=" prefix it
             // reads the heater temperature.
-            if (newRegularCompleteTime >= 1 && newRegularCompleteTime <= 60)
+            if (newRegularCompleteTime >= 1 && newRegularCompleteTime <= WriteSettingCommandID.COMPLETE_TIME_MAX)
             {
                 RunWriteSettingCommand(dv, "HT", newRegularCompleteTime.ToString(), res =>
                  {
@@ -1358,7 +1358,7 @@ namespace WelmeBex.Bluetooth
             // Any non-negative int is accepted, and the device decides the upper limit.
             // ReadBladeWarning later stores the value through a ushort cast, so readings above
             // 65535 wrap.
-            if (newBladeWarningValue >= 0)
+            if (newBladeWarningValue >= WriteSettingCommandID.BLADE_WARNING_MIN)
             {
                 RunWriteSettingCommand(dv, "WB", newBladeWarningValue.ToString(), res =>
                 {
@@ -1380,7 +1380,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteBatteryWarningThreshold(RibbonModel dv, int newValue, BLECharacteristicInteractionDelegate callback)
         {
-            if (newValue >= 0 && newValue <= 99)
+            if (newValue >= WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN && newValue <= WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX)
             {
                 RunWriteSettingCommand(dv, "WV", newValue.ToString(), res =>
                 {
@@ -1402,7 +1402,7 @@ namespace WelmeBex.Bluetooth
 
         public void WriteHeatTimeExtension(RibbonModel dv, int newValue, BLECharacteristicInteractionDelegate callback)
         {
-            if (newValue >= 0 && newValue <= 60)
+            if (newValue >= WriteSettingCommandID.HEAT_TIME_EXTENSION_MIN && newValue <= WriteSettingCommandID.HEAT_TIME_EXTENSION_MAX)
             {
                 RunWriteSettingCommand(dv, "HE", newValue.ToString(), res =>
                 {

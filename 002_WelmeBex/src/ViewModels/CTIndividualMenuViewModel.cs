@@ -75,7 +75,7 @@ namespace WelmeBex.ViewModels
 			if (isEnable)
 			{
 				Bluetooth.StartLeScan(this, Constants.DeviceType.CT);
-				AutoStopScan(3000);
+				AutoStopScan(Constants.SCAN_TIME);
 			}
 			else
 			{
@@ -91,7 +91,7 @@ namespace WelmeBex.ViewModels
 				return;
 			}
 			ScanBle(false);
-			AutoStartScan(1000);
+			AutoStartScan(Constants.SCAN_REPEAT);
 		}
 
 		public async void AutoStartScan(int ms)
@@ -321,18 +321,18 @@ namespace WelmeBex.ViewModels
 			base.CharacteristicChangedHandleCT(item, eventID, rotationPosition, heightPosition, countNowPostion, eventVl, newLog);
 			switch (eventID)
 			{            
-				case 1:
+				case (int)CuttedEventIdCT.CuttedEvent:
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);
 					Task.Run(async () =>
 					{
 						await UpdateCounter(rotationPosition);
 					});
 					break;
-				case 2:
+				case (int)CuttedEventIdCT.BatteryLevelChangedEvent:
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);                    
 					BatteryValue = eventVl;
 					break;
-				case 3:                    
+				case (int)CuttedEventIdCT.PostionChangedEvent:                    
 					UpdateNotifyEvent(rotationPosition, heightPosition, countNowPostion);                    
 					// While a confirmed multi-step rotation is running (_isNext), each arrival
 					// event that is not yet at the target rotates one more step. Reaching the
@@ -399,17 +399,17 @@ namespace WelmeBex.ViewModels
 			// notifying. An out-of-range RotationPositionOfBlade would throw here.
 			switch (HeightPositionOfBlade)
 			{
-				case 0:
+				case (int)Constants.HeightPositionState.Low:
 					{
 						color = listNew[RotationPositionOfBlade].ColorLow;
 						break;
 					}
-				case 1:
+				case (int)Constants.HeightPositionState.Middle:
 					{
 						color = listNew[RotationPositionOfBlade].ColorMiddle;
 						break;
 					}
-				case 2:
+				case (int)Constants.HeightPositionState.High:
 					{
 						color = listNew[RotationPositionOfBlade].ColorHigh;
 						break;
@@ -434,13 +434,13 @@ namespace WelmeBex.ViewModels
 				}
 				switch (HeightPositionOfBlade)
 				{
-					case 0:
+					case (int)Constants.HeightPositionState.Low:
 						color = listNew[i].ColorLow;
 						break;
-					case 1:
+					case (int)Constants.HeightPositionState.Middle:
 						color = listNew[i].ColorMiddle;
 						break;
-					case 2:
+					case (int)Constants.HeightPositionState.High:
 						color = listNew[i].ColorHigh;
 						break;
 					default:
@@ -627,13 +627,13 @@ namespace WelmeBex.ViewModels
 			set
 			{
 				_heightPositionOfBlade = value;
-				if (_heightPositionOfBlade == 2)
+				if (_heightPositionOfBlade == (int)Constants.HeightPositionState.High)
 				{
 					HeightPositionOfBladeLevel = Constants.HeightPositionState.High.ToString();
 					HeightPosition = Constants.HeightPositionState.High;
 					lineDownHandle();
 				}
-				else if (_heightPositionOfBlade == 1)
+				else if (_heightPositionOfBlade == (int)Constants.HeightPositionState.Middle)
 				{
 					HeightPositionOfBladeLevel = Constants.HeightPositionState.Middle.ToString();
 					HeightPosition = Constants.HeightPositionState.Middle;
@@ -1151,8 +1151,8 @@ namespace WelmeBex.ViewModels
 					_batteryWarningPoupVM = new SliderPopupViewModel(
 						_BatteryWarningTextVM,
 						ScreenKey,
-						99,
-						0,
+						WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX,
+						WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN,
 						UpdateBatteryWarningThreshold, "%");
 				}
 				_batteryWarningPoupVM.SliderValue = BatteryWarningThreshold;

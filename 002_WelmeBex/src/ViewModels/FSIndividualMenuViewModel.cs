@@ -95,7 +95,7 @@ namespace WelmeBex.ViewModels
                 this.Bluetooth.StartLeScan(this, DeviceType.FS);
                 // While active, scanning cycles 3 s on and 1 s off. AutoStopScan stops and then
                 // schedules AutoStartScan, which starts again.
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -112,7 +112,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
 
         public async void AutoStartScan(int ms)
@@ -672,7 +672,7 @@ namespace WelmeBex.ViewModels
                     // The slider runs from 0 to 99 percent. The result goes to
                     // UpdateBatteryWarningThreshold, which writes it to the device only when
                     // confirmed.
-                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, this.ScreenKey, 99, 0, UpdateBatteryWarningThreshold, "%");
+                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, this.ScreenKey, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN, UpdateBatteryWarningThreshold, "%");
                 }
                 // The popup instance is kept between opens, so the slider is reset to the current
                 // threshold each time. Otherwise it would show the last position the user dragged

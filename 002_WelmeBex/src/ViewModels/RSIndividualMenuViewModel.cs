@@ -71,7 +71,7 @@ namespace WelmeBex.ViewModels
                 Bluetooth.StartLeScan(this, Constants.DeviceType.RS);
                 // The scan repeats in a loop: it runs for 3000 ms, pauses for 1000 ms, then runs
                 // again, until _isActiveScan is cleared.
-                AutoStopScan(3000);
+                AutoStopScan(Constants.SCAN_TIME);
             }
             else
             {
@@ -88,7 +88,7 @@ namespace WelmeBex.ViewModels
                 return;
             }
             ScanBle(false);
-            AutoStartScan(1000);
+            AutoStartScan(Constants.SCAN_REPEAT);
         }
 
         public async void AutoStartScan(int ms)
@@ -272,13 +272,13 @@ namespace WelmeBex.ViewModels
            
             switch(eventID)
             {
-                case 2:// mode eco
+                case (int)UserEventID.EcoChanged:// mode eco
                     UpdateEcoMode();
                     break;
-                case 3:
+                case (int)UserEventID.HeatLevelChanged:
                     UpdateHeatTemperatureLevel();
                     break;
-                case 1:
+                case (int)UserEventID.HeaterComplete:
                     HeaterCompleteHandle();
                     break;
             }
@@ -777,13 +777,13 @@ namespace WelmeBex.ViewModels
         {
             if (IsBleConnected)
             {
-                IsEcoMode = _ribbonModel.EcoMode == 1;
+                IsEcoMode = _ribbonModel.EcoMode == WriteSettingCommandID.ECO;
             }
             else
             {
                 // Offline, eco mode comes from the saved PreheatMode field, which uses 1 for eco,
                 // the same value the device uses.
-                IsEcoMode = SaveSetting.PreheatMode == 1;
+                IsEcoMode = SaveSetting.PreheatMode == WriteSettingCommandID.ECO;
             }
 
             // The heat time extension is read again only in eco mode.
@@ -874,7 +874,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The regular completion time is accepted as a whole number from 1 to 60,
                     // shown in seconds.
-                    var range = new InputRange(1, 60, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(1, WriteSettingCommandID.COMPLETE_TIME_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _completionTimePopupVM = new InputPopupViewModel(CompletionTimeLanguageVM, ScreenKey, range);
 
@@ -912,7 +912,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The shutdown time is accepted as a whole number from 1 to 10, shown in
                     // minutes.
-                    var range = new InputRange(1, 10, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.POWER_OFF_TIME_MIN, WriteSettingCommandID.POWER_OFF_TIME_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _shutDownTimePopupVM = new InputPopupViewModel(ShutdownLanguageVM, ScreenKey, range);
 
@@ -958,7 +958,7 @@ namespace WelmeBex.ViewModels
             // The toggle is applied on screen right away. Afterwards UpdateEcoMode syncs it back
             // to the model value, so a failed write reverts it.
             IsEcoMode = !IsEcoMode;
-            Int32 ecoMode = IsEcoMode ? 1 : 0;
+            Int32 ecoMode = IsEcoMode ? WriteSettingCommandID.ECO : WriteSettingCommandID.PREHEATE;
 
 
             if (IsBleConnected)
@@ -998,7 +998,7 @@ namespace WelmeBex.ViewModels
             {
                 if (_editHeatLevelPopupVM == null)
                 {
-                    _editHeatLevelPopupVM = new EditLevelPopupViewModel(_EditHeatLevelTextVM, eNavigationMessage.RSIndividualMenu, new InputRange(1, 4, InputCheckType.NONE, Keyboard.Default));
+                    _editHeatLevelPopupVM = new EditLevelPopupViewModel(_EditHeatLevelTextVM, eNavigationMessage.RSIndividualMenu, new InputRange(WriteSettingCommandID.HEAT_LEVEL_MIN_DISPLAY, WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY, InputCheckType.NONE, Keyboard.Default));
 
                     _editHeatLevelPopupVM.DidFinishInput =
                         new Action<bool, int>((isOk, newValue) =>
@@ -1115,7 +1115,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The slider covers 0 to 99 percent. A value of 0 turns the battery warning
                     // off, as described at NotifyBatteryWarning.
-                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, ScreenKey, 99, 0, UpdateBatteryWarningThreshold, "%");
+                    _batteryWarningPoupVM = new SliderPopupViewModel(_BatteryWarningTextVM, ScreenKey, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MAX, WriteSettingCommandID.BATTERY_WARNING_THRESHOLD_MIN, UpdateBatteryWarningThreshold, "%");
                 }
                 _batteryWarningPoupVM.SliderValue = BatteryWarningThreshold;
                 _batteryWarningPoupVM.UpdateLocalize(_BatteryWarningTextVM);
@@ -1193,7 +1193,7 @@ namespace WelmeBex.ViewModels
 
                             BuzzerVolume = _ribbonModel.BuzzerVolume;
 
-                            IsEcoMode = _ribbonModel.EcoMode == 1;
+                            IsEcoMode = _ribbonModel.EcoMode == WriteSettingCommandID.ECO;
 
                             HeatTemperatureLevel = _ribbonModel.HeatTempuratureLevel;
                             CompletionTimeValue = _ribbonModel.RegularCompleteTime;
@@ -1252,7 +1252,7 @@ namespace WelmeBex.ViewModels
                 {
                     HeatTemperatureLevel = (Int32)SaveSetting.HeatLevel;
                     CompletionTimeValue = (Int32)SaveSetting.RegularCompletionTime;
-                    IsEcoMode = SaveSetting.PreheatMode == 1;
+                    IsEcoMode = SaveSetting.PreheatMode == WriteSettingCommandID.ECO;
                     ShutdownTimeValue = (Int32)SaveSetting.PowerOffTime;
                     BuzzerVolume = (Int32)SaveSetting.BuzzerVolume;
                     HeatTimeValue = (Int32)SaveSetting.HeatTimeExtension;
@@ -1284,7 +1284,7 @@ namespace WelmeBex.ViewModels
                 {
                     // The blade warning accepts 0 to 300000. The same upper limit appears in the
                     // popup's range text, so both must change together.
-                    var range = new InputRange(0, 300000, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.BLADE_WARNING_MIN, WriteSettingCommandID.BLADE_WARNING_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _bladeUsedWarningPopupVM = new InputPopupViewModel(BladeUseWarnLanguageVM, ScreenKey, range);
 
@@ -1324,7 +1324,7 @@ namespace WelmeBex.ViewModels
                 }
 
                 // The range message is rebuilt on every access so it follows the current language.
-                string range = string.Format("0 - {0} {1}", 300000, _language.TIMES);
+                string range = string.Format("0 - {0} {1}", WriteSettingCommandID.BLADE_WARNING_MAX, _language.TIMES);
                 _bladeUseWarnLanguageVM.UdpateMessage(range);
                 return _bladeUseWarnLanguageVM;
             }
@@ -1340,7 +1340,7 @@ namespace WelmeBex.ViewModels
                 if (_heatTimeExtensionPopupVM == null)
                 {
                     // The heat time extension is accepted as a whole number from 0 to 60 seconds.
-                    var range = new InputRange(0, 60, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
+                    var range = new InputRange(WriteSettingCommandID.HEAT_TIME_EXTENSION_MIN, WriteSettingCommandID.HEAT_TIME_EXTENSION_MAX, new InputCheckType[] { InputCheckType.NUMBER, InputCheckType.INTEGER }, Keyboard.Numeric);
 
                     _heatTimeExtensionPopupVM = new InputPopupViewModel(HeatTimeLanguageVM, ScreenKey
                                                                         ,range);
