@@ -363,7 +363,7 @@ namespace WelmeBex.Tests
         [Fact]
         public void J19_EachRsTutorialTopicPagesThroughItsTextsAndImagesWithNext()
         {
-            var drawables = System.IO.Path.Combine(Repository(), "001_WelmeBexDroid", "Resources", "drawable");
+            var drawables = System.IO.Path.Combine(Repository(), "WelmeBex.Droid", "Resources", "drawable");
             ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnTutorial);
             WaitForPage<RSTutorialScreen>();
             var topics = Host.RunOnMain(() => Current.BindingContext);
@@ -399,7 +399,7 @@ namespace WelmeBex.Tests
         static string Repository()
         {
             var folder = new System.IO.DirectoryInfo(AppContext.BaseDirectory);
-            while (!System.IO.Directory.Exists(System.IO.Path.Combine(folder.FullName, "001_WelmeBexDroid")))
+            while (!System.IO.Directory.Exists(System.IO.Path.Combine(folder.FullName, "WelmeBex.Droid")))
             {
                 folder = folder.Parent;
             }
