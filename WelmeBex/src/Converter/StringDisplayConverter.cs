@@ -75,11 +75,10 @@ namespace WelmeBex.Converter
 					// Strips "$" and "#" before splitting, so these markers never reach the
 					// screen.
 					output = value != null ? value.ToString().Replace("$", "").Replace("#", "") : string.Empty;
-					if (!string.IsNullOrEmpty(output))
+					if (!string.IsNullOrEmpty(output) && output.Length >= 2)
 					{
 						// Puts the first two characters on one line and the rest on the next, e.g.
-						// "AB123" becomes "AB\n123". Assumes at least two characters remain after
-						// stripping; a single character makes Substring throw.
+						// "AB123" becomes "AB\n123". A single character is shown as is.
 						output = string.Format("{0}\n{1}", output.Substring(0, 2), output.Substring(2, output.Length - 2));
 					}
 				}
