@@ -160,6 +160,18 @@ namespace WelmeBex.Tests
             var tool = FakeRadio.AddTool(FakeRadio.CreateTool("RS03-" + new Random().Next(10000000, 99999999)));
             tool.NextFirmwareVersion = "1.2.0";
             var file = VendorFiles.BuildFirmware(Host96, new byte[20], new byte[20]);
+
+            // A version whose file the server lacks is not offered.
+            File.Delete(VendorFiles.PathFor(VendorRoot, VendorFiles.FirmwareBinaryUrl("RS", VendorFiles.WriteFirmware(VendorRoot, "RS", "1.1.9", file))));
+            ToolSteps.TapTabButton(Utils.Constants.DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
+            WaitForPage<UpdateFirmwareScreen>();
+            var update = ViewModel<UpdateFirmwareViewModel>();
+            ToolSteps.Tap(WaitForConfirm(AppResources.UPDATE_FIRMWARE_DOWNLOAD_FAIL_MESSAGE), AppResources.NO);
+            Host.WaitIdle();
+            Assert.NotEqual("1.1.9", update.Version);
+            Click(update.BackButtonClick);
+            WaitForPage<TopScreen>();
+
             var name = VendorFiles.WriteFirmware(VendorRoot, "RS", "1.2.0", file);
             try
             {
