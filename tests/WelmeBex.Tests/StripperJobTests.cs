@@ -407,7 +407,7 @@ namespace WelmeBex.Tests
         }
 
         /// <summary>Opens the RS firmware update screen from the RS tab's Update button.</summary>
-        static UpdateFirmwareViewModel OpenUpdate()
+        internal static UpdateFirmwareViewModel OpenUpdate()
         {
             ToolSteps.TapTabButton(DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
             WaitForPage<UpdateFirmwareScreen>();

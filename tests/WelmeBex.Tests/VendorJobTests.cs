@@ -134,9 +134,7 @@ namespace WelmeBex.Tests
         /// </summary>
         internal static (DeviceSelectionViewModel Selection, RsItemModel Item) ConnectForUpdate(FakeTool tool, string version)
         {
-            ToolSteps.TapTabButton(Utils.Constants.DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
-            WaitForPage<UpdateFirmwareScreen>();
-            var update = ViewModel<UpdateFirmwareViewModel>();
+            var update = StripperJobTests.OpenUpdate();
             Assert.True(Host.WaitFor(() => update.IsShowData && update.Version == version));
             Click(update.SelectDeviceClick);
             WaitForPage<DeviceSelectionScreen>();
@@ -163,9 +161,7 @@ namespace WelmeBex.Tests
 
             // A version whose file the server lacks is not offered.
             File.Delete(VendorFiles.PathFor(VendorRoot, VendorFiles.FirmwareBinaryUrl("RS", VendorFiles.WriteFirmware(VendorRoot, "RS", "1.1.9", file))));
-            ToolSteps.TapTabButton(Utils.Constants.DeviceType.RS, Droid.Resource.Id.btnUpdateFirmware);
-            WaitForPage<UpdateFirmwareScreen>();
-            var update = ViewModel<UpdateFirmwareViewModel>();
+            var update = StripperJobTests.OpenUpdate();
             ToolSteps.Tap(WaitForConfirm(AppResources.UPDATE_FIRMWARE_DOWNLOAD_FAIL_MESSAGE), AppResources.NO);
             Host.WaitIdle();
             Assert.NotEqual("1.1.9", update.Version);
