@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.Provider.Settings and Android.Media.MediaPlayer (plays
-// nothing, so playback completes as it starts), and for namespaces the app imports but uses nothing from (Android.Text, Java.Util.Jar,
-// Java.Math, Java.Security).
+// nothing, so playback completes as it starts), and for namespaces the app imports but uses
+// nothing from (Android.Text, Java.Util.Jar, Java.Math, Java.Security).
 using System;
 
 namespace Android.Provider
