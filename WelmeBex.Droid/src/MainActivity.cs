@@ -35,7 +35,8 @@ namespace WelmeBex.Droid
 
 
             FileIO_Android fileio = new FileIO_Android();
-            var aaa= fileio.CombinePath(fileio.ExternalStoragePath, "Firmware/RS");
+            // CombinePath also creates the RS firmware folder, so it exists from the start.
+            fileio.CombinePath(fileio.ExternalStoragePath, "Firmware/RS");
         }
 
         protected override void OnDestroy()
