@@ -202,7 +202,7 @@ namespace WelmeBex.Droid.Bluetooth
                 Array.Copy(manufacturer, 23, macAddressArr, 0, 6);
                 string macAddress = BleUtil.ByteArrayToString(macAddressArr);
 
-                RibbonModel ddv = new RibbonModel()
+                RibbonModel detectedDevice = new RibbonModel()
                 {
                     ServiceClassUUID = uuidStr,
                     IsBonded = isBonded,
@@ -212,7 +212,7 @@ namespace WelmeBex.Droid.Bluetooth
                     MacAddress = macAddress
                 };
 
-                DeviceDetectedCallback(ddv);
+                DeviceDetectedCallback(detectedDevice);
             }
         }
 
