@@ -48,7 +48,6 @@ namespace WelmeBex.Droid.Bluetooth
                 // screen is opened for the user.
                 if (_bluetoothAdapter == null || !_bluetoothAdapter.IsEnabled)
                 {
-                    var context = Application.Context;
                     _bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
                     if (_bluetoothAdapter != null && !_bluetoothAdapter.IsEnabled)
                     {
@@ -488,7 +487,6 @@ namespace WelmeBex.Droid.Bluetooth
             GattCallback gattCallback = null;
             if (_gatts.ContainsKey(belongDevice.Address))
             {
-                BluetoothGatt savedDevice = _gatts[belongDevice.Address];
                 gattCallback = _gattCallbacks[belongDevice.Address];
                 // The existing callback takes over the new listener list, so earlier listeners
                 // stop receiving state changes.
@@ -773,7 +771,6 @@ namespace WelmeBex.Droid.Bluetooth
             if (device != null && _gatts.ContainsKey(device.Address))
             {
                 BluetoothGatt gatt = _gatts[device.Address];
-                GattCallback callback = _gattCallbacks[device.Address];
                 ////write data disconnect from Central
                 BluetoothGattService service = gatt.GetService(UUID.FromString("000014af-0169-4677-ad3f-049934943c8d"));
                 if (service != null)
@@ -1426,13 +1423,13 @@ namespace WelmeBex.Droid.Bluetooth
                         {
                             // These are the ASCII ACK and NAK control characters. NAK is reported
                             // as an error, with "NAK" as the result.
-                            if (c_arr[0].Equals('\u0006'))
+                            if (c_arr[0].Equals(BLECommand.ACK))
                             {
-                                value = "ACK";
+                                value = BLECommand.ACK_STRING;
                             }
-                            else if (c_arr[0].Equals('\u0015'))
+                            else if (c_arr[0].Equals(BLECommand.NAK))
                             {
-                                value = "NAK";
+                                value = BLECommand.NAK_STRING;
                                 status = BLEResponseStatus.Faile;
                             }
                             else
