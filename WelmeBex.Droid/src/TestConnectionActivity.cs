@@ -164,7 +164,7 @@ namespace WelmeBex.Droid
                 if (BluetoothDevice.ActionBondStateChanged.Equals(action))
                 {
                     BluetoothDevice device = (BluetoothDevice)intent.GetParcelableExtra(BluetoothDevice.ExtraDevice);
-                    // 3.d - the third extra for this intent is the device's previous bond state, so you can compare it to its new state.
+                    // The third extra for this intent is the device's previous bond state, so you can compare it to its new state.
                     int bondState = intent.GetIntExtra(BluetoothDevice.ExtraBondState, int.MinValue);
                     int previousBondState = intent.GetIntExtra(BluetoothDevice.ExtraPreviousBondState, int.MinValue);
 
@@ -379,7 +379,6 @@ namespace WelmeBex.Droid
             {
                 if (_bluetoothAdapter == null || !_bluetoothAdapter.Enable())
                 {
-                    var context = global::Android.App.Application.Context;
                     _bluetoothAdapter = BluetoothAdapter.DefaultAdapter;
                     if (_bluetoothAdapter != null && !_bluetoothAdapter.Enable())
                     {
