@@ -208,7 +208,6 @@ namespace WelmeBex.Droid
             // Assumes UdpateData has already set _point, which is then non-null.
             if(_point.IsHighLight)
             {
-                var canvasWidth = Width;
                 var textSize = (int)(10 * NativeApp_Android.DeviceDensity);
                 var textColor = Color.ParseColor("#888888");
                 var textWidth = _drawer.MeasureTextWidth(_point.PointDate.Year.ToString(), textSize);
