@@ -64,7 +64,6 @@ namespace WelmeBex.Droid.Views.Custom
         protected override void OnDraw(Canvas canvas)
         {
             Paint paint = new Paint();
-            NativeApp_Android paddingNative = new NativeApp_Android();
 
             paint.Flags = PaintFlags.AntiAlias;
             paint.Color = Color.ParseColor(colorTotalCircle);
@@ -264,15 +263,15 @@ namespace WelmeBex.Droid.Views.Custom
         {
             Log.Debug("OnFling_Event", "OnFling");
 
-            // x is the height above the centre and y the offset right of it, so the four branches
-            // below read a swipe as clockwise or anticlockwise per half of the wheel.
-            float x1 = this.Height / 2f - e1.GetY();
-            float x2 = this.Height / 2f - e2.GetY();
+            // The four branches below read a swipe as clockwise or anticlockwise per half of
+            // the wheel.
+            float up1 = this.Height / 2f - e1.GetY();
+            float up2 = this.Height / 2f - e2.GetY();
 
-            float y1 = e1.GetX() - this.Width / 2f;
-            float y2 = e2.GetX() - this.Width / 2f;
+            float right1 = e1.GetX() - this.Width / 2f;
+            float right2 = e2.GetX() - this.Width / 2f;
 
-            if ((x1 > 0 && x2 > 0))
+            if ((up1 > 0 && up2 > 0))
             {
                 if ((e1.GetX() - e2.GetX()) < 0)
                 {
@@ -285,7 +284,7 @@ namespace WelmeBex.Droid.Views.Custom
                     OnRotateNotify(RotateStatus.Left);
                 }
             }
-            else if (x1 < 0 && x2 < 0)
+            else if (up1 < 0 && up2 < 0)
             {
                 if ((e1.GetX() - e2.GetX()) > 0)
                 {
@@ -298,14 +297,14 @@ namespace WelmeBex.Droid.Views.Custom
                     OnRotateNotify(RotateStatus.Left);
                 }
             }
-            else if (x1 < 0 && x2 > 0)
+            else if (up1 < 0 && up2 > 0)
             {
-                if (y1 > 0 && y2 > 0)
+                if (right1 > 0 && right2 > 0)
                 {
                     Log.Debug("OnFling_Event", "Left");
                     OnRotateNotify(RotateStatus.Left);
                 }
-                else if (y1 < 0 && y2 < 0)
+                else if (right1 < 0 && right2 < 0)
                 {
                     Log.Debug("OnFling_Event", "Right");
                     OnRotateNotify(RotateStatus.Right);
@@ -313,12 +312,12 @@ namespace WelmeBex.Droid.Views.Custom
             }
             else
             {
-                if (y1 > 0 && y2 > 0)
+                if (right1 > 0 && right2 > 0)
                 {
                     Log.Debug("OnFling_Event", "Right");
                     OnRotateNotify(RotateStatus.Right);
                 }
-                else if (y1 < 0 && y2 < 0)
+                else if (right1 < 0 && right2 < 0)
                 {
                     Log.Debug("OnFling_Event", "Left");
                     OnRotateNotify(RotateStatus.Left);
