@@ -38,7 +38,6 @@ namespace WelmeBex.Views.Customs
             // element is detached, so both checks guard the cast and the padding calls.
             if (e.NewElement != null && button != null)
             {
-                var fSize = button.TextSize;
                 leftBtn = (LeftAlignButton)e.NewElement;
                 // LeftPadding is passed to Android as-is, so it is read in raw pixels, not
                 // density-independent units.
