@@ -261,7 +261,6 @@ namespace WelmeBex.Droid.Utils
 
         public void ShowDatePicker(DateTime setDate, Action<DateTime> callback)
         {
-            var context = (Activity)Forms.Context;
             // The constructor's month and day are overridden by UpdateDate below, which sets the
             // real starting date.
             Android.App.DatePickerDialog datePicker = new Android.App.DatePickerDialog(Forms.Context, (sender, e) =>
