@@ -18,8 +18,6 @@ namespace WelmeBex.Droid.Views.Custom
             {
                 _bEntry = (BorderEntry)e.NewElement;
                 
-                var nativeTextBox = Control;
-
                 var shape = new ShapeDrawable(new RectShape());
                 // An empty or missing hex value falls back to black. The border is a stroked
                 // rectangle that replaces the native background, so the default underline is
@@ -27,7 +25,7 @@ namespace WelmeBex.Droid.Views.Custom
                 shape.Paint.Color = string.IsNullOrEmpty(_bEntry.BorderEntryColorHex) ? Color.Black.ToAndroid() : Color.FromHex(_bEntry.BorderEntryColorHex).ToAndroid() ;
                 shape.Paint.StrokeWidth = (float)_bEntry.StrokekWidth;
                 shape.Paint.SetStyle(Android.Graphics.Paint.Style.Stroke);
-                nativeTextBox.SetBackgroundDrawable(shape);
+                Control.SetBackgroundDrawable(shape);
             }
         }
     }
