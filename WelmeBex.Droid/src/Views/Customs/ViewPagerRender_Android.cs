@@ -28,7 +28,7 @@ namespace WelmeBex.Droid.Views.Customs
 
             if(e.NewElement != null)
             {
-                _pageView = (PagerView)e.NewElement;
+                _pageView = e.NewElement;
 
                 // Only one ViewPager is created for each renderer; later element changes reuse it.
                 if(Control == null)
