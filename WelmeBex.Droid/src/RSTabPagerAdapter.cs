@@ -318,10 +318,10 @@ namespace WelmeBex.Droid
 					deleteIcon.Visibility = ViewStates.Gone;
 				}
 
-				var button1 = (Android.Widget.Button)container.FindViewById (Resource.Id.btnConnect);
-				button1.Tag = pos;
-				button1.SetOnClickListener (this);
-				button1.Enabled = true;
+				var btnConnect = (Android.Widget.Button)container.FindViewById (Resource.Id.btnConnect);
+				btnConnect.Tag = pos;
+				btnConnect.SetOnClickListener (this);
+				btnConnect.Enabled = true;
 
 				// CT rows start with battery, alert and wear hidden; only the Connected order shows them
 				// again below.
@@ -333,7 +333,7 @@ namespace WelmeBex.Droid
 
 				switch (itemInfo.Index) {
 				case Constants.ItemOrder.Connected:
-					button1.SetBackgroundResource(Resource.Drawable.btn_bl4);
+					btnConnect.SetBackgroundResource(Resource.Drawable.btn_bl4);
 					if(itemInfo is CtItemModel)
 					{
 						((ImageView)container.FindViewById (Resource.Id.iviBat)).Visibility = ((CtItemModel)itemInfo).IsBatteryHidden ? ViewStates.Invisible :  ViewStates.Visible;
@@ -341,18 +341,18 @@ namespace WelmeBex.Droid
 						((LinearLayout)container.FindViewById (Resource.Id.lilErosion)).Visibility = ((CtItemModel)itemInfo).CountErosion == -1 ? ViewStates.Gone : ViewStates.Visible;
 						((TextView)container.FindViewById (Resource.Id.txtCountErosion)).Text = (((48 - ((CtItemModel)itemInfo).CountErosion)/ 48d).ToString("0%"));
 					}
-					button1.Enabled = true;
+					btnConnect.Enabled = true;
 					break;
 				case Constants.ItemOrder.CanConnect:
-					button1.SetBackgroundColor (Android.Graphics.Color.ParseColor ("#064380"));
-					button1.Enabled = true;
+					btnConnect.SetBackgroundColor (Android.Graphics.Color.ParseColor ("#064380"));
+					btnConnect.Enabled = true;
 					break;
 				case Constants.ItemOrder.ExistOnDB:
-					button1.SetBackgroundResource (Resource.Drawable.btn_df3);
-					button1.Enabled = false;
+					btnConnect.SetBackgroundResource (Resource.Drawable.btn_df3);
+					btnConnect.Enabled = false;
 					break;
 				}
-				Android.Util.Log.Debug ("DebugTag", "Button state " + button1.Enabled);
+				Android.Util.Log.Debug ("DebugTag", "Button state " + btnConnect.Enabled);
 
 				var modelName = itemInfo.ModelName != null ? itemInfo.ModelName.Replace ("$", "").Replace ("#", "") : string.Empty;
 				if(!string.IsNullOrEmpty(modelName) && modelName.Length >= 2)
@@ -362,7 +362,7 @@ namespace WelmeBex.Droid
 					// shown as is.
 					modelName = string.Format ("{0}\n{1}", modelName.Substring (0, 2), modelName.Substring (2, modelName.Length - 2));
 				}
-				button1.Text = modelName;
+				btnConnect.Text = modelName;
 
 				if(itemInfo is RsItemModel)
 				{
