@@ -51,9 +51,9 @@ namespace WelmeBex.Droid.Views.Customs
             if(e.PropertyName.Equals("RotateNofity"))
             {
                 _scrollWheel.OnRotate(((ScrollWheelView)sender).RotateNofity);
-                // RotateNofity works as a one-shot trigger. It is reset to NORMAL right after the
+                // RotateNofity works as a one-shot trigger. It is reset to None right after the
                 // rotation so that the same status can fire again. The reset raises this handler
-                // once more with NORMAL.
+                // once more with None.
                 _view.RotateNofity = WelmeBex.Utils.Constants.RotateStatus.None;
             }
             
@@ -70,7 +70,7 @@ namespace WelmeBex.Droid.Views.Customs
             if(e.PropertyName.Equals("NotifyChange"))
             {
                 _scrollWheel.NotifyDataSetChanged();
-                // NotifyChange is reset to NONE after the refresh so that the next request is seen
+                // NotifyChange is reset to None after the refresh so that the next request is seen
                 // as a change, and that reset re-enters this handler as well.
                 _view.NotifyChange = WelmeBex.Utils.Constants.NotifyScrollWheelChange.None;
             }
