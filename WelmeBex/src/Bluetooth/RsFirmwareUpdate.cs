@@ -512,9 +512,9 @@ namespace WelmeBex.Bluetooth
         {
             DependencyService.Get<INativeApp>().WriteLog("Firmware", " InitHostTransfer " + dv.DeviceNickName);
             TaskCompletionSource<BLEResult> tcs = new TaskCompletionSource<BLEResult>();
-            byte[] cancelCommand = new byte[1];
+            byte[] initCommand = new byte[1];
             // The init command is a single zero byte.
-            _BleInteract.WriteCharacteristics(dv, "82337f5f-7ddb-4025-9250-3887260bd4fe", "75d368d7-0368-436b-bbd8-75bceb932db5", cancelCommand, (BLEResult res) =>
+            _BleInteract.WriteCharacteristics(dv, "82337f5f-7ddb-4025-9250-3887260bd4fe", "75d368d7-0368-436b-bbd8-75bceb932db5", initCommand, (BLEResult res) =>
             {
                 if (res.Status == BLEResponseStatus.Success)
                 {
