@@ -341,16 +341,16 @@ namespace WelmeBex.Bluetooth
         /// </summary>
         public void RegisterUserOperationEventHanldeFS(RibbonModel dv, Action<int,int, int> callback)
         {
-            string serviceUUID = "";
+            string eventCharacteristicUUID = "";
             if (dv.ServiceClassUUID.ToLower().Equals("0000d6e1-924b-45cd-a71b-341d960a24ae"))
             {
-                serviceUUID = "1000d6e1-924b-45cd-a71b-341d960a24ae";
+                eventCharacteristicUUID = "1000d6e1-924b-45cd-a71b-341d960a24ae";
             }
             else if (dv.ServiceClassUUID.ToLower().Equals("0000469c-36ec-4019-8a6a-88630322baa6"))
             {
-                serviceUUID = "1000469c-36ec-4019-8a6a-88630322baa6";
+                eventCharacteristicUUID = "1000469c-36ec-4019-8a6a-88630322baa6";
             }
-            _BleInteract.AddCharacteristicChangedListener(dv, serviceUUID, res =>
+            _BleInteract.AddCharacteristicChangedListener(dv, eventCharacteristicUUID, res =>
             {
                 if (res.Status == BLEResponseStatus.Success && res.Result != null)
                 {
@@ -616,9 +616,9 @@ namespace WelmeBex.Bluetooth
                     if (receiveData != null && receiveData.Length == 16)
                     {
                         //Number of Completed Jobs
-                        byte[] strip_count = new byte[2];
-                        Buffer.BlockCopy(receiveData, 0, strip_count, 0, 2);
-                        ushort completedJobs = BitConverter.ToUInt16(strip_count, 0);
+                        byte[] completedJobs = new byte[2];
+                        Buffer.BlockCopy(receiveData, 0, completedJobs, 0, 2);
+                        ushort completedJobsUse = BitConverter.ToUInt16(completedJobs, 0);
                         
                         //Number of Total Jobs
                         byte[] totalJobs = new byte[2];
@@ -657,7 +657,7 @@ namespace WelmeBex.Bluetooth
 
                         if (callback != null)
                         {
-                            callback(completedJobs, totalJobsUse, dailyJobsUse, temparatureStatusUse, ambientTemparatureUse);
+                            callback(completedJobsUse, totalJobsUse, dailyJobsUse, temparatureStatusUse, ambientTemparatureUse);
                         }
                     }
                 }
@@ -683,14 +683,14 @@ namespace WelmeBex.Bluetooth
 
                     List<Models.Counter> counterList = new List<Models.Counter>();
 
-                    byte[] lowFaceData = new byte[16 * 6];
-                    Buffer.BlockCopy(receiveData, 2, lowFaceData, 0, 16 * 6);
+                    byte[] counterData = new byte[16 * 6];
+                    Buffer.BlockCopy(receiveData, 2, counterData, 0, 16 * 6);
 
                     for (int i = 0; i < 16; i++)
                     {
                         Models.Counter temp = new Models.Counter();
                         byte[] low = new byte[2];
-                        Buffer.BlockCopy(lowFaceData, i * 2, low, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2, low, 0, 2);
                         UInt16 lowValue = System.BitConverter.ToUInt16(low, 0);
                         // Bit 15 is a flag and bits 0..14 are the count. For example, 0x8005 gives
                         // Low = 5 and Limited (shown red).
@@ -702,13 +702,13 @@ namespace WelmeBex.Bluetooth
                         byte[] middle = new byte[2];
                         // The middle block starts 32 bytes in (16 values × 2 bytes), and the high
                         // block starts 64 bytes in.
-                        Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2, middle, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2 + 16 * 2, middle, 0, 2);
                         UInt16 middleValue = System.BitConverter.ToUInt16(middle, 0);
                         temp.Middle = Convert.ToUInt16(middleValue & 0x7fff);
                         temp.ColorMiddle = middleValue == 0 ? Models.ColorBlade.UnUsed : (middle[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
 
                         byte[] high = new byte[2];
-                        Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2 * 2, high, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2 + 16 * 2 * 2, high, 0, 2);
                         UInt16 highValue = System.BitConverter.ToUInt16(high, 0);
                         temp.High = Convert.ToUInt16(highValue & 0x7fff);
                         temp.ColorHigh = highValue == 0 ? Models.ColorBlade.UnUsed : (high[1] & 0x80) == 0x80 ? Models.ColorBlade.Limited : Models.ColorBlade.NotLimit;
@@ -909,27 +909,27 @@ namespace WelmeBex.Bluetooth
 
                     int count = 0;
 
-                    byte[] lowFaceData = new byte[16 * 6];
-                    Buffer.BlockCopy(receiveData, 2, lowFaceData, 0, 16 * 6);
+                    byte[] counterData = new byte[16 * 6];
+                    Buffer.BlockCopy(receiveData, 2, counterData, 0, 16 * 6);
 
                     for (int i = 0; i < 16; i++)
                     {
                         byte[] low = new byte[2];
-                        Buffer.BlockCopy(lowFaceData, i * 2, low, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2, low, 0, 2);
                         if ((low[1] & 0x80) == 0x80)
                         {
                             count++;
                         }
 
                         byte[] middle = new byte[2];
-                        Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2, middle, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2 + 16 * 2, middle, 0, 2);
                         if ((middle[1] & 0x80) == 0x80)
                         {
                             count++;
                         }
 
                         byte[] high = new byte[2];
-                        Buffer.BlockCopy(lowFaceData, i * 2 + 16 * 2 * 2, high, 0, 2);
+                        Buffer.BlockCopy(counterData, i * 2 + 16 * 2 * 2, high, 0, 2);
                         if ((high[1] & 0x80) == 0x80)
                         {
                             count++;
