@@ -105,18 +105,18 @@ namespace WelmeBex.Bluetooth
                 {
                     firmware = new FirmwareUpdateData();
 
-                    byte[] hostOffSet = new byte[4];
-                    byte[] hostSizeValue = new byte[4];
+                    byte[] offsetBytes = new byte[4];
+                    byte[] sizeBytes = new byte[4];
 
 
-                    Buffer.BlockCopy(fileData, 0, hostOffSet, 0, 4);
-                    Buffer.BlockCopy(fileData, 4, hostSizeValue, 0, 4);
+                    Buffer.BlockCopy(fileData, 0, offsetBytes, 0, 4);
+                    Buffer.BlockCopy(fileData, 4, sizeBytes, 0, 4);
                     // Header fields are read with BitConverter, so they are interpreted in the
                     // platform's byte order.
-                    UInt32 hostOffSetValue = BitConverter.ToUInt32(hostOffSet, 0);
+                    UInt32 hostOffSetValue = BitConverter.ToUInt32(offsetBytes, 0);
                     // Casting to int makes a stored size above int.MaxValue negative, which passes
                     // the max-length check and then fails the total-length check.
-                    int hostSize = (int)BitConverter.ToUInt32(hostSizeValue, 0);
+                    int hostSize = (int)BitConverter.ToUInt32(sizeBytes, 0);
 
                     if (hostSize > HOST_MAX_LENGTH)
                     {
@@ -128,10 +128,10 @@ namespace WelmeBex.Bluetooth
                         error.Code = ParseFirmwareError.HOST_OFFSET_ERROR;
                     }
 
-                    Buffer.BlockCopy(fileData, 8, hostOffSet, 0, 4);
-                    Buffer.BlockCopy(fileData, 12, hostSizeValue, 0, 4);
-                    UInt32 stackOffSetVal = BitConverter.ToUInt32(hostOffSet, 0);
-                    int stackSize = (int)BitConverter.ToUInt32(hostSizeValue, 0);
+                    Buffer.BlockCopy(fileData, 8, offsetBytes, 0, 4);
+                    Buffer.BlockCopy(fileData, 12, sizeBytes, 0, 4);
+                    UInt32 stackOffSetVal = BitConverter.ToUInt32(offsetBytes, 0);
+                    int stackSize = (int)BitConverter.ToUInt32(sizeBytes, 0);
 
                     if (stackSize > STACK_MAX_LENGTH)
                     {
@@ -145,10 +145,10 @@ namespace WelmeBex.Bluetooth
                         error.Code = ParseFirmwareError.STACK_OFFSET_ERROR;
                     }
 
-                    Buffer.BlockCopy(fileData, 16, hostOffSet, 0, 4);
-                    Buffer.BlockCopy(fileData, 20, hostSizeValue, 0, 4);
-                    UInt32 appOffSetVal = BitConverter.ToUInt32(hostOffSet, 0);
-                    int appSize = (int)BitConverter.ToUInt32(hostSizeValue, 0);
+                    Buffer.BlockCopy(fileData, 16, offsetBytes, 0, 4);
+                    Buffer.BlockCopy(fileData, 20, sizeBytes, 0, 4);
+                    UInt32 appOffSetVal = BitConverter.ToUInt32(offsetBytes, 0);
+                    int appSize = (int)BitConverter.ToUInt32(sizeBytes, 0);
 
                     if (appSize > APP_MAX_LENGTH)
                     {
