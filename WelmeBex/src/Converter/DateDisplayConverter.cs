@@ -43,10 +43,9 @@ namespace WelmeBex.Converter
                 else if (parameter.Equals(TimeStamp))
                 {
                     DateTime dtDateTime = new DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
-                    // The value is read as whole seconds since the Unix epoch, in UTC, despite the
-                    // variable name.
-                    double unixTimeStampInTicks = double.Parse(value.ToString());
-                    dtDateTime = dtDateTime.AddSeconds(unixTimeStampInTicks).ToLocalTime();
+                    // The value is read as whole seconds since the Unix epoch, in UTC.
+                    double unixTimeStampInSeconds = double.Parse(value.ToString());
+                    dtDateTime = dtDateTime.AddSeconds(unixTimeStampInSeconds).ToLocalTime();
                     // Uses the "hh" 12-hour format with no AM/PM marker, so 09:00 and 21:00 look
                     // the same.
                     return string.Format("{0}", dtDateTime.ToString("MM/dd/yyyy hh:mm"));
