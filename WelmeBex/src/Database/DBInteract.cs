@@ -107,11 +107,11 @@ namespace WelmeBex.Database
             DeleteBaseEntity(rs);
         }
 
-        public RibbonStrippers GetRibbonStripper(string uuid)
+        public RibbonStrippers GetRibbonStripper(string address)
         {
             lock (locker)
             {
-                var rsMode = _Connection.Query<RibbonStrippers>("SELECT * FROM [RibbonStrippers] WHERE Address = ?", uuid);
+                var rsMode = _Connection.Query<RibbonStrippers>("SELECT * FROM [RibbonStrippers] WHERE Address = ?", address);
                 // When several strippers share the address, only the first is returned.
                 if (rsMode == null || rsMode.Count <= 0) return null;
                 return rsMode.FirstOrDefault();
@@ -353,12 +353,12 @@ namespace WelmeBex.Database
 
         public List<ExportHistories> GetExportHistories()
         {
-            List<ExportHistories> rsLogs;
+            List<ExportHistories> histories;
             lock (locker)
             {
-                rsLogs = _Connection.Query<ExportHistories>("SELECT * FROM [ExportHistories]");
+                histories = _Connection.Query<ExportHistories>("SELECT * FROM [ExportHistories]");
             }
-            return rsLogs;
+            return histories;
         }
 
         /*****************Firmware ***********/
