@@ -162,7 +162,7 @@ namespace WelmeBex
                 Orientation = StackOrientation.Horizontal
             };
 
-            Image lblTitle = new Image()
+            Image imgVolume = new Image()
             {
                 Source = ImageSource.FromFile("icon_volume.png"),
                 Aspect = Aspect.AspectFit,
@@ -172,8 +172,8 @@ namespace WelmeBex
             };
             // This binding replaces the fixed volume icon set just above with one chosen from
             // BuzzerEnable.
-            lblTitle.SetBinding(Image.SourceProperty, "BuzzerEnable", converter: new ImageDisplayConverter("BuzzerEnable", null));
-            sectionLayout.Children.Add(lblTitle);
+            imgVolume.SetBinding(Image.SourceProperty, "BuzzerEnable", converter: new ImageDisplayConverter("BuzzerEnable", null));
+            sectionLayout.Children.Add(imgVolume);
 
             _buzzView = new ExtendSeekBar(true)
             {
