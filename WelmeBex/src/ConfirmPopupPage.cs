@@ -29,10 +29,10 @@ namespace WelmeBex
 
         public ConfirmPopupPage (BaseConfirmViewModel vm) {
 			this._bindingContext = vm;
-			this.SetViewContent(CreateShutdownTimeView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+			this.SetViewContent(CreateConfirmView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
 		}
 
-		private View CreateShutdownTimeView()
+		private View CreateConfirmView()
 		{
 			int screenWidth = DependencyService.Get<INativeApp>(DependencyFetchTarget.GlobalInstance).GetScreenSize()[0] - 26;
 			Image imageIcon = new Image () { 

@@ -28,15 +28,15 @@ namespace WelmeBex
             // platform.
             if (Xamarin.Forms.Device.RuntimePlatform.Equals("iOS"))
             {
-                SetViewContent(CreateShutdownTimeView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, true);
+                SetViewContent(CreateHeatingConditionView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, true);
             }
             else
             {
-                SetViewContent(CreateShutdownTimeView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+                SetViewContent(CreateHeatingConditionView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, false);
             }
         }
 
-        private View CreateShutdownTimeView(HeatingConditionItem vm)
+        private View CreateHeatingConditionView(HeatingConditionItem vm)
         {
             int[] screenSize = DependencyService.Get<INativeApp>().GetScreenSize();
             int margin = 20;

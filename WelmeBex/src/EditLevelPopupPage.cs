@@ -20,11 +20,11 @@ namespace WelmeBex
         /// When displayValue is true, the numeric level is shown above the bar.
         /// </summary>
         public EditLevelPopupPage(EditLevelPopupViewModel vm, bool displayValue = false) {
-            SetViewContent(this.CreateShutdownTimeView(vm, displayValue), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+            SetViewContent(this.CreateEditLevelView(vm, displayValue), vm, eNavigationMessage.CloseShutdownTimePopup, false);
         }
        
 
-		View CreateShutdownTimeView(EditLevelPopupViewModel vm, bool displayValue)
+		View CreateEditLevelView(EditLevelPopupViewModel vm, bool displayValue)
 		{
             var screenSize = DependencyService.Get<INativeApp>().GetScreenSize();
             const int fillMargin = 20;

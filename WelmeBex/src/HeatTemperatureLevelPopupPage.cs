@@ -21,10 +21,10 @@ namespace WelmeBex
 		{
 			// The view model is passed both to build the view and as binding context, so the bound
 			// paths below resolve against HeatingConditionItem.
-			this.SetViewContent(CreateShutdownTimeView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+			this.SetViewContent(CreateHeatLevelView(vm), vm, eNavigationMessage.CloseShutdownTimePopup, false);
 		}			
 
-		private View CreateShutdownTimeView(HeatingConditionItem vm) {
+		private View CreateHeatLevelView(HeatingConditionItem vm) {
 			int[] screenSize = DependencyService.Get<INativeApp>(DependencyFetchTarget.GlobalInstance).GetScreenSize();
 
 			int padding = 20;

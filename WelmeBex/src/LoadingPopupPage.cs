@@ -19,10 +19,10 @@ namespace WelmeBex
 			// Tapping outside the popup must not dismiss it, and nothing in it closes it, so it
 			// stays until closed from elsewhere.
 			this.TapOutSideToClose = false;
-			this.SetViewContent(CreateShutdownTimeView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+			this.SetViewContent(CreateLoadingView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
 		}
 
-		private View CreateShutdownTimeView()
+		private View CreateLoadingView()
 		{
 			// The indicator dialog is 26 units narrower than the screen, matching the other
 			// popups.
