@@ -87,40 +87,40 @@ namespace WelmeBex
             };
             heatingConditionLabel.SetBinding(Label.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.RangeHeatTempuratureLevel)}");
 
-            var screenImage = new ImageButton
+            var minusButton = new ImageButton
             {
                 WidthRequest = 30,
                 HeightRequest = 30,
                 Source = "down_btn.png",
                 VerticalOptions = LayoutOptions.Center
             };
-            screenImage.SetBinding(ImageButton.OnClickedProperty, "MinusHeatLevelTapped");
+            minusButton.SetBinding(ImageButton.OnClickedProperty, "MinusHeatLevelTapped");
 
             // Four steps, and the bar gets the width left after the 30-point buttons and the
             // margins: 349 - 140 = 209 for a 349-wide popup.
-            var screen = new LevelBar(4, Xamarin.Forms.Color.FromHex("#F5A623"), viewWidth - 80 - 60, LevelBarOrder.LeftToRight, 20)
+            var heatLevelBar = new LevelBar(4, Xamarin.Forms.Color.FromHex("#F5A623"), viewWidth - 80 - 60, LevelBarOrder.LeftToRight, 20)
             {
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(20, 0, 20, 0),
             };
-            screen.SetBinding(LevelBar.LevelValueProperty, $"{nameof(vm.HeatLevel)}");
-            screen.SetBinding(LevelBar.ItemClickProperty, $"{nameof(vm.HeatBarItemClick)}");
+            heatLevelBar.SetBinding(LevelBar.LevelValueProperty, $"{nameof(vm.HeatLevel)}");
+            heatLevelBar.SetBinding(LevelBar.ItemClickProperty, $"{nameof(vm.HeatBarItemClick)}");
 
-            var addScreenImage = new ImageButton
+            var plusButton = new ImageButton
             {
                 WidthRequest = 30,
                 HeightRequest = 30,
                 Source = "up_btn.png",
                 VerticalOptions = LayoutOptions.Center
             };
-            addScreenImage.SetBinding(ImageButton.OnClickedProperty, "PlusHeatLevelTapped");
+            plusButton.SetBinding(ImageButton.OnClickedProperty, "PlusHeatLevelTapped");
 
-            var screenLayout = new StackLayout
+            var heatLevelLayout = new StackLayout
             {
                 HeightRequest = 30,
                 Orientation = StackOrientation.Horizontal,
                 Margin = new Thickness(margin, 25, margin, 30),
-                Children = { screenImage, screen, addScreenImage }
+                Children = { minusButton, heatLevelBar, plusButton }
             };
 
 
@@ -157,18 +157,18 @@ namespace WelmeBex
                 _inputTime.Margin = new Thickness(margin, 20, margin, 20);
             }
 
-            _inputTime.TextChanged += Input_TextChanged1;
+            _inputTime.TextChanged += Time_TextChanged;
             _inputTime.Focused += Time_Focused;
             _inputTime.SetBinding(Entry.TextProperty, $"{nameof(vm.RegularTimeComplete)}");
 
             // Each button takes half the width left after the outer margins and the 14-point gap
             // (7 + 7): (349 - 40 - 14) / 2 = 147.
-            var marginButton = (viewWidth - margin * 2 - 14) / 2;
+            var buttonWidth = (viewWidth - margin * 2 - 14) / 2;
             var cancelTimeButton = new Button
             {
                 Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_REGULAR_16_88"],
                 Margin = new Thickness(0, 0, 7, 0),
-                WidthRequest = marginButton,
+                WidthRequest = buttonWidth,
                 HorizontalOptions = LayoutOptions.Start,
             };
             cancelTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.Cancel)}");
@@ -181,7 +181,7 @@ namespace WelmeBex
             {
                 Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_REGULAR_16_FF"],
                 Margin = new Thickness(7, 0, 0, 0),
-                WidthRequest = marginButton,
+                WidthRequest = buttonWidth,
                 HorizontalOptions = LayoutOptions.End
             };
             okTimeButton.SetBinding(Button.TextProperty, $"LanguageVM.{nameof(SelectHeatConditionItemTextViewModel.Ok)}");
@@ -212,7 +212,7 @@ namespace WelmeBex
 
                     tempuratureLabel,
                     heatingConditionLabel,
-                    screenLayout,
+                    heatLevelLayout,
 
                     timeTitleLb,
                     rangeTimeLb,
@@ -264,7 +264,7 @@ namespace WelmeBex
             return base.OnBackgroundClicked();
         }
 
-        private void Input_TextChanged1(object sender, TextChangedEventArgs e)
+        private void Time_TextChanged(object sender, TextChangedEventArgs e)
         {
             if (base.BindingContext == null)
                 return;
@@ -349,7 +349,7 @@ namespace WelmeBex
 			ShowStatusBar();
 
             _inputName.TextChanged -= Input_TextChanged;
-            _inputTime.TextChanged -= Input_TextChanged1;
+            _inputTime.TextChanged -= Time_TextChanged;
             _inputName.Focused -= Input_Focused;
             _inputTime.Focused -= Time_Focused;
 
