@@ -54,9 +54,9 @@ namespace WelmeBex
             // The segment count given to the bar is MaxValue divided by LevelLength, for example
             // 100/10 = 10. When LevelLength is not positive the division is skipped and MaxValue
             // is used.
-            var valueType = vm.LevelLength > 0 ? (vm.Range.MaxValue / vm.LevelLength) : vm.Range.MaxValue;
+            var segmentCount = vm.LevelLength > 0 ? (vm.Range.MaxValue / vm.LevelLength) : vm.Range.MaxValue;
 
-            var heatLevelBar = new Views.Customs.LevelBar(valueType, Xamarin.Forms.Color.FromHex("#F5A623"), heatLevelBarWIdth, LevelBarOrder.LeftToRight, 15, null)
+            var heatLevelBar = new Views.Customs.LevelBar(segmentCount, Xamarin.Forms.Color.FromHex("#F5A623"), heatLevelBarWIdth, LevelBarOrder.LeftToRight, 15, null)
             {
                 VerticalOptions = LayoutOptions.Center,
                 Margin = new Thickness(20, 0, 20, 0),
