@@ -117,8 +117,8 @@ namespace WelmeBex.ViewModels
 		}
 		private void lineDownHandle()
 		{
-			var msgLineUp = new NavigationMessage { Parameter = Constants.TranslateStatus.Down };
-			MessagingCenter.Send(msgLineUp, eNavigationMessage.TranslateNotify.ToString());
+			var msgLineDown = new NavigationMessage { Parameter = Constants.TranslateStatus.Down };
+			MessagingCenter.Send(msgLineDown, eNavigationMessage.TranslateNotify.ToString());
 		}
 
 		public async void ShowComfirmNotify(NotifyType notifyType)
@@ -352,11 +352,11 @@ namespace WelmeBex.ViewModels
 			}
 		}
 
-		private void UpdateNotifyEvent(int vlOne, int vlTwo, int vlThree)
+		private void UpdateNotifyEvent(int rotationPosition, int heightPosition, int countAtPosition)
 		{
-			RotationPositionOfBlade = vlOne;
-			HeightPositionOfBlade = vlTwo;
-			BladeWare = vlThree;
+			RotationPositionOfBlade = rotationPosition;
+			HeightPositionOfBlade = heightPosition;
+			BladeWare = countAtPosition;
 		}
 
 		/// <summary>
@@ -1022,9 +1022,9 @@ namespace WelmeBex.ViewModels
 			var tcs = new TaskCompletionSource<BLEResult>();
 			if (IsBleConnected && !_backButtonClicked)
 			{
-				// The device counter is overwritten with 1, which matches FIBER_COUNT_DEFAULT. The
-				// local value changes only on success.
-				RsCommandApi.ShareInstance.OverwriteDefaultAddCounter(_ribbonModel, 1, (res) =>
+				// The device counter is overwritten with FIBER_COUNT_DEFAULT. The local value changes
+				// only on success.
+				RsCommandApi.ShareInstance.OverwriteDefaultAddCounter(_ribbonModel, FIBER_COUNT_DEFAULT, (res) =>
 				{
 					if (res.Status == BLEResponseStatus.Success)
 					{
@@ -1207,15 +1207,15 @@ namespace WelmeBex.ViewModels
 		public ICommand LogClick { get; set; }
 		private void LogClickHandle()
 		{
-			var msgLineUp = new NavigationMessage { Parameter = DeviceSelected };
-			MessagingCenter.Send(msgLineUp, eNavigationMessage.LogDataCT.ToString());
+			var msgLogData = new NavigationMessage { Parameter = DeviceSelected };
+			MessagingCenter.Send(msgLogData, eNavigationMessage.LogDataCT.ToString());
 		}
 
 		public ICommand CountListClick { get; set; }
 		private void CountListClickHandle()
 		{
-			var msgLineUp = new NavigationMessage { Parameter = HeightPosition };
-			MessagingCenter.Send(msgLineUp, eNavigationMessage.CountListCT.ToString());
+			var msgCountList = new NavigationMessage { Parameter = HeightPosition };
+			MessagingCenter.Send(msgCountList, eNavigationMessage.CountListCT.ToString());
 		}
 
 		public ICommand RotateClick { get; set; }
