@@ -49,8 +49,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         const int NUMBER_COLUMN = 7;
         /// <summary>
-        /// Also used as the page step for Daily (7 days) and Monthly (7 months), not only as the
-        /// Sunday index.
+        /// Sunday index: weeks run Monday (1) to Sunday (7).
         /// </summary>
         const int SUN_DAY = 7;
         /// <summary>
@@ -352,8 +351,8 @@ namespace WelmeBex.ViewModels
             UpdateUINotification = !UpdateUINotification;
         }
         /// <summary>
-        /// Relabels existing points in the new language. Daily and Weekly show the highlight
-        /// caption; Monthly passes its caption with the highlight flag off.
+        /// Relabels existing points in the new language. Daily and Weekly use the short form
+        /// (month and day), Monthly the full month name; each tab passes its highlight caption.
         /// </summary>
         void UpdatePointName()
         {
@@ -362,21 +361,21 @@ namespace WelmeBex.ViewModels
             {
                 for (int i = 0; i < Modes.Count; i++)
                 {
-                    bool isShowHightLigh = false;
+                    bool shortForm = false;
                     string infoHightLighPoint = string.Empty;
                     switch (Modes[i].TabIndex)
                     {
                         case 0:
-                            isShowHightLigh = true;
+                            shortForm = true;
                             infoHightLighPoint = _language.Today;
                             break;
                         case 1:
-                            isShowHightLigh = true;
+                            shortForm = true;
                             infoHightLighPoint = _language.ThisWeek;
                             break;
                         case 2:
                             infoHightLighPoint = _language.ThisMonth;
-                            isShowHightLigh = false;
+                            shortForm = false;
                             break;
                         default:
                             break;
@@ -385,7 +384,7 @@ namespace WelmeBex.ViewModels
                     {
                         for (int j = 0; j < Modes[i].ListPoint.Count; j++)
                         {
-                            Modes[i].ListPoint[j].UpdatePointName(isShowHightLigh, infoHightLighPoint);
+                            Modes[i].ListPoint[j].UpdatePointName(shortForm, infoHightLighPoint);
                         }
                     }
                 }
@@ -477,13 +476,13 @@ namespace WelmeBex.ViewModels
             switch (DisplayMode)
             {
                 case GraphMode.Daily:
-                    return GetDataOfDay(_currentDaily.AddDays(-SUN_DAY));
+                    return GetDataOfDay(_currentDaily.AddDays(-NUMBER_COLUMN));
                 case GraphMode.Weekly:
                     // Steps back 6 weeks, not 7. Overlapping weeks are already cached and are
                     // skipped by key.
                     return GetDataOfWeek(_currentWeekly.AddDays(-SIX_WEEK_DAYS));
                 case GraphMode.Monthly:
-                    return GetDataOfMonth(_currentMonthly.AddMonths(-SUN_DAY));
+                    return GetDataOfMonth(_currentMonthly.AddMonths(-NUMBER_COLUMN));
                 default:
                     return false;
             }
@@ -497,11 +496,11 @@ namespace WelmeBex.ViewModels
             switch (DisplayMode)
             {
                 case GraphMode.Daily:
-                    return GetDataOfDay(_currentDaily.AddDays(SUN_DAY));
+                    return GetDataOfDay(_currentDaily.AddDays(NUMBER_COLUMN));
                 case GraphMode.Weekly:
                     return GetDataOfWeek(this._currentWeekly.AddDays(SIX_WEEK_DAYS));
                 case GraphMode.Monthly:
-                    return GetDataOfMonth(this._currentMonthly.AddMonths(SUN_DAY));
+                    return GetDataOfMonth(this._currentMonthly.AddMonths(NUMBER_COLUMN));
                 default:
                     return false;
             }
@@ -658,8 +657,7 @@ namespace WelmeBex.ViewModels
                 _isLoadingData = true;
                 bool isHandle1 = GetCurrentBlockData();
                 bool isHandle2 = GetPreviousBlockData();
-                bool isHanle3 = modeChanged;
-                if (isHandle1 || isHandle2 || isHanle3)
+                if (isHandle1 || isHandle2 || modeChanged)
                 {
                     var preparedPoints = GetCachedPoints();
                     // Points are flagged as inserted on top when the current or previous block
@@ -888,14 +886,14 @@ namespace WelmeBex.ViewModels
         {
 
             int dayofweek = (int)date.DayOfWeek;
-            dayofweek = dayofweek == 0 ? 7 : dayofweek;
-            DateTime endDate = Utils.Utils.AbsoluteEnd(date.AddDays(7 - dayofweek));
+            dayofweek = dayofweek == 0 ? SUN_DAY : dayofweek;
+            DateTime endDate = Utils.Utils.AbsoluteEnd(date.AddDays(SUN_DAY - dayofweek));
             if (endDate.CompareTo(Utils.Utils.AbsoluteEnd(DateTime.Today)) > 0)
             {
                 endDate = Utils.Utils.AbsoluteEnd(DateTime.Today);
             }
             dayofweek = (int)endDate.DayOfWeek;
-            dayofweek = dayofweek == 0 ? 7 : dayofweek;
+            dayofweek = dayofweek == 0 ? SUN_DAY : dayofweek;
             // Goes back to the previous Sunday, then 41 more days, which lands on a Monday 7 weeks
             // back. Example: end Sunday Jan 14 gives start Monday Nov 27, so 7 weeks are covered.
             DateTime startDate = endDate.AddDays(-dayofweek);
