@@ -320,11 +320,11 @@ namespace WelmeBex.ViewModels
         /// </summary>
         private void LoadTab(bool isDummy = false)
         {
-            ObservableCollection<TopViewTabModel> none = new ObservableCollection<TopViewTabModel>();
-            none.Add(new TopViewTabModel(false) { TabName = "1", TabIndex = 0, ViewOffset = .5f });
-            none.Add(new TopViewTabModel(false) { TabName = "2", TabIndex = 1, ViewOffset = .5f });
+            ObservableCollection<TopViewTabModel> tabs = new ObservableCollection<TopViewTabModel>();
+            tabs.Add(new TopViewTabModel(false) { TabName = "1", TabIndex = 0, ViewOffset = .5f });
+            tabs.Add(new TopViewTabModel(false) { TabName = "2", TabIndex = 1, ViewOffset = .5f });
 
-            ListPages = none;
+            ListPages = tabs;
         }
         /// <summary>
         /// Fills every display property from the log. A null log leaves the earlier values in
@@ -333,7 +333,6 @@ namespace WelmeBex.ViewModels
         public void GetData(FusionSplicerLog fslog)
         {
             fsLog = fslog;
-            ObservableCollection<Fiber> fibers = new ObservableCollection<Fiber>();
             if (fslog != null)
             {
                 LogMode = fslog.ModeTitle;
@@ -392,7 +391,6 @@ namespace WelmeBex.ViewModels
                 else
                 {
                     IsSingleLine = false;
-                    FusionSplicerLog fslogInv = new FusionSplicerLog();
                     // Copying Fibers gives a list of the right length, whose entries are then
                     // replaced with new Fiber objects so the log's own fibers are not changed.
                     List<Fiber> fiber = new List<Fiber>(fslog.Fibers);
