@@ -438,9 +438,8 @@ namespace WelmeBex.ViewModels {
                 return locales;
             });
 
-            var result = contriesName;
             Device.BeginInvokeOnMainThread(() => {
-                Countries = result;
+                Countries = contriesName;
             });
 
             // The delay gives the view time to bind Countries before the dropdown index is set and
