@@ -80,12 +80,12 @@ namespace WelmeBex
 			AbsoluteLayout.SetLayoutBounds(shutdownTimeEntry, new Rectangle(vPadding, shutdownTimeYLoc, phoneScreenWidth - (vPadding * 2), 40));
 			pageContainerLayout.Children.Add(shutdownTimeEntry);
 
-			// The buttons start 20 below the entry: 90 + 40 + 20 = 150, and end at 190 within the
+			// The buttons start 20 below the entry: 110 + 40 + 20 = 170, and end at 210 within the
 			// 230 height.
 			float buttonYLoc = shutdownTimeYLoc + 40 + 20;
 			// Each of the two buttons takes half of the inner width minus a 13 gap. With a width
 			// of 360: (320 - 13) / 2 = 153. Integer division drops the half pixel.
-			float okButtonXLoc = (phoneScreenWidth - (vPadding * 2) - 13) / 2;
+			float buttonWidth = (phoneScreenWidth - (vPadding * 2) - 13) / 2;
             var cancelButton = new Button()
             {
                 FontFamily = "Roboto",
@@ -94,7 +94,7 @@ namespace WelmeBex
                 TextColor = Color.FromHex("#888888")
             };
 			cancelButton.SetBinding(Button.TextProperty, "LanguageVM.Cancel");
-			AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(vPadding, buttonYLoc, okButtonXLoc, 40));
+			AbsoluteLayout.SetLayoutBounds(cancelButton, new Rectangle(vPadding, buttonYLoc, buttonWidth, 40));
 			pageContainerLayout.Children.Add(cancelButton);
 
             var okButton = new Button()
@@ -108,7 +108,7 @@ namespace WelmeBex
 			okButton.SetBinding(Button.TextProperty, "LanguageVM.OK");
 			// The OK button starts after the cancel button plus the 13 gap, so the two fill the
 			// inner width.
-			AbsoluteLayout.SetLayoutBounds(okButton, new Rectangle(vPadding + okButtonXLoc + 13, buttonYLoc, (phoneScreenWidth - (vPadding * 2) - 13) / 2, 40));
+			AbsoluteLayout.SetLayoutBounds(okButton, new Rectangle(vPadding + buttonWidth + 13, buttonYLoc, (phoneScreenWidth - (vPadding * 2) - 13) / 2, 40));
 			pageContainerLayout.Children.Add(okButton);
             return pageContainerLayout;
         }
