@@ -29,11 +29,11 @@ namespace WelmeBex
             // Popup width is the screen width less 26; e.g. a 360-wide screen gives 334.
             int popupWidth_pd = size[0] - (margin + 6);
 
-            Label lblRegularCompleteTime = new Label() { Style = (Xamarin.Forms.Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_44"], Margin = new Thickness(margin, 10, margin, 0) };
-            lblRegularCompleteTime.SetBinding(Label.TextProperty, "LanguageVM.EditNickName");
+            Label lblEditNickName = new Label() { Style = (Xamarin.Forms.Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_44"], Margin = new Thickness(margin, 10, margin, 0) };
+            lblEditNickName.SetBinding(Label.TextProperty, "LanguageVM.EditNickName");
 
-            Label lblRangeCompleteTime = new Label() { Style = (Xamarin.Forms.Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"], Margin = new Thickness(margin, 10, margin, 0) };
-            lblRangeCompleteTime.SetBinding(Label.TextProperty, "LanguageVM.RuleNickName");
+            Label lblRuleNickName = new Label() { Style = (Xamarin.Forms.Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_MEDIUM_16_88"], Margin = new Thickness(margin, 10, margin, 0) };
+            lblRuleNickName.SetBinding(Label.TextProperty, "LanguageVM.RuleNickName");
 
             input = new Entry
             {
@@ -90,7 +90,7 @@ namespace WelmeBex
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
-                Children = { lblRegularCompleteTime, lblRangeCompleteTime, input, stackLayout_OK_CANCEL_BUTTON },
+                Children = { lblEditNickName, lblRuleNickName, input, stackLayout_OK_CANCEL_BUTTON },
             };
 
             return stackLayout;
