@@ -42,7 +42,7 @@ namespace WelmeBex
             };
             message.SetBinding(Label.TextProperty, "UpdateMessage");
 
-            var persent = new Label()
+            var countingLabel = new Label()
             {
                 FontSize = 20,
                 TextColor = Color.Black,
@@ -52,7 +52,7 @@ namespace WelmeBex
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Margin = 5
             };
-            persent.SetBinding(Label.TextProperty, "Counting");
+            countingLabel.SetBinding(Label.TextProperty, "Counting");
 
             var percentlabel = new Label
             {
@@ -89,7 +89,7 @@ namespace WelmeBex
                 Spacing = 0,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
                 HorizontalOptions = LayoutOptions.CenterAndExpand,
-                Children = { message, persent, percentlabel, cancelButton }
+                Children = { message, countingLabel, percentlabel, cancelButton }
             };
             return layout;
         }
