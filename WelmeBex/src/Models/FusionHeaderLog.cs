@@ -41,13 +41,13 @@ namespace WelmeBex.Models
             for (int i = 1; i <= 12; i++)
             {
                 // Each title gets a suffix such as "Loss No 3" for the third fiber.
-                var errorString = " No " + i;
-                fdInfo += CSVFormatHelper.ValidateCsvFormat(Error + errorString) + "," +
-                    CSVFormatHelper.ValidateCsvFormat(Loss + errorString) + "," +
-                        CSVFormatHelper.ValidateCsvFormat(CleaveLeft + errorString) + "," +
-                            CSVFormatHelper.ValidateCsvFormat(CleaveRight + errorString) + "," +
-                                CSVFormatHelper.ValidateCsvFormat(Gap + errorString) + "," +
-                                    CSVFormatHelper.ValidateCsvFormat(OffseClad + errorString) + ((i != 12) ? "," : "");
+                var fiberSuffix = " No " + i;
+                fdInfo += CSVFormatHelper.ValidateCsvFormat(Error + fiberSuffix) + "," +
+                    CSVFormatHelper.ValidateCsvFormat(Loss + fiberSuffix) + "," +
+                        CSVFormatHelper.ValidateCsvFormat(CleaveLeft + fiberSuffix) + "," +
+                            CSVFormatHelper.ValidateCsvFormat(CleaveRight + fiberSuffix) + "," +
+                                CSVFormatHelper.ValidateCsvFormat(Gap + fiberSuffix) + "," +
+                                    CSVFormatHelper.ValidateCsvFormat(OffseClad + fiberSuffix) + ((i != 12) ? "," : "");
             }
 
             // Column order here must stay in step with FusionSplicerLog.ToString.
