@@ -38,9 +38,9 @@ namespace WelmeBex
 			this.BindingContext = _viewModel;
 			int[] SCREENSIZE = DependencyService.Get<INativeApp>().GetScreenSize();
 			var margin = 20;
-			var popupKey = 10;
+			var popupSideMargin = 10;
 			// Popup spans the screen width minus 26 units, e.g. a 360-wide screen gives 334.
-			var popupWidth = SCREENSIZE[0] - (popupKey * 2 + 6);
+			var popupWidth = SCREENSIZE[0] - (popupSideMargin * 2 + 6);
 
 			var ledLayout = new StackLayout
 			{
