@@ -650,7 +650,7 @@ namespace WelmeBex.ViewModels
 					if (res.Status == BLEResponseStatus.Success)
 					{
 
-						IsLocked = Convert.ToBoolean(Convert.ToInt32(_ribbonModel.IsLocked.ToString()));
+						IsLocked = Convert.ToBoolean(_ribbonModel.IsLocked);
 					}
 					tcs.SetResult(res);
 				});
