@@ -289,7 +289,7 @@ namespace WelmeBex.ViewModels
                 DependencyService.Get<INativeApp>().WriteLog("JaneR_BLE", "TimeOutTask");
                 // Polls once a second for up to TIME_OUT (30) seconds, so cancelling takes effect
                 // within about one second.
-                for (int secondsRemaining = 0; secondsRemaining < TIME_OUT; secondsRemaining++)
+                for (int secondsElapsed = 0; secondsElapsed < TIME_OUT; secondsElapsed++)
                 {
                     if (_entityControlCTS.IsCancellationRequested)
                     {
@@ -563,7 +563,7 @@ namespace WelmeBex.ViewModels
                             }
 
                             ValviRa.Database.AddFusionSplicerLog(this._newLog);
-                            this.CharacteristicChangedCallback(3, 0, 0, newLog: this._newLog);
+                            this.CharacteristicChangedCallback((int)UserEventIdFS.FinishedSpliceEvent, 0, 0, newLog: this._newLog);
                         });
                     });
                 });
