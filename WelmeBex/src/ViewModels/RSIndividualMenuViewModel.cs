@@ -1350,8 +1350,8 @@ namespace WelmeBex.ViewModels
                         {
                             if (isSave && !string.IsNullOrEmpty(result))
                             {
-                                Int32 powOffTime = Int32.Parse(result);
-                                RsCommandApi.ShareInstance.WriteHeatTimeExtension(_ribbonModel, powOffTime, new BLECharacteristicInteractionDelegate((res) =>
+                                Int32 heatTimeExtension = Int32.Parse(result);
+                                RsCommandApi.ShareInstance.WriteHeatTimeExtension(_ribbonModel, heatTimeExtension, new BLECharacteristicInteractionDelegate((res) =>
                                 {
                                     if (res.Status == BLEResponseStatus.Success)
                                     {
