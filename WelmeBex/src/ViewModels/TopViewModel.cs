@@ -11,8 +11,9 @@ using Xamarin.Forms;
 namespace WelmeBex.ViewModels
 {
     /// <summary>
-    /// Top screen that hosts the two device tabs, ribbon strippers at index 0 and cleavers at index
-    /// 1, and also serves as the serial-number update scene when IsUpdateSerialNoMode is set.
+    /// Top screen that hosts the three device tabs, ribbon strippers at index 0, cleavers at index 1
+    /// and fusion splicers at index 2, and also serves as the serial-number update scene when
+    /// IsUpdateSerialNoMode is set.
     /// </summary>
     public class TopViewModel : ScreenViewModel
     {
@@ -111,12 +112,12 @@ namespace WelmeBex.ViewModels
             VersionInformation verInfoCT = await StartDownLoadVersionInfoCT();
             if (verInfoCT != null)
             {
-                string ct = "";
-                System.Version appVer = new System.Version(DependencyService.Get<INativeApp>().GetVersionName(ref ct));
+                string store = "";
+                System.Version appVer = new System.Version(DependencyService.Get<INativeApp>().GetVersionName(ref store));
                 foreach (VersionUpdate ver in verInfoCT.Update)
                 {
                     System.Version serverVer = new System.Version(ver.version);
-                    if (ver.store.Equals(ct))
+                    if (ver.store.Equals(store))
                     {
                         if (appVer.CompareTo(serverVer) < 0)
                         {
