@@ -66,7 +66,7 @@ namespace WelmeBex.ViewModels
 				ListRowHeight = 60;
 				_menuItems.Add(new Menu { Index = 0, Content = _language.TwoToFour, ContentAlignment = TextAlignment.Start });
 				_menuItems.Add(new Menu { Index = 1, Content = _language.FiveToEight, ContentAlignment = TextAlignment.Start });
-				_menuItems.Add(new Menu { Index = 2, Content = _language.EightTo12, ContentAlignment = TextAlignment.Start });
+				_menuItems.Add(new Menu { Index = 2, Content = _language.NineToTwelve, ContentAlignment = TextAlignment.Start });
 			}
 
 		}

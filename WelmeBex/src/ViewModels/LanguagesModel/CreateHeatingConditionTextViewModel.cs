@@ -22,7 +22,7 @@ namespace WelmeBex.ViewModels.LanguagesModel
 
         public string FiveToEight => AppResources.CREATE_HEATING_CONDITION_5_8;
 
-        public string EightTo12 => AppResources.CREATE_HEATING_CONDITION_9_12;
+        public string NineToTwelve => AppResources.CREATE_HEATING_CONDITION_9_12;
 
         public string DescriptionStep1 => AppResources.CREATE_HEATING_CONDITION_DESCRIPTION_STEP1;
 
