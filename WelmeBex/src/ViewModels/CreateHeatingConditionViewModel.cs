@@ -49,15 +49,13 @@ namespace WelmeBex.ViewModels
 			if (_step == 0)
 			{
 				ListRowHeight = 83;
-				// The height is set from ImageMargin, which also holds 49, so the image stays
-				// square.
+				// The image is square: ImageSize gives both its width and its height.
 				int ImageSize = 49;
-				int ImageMargin = 49;
 
 				Thickness margin = new Thickness(15, 0, 14, 0);
-				_menuItems.Add(new Menu { Index = 0, Content = _language.Single, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageMargin, ImageMargin = margin });
-				_menuItems.Add(new Menu { Index = 1, Content = _language.Normal, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageMargin, ImageMargin = margin });
-				_menuItems.Add(new Menu { Index = 2, Content = _language.SWR, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageMargin, ImageMargin = margin });
+				_menuItems.Add(new Menu { Index = 0, Content = _language.Single, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageSize, ImageMargin = margin });
+				_menuItems.Add(new Menu { Index = 1, Content = _language.Normal, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageSize, ImageMargin = margin });
+				_menuItems.Add(new Menu { Index = 2, Content = _language.SWR, ContentAlignment = TextAlignment.Start, Image = "img_fiber", ImageWidth = ImageSize, ImageHeight = ImageSize, ImageMargin = margin });
 				// The "Other" row has no image and is centred.
 				_menuItems.Add(new Menu { Index = 3, Content = _language.Other, ContentAlignment = TextAlignment.Center });
 			}
