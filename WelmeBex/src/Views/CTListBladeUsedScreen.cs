@@ -38,7 +38,7 @@ namespace WelmeBex.Views
     /// </summary>
     protected override View ViewRenderRightHeaderItem()
     {
-      ImageButton uploadImage = new ImageButton
+      ImageButton imageRefresh = new ImageButton
       {
         Source = ImageSource.FromFile("ic_refresh_off.png"),
         Aspect = Aspect.AspectFit,
@@ -48,12 +48,12 @@ namespace WelmeBex.Views
       };
       // The icon and the enabled state both follow the Bluetooth link. The refresh button is
       // greyed out and inert while disconnected.
-      uploadImage.SetBinding(Image.SourceProperty, nameof(ViewModel.IsBleConnected), BindingMode.Default, new ImageDisplayConverter("EnableRefreshRS"));
-      uploadImage.SetBinding(VisualElement.IsEnabledProperty, nameof(ViewModel.IsBleConnected), BindingMode.Default, null);
-      uploadImage.SetBinding(ImageButton.OnClickedProperty, nameof(CTListBladeUsedViewModel.RefreshCommandClick), BindingMode.Default);
+      imageRefresh.SetBinding(Image.SourceProperty, nameof(ViewModel.IsBleConnected), BindingMode.Default, new ImageDisplayConverter("EnableRefreshRS"));
+      imageRefresh.SetBinding(VisualElement.IsEnabledProperty, nameof(ViewModel.IsBleConnected), BindingMode.Default, null);
+      imageRefresh.SetBinding(ImageButton.OnClickedProperty, nameof(CTListBladeUsedViewModel.RefreshCommandClick), BindingMode.Default);
 
-      uploadImage.VerticalOptions = LayoutOptions.CenterAndExpand;
-      uploadImage.HorizontalOptions = LayoutOptions.Center;
+      imageRefresh.VerticalOptions = LayoutOptions.CenterAndExpand;
+      imageRefresh.HorizontalOptions = LayoutOptions.Center;
 
       var layout = new Customs.SelectedStackView
       {
@@ -73,7 +73,7 @@ namespace WelmeBex.Views
       // The wrapper carries the same command as the image, so taps on the margin around the icon
       // also refresh.
       layout.SetBinding(Customs.SelectedStackView.OnClickedProperty, nameof(CTListBladeUsedViewModel.RefreshCommandClick), BindingMode.Default);
-      layout.Children.Add(uploadImage);
+      layout.Children.Add(imageRefresh);
 
       return layout;
 
