@@ -298,13 +298,13 @@ namespace WelmeBex.Views
 					_listLogs.SetBinding(ListView.ItemsSourceProperty, "LogsData", BindingMode.TwoWay);
 
 					// Latest
-					Label lbRs = new Label()
+					Label lbLastestTitle = new Label()
 					{
 						Style = (Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_REGULAR_12_44"],
 						VerticalOptions = LayoutOptions.Center,
 						Margin = new Thickness(13, 0, 2, 0)
 					};
-					lbRs.SetBinding(Label.TextProperty, "LanguageVM.Lastest");
+					lbLastestTitle.SetBinding(Label.TextProperty, "LanguageVM.Lastest");
 					Label lbLogDate = new Label()
 					{
 						Style = (Style)Xamarin.Forms.Application.Current.Resources["LABEL_ROBOTO_REGULAR_12_44"],
@@ -322,7 +322,7 @@ namespace WelmeBex.Views
 						HorizontalOptions = LayoutOptions.FillAndExpand,
 						HeightRequest = 30,
 						Children = {
-							lbRs,
+							lbLastestTitle,
 							lbLogDate
 						}
 					};
