@@ -296,13 +296,13 @@ namespace WelmeBex.Views
 			settingContainer.SetBinding(IsVisibleProperty, "IsShowContentView");
 
 			// Content View
-			var batteryLbl = new Label
+			var bladeStatusLbl = new Label
 			{
 				Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_44"],
 				Margin = new Thickness(0, _sessionVerticalMargin, _horizontalPadding, _sessionVerticalMargin),
 				HorizontalOptions = LayoutOptions.StartAndExpand
 			};
-			batteryLbl.SetBinding(Label.TextProperty, "LanguageVM.BladeStatus");
+			bladeStatusLbl.SetBinding(Label.TextProperty, "LanguageVM.BladeStatus");
 
 			var lblBatteryCT = new Label
 			{
@@ -331,7 +331,7 @@ namespace WelmeBex.Views
 			};
 			batteryStackLayout.SetBinding(Customs.SelectedStackView.OnClickedProperty, "BatteryAreaClick");
 
-			batteryStackLayout.Children.Add(batteryLbl);
+			batteryStackLayout.Children.Add(bladeStatusLbl);
 			batteryStackLayout.Children.Add(lblBatteryCT);
 			batteryStackLayout.Children.Add(imgBatteryCT);
 
