@@ -372,9 +372,9 @@ namespace WelmeBex.ViewModels
 
                     var vm = new InputPopupViewModel(passwordLanguage, eNavigationMessage.ShowPasswordDialog, rangeInput);
 
-                    vm.DidFinishInput += (arg1, arg2) =>
+                    vm.DidFinishInput += (isOk, input) =>
                     {
-                        if (arg1)
+                        if (isOk)
                         {
                             if (!string.IsNullOrEmpty(vm.InputText) && vm.InputText.Equals(PASSWORD))
                             {
