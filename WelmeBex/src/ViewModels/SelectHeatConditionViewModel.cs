@@ -159,7 +159,6 @@ namespace WelmeBex.ViewModels
 
             var data = ValviRa.Database.GetHeatConditions();
             HeatConditions.Clear();
-            var items = HeatConditions;
             if (data != null)
             {
 
@@ -171,7 +170,7 @@ namespace WelmeBex.ViewModels
                     item.UpdateHeatCondition = HeatConditionSelected;
                     // Inserting each row at index 0 reverses the database order, so the last row
                     // returned shows first.
-                    items.Insert(0, item);
+                    HeatConditions.Insert(0, item);
                 }
             }
 
