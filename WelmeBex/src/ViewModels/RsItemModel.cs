@@ -465,7 +465,7 @@ namespace WelmeBex.ViewModels
                 this.SerialNo = this._deviceInfo.SerialNumber;
                 this.ModelName = this._deviceInfo.ModelName;
                 this.BatteryLevel = this._deviceInfo.BatteryLevel;
-                this.IsEcoModeOn = this._deviceInfo.EcoMode == 1;
+                this.IsEcoModeOn = this._deviceInfo.EcoMode == WriteSettingCommandID.ECO;
                 this.IsBuzzerFlagOff = !this._deviceInfo.BuzzerEnable;
                 this.BatteryWarningThreshold = _deviceInfo.BatteryWarningThershold;
             }
