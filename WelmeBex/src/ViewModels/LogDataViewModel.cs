@@ -58,7 +58,7 @@ namespace WelmeBex.ViewModels
             base.CharacteristicChangedHandle(item,eventID, eventVl, newLog);
             // Event ID 1 with a log attached appends the new entry and rebuilds the list with no
             // delay.
-            if (eventID == 1 && newLog != null)
+            if (eventID == (int)UserEventID.HeaterComplete && newLog != null)
             {
                 // Copies the list so that ParseData builds and swaps in a new collection instead
                 // of changing the bound one.
