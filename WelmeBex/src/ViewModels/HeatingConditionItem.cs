@@ -1,3 +1,4 @@
+using WelmeBex.Bluetooth;
 using WelmeBex.Models;
 using WelmeBex.ViewModels.Base;
 using WelmeBex.ViewModels.LanguagesModel;
@@ -132,7 +133,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         private void OnDownHeatLevel()
         {
-            if (HeatLevel > 1)
+            if (HeatLevel > WriteSettingCommandID.HEAT_LEVEL_MIN_DISPLAY)
             {
                 HeatLevel--;
             }
@@ -140,7 +141,7 @@ namespace WelmeBex.ViewModels
 
         void OnUpHeatLevel()
         {
-            if (HeatLevel < 4)
+            if (HeatLevel < WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY)
             {
                 HeatLevel++;
             }
