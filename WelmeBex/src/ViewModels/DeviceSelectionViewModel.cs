@@ -255,7 +255,7 @@ namespace WelmeBex.ViewModels
 							// Only entries still marked CanConnect, not connecting, and not
 							// refreshed by a scan for over 5 seconds are touched. Stored devices
 							// are demoted to ExistOnDB instead of removed.
-							if (Math.Abs((DateTime.Now - this.Devices[i].AddTime).TotalSeconds) > 5)
+							if (Math.Abs((DateTime.Now - this.Devices[i].AddTime).TotalSeconds) > Constants.ADVERTISE_TIMEOUT)
 							{
 
 								if (this.Devices[i].IsExistOnDB() == false)

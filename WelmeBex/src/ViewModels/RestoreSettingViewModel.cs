@@ -130,7 +130,7 @@ namespace WelmeBex.ViewModels
                     {
                         // A nearby-only item not refreshed by a scan for over 5 s is removed if it
                         // is not stored, or else moved back to the stored group.
-                        if (Math.Abs((DateTime.Now - Devices[index].AddTime).TotalSeconds) > 5)
+                        if (Math.Abs((DateTime.Now - Devices[index].AddTime).TotalSeconds) > Constants.ADVERTISE_TIMEOUT)
                         {
                             if (!Devices[index].IsExistOnDB() && Devices[index].Index == ItemOrder.CanConnect)
                             {

@@ -142,7 +142,7 @@ namespace WelmeBex.ViewModels
 
                         // Math.Abs also treats an AddTime in the future (clock moved back) as
                         // stale once it is more than 5 s off.
-                        if (Math.Abs((DateTime.Now - Devices[i].AddTime).TotalSeconds) > 5)
+                        if (Math.Abs((DateTime.Now - Devices[i].AddTime).TotalSeconds) > Constants.ADVERTISE_TIMEOUT)
                         {
 
                             if (Devices[i].IsExistOnDB())

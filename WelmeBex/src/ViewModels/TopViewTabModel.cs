@@ -290,7 +290,7 @@ namespace WelmeBex.ViewModels
                 {
                     if (ListItem[i].Index == Constants.ItemOrder.CanConnect && !ListItem[i].IsConnecting)
                     {
-                        if (Math.Abs((DateTime.Now - ListItem[i].AddTime).TotalSeconds) > 5)
+                        if (Math.Abs((DateTime.Now - ListItem[i].AddTime).TotalSeconds) > Constants.ADVERTISE_TIMEOUT)
                         {
                             // Không tìm thấy là phải xoá
                             if (!ListItem[i].IsExistOnDB())
