@@ -659,7 +659,7 @@ namespace WelmeBex.ViewModels
 					}
 					if (_listSelected.Count > 0)
 					{
-						TopItemsModel target = (TopItemsModel)_listSelected[0];
+						TopItemsModel target = _listSelected[0];
 						if (firmware != null)
 						{
 							UpdateDeviceIndex = 0;
