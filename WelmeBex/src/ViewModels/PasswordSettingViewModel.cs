@@ -33,10 +33,9 @@ namespace WelmeBex.ViewModels
                     // 9:05 gives "0905". This is joined to the date digits so ParseExact can read
                     // "yyyyMMddHHmm".
                     var hmTime = EffectiveTime.ToString("hh\\:mm").Replace(":", "");
-                    // Takes the first 8 characters of EffectiveDate and drops "/". For example,
-                    // "2024/5/1" becomes "202451", which fails the parse. EffectiveDate must be
-                    // zero-padded as yyyy/MM/dd, so "2024/05/01" becomes "20240501". A null or
-                    // shorter date throws here.
+                    // The date picker's DateDisplayConverter.ConvertBack writes EffectiveDate as
+                    // yyyyMMddHHmm, so its first 8 characters are the date: "202405011405" gives
+                    // "20240501". A null or shorter date throws here.
                     DateTime compareDate = DateTime.ParseExact(EffectiveDate.Substring(0, 8).Replace("/", "") + hmTime, "yyyyMMddHHmm", 
                         CultureInfo.InvariantCulture);
 
