@@ -25,11 +25,11 @@ namespace WelmeBex.Views.Customs
         {
             // Listening to its own PropertyChanged keeps the switch working for both direct sets
             // and bindings to SelectedPatternIndex.
-            this.PropertyChanged += ExtendedScrollView_PropertyChanged;
+            this.PropertyChanged += ExtendedContentView_PropertyChanged;
             _listPattern = new List<Pattern>();
         }
 
-        void ExtendedScrollView_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        void ExtendedContentView_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "SelectedPatternIndex")
             {
