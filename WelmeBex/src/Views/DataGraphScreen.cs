@@ -283,18 +283,18 @@ namespace WelmeBex.Views
 
         private View RenderBottom()
         {
-            var btnCancel = new Button()
+            var btnList = new Button()
             {
                 Style = (Xamarin.Forms.Style)Xamarin.Forms.Application.Current.Resources["BUTTON_ROBOTO_MEDIUM_16_FF"],
                 VerticalOptions = LayoutOptions.End,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BorderRadius = 0
             };
-            // The button named btnCancel shows the list label and runs ListClicked, which opens
+            // The list button shows the list label and runs ListClicked, which opens
             // the list of logs.
-            btnCancel.SetBinding(Button.TextProperty, "LanguageVM.ListButtonName");
-            btnCancel.SetBinding(Button.CommandProperty, "ListClicked");
-            return btnCancel;
+            btnList.SetBinding(Button.TextProperty, "LanguageVM.ListButtonName");
+            btnList.SetBinding(Button.CommandProperty, "ListClicked");
+            return btnList;
         }
     }
 }
