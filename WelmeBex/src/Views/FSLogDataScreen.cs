@@ -105,25 +105,25 @@ namespace WelmeBex.Views
 
                     int buttonWidth = screenWidth / 2;
 
-                    var btnClear = new Button()
+                    var btnExport = new Button()
                     {
                         Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_MEDIUM_14_FF"],
                         WidthRequest = buttonWidth,
                         BorderRadius = 0
                     };
-                    btnClear.SetBinding(Button.TextProperty, "LanguageVM.Export");
-                    btnClear.SetBinding(Button.CommandProperty, "ExportClick");
+                    btnExport.SetBinding(Button.TextProperty, "LanguageVM.Export");
+                    btnExport.SetBinding(Button.CommandProperty, "ExportClick");
 
-                    var btnExcute = new Button()
+                    var btnDelete = new Button()
                     {
                         Style = (Style)Application.Current.Resources["BUTTON_ROBOTO_MEDIUM_14_FF"],
                         BorderRadius = 0,
                         WidthRequest = buttonWidth
                     };
-                    btnExcute.SetBinding(Button.TextProperty, "LanguageVM.Delete");
-                    btnExcute.SetBinding(Button.CommandProperty, "DeleteClick");
+                    btnDelete.SetBinding(Button.TextProperty, "LanguageVM.Delete");
+                    btnDelete.SetBinding(Button.CommandProperty, "DeleteClick");
 
-                    var bottomBar = new StackLayout { Spacing = 1, Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.End, Children = { btnClear, btnExcute } };
+                    var bottomBar = new StackLayout { Spacing = 1, Orientation = StackOrientation.Horizontal, VerticalOptions = LayoutOptions.End, Children = { btnExport, btnDelete } };
 
                     StackLayout listContent = new StackLayout
                     {
