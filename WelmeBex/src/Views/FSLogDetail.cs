@@ -132,7 +132,7 @@ namespace WelmeBex.Views
         protected override View ViewRenderRightHeaderItem()
         {
 
-            var clearButton = new ImageButton()
+            var refreshButton = new ImageButton()
             {
                 Source = ImageSource.FromFile("ic_refresh_off.png"),
                 Aspect = Aspect.AspectFit,
@@ -142,17 +142,17 @@ namespace WelmeBex.Views
             // The icon is chosen from IsBleConnected through the converter, and the button is
             // disabled while not connected. Both the button and its surrounding stack bind
             // RefreshCommandClick.
-            clearButton.SetBinding(Image.SourceProperty,
+            refreshButton.SetBinding(Image.SourceProperty,
                                    "IsBleConnected",
                                    converter: new Converter.ImageDisplayConverter("EnableRefreshRS", null));
-            clearButton.SetBinding(VisualElement.IsEnabledProperty, "IsBleConnected");
-            clearButton.SetBinding(ImageButton.OnClickedProperty, "RefreshCommandClick");
-            clearButton.VerticalOptions = LayoutOptions.CenterAndExpand;
-            clearButton.HorizontalOptions = LayoutOptions.Center;
+            refreshButton.SetBinding(VisualElement.IsEnabledProperty, "IsBleConnected");
+            refreshButton.SetBinding(ImageButton.OnClickedProperty, "RefreshCommandClick");
+            refreshButton.VerticalOptions = LayoutOptions.CenterAndExpand;
+            refreshButton.HorizontalOptions = LayoutOptions.Center;
 
             // The returned stack, not the button alone, is the header item, so taps anywhere in
             // its 13-unit margin area also refresh.
-            var _stackclearButton = new SelectedStackView()
+            var refreshContainer = new SelectedStackView()
             {
                 Style = (Style)Application.Current.Resources["STACK_LAYOUT_STYLE"],
                 Orientation = StackOrientation.Vertical,
@@ -163,11 +163,11 @@ namespace WelmeBex.Views
             if (Utils.Utils.IsIOS)
             {
                 // On iOS the tappable stack gets a fixed 30-unit width.
-                _stackclearButton.WidthRequest = 30;
+                refreshContainer.WidthRequest = 30;
             }
-            _stackclearButton.SetBinding(SelectedStackView.OnClickedProperty, "RefreshCommandClick");
-            _stackclearButton.Children.Add(clearButton);
-            return _stackclearButton;
+            refreshContainer.SetBinding(SelectedStackView.OnClickedProperty, "RefreshCommandClick");
+            refreshContainer.Children.Add(refreshButton);
+            return refreshContainer;
         }
 
         public FSLogDetail(FsItemModel item, FusionSplicerLog fslog)
@@ -285,7 +285,7 @@ namespace WelmeBex.Views
             var label7 = new BaseLabel()
             {
                 FontSize = 12,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
                 Font = Font.SystemFontOfSize(12).WithAttributes(FontAttributes.Bold)
             };
             label7.SetBinding(Label.TextProperty, "LanguageVM.SpliceResultSummary");
@@ -293,7 +293,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = ScreenSize[0] > 330 ? LABEL_WIDTH : LABEL_WIDTH_SMALL,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             label8.SetBinding(Label.TextProperty, "LanguageVM.Time");
             var value8 = new BaseLabel()
@@ -307,7 +307,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = ScreenSize[0] > 330 ? LABEL_WIDTH : LABEL_WIDTH_SMALL,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             label9.SetBinding(Label.TextProperty, "LanguageVM.Mode");
 
@@ -322,7 +322,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = ScreenSize[0] > 330 ? LABEL_WIDTH : LABEL_WIDTH_SMALL,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             label10.SetBinding(Label.TextProperty, "LanguageVM.Error");
             var value10 = new BaseLabel()
@@ -337,7 +337,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = ScreenSize[0] > 330 ? LABEL_WIDTH : LABEL_WIDTH_SMALL,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             label11.SetBinding(Label.TextProperty, "LanguageVM.Memo");
 
@@ -353,7 +353,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = ScreenSize[0] > 330 ? LABEL_WIDTH : LABEL_WIDTH_SMALL,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
                 VerticalOptions = LayoutOptions.CenterAndExpand,
             };
             label12.SetBinding(Label.TextProperty, "LanguageVM.Location");
@@ -371,7 +371,7 @@ namespace WelmeBex.Views
                 FontSize = 12,
                 HorizontalOptions = LayoutOptions.Start,
                 VerticalOptions = LayoutOptions.CenterAndExpand,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
                 FontAttributes = FontAttributes.Bold
             };
             value13.SetBinding(Label.TextProperty, "LongLocation");
@@ -392,7 +392,7 @@ namespace WelmeBex.Views
             var frameSSMFLog = new Frame
             {
                 OutlineColor = Device.OS == TargetPlatform.iOS ? Color.FromHex("#E2E2E2") : Color.FromHex("#000000"),
-                Margin = new Thickness(15, 15, 15, 0),
+                Margin = new Thickness(LAYOUT_MARGIN, LAYOUT_MARGIN, LAYOUT_MARGIN, 0),
                 Padding = 0,
                 CornerRadius = 0,
                 HasShadow = false,
@@ -640,7 +640,7 @@ namespace WelmeBex.Views
             var labelSpliceData = new BaseLabel()
             {
                 FontSize = 12,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
                 Font = Font.SystemFontOfSize(12).WithAttributes(FontAttributes.Bold),
             };
             labelSpliceData.SetBinding(Label.TextProperty, "LanguageVM.SpliceData");
@@ -649,7 +649,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelConnectionLoss.SetBinding(Label.TextProperty, "LanguageVM.ConnectionLoss");
             var valueConnectionLoss = new BaseLabel()
@@ -666,7 +666,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelLeftFaceAngle.SetBinding(Label.TextProperty, "LanguageVM.LeftFaceAngle");
             var valueLeftFaceAngle = new BaseLabel()
@@ -681,7 +681,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelRightFaceAngle.SetBinding(Label.TextProperty, "LanguageVM.RightFaceAngle");
             var valueRightFaceAngle = new BaseLabel()
@@ -696,7 +696,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelFiberAngle.SetBinding(Label.TextProperty, "LanguageVM.FiberAngle");
             var valueFiberAngle = new BaseLabel()
@@ -711,7 +711,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelAxisGapClad.SetBinding(Label.TextProperty, "LanguageVM.CompositeAxisGapClad");
             var valueAxisGapClad = new BaseLabel()
@@ -726,7 +726,7 @@ namespace WelmeBex.Views
             {
                 FontSize = 12,
                 WidthRequest = LABEL_WIDTH_RESULT,
-                Margin = new Thickness(10, 0, 0, 0),
+                Margin = new Thickness(LABEL_MARGIN, 0, 0, 0),
             };
             labelAxisGapCore.SetBinding(Label.TextProperty, "LanguageVM.CompositeAxisGapCore");
             var valueAxisGapCore = new BaseLabel()
@@ -742,7 +742,7 @@ namespace WelmeBex.Views
             var frameSingleLine = new Frame
             {
                 OutlineColor = Device.OS == TargetPlatform.iOS ? Color.FromHex("#E2E2E2") : Color.FromHex("#000000"),
-                Margin = new Thickness(15),
+                Margin = new Thickness(LAYOUT_MARGIN),
                 Padding = 0,
                 CornerRadius = 0,
                 HasShadow = false,
@@ -869,7 +869,7 @@ namespace WelmeBex.Views
             lineResult7Selected.BackgroundColor = Color.FromHex("#064380");
             var lineResult8Selected = new LineHorizontal();
             // Exactly one underline shows at a time only if Tab1Show and Tab2Show are never both
-            // true. The tables at 977 and 1190 share these flags.
+            // true. tableTop and tableTab2 share these flags.
             lineResult8Selected.SetBinding(VisualElement.IsVisibleProperty, "Tab2Show");
             lineResult8Selected.WidthRequest = (ScreenSize[0] - 31) / 2;
             lineResult8Selected.HorizontalOptions = LayoutOptions.EndAndExpand;
@@ -960,7 +960,7 @@ namespace WelmeBex.Views
                     // page is built.
                     ConnectionLossDataTab1.SetBinding(Label.TextColorProperty, "ErrorIndiv", converter: new Converter.StringDisplayConverter("IsError", _viewModel.ErrorList[0]));
 
-                    var TimeDataTab1 = new Label()
+                    var ErrorDataTab1 = new Label()
                     {
                         FontSize = 12,
                         Margin = new Thickness(0, 0, 0, 0),
@@ -968,8 +968,8 @@ namespace WelmeBex.Views
                         HorizontalOptions = LayoutOptions.CenterAndExpand,
                         TextColor = Color.Red
                     };
-                    TimeDataTab1.SetBinding(Label.TextProperty, "ErrorIndivString");
-                    TimeDataTab1.HorizontalTextAlignment = TextAlignment.Center;
+                    ErrorDataTab1.SetBinding(Label.TextProperty, "ErrorIndivString");
+                    ErrorDataTab1.HorizontalTextAlignment = TextAlignment.Center;
 
                     var column1 = new StackLayout
                     {
@@ -983,7 +983,7 @@ namespace WelmeBex.Views
                         {
                             NoData,
                             ConnectionLossDataTab1,
-                            TimeDataTab1,
+                            ErrorDataTab1,
                         }
                     };
                     var column2 = new StackLayout
@@ -1367,7 +1367,7 @@ namespace WelmeBex.Views
             var frameTable = new Frame
             {
                 Content = table,
-                Margin = new Thickness(15),
+                Margin = new Thickness(LAYOUT_MARGIN),
                 Padding = 1,
                 CornerRadius = 0,
                 OutlineColor = Device.OS == TargetPlatform.iOS ? Color.FromHex("#E2E2E2") : Color.FromHex("#000000"),
