@@ -329,8 +329,8 @@ namespace WelmeBex.Views
 
             // Room kept for the battery icon and label beside the bar: 40 each. With a cell width
             // of 168 and padding 13: 168 - 80 - 26 = 62.
-            int temp = 40;
-            int levelBarWidth = _cellWidth - temp * 2 - 2 * _horizontalPadding;
+            int labelWidthReduce = 40;
+            int levelBarWidth = _cellWidth - labelWidthReduce * 2 - 2 * _horizontalPadding;
             // Four segments, filled from the right.
             var levelBar = new LevelBar(4, Color.FromHex("#2ECC71"), levelBarWidth, LevelBarOrder.RightToLeft)
             {
@@ -407,28 +407,28 @@ namespace WelmeBex.Views
             AbsoluteLayout.SetLayoutBounds(rsPairedCountOne, new Rectangle(54, 0, 14, 14));
             containerOne.Children.Add(rsPairedCountOne);
 
-            var rsTwo = new Image
+            var ctIcon = new Image
             {
                 Source = ImageSource.FromFile("icon_machine_ct.png"),
                 Aspect = Aspect.AspectFit,
                 HeightRequest = 34,
                 WidthRequest = 68
             };
-            var rsCountLbTwo = new Image
+            var ctCountLb = new Image
             {
                 Aspect = Aspect.AspectFit,
                 HeightRequest = 14,
                 WidthRequest = 14
             };
             //Count CT
-            rsCountLbTwo.SetBinding(Image.SourceProperty, "CtPairedCount", BindingMode.OneWay, new Converter.ImageDisplayConverter("PairedCount"));
-            var rsPairedCountTwo = RenderRegularLabel<Label>("CtPairedCount");
-            rsPairedCountTwo.SetBinding(Label.TextProperty, "CtPairedCount");
-            rsPairedCountTwo.WidthRequest = 14;
-            rsPairedCountTwo.HeightRequest = 14;
-            rsPairedCountTwo.VerticalTextAlignment = TextAlignment.Center;
-            rsPairedCountTwo.HorizontalTextAlignment = TextAlignment.Center;
-            rsPairedCountTwo.TextColor = Color.White;
+            ctCountLb.SetBinding(Image.SourceProperty, "CtPairedCount", BindingMode.OneWay, new Converter.ImageDisplayConverter("PairedCount"));
+            var ctPairedCount = RenderRegularLabel<Label>("CtPairedCount");
+            ctPairedCount.SetBinding(Label.TextProperty, "CtPairedCount");
+            ctPairedCount.WidthRequest = 14;
+            ctPairedCount.HeightRequest = 14;
+            ctPairedCount.VerticalTextAlignment = TextAlignment.Center;
+            ctPairedCount.HorizontalTextAlignment = TextAlignment.Center;
+            ctPairedCount.TextColor = Color.White;
             //Container
             var containerTwo = new AbsoluteLayout
             {
@@ -436,12 +436,12 @@ namespace WelmeBex.Views
                 WidthRequest = 72,
                 BackgroundColor = Color.Red
             };
-            AbsoluteLayout.SetLayoutBounds(rsTwo, new Rectangle(0, 4, 68, 34));
-            containerTwo.Children.Add(rsTwo);
-            AbsoluteLayout.SetLayoutBounds(rsCountLbTwo, new Rectangle(54, 1, 14, 14));
-            containerTwo.Children.Add(rsCountLbTwo);
-            AbsoluteLayout.SetLayoutBounds(rsPairedCountTwo, new Rectangle(54, 0, 14, 14));
-            containerTwo.Children.Add(rsPairedCountTwo);
+            AbsoluteLayout.SetLayoutBounds(ctIcon, new Rectangle(0, 4, 68, 34));
+            containerTwo.Children.Add(ctIcon);
+            AbsoluteLayout.SetLayoutBounds(ctCountLb, new Rectangle(54, 1, 14, 14));
+            containerTwo.Children.Add(ctCountLb);
+            AbsoluteLayout.SetLayoutBounds(ctPairedCount, new Rectangle(54, 0, 14, 14));
+            containerTwo.Children.Add(ctPairedCount);
 
             //Container
             var rsContainer = RenderItemCell(SettingItemViewType.Views, //View
