@@ -79,7 +79,7 @@ namespace WelmeBex.Views
 
 						firmwareItem.SetBinding (VisualElement.BackgroundColorProperty, "Selected", BindingMode.Default, new ColorDisplayConverter ("FirmwareSelected"));
 
-						StackLayout hiddenLayout = new StackLayout {
+						StackLayout borderLayout = new StackLayout {
 							BackgroundColor = Color.FromHex("#D6D6D6"),
 							HorizontalOptions = LayoutOptions.FillAndExpand,
 							VerticalOptions = LayoutOptions.FillAndExpand,
@@ -90,7 +90,7 @@ namespace WelmeBex.Views
 						};
 
 						return new ViewCell {
-							View = hiddenLayout
+							View = borderLayout
 						};
 					}),
 
@@ -99,14 +99,14 @@ namespace WelmeBex.Views
 				   // own selection handling.
 				   listFirmware.SetBinding(ExtendedListView.ItemClickedProperty, "SelnodorFileSelected");
 
-				var buttonSearch =  new Button {
+				var buttonUpdate =  new Button {
 					HeightRequest = 50,
 					VerticalOptions = LayoutOptions.EndAndExpand,
 					BackgroundColor =  Color.FromHex ("#03AAD6"), 
 					TextColor = Color.White
 				};
-				buttonSearch.SetBinding (Button.TextProperty, "LanguageVM.Update");
-				buttonSearch.SetBinding (Button.CommandProperty, "SelectDeviceClick");
+				buttonUpdate.SetBinding (Button.TextProperty, "LanguageVM.Update");
+				buttonUpdate.SetBinding (Button.CommandProperty, "SelectDeviceClick");
 
 				StackLayout bottomPart = new StackLayout {
 					BackgroundColor = Color.FromHex("#FFFFFF"),
@@ -116,7 +116,7 @@ namespace WelmeBex.Views
 					Children = {
 						lable,
 						listFirmware,
-						buttonSearch
+						buttonUpdate
 					}
 				};
 
