@@ -15,11 +15,11 @@ namespace WelmeBex.Views.Popup
 
         public View CreateView()
         {
-            var screenScale = DependencyService.Get<INativeApp>().GetScreenSize();
+            var screenSize = DependencyService.Get<INativeApp>().GetScreenSize();
             var medium = 20;
             // Takes the first element returned by GetScreenSize as the screen width and leaves a
             // 13-unit gap on each side, e.g. 375 gives a popup width of 349.
-            var width = screenScale[0] - 26;
+            var width = screenSize[0] - 26;
 
             //下記viewの順にに表示
             //「メールの登録」
