@@ -158,14 +158,14 @@ namespace WelmeBex.Views {
         private StackLayout infoContainer;
 
         private async Task<View> InitContent() {
-            var scaleUpImage = new LoadingView {VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center};
+            var loadingIcon = new LoadingView {VerticalOptions = LayoutOptions.Center, HorizontalOptions = LayoutOptions.Center};
             if (Utils.Utils.IsIOS)
             {
-                scaleUpImage.SetBinding(LoadingView.ExecuteRotationProperty, "IsShowLoadingView");
+                loadingIcon.SetBinding(LoadingView.ExecuteRotationProperty, "IsShowLoadingView");
             }
            
             loadingView = new StackLayout {VerticalOptions = LayoutOptions.CenterAndExpand, HorizontalOptions = LayoutOptions.CenterAndExpand};
-            loadingView.Children.Add(scaleUpImage);
+            loadingView.Children.Add(loadingIcon);
             loadingView.SetBinding(IsVisibleProperty, "IsShowLoadingView");
             // On iOS the spinner starts out visible and stays that way until the DidLoadContent
             // callback hides it.
