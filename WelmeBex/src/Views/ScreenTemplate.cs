@@ -243,7 +243,7 @@ namespace WelmeBex.Views
         /// </summary>
         public void AddLoadingIcon()
         {
-            LoadingView deviceImageView = new LoadingView()
+            LoadingView loadingIcon = new LoadingView()
             {
                 HeightRequest = 22,
                 WidthRequest = 22
@@ -253,19 +253,19 @@ namespace WelmeBex.Views
             // itself. Other platforms bind visibility directly to IsConnecting.
             if (Utils.Utils.IsIOS)
             {
-                Utils.Utils.RotateElement(deviceImageView);
-                deviceImageView.SetBinding(VisualElement.IsVisibleProperty, "DeviceSelected.IsConnecting", converter: new LoadingDisplayConverter(deviceImageView));
+                Utils.Utils.RotateElement(loadingIcon);
+                loadingIcon.SetBinding(VisualElement.IsVisibleProperty, "DeviceSelected.IsConnecting", converter: new LoadingDisplayConverter(loadingIcon));
             }
             else
             {
-                deviceImageView.SetBinding(VisualElement.IsVisibleProperty, "DeviceSelected.IsConnecting");
+                loadingIcon.SetBinding(VisualElement.IsVisibleProperty, "DeviceSelected.IsConnecting");
             }
 
             // Same bounds as the connection badge, so while connecting the spinner sits over the
             // badge corner.
-            AbsoluteLayout.SetLayoutBounds(deviceImageView, new Rectangle(45, 45, 22, 22));
-            AbsoluteLayout.SetLayoutFlags(deviceImageView, AbsoluteLayoutFlags.None);
-            iconContainer.Children.Add(deviceImageView);
+            AbsoluteLayout.SetLayoutBounds(loadingIcon, new Rectangle(45, 45, 22, 22));
+            AbsoluteLayout.SetLayoutFlags(loadingIcon, AbsoluteLayoutFlags.None);
+            iconContainer.Children.Add(loadingIcon);
         }
 
         protected virtual View InitializeComponent()
