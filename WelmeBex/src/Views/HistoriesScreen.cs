@@ -214,9 +214,9 @@ namespace WelmeBex.Views
 			{
 				// The cast assumes BindingContext is a HistoriesDetailViewModel; any other context
 				// makes this null and throws on the property read.
-				var histories = (BindingContext as HistoriesDetailViewModel).SelectedItemCount;
+				var selectedCount = (BindingContext as HistoriesDetailViewModel).SelectedItemCount;
 				// With nothing ticked, sharing silently does nothing.
-				if(histories > 0)
+				if(selectedCount > 0)
 				{
 					MessagingCenter.Send(new NavigationMessage(), eNavigationMessage.ShareHistoryItems.ToString ());
 				}
