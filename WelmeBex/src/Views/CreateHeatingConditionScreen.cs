@@ -49,7 +49,7 @@ namespace WelmeBex.Views
 
         protected override View RenderHeaderView()
         {
-            var headerView = new AbsoluteLayout
+            var iconContainer = new AbsoluteLayout
             {
                 BackgroundColor = Color.Yellow
             };
@@ -64,10 +64,10 @@ namespace WelmeBex.Views
             // Proportional bounds of (0,0,1,1) let the icon fill the 67x67 header box exactly.
             AbsoluteLayout.SetLayoutBounds(deviceIcon, new Rectangle(0, 0, 1, 1));
             AbsoluteLayout.SetLayoutFlags(deviceIcon, AbsoluteLayoutFlags.All);
-            headerView.Children.Add(deviceIcon);
+            iconContainer.Children.Add(deviceIcon);
             // Absolute bounds place the 67x67 box at 13,8 inside the 83-tall band, leaving 8 above
             // and 8 below.
-            AbsoluteLayout.SetLayoutBounds(headerView, new Rectangle(13, 8, 67, 67));
+            AbsoluteLayout.SetLayoutBounds(iconContainer, new Rectangle(13, 8, 67, 67));
 
             deviceConnection = new Image
             {
@@ -81,7 +81,7 @@ namespace WelmeBex.Views
             // lower-right corner.
             AbsoluteLayout.SetLayoutBounds(deviceConnection, new Rectangle(45, 45, 22, 22));
             AbsoluteLayout.SetLayoutFlags(deviceConnection, AbsoluteLayoutFlags.None);
-            headerView.Children.Add(deviceConnection);
+            iconContainer.Children.Add(deviceConnection);
 
             var stackLayout = new StackLayout
             {
@@ -109,10 +109,10 @@ namespace WelmeBex.Views
 
             var view = new AbsoluteLayout
             {
-                HeightRequest = 83,
+                HeightRequest = HEADER_HEIGTH,
                 BackgroundColor = Color.FromHex("#F2F2F2")
             };
-            view.Children.Add(headerView);
+            view.Children.Add(iconContainer);
             view.Children.Add(stackLayout);
 
             return view;
