@@ -63,12 +63,6 @@ namespace WelmeBex.Views
         /// </summary>
         public View CreateDistributorSettingView()
         {
-            var ss = ScreenSize[0];
-            var strokeWidth = 3;
-            if (Device.OnPlatform(iOS: true, Android: false, WinPhone: false))
-            {
-                strokeWidth = 1;
-            }
             Label lblDistributorInfo = new Label
             {
                 Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_12_88"],
