@@ -65,8 +65,6 @@ namespace WelmeBex.Views
         {
             get
             {
-                // screenWidth is read but the layout uses fixed widths instead.
-                var screenWidth = ScreenSize[0];
                 var lbHeader = new Label
                 {
                     Style = (Style)Application.Current.Resources["LABEL_ROBOTO_MEDIUM_14_88"],
