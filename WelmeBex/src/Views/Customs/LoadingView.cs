@@ -8,12 +8,11 @@ namespace WelmeBex.Views.Customs
         public static readonly BindableProperty ExecuteRotationProperty = BindableProperty.Create<LoadingView, bool>(p => p.ExecuteRotation, false, BindingMode.TwoWay, propertyChanged: (view, mOld, mNew) => {
 
             LoadingView _view =  view as LoadingView;
-            bool state = mNew;
             // A change made while hidden, or before RequestNativeRotation is assigned, is dropped.
             // This class never replays it later.
             if( _view != null && _view.IsVisible && _view.RequestNativeRotation != null)
             {
-                _view.RequestNativeRotation.Invoke(state);
+                _view.RequestNativeRotation.Invoke(mNew);
             }
 
         });
