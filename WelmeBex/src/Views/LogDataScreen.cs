@@ -106,7 +106,7 @@ namespace WelmeBex.Views
                                 Margin = new Thickness(13, 0, 14, 0)
                             };
                             //levelbar
-                            var levelbar = new LevelBar(4, Color.FromHex("#F5A623"), 52, LevelBarOrder.LeftToRight, 20)
+                            var levelbar = new LevelBar(WelmeBex.Bluetooth.WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY, Color.FromHex("#F5A623"), 52, LevelBarOrder.LeftToRight, 20)
                             {
                                 Margin = new Thickness(9, 0, 9, 0),
                                 HeightRequest = 13,

@@ -390,7 +390,7 @@ namespace WelmeBex.Views
             #region Left column (Heat temperature level, and eco and preheat container, )
             var leftColumnContainer = RenderStackContainer(StackOrientation.Vertical);
             leftColumnContainer.Spacing = _cellSpacing;
-            View heatTemperature = RenderItemCell(SettingItemViewType.Bar, "LanguageVM.HeatTemperatureLevel", "icon_temp.png", "HeatTemperatureLevelDisPlay", "HeatTemperatureLevelClick", 4);
+            View heatTemperature = RenderItemCell(SettingItemViewType.Bar, "LanguageVM.HeatTemperatureLevel", "icon_temp.png", "HeatTemperatureLevelDisPlay", "HeatTemperatureLevelClick", WelmeBex.Bluetooth.WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY);
             leftColumnContainer.Children.Add(heatTemperature);
 
 

@@ -188,7 +188,7 @@ namespace WelmeBex.Views
 
                         // The level bar has four segments, filled from the left up to HeatLevel.
                         // The same value is also shown as a number in lbLevel.
-                        var levelBar = new LevelBar(4, Color.FromHex("#F5A623"), 85, LevelBarOrder.LeftToRight)
+                        var levelBar = new LevelBar(WelmeBex.Bluetooth.WriteSettingCommandID.HEAT_LEVEL_MAX_DISPLAY, Color.FromHex("#F5A623"), 85, LevelBarOrder.LeftToRight)
                         {
                             Margin = new Thickness(0, 0, 9, 0),
                             HeightRequest = 13,
