@@ -66,7 +66,7 @@ namespace WelmeBex.Views
             {
                 Label label = new Label() { TextColor = Color.Black, BackgroundColor = Color.White, HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
                 label.SetBinding(Label.TextProperty, "Content");
-                StackLayout stackLayoutLabel = new StackLayout() { BackgroundColor = Color.Black, Spacing = 0, Padding = 2, Margin = new Thickness(5, 5, 5, 5) };
+                StackLayout stackLayoutLabel = new StackLayout() { BackgroundColor = Color.Black, Spacing = 0, Padding = BORDER_WIDTH, Margin = new Thickness(5, 5, 5, 5) };
                 stackLayoutLabel.Children.Add(label);
 
                 return new ViewCell() { View = stackLayoutLabel };
