@@ -111,7 +111,7 @@ namespace WelmeBex.Views
 
                         };
                         lbl_model_name.SetBinding(Label.TextProperty, "ModelName", converter: new StringDisplayConverter("ModelName"));
-                        // Index drives both the model-name background colour and, at line 112,
+                        // Index drives both the model-name background colour and, below,
                         // whether the panel is enabled, through converters keyed
                         // "BluetoothConnection". Keep the two in step when changing either one.
                         lbl_model_name.SetBinding(Label.BackgroundColorProperty, "Index", converter: new ColorDisplayConverter("BluetoothConnection"));
