@@ -20,10 +20,10 @@ namespace WelmeBex
 
         public RegularCompleteTimePopupPage(HeatingConditionItem vm)
         {
-            SetViewContent(CreateShutdownTimeView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
+            SetViewContent(CreateCompleteTimeView(), vm, eNavigationMessage.CloseShutdownTimePopup, false);
         }
 
-        View CreateShutdownTimeView()
+        View CreateCompleteTimeView()
         {
             int[] size = DependencyService.Get<INativeApp>().GetScreenSize();
             int margin = 20;
