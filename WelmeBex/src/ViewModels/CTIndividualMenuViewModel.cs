@@ -30,7 +30,6 @@ namespace WelmeBex.ViewModels
 		private bool _isBleConnected = false;
 		public Action<bool> DidLoadContent;
 		private bool _isActiveScan = true;
-		private int _scanGeneration;
 
 		public CTIndividualMenuViewModel() : base() {
 			
@@ -42,7 +41,7 @@ namespace WelmeBex.ViewModels
 				UpdateConnectionState(_didInit);
 				CheckErosionOfBlade();
 				_isActiveScan = true;
-				_scanGeneration++;
+				NewScanGeneration();
 				ScanBle(true);
 			});
 			MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.CTIndividualMenuDisAppearing.ToString(), (msg) =>
@@ -84,9 +83,7 @@ namespace WelmeBex.ViewModels
 		}
 
 		public async void AutoStopScan(int ms){
-			int generation = _scanGeneration;
-			await System.Threading.Tasks.Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}
@@ -96,9 +93,7 @@ namespace WelmeBex.ViewModels
 
 		public async void AutoStartScan(int ms)
 		{
-			int generation = _scanGeneration;
-			await System.Threading.Tasks.Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}

@@ -64,7 +64,7 @@ namespace WelmeBex.ViewModels
 			MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.DeviceSelectionAppearing.ToString(), (msg) =>
 			{
 				_isActiveScan = true;
-				_scanGeneration++;
+				NewScanGeneration();
 				LoadDeviceFromDB();
 				ScanBle(true);
 				LoadUpdateInformation();
@@ -211,7 +211,6 @@ namespace WelmeBex.ViewModels
 		#region =============== SCAN ===============
 
 		private bool _isActiveScan = true;
-		private int _scanGeneration;
 		/// <summary>
 		/// Scanning runs as a loop: a 3000 ms scan, a stop, a 1000 ms pause, then a new scan, until
 		/// _isActiveScan becomes false.
@@ -278,9 +277,7 @@ namespace WelmeBex.ViewModels
 		public async void AutoStopScan(int ms)
 		{
 
-			int generation = _scanGeneration;
-			await Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}
@@ -290,9 +287,7 @@ namespace WelmeBex.ViewModels
 
 		public async void AutoStartScan(int ms)
 		{
-			int generation = _scanGeneration;
-			await Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}

@@ -24,7 +24,6 @@ namespace WelmeBex.ViewModels
         private bool _backButtonClicked;
         private bool _isBleConnected;
         private bool _isActiveScan = true;
-        private int _scanGeneration;
         public Action<bool> DidLoadContent;
         private int _batteryValue;
         private string _batteryDisplay;
@@ -62,7 +61,7 @@ namespace WelmeBex.ViewModels
             {
                 UpdateConnectionState(_didInit);
                 _isActiveScan = true;
-                _scanGeneration++;
+                NewScanGeneration();
                 ScanBle(true);
             });
 
@@ -105,9 +104,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -117,9 +114,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

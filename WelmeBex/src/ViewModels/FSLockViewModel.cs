@@ -16,7 +16,6 @@ namespace WelmeBex.ViewModels
 		private bool _didInit = false;
 		private IBluetoothLE Bluetooth;
 		private bool _isActiveScan = true;
-		private int _scanGeneration;
 		bool isCloseLockScreen;
 		private bool _backButtonClicked;
 
@@ -32,7 +31,7 @@ namespace WelmeBex.ViewModels
 			MessagingCenter.Subscribe<NavigationMessage>(this,eNavigationMessage.FSLockAppearing.ToString(), (msg)=> {
 				UpdateConnectionState(_didInit);
 				_isActiveScan = true;
-				_scanGeneration++;
+				NewScanGeneration();
 				ScanBle(true);
 			});
 			// The stop must run before _isActiveScan is cleared, because ScanBle returns early
@@ -65,9 +64,7 @@ namespace WelmeBex.ViewModels
 		}
 		public async void AutoStopScan(int ms)
 		{
-			int generation = _scanGeneration;
-			await Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}
@@ -76,9 +73,7 @@ namespace WelmeBex.ViewModels
 		}
 		public async void AutoStartScan(int ms)
 		{
-			int generation = _scanGeneration;
-			await Task.Delay(ms);
-			if (generation != _scanGeneration)
+			if (!await IsScanDelayCurrent(ms))
 			{
 				return;
 			}

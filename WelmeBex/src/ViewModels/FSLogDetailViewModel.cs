@@ -28,7 +28,6 @@ namespace WelmeBex.ViewModels
         /// self-rescheduling scan loop after the screen disappears.
         /// </summary>
         protected bool _isActiveScan = true;
-        private int _scanGeneration;
         private bool _didInit;
         private IBluetoothLE Bluetooth;
         private bool _backButtonClicked;
@@ -81,7 +80,7 @@ namespace WelmeBex.ViewModels
             {
                 UpdateConnectionState(_didInit);
                 _isActiveScan = true;
-                _scanGeneration++;
+                NewScanGeneration();
                 ScanBle(true);
             });
             // Stop the scan before clearing the flag, since once the flag is false ScanBle would
@@ -118,9 +117,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -129,9 +126,7 @@ namespace WelmeBex.ViewModels
         }
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

@@ -18,7 +18,6 @@ namespace WelmeBex.ViewModels
         private bool _didInit;
         private const int PREHEAT_LEVEL_VALUE = 2;
         private bool _isActiveScan = true;
-        private int _scanGeneration;
         private RSIndividualMenuTextViewModel _language = new RSIndividualMenuTextViewModel();
         IBluetoothLE Bluetooth;
 
@@ -33,7 +32,7 @@ namespace WelmeBex.ViewModels
                     // The flag is set again before scanning, so the scan loop restarts each time
                     // the screen appears.
                     _isActiveScan = true;
-                    _scanGeneration++;
+                    NewScanGeneration();
                     ScanBle(true);
                     RegisterUserEvent();
                 });
@@ -81,9 +80,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -93,9 +90,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

@@ -32,7 +32,6 @@ namespace WelmeBex.ViewModels
         private UpdateInformation _updateInformation;
         private DeviceType _deviceType;
         private bool _isActiveScan = true;
-        private int _scanGeneration;
         private List<TopItemsModel> _listSelected = new List<TopItemsModel>();
         Update _lastUpdateInfo;
         private bool _isRestoring;
@@ -44,7 +43,7 @@ namespace WelmeBex.ViewModels
             MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneAppearing.ToString(), (msg) =>
             {
                 _isActiveScan = true;
-                _scanGeneration++;
+                NewScanGeneration();
                 ScanBle(true);
             });
             MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.RestoreSettingSceneDisappearing.ToString(), (msg) =>
@@ -149,9 +148,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -162,9 +159,7 @@ namespace WelmeBex.ViewModels
         }
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

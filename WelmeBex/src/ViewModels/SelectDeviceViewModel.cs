@@ -49,7 +49,7 @@ namespace WelmeBex.ViewModels
             MessagingCenter.Subscribe<NavigationMessage>(this, eNavigationMessage.SelectDeviceAppearing.ToString(), msg =>
             {
                 _isActiveScan = true;
-                _scanGeneration++;
+                NewScanGeneration();
                 ScanBle(true);
             });
 
@@ -93,7 +93,6 @@ namespace WelmeBex.ViewModels
 
         IBluetoothLE Bluetooth = DependencyService.Get<IBluetoothLE>();
         bool _isActiveScan = true;
-        int _scanGeneration;
         /// <summary>
         /// While active, each scan runs for 3 s, pauses 1 s and restarts, so a cycle takes about 4
         /// s until the screen disappears.
@@ -172,9 +171,7 @@ namespace WelmeBex.ViewModels
         /// </summary>
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await System.Threading.Tasks.Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -184,9 +181,7 @@ namespace WelmeBex.ViewModels
         }
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await System.Threading.Tasks.Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

@@ -31,7 +31,6 @@ namespace WelmeBex.ViewModels
             get { return eNavigationMessage.TopScreen; }
         }
         private bool _isActiveScan = true;
-        private int _scanGeneration;
         private TopTextViewModel _language = new TopTextViewModel();
         /// <summary>
         /// The shared BLE service; every tab registers itself with it as a scan listener for its
@@ -208,7 +207,7 @@ namespace WelmeBex.ViewModels
             LoadUpdateInformation();
 
             _isActiveScan = true;
-            _scanGeneration++;
+            NewScanGeneration();
             ScanBle(true);
         }
 
@@ -315,9 +314,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStopScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }
@@ -327,9 +324,7 @@ namespace WelmeBex.ViewModels
 
         public async void AutoStartScan(int ms)
         {
-            int generation = _scanGeneration;
-            await Task.Delay(ms);
-            if (generation != _scanGeneration)
+            if (!await IsScanDelayCurrent(ms))
             {
                 return;
             }

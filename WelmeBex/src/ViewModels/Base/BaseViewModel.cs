@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using WelmeBex.Localize;
 using Xamarin.Forms;
 using SQLite;
@@ -40,6 +41,30 @@ namespace WelmeBex.ViewModels.Base
 
                 return false;
             }           
+        }
+
+        /// <summary>
+        /// Counts the scan loops a screen has started. A delay of an older loop ends false, so a
+        /// screen that appears again keeps one loop.
+        /// </summary>
+        private int _scanGeneration;
+
+        /// <summary>
+        /// Starts a new scan loop; the delays of the loops before it end false.
+        /// </summary>
+        protected void NewScanGeneration()
+        {
+            _scanGeneration++;
+        }
+
+        /// <summary>
+        /// Waits ms and tells whether no newer scan loop started meanwhile.
+        /// </summary>
+        protected async Task<bool> IsScanDelayCurrent(int ms)
+        {
+            int generation = _scanGeneration;
+            await Task.Delay(ms);
+            return generation == _scanGeneration;
         }
 
         public virtual void PushPropertyChanged(string propertyName)
