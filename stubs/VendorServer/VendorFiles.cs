@@ -23,12 +23,12 @@ public static class VendorFiles
     /// <summary>deviceType is "RS" or "CT".</summary>
     public static string FirmwareInformationUrl(string deviceType)
     {
-        return "http://updates.example/dev/splicers/Tools/" + deviceType + "/Update/UpdateInformation.xml";
+        return "https://updates.example/dev/splicers/Tools/" + deviceType + "/Update/UpdateInformation.xml";
     }
 
     public static string FirmwareBinaryUrl(string deviceType, string fileName)
     {
-        return "http://updates.example/dev/splicers/Tools/" + deviceType + "/Update/Bin/" + fileName;
+        return "https://updates.example/dev/splicers/Tools/" + deviceType + "/Update/Bin/" + fileName;
     }
 
     /// <summary>The file that VendorProxy serves for url: root/HOST/PATH.</summary>

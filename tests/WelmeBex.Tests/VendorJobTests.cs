@@ -169,10 +169,15 @@ namespace WelmeBex.Tests
             WaitForPage<TopScreen>();
 
             var name = VendorFiles.WriteFirmware(VendorRoot, "RS", "1.2.0", file);
+            var served = new System.Collections.Concurrent.ConcurrentQueue<string>();
+            Vendor.Log = served.Enqueue;
             try
             {
                 var (selection, item) = ConnectForUpdate(tool, "1.2.0");
                 Assert.Equal(file, DependencyService.Get<IFileIO>().ReadFile("Firmware/RS", name));
+                // The information and the binary come over TLS.
+                Assert.Contains(served, line => line.Contains("GET https://updates.example/dev/splicers/Tools/RS/Update/Bin/" + name + " -> "));
+                Assert.DoesNotContain(served, line => line.Contains(" http://updates.example/"));
                 Assert.False(item.IsValidVersion);
 
                 Assert.True(item.Selected); // a connected tool is selected
@@ -184,6 +189,7 @@ namespace WelmeBex.Tests
             }
             finally
             {
+                Vendor.Log = null;
                 FakeRadio.Reset();
             }
         }

@@ -132,9 +132,9 @@ namespace WelmeBex.ViewModels
             {
                 if (DeviceType == DeviceType.CT)
                 {
-                    return "http://updates.example/dev/splicers/Tools/CT/Update/UpdateInformation.xml";
+                    return "https://updates.example/dev/splicers/Tools/CT/Update/UpdateInformation.xml";
                 }
-                return "http://updates.example/dev/splicers/Tools/RS/Update/UpdateInformation.xml";
+                return "https://updates.example/dev/splicers/Tools/RS/Update/UpdateInformation.xml";
             }
         }
 
@@ -156,9 +156,9 @@ namespace WelmeBex.ViewModels
             {
                 if (DeviceType == DeviceType.CT)
                 {
-                    return "http://updates.example/dev/splicers/Tools/CT/Update/Bin/";
+                    return "https://updates.example/dev/splicers/Tools/CT/Update/Bin/";
                 }
-                return "http://updates.example/dev/splicers/Tools/RS/Update/Bin/";
+                return "https://updates.example/dev/splicers/Tools/RS/Update/Bin/";
             }
         }
 
