@@ -159,6 +159,11 @@ namespace WelmeBex.Tests
             // They read back from the tool in a fresh menu, and were saved.
             Click(menu.BackButtonClick);
             WaitForPage<TopScreen>();
+            // The buzzer popup went with the menu: a language change no longer reaches it.
+            bool heard = false;
+            buzzer.LanguageVM.PropertyChanged += (sender, e) => heard = true;
+            Host.RunOnMain(() => MessagingCenter.Send(new NavigationMessage(), eNavigationMessage.LanguageChanged.ToString()));
+            Assert.False(heard);
             menu = OpenMenu(item);
             Assert.Equal((4, 45, 9, 1200, 8, true), (menu.HeatTemperatureLevelDisPlay, menu.CompletionTimeValue, menu.ShutdownTimeValue, menu.BladeUseWarningThreshold, menu.BuzzerVolume, menu.IsEcoMode));
             var row = Row(tool);

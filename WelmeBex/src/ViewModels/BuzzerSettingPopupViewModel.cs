@@ -18,7 +18,10 @@ namespace WelmeBex.ViewModels
 
         public BuzzerSettingPopupViewModel(eNavigationMessage sceneKey, Action<BuzzerSettingPopupViewModel> didFinishSetting)
         {
+            // The base constructor subscribed under the default key; subscribe again under this one.
+            UnSubscribeToMessages();
             _screenKey = sceneKey;
+            SubscribeToMessages();
             DidFinishSetting = didFinishSetting;
         }
 

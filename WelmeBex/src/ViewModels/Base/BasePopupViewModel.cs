@@ -15,8 +15,8 @@ namespace WelmeBex.ViewModels.Base
         }
 
         /// <summary>
-        /// A subclass must set _screenKey before the base constructor subscribes under it, so it
-        /// has to be set in a field initializer.
+        /// The base constructor subscribes before a subclass constructor sets _screenKey, so a
+        /// subclass that sets it there subscribes again under it.
         /// </summary>
         public override eNavigationMessage ScreenKey => _screenKey;
 
