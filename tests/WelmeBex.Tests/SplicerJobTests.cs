@@ -168,7 +168,9 @@ namespace WelmeBex.Tests
             Environment.SetEnvironmentVariable("WELMEBEX_GPS", "43.0625,141.35");
             try
             {
-                tool.FinishSplice(FsTool.MakeSpliceRecord(new DateTime(2026, 11, 2, 9, 30, 15), 2, 3, 5, "SM AUTO", "J32 ribbon"));
+                var record = FsTool.MakeSpliceRecord(new DateTime(2026, 11, 2, 9, 30, 15), 2, 3, 5, "SM AUTO", "J32 ribbon");
+                BitConverter.GetBytes((short)0x0F80).CopyTo(record, 8); // five error codes on the first fiber
+                tool.FinishSplice(record);
                 Assert.True(Host.WaitFor(() => ValviRa.Database.GetFusionSplicerLogs().Count == before + 1), "The splice was not logged");
             }
             finally
@@ -200,6 +202,9 @@ namespace WelmeBex.Tests
             var detail = ViewModel<FSLogDetailViewModel>();
             Assert.Equal(("SM AUTO", "J32 ribbon"), (detail.LogMode, detail.LogMemo));
             Assert.Contains("43.06", detail.LocationValueLabel);
+            // Five codes show four at a time: the second page holds the fifth alone.
+            var fifth = Utils.Utils.GetErrorIndivFS(new System.Collections.Generic.List<string> { "FERRBIT_GAP" }, AppResources.Culture);
+            Assert.True(Host.WaitFor(() => detail.LogError == fifth), detail.LogError);
         }
     }
 }

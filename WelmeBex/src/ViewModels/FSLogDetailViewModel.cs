@@ -493,8 +493,8 @@ namespace WelmeBex.ViewModels
 
                         Device.StartTimer(TimeSpan.FromSeconds(2), () =>
                         {
-                            // Page count: 9 codes gives 9/4 = 2; 8 codes gives 8/4 + 1 = 3.
-                            int result = listDistinc.Count % 4 == 0 ? listDistinc.Count / 4 + 1 : listDistinc.Count / 4;
+                            // Page count: 9 codes gives 9/4 + 1 = 3; 8 codes gives 8/4 = 2.
+                            int result = listDistinc.Count % 4 == 0 ? listDistinc.Count / 4 : listDistinc.Count / 4 + 1;
                             int takeItem = 4;
                             if (isCleave == false)
                             {
