@@ -169,14 +169,11 @@ namespace WelmeBex.Views.Customs
 			}
 		}
 		/// <summary>
-		/// When a template is supplied this returns at once and no segments are built.
+		/// Each segment comes from the item template when one is supplied, else it is a
+		/// SelectedStackView.
 		/// </summary>
 		private void InitItems()
 		{
-			if (ItemTemplate != null)
-			{
-				return;
-			}
 			// Integer division; with width 100, 5 levels and spacing 2, each segment is (100 - 10)
 			// / 5 = 18. A zero level count throws DivideByZeroException.
 			var itemWidth = (_barWidth - (_numberLevel * spacing)) / _numberLevel;
