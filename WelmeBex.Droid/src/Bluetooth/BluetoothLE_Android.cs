@@ -665,7 +665,7 @@ namespace WelmeBex.Droid.Bluetooth
                         // gathered for that address.
                         ConnectToDevice(_devices[device.Address], _listeners[device.Address]);
                     }
-                    else
+                    else if (_listeners.ContainsKey(device.Address))
                     {
                         Log.Debug("Trace_BLE", "Unpair");
                         for (int i = 0; i < _listeners[device.Address].Count; i++)
