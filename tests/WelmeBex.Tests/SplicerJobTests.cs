@@ -131,6 +131,24 @@ namespace WelmeBex.Tests
         }
 
         [Fact]
+        public void J31_OnTheDayTheLockTakesEffectThePasswordIsChangedWithTheDateLeftAsItIs()
+        {
+            var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000D4");
+            tool.Password = "7777";
+            string limitDate = DateTime.Now.AddMinutes(5).ToString("yyyyMMdd") + "2359"; // today, later on
+            tool.LimitDate = limitDate;
+            tool.LockActive = 1;
+            Click(OpenMenu(tool).UnlockClicked);
+            WaitForPage<FSLockScreen>();
+            var screen = ViewModel<FSLockViewModel>();
+            Assert.True(Host.WaitFor(() => screen.IsShowContentView && screen.IsActive));
+            Click(screen.PasswordClicked);
+            Dialog("7777", "8888");
+            Assert.True(Host.WaitFor(() => tool.Password == "8888"));
+            Assert.Equal(limitDate, tool.LimitDate);
+        }
+
+        [Fact]
         public void J31_ALockedSplicerAsksOnceForThePasswordAndTheUnlockLeavesNoDialog()
         {
             var tool = (FsTool)FakeRadio.CreateTool("FS01_31000000000000C3");

@@ -289,10 +289,11 @@ namespace WelmeBex.ViewModels
 			PasswordClicked = new Command(() =>
 			{
 				passwordSettingDialogViewModel = new PasswordSettingViewModel(true, true, true);
-				// EffectiveDate holds the device's yyyyMMddHHmm LimitDate here, so it must be
-				// parsed in that exact format before it is reformatted for the dialog.
+				// EffectiveDate holds the device's yyyyMMddHHmm LimitDate here. The dialog gets it in
+				// the same form, which its OK check and the device command read even when the date
+				// picker leaves it unchanged (a lock that takes effect today).
 				DateTime date = DateTime.ParseExact(EffectiveDate, "yyyyMMddHHmm", CultureInfo.InvariantCulture);
-				passwordSettingDialogViewModel.EffectiveDate = string.Format("{0:yyyy/MM/dd}", date);
+				passwordSettingDialogViewModel.EffectiveDate = string.Format("{0:yyyyMMddHHmm}", date);
 				passwordSettingDialogViewModel.SetLockTimeSelected(lockTimeIndex);
 				passwordSettingDialogViewModel.EffectiveTime = TimeSpan.Parse(EffectiveTime);
 				passwordSettingDialogViewModel.OnSuccess += obj =>
