@@ -19,8 +19,10 @@ namespace WelmeBex.Tests
     {
         static RsTool NewRs() => (RsTool)FakeRadio.AddTool(FakeRadio.CreateTool("RS03-" + new Random().Next(10000000, 99999999)));
 
-        [Fact]
-        public void J20_WithTwoToolsSelectedTheSecondIsNotCutOffDuringItsUpdate()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)] // the second goes out of range while the first is updated
+        public void J20_WithTwoToolsSelectedTheSecondIsNotCutOffDuringItsUpdateAndFailsIfItLeft(bool secondLeaves)
         {
             ToolSteps.Reset();
             var first = NewRs();
@@ -34,6 +36,13 @@ namespace WelmeBex.Tests
                 var messages = new ConcurrentQueue<string>();
                 selection.PropertyChanged += (sender, e) => { if (e.PropertyName == "UpdateMessage") messages.Enqueue(selection.UpdateMessage); };
                 Click(selection.UpdateClick);
+                if (secondLeaves)
+                {
+                    FakeRadio.RemoveTool(second);
+                    Assert.True(Host.WaitFor(() => first.FlashedHost != null));
+                    Assert.True(Host.WaitFor(() => messages.Contains(AppResources.DEVICE_SELECTION_UPDATE_FIRMWARE_FAILE)), "The update waits for ever at " + selection.Counting);
+                    return;
+                }
                 Assert.True(Host.WaitFor(() => second.FlashedHost != null));
                 Assert.Equal(host, first.FlashedHost);
                 Assert.Equal(host, second.FlashedHost);

@@ -83,6 +83,15 @@ namespace WelmeBex.Bluetooth
             {
                 if (_targetDevice != null && _firmware != null && _targetDevice.GetRibbonModel() != null)
                 {
+                    // A target that lost its link since it was selected gets no reply to any
+                    // write, so it fails on part 1 and waits, as a link loss during the transfer
+                    // does, to start again on its next discovery.
+                    if (_targetDevice.ConnectionState != BLEState.Discovered)
+                    {
+                        OnUpdateFailCallback(1);
+                        _status = UpdateStatus.WaitHostTransferAgain;
+                        return;
+                    }
                     StartUpdateHost(_targetDevice.GetRibbonModel(), _firmware);
 
                 }
