@@ -154,7 +154,8 @@ namespace WelmeBex.Tests
             Assert.Equal("01101111", tool.BuzzerFlags);
             Thread.Sleep(1100);
             Click(menu.SwitchModeClick);
-            Assert.True(Host.WaitFor(() => tool.EcoMode == 1));
+            // Back waits for the menu to take the tool's reply, which saves the mode.
+            Assert.True(Host.WaitFor(() => tool.EcoMode == 1 && Row(tool).PreheatMode == 1));
 
             // They read back from the tool in a fresh menu, and were saved.
             Click(menu.BackButtonClick);
