@@ -176,7 +176,7 @@ namespace WelmeBex.Tests
                 var (selection, item) = ConnectForUpdate(tool, "1.2.0");
                 Assert.Equal(file, DependencyService.Get<IFileIO>().ReadFile("Firmware/RS", name));
                 // The information and the binary come over TLS.
-                Assert.Contains(served, line => line.Contains("GET https://updates.example/dev/splicers/Tools/RS/Update/Bin/" + name + " -> "));
+                Assert.Contains(served, line => line.Contains("GET " + VendorFiles.FirmwareBinaryUrl("RS", name) + " -> "));
                 Assert.DoesNotContain(served, line => line.Contains(" http://updates.example/"));
                 Assert.False(item.IsValidVersion);
 

@@ -18,10 +18,7 @@ namespace WelmeBex.ViewModels
 
         public BuzzerSettingPopupViewModel(eNavigationMessage sceneKey, Action<BuzzerSettingPopupViewModel> didFinishSetting)
         {
-            // The base constructor subscribed under the default key; subscribe again under this one.
-            UnSubscribeToMessages();
-            _screenKey = sceneKey;
-            SubscribeToMessages();
+            SubscribeAgain(() => _screenKey = sceneKey);
             DidFinishSetting = didFinishSetting;
         }
 

@@ -27,10 +27,7 @@ namespace WelmeBex.ViewModels
 
 		public EditLevelPopupViewModel(EditLevelPopupTextViewModel languageVM, eNavigationMessage screenKey,InputRange range)
         {
-			// The base constructor subscribed under the default key; subscribe again under this one.
-			UnSubscribeToMessages();
-			_screenKey = screenKey;
-			SubscribeToMessages();
+			SubscribeAgain(() => _screenKey = screenKey);
 			Range = range;
 			// The message shows the range, for example "1 - 9" for 1 and 9, so Range must be set
 			// before this call.

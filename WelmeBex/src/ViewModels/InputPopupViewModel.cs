@@ -34,10 +34,7 @@ namespace WelmeBex.ViewModels
         public InputPopupViewModel(InputPopupTextViewModel languageVM, eNavigationMessage screenKey,InputRange range)
         {
             _language = languageVM;
-            // The base constructor subscribed under the default key; subscribe again under this one.
-            UnSubscribeToMessages();
-            _screenKey = screenKey;
-            SubscribeToMessages();
+            SubscribeAgain(() => _screenKey = screenKey);
 			Range = range;
         }
 			

@@ -29,10 +29,7 @@ namespace WelmeBex.ViewModels
         public SliderPopupViewModel(EditLevelPopupTextViewModel languageVM, eNavigationMessage screenKey, int max, int min, Action<bool, int> didFinishInput, string extension = null)
         {
             Extension = extension;
-            // The base constructor subscribed under the default key; subscribe again under this one.
-            UnSubscribeToMessages();
-            _screenKey = screenKey;
-            SubscribeToMessages();
+            SubscribeAgain(() => _screenKey = screenKey);
             DidFinishInput = didFinishInput;
             _maxValue = max;
             _minvalue = min;

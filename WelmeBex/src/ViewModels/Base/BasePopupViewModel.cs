@@ -16,7 +16,7 @@ namespace WelmeBex.ViewModels.Base
 
         /// <summary>
         /// The base constructor subscribes before a subclass constructor sets _screenKey, so a
-        /// subclass that sets it there subscribes again under it.
+        /// subclass sets it through SubscribeAgain.
         /// </summary>
         public override eNavigationMessage ScreenKey => _screenKey;
 

@@ -30,6 +30,18 @@ namespace WelmeBex.ViewModels.Base
 
         public abstract eNavigationMessage ScreenKey { get; }
 
+        /// <summary>
+        /// For a subclass whose constructor sets the state that ScreenKey reads: the base
+        /// constructor subscribed under the key it saw then, so the subscriptions move to the new
+        /// key.
+        /// </summary>
+        protected void SubscribeAgain(Action setScreenKey)
+        {
+            UnSubscribeToMessages();
+            setScreenKey();
+            SubscribeToMessages();
+        }
+
         public ICommand BackButtonClick { get; set; }
 
         /// <summary>
