@@ -184,7 +184,8 @@ namespace WelmeBex.Tests
                 Click(selection.UpdateClick);
                 Assert.True(Host.WaitFor(() => tool.FlashedHost != null));
                 Assert.Equal(Host96, tool.FlashedHost);
-                Assert.True(item.OperationSuccess);
+                // The tool keeps the host before its reply to the load reaches the app.
+                Assert.True(Host.WaitFor(() => item.OperationSuccess));
                 Assert.True(Host.WaitFor(() => item.Version == "1.2.0" && item.IsValidVersion));
             }
             finally
